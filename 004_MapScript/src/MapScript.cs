@@ -1,0 +1,588 @@
+using System;
+using System.Collections.Generic;
+using GameCommon;
+using GameEntities;
+using GameSpecific;
+using MapSciptFunctions;
+using Modules.CaptureTheFlag;
+using Engine;
+using Engine.EntitySystem;
+using Engine.MapSystem;
+using Engine.MathEx;
+using Engine.PhysicsSystem;
+using Engine.Renderer;
+using Engine.UISystem;
+
+
+namespace MapScript
+{
+	/// <summary>
+	/// Tutorial state machine driven by the map tick; each tick may run several consecutive states
+	/// because every branch is a plain if, not else-if, so a state set in one block is handled
+	/// later in the same tick.
+	/// </summary>
+	[InitializableAttribute]
+	class MapScript : MapSciptFunctions.MapSciptFunctions
+	{
+		/// <summary>
+		/// States are processed in declaration order within OnTick, so a transition to a later
+		/// state runs immediately while a transition to an earlier one waits for the next tick.
+		/// </summary>
+		enum States
+		{
+			Start,
+			Init,
+			Basic01_010, Basic01_020, Basic01_023, Basic01_030, Basic01_040, Basic01_050,
+			Basic01_060, Basic01_070, Basic01_080, Basic01_090, Basic01_100,
+			Basic01_110, Basic01_120, Basic01_130, Basic01_140, Basic01_150, Basic01_160,
+			Basic01_170, Basic01_180, Basic01_190, Basic01_200, Basic01_210, Basic01_220,
+			Basic01_230, Basic01_240, Basic01_250, Basic01_260,
+
+			/// <summary>
+			/// Idle parks the machine while a message box is open; the box's button delegate sets
+			/// the next state.
+			/// </summary>
+			Idle
+		}
+
+		private States state = States.Start;
+		private List<MapObject> clickables = new List<MapObject>();
+		private List<MapObject> visibles = new List<MapObject>();
+		private List<MapObject> visibles2 = new List<MapObject>();
+		private List<MapObject> visibles3 = new List<MapObject>();
+		private List<MapObject> visibles4 = new List<MapObject>();
+		private int caps = 0;
+		private MapObject hunter;
+		private Vec3 playerPigStand;
+		private string medal = "";
+		private int timeLimitTask1;
+		private int timeLimitTask2;
+		private bool silver = false;
+		private bool gold = false;
+
+
+		/// <summary>
+		/// Mouse handler shared by all click tasks: a hit on an object still in clickables removes
+		/// it, and tower hits are also hidden so each tower counts once visibly.
+		/// </summary>
+		void RemoveClickedObjectFromList(EControl sender, EMouseButtons button)
+		{
+			if (Simulation.Running) {
+				Ray ray = RendererWorld.Instance.DefaultCamera.GetCameraToViewportRay(EngineApp.Instance.MousePosition);
+				// The viewport ray can have NaN components when the mouse is outside the view;
+				// casting such a ray is skipped.
+				if (!float.IsNaN(ray.Direction.X)) {
+					RayCastResult result = PhysicsWorld.Instance.RayCast(ray, 6);
+					// Objects hit that are not in clickables are ignored, so clicking the same
+					// building twice does not count twice.
+					if (result.Shape != null && clickables.Contains(MapSystemWorld.GetMapObjectByBody(result.Shape.Body))) {
+						if (MapSystemWorld.GetMapObjectByBody(result.Shape.Body).Name.Contains("Tower")) {
+							MapSystemWorld.GetMapObjectByBody(result.Shape.Body).Visible = false;
+						}
+						clickables.Remove(MapSystemWorld.GetMapObjectByBody(result.Shape.Body));
+						PlaySound(((Map) GameMap.Instance).GetVirtualFileDirectory() + @"\Test.ogg");
+					}
+				}
+			}
+		}
+
+		public MapScript()
+		{
+			// The AI starts with no money, so it cannot spawn units until the spell-tower stage
+			// funds it.
+			CutMoney(AI, 0);
+			Player.Spells[0].Exists = false;
+			Player.Spells[1].Exists = false;
+			Player.Spells[2].Exists = false;
+			Player.Spells[3].Exists = false;
+			Player.Spells[4].Exists = false;
+			Player.Spells[5].Exists = false;
+			Player.Spells[6].Exists = false;
+			// Each group of towers is collected and hidden up front; later stages reveal exactly
+			// these lists.
+			visibles.Clear();
+			foreach (MapObject child in Map.Instance.Children) {
+				if (child.Type.Name == "RessourceTower") {
+					visibles.Add(child);
+					child.Visible = false;
+				}
+			}
+			visibles2.Clear();
+			foreach (MapObject child in Map.Instance.Children) {
+				if (child.Type.Name == "SpellTowerA_Speed") {
+					visibles2.Add(child);
+					child.Visible = false;
+				}
+			}
+			visibles3.Clear();
+			foreach (MapObject child in Map.Instance.Children) {
+				if (child.Type.Name == "SpellTowerC_Protection") {
+					visibles3.Add(child);
+					child.Visible = false;
+				}
+			}
+			visibles4.Clear();
+			foreach (MapObject child in Map.Instance.Children) {
+				if (child.Type.Name == "SpellTowerD_Damage") {
+					visibles4.Add(child);
+					child.Visible = false;
+				}
+			}
+
+			// The script runs only through this handler; the constructor itself shows no UI.
+			GameMap.Instance.Tick += OnTick;
+		}
+
+		private void OnTick(Entity tickingGameMap)
+		{
+			// Waits until both Player and AI exist before reading difficulty from the AI.
+			if (state == States.Start && Player != null && AI != null) {
+				state = States.Init;
+			}
+			if (state == States.Init) {
+				// Difficulty checks are independent ifs; a name containing several medal words
+				// ends with the last matching values. With none matching, the limits stay 0 and
+				// medal stays empty.
+				if (((AI) ((Unit) AI).Intellect).Difficulty.Name.Contains("Bronze")) {
+					medal = TextProvider.GetFromID("Bronzemedal_Won");
+					timeLimitTask1 = 12;
+					timeLimitTask2 = 30;
+				}
+				if (((AI) ((Unit) AI).Intellect).Difficulty.Name.Contains("Silver")) {
+					medal = TextProvider.GetFromID("Silvermedal_Won");
+					silver = true;
+					timeLimitTask1 = 8;
+					timeLimitTask2 = 25;
+				}
+				if (((AI) ((Unit) AI).Intellect).Difficulty.Name.Contains("Gold")) {
+					medal = TextProvider.GetFromID("Goldmedal_Won");
+					// Gold also sets silver, so every silver-level reveal further down applies to
+					// gold too.
+					silver = true;
+					gold = true;
+					timeLimitTask1 = 5;
+					timeLimitTask2 = 20;
+				}
+
+				state = States.Basic01_010;
+			}
+			if (state == States.Basic01_010) {
+				string str = TextProvider.GetFromID("01_Basic_01_Welcome");
+				string headline = TextProvider.GetFromID("Welcome_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick = null;
+				buttonClick = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_020;
+					return;
+				};
+				MakeMessageBox(str, headline, buttonClick);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_020) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskOne_01");
+				string message = string.Format(str, timeLimitTask1);
+				string headline = TextProvider.GetFromID("Task_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick2 = null;
+				buttonClick2 = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_023;
+					return;
+				};
+				MakeMessageBox(message, headline, buttonClick2);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_023) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskOne_02");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				MakeTextBox(str, headline);
+
+				state = States.Basic01_030;
+			}
+			if (state == States.Basic01_030) {
+				clickables.Clear();
+				foreach (MapObject child in Map.Instance.Children) {
+					if (child.Type.Name.StartsWith("PowerPlant")) {
+						clickables.Add(child);
+					}
+					if (child.Type.Name.StartsWith("ProductionBuilding")) {
+						clickables.Add(child);
+					}
+				}
+				// Subscribed again on every retry through state 030; the paired -= calls keep the
+				// handler attached at most once per attempt.
+				GameMap.Instance.GameWindow.MouseDown += RemoveClickedObjectFromList;
+
+				ShowTimerGUI(timeLimitTask1);
+
+				// ShowTimerGUI is expected to set Timer above zero; otherwise this state repeats
+				// next tick and the handler is added again.
+				if (Timer > 0) {
+					state = States.Basic01_040;
+				}
+			}
+			if (state == States.Basic01_040) {
+				// Timeout is checked before the empty-list test, so clicking the last building on
+				// the tick the timer expires still counts as a failure.
+				if (Timer <= 0) {
+					clickables.Clear();
+					GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+					state = States.Basic01_050;
+				}
+				else if (clickables.Count == 0) {
+					GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+					state = States.Basic01_060;
+				}
+			}
+			if (state == States.Basic01_050) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskOne_03");
+				string failedHeadline = TextProvider.GetFromID("Task_Failed_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick3 = null;
+				buttonClick3 = delegate (Engine.UISystem.EButton sender)
+				{
+					// Retry goes back to 030, which rebuilds clickables from the map, so every
+					// building must be clicked again.
+					state = States.Basic01_030;
+					return;
+				};
+				MakeMessageBox(str, failedHeadline, buttonClick3);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_060) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskTwo_01");
+				string message = string.Format(str, timeLimitTask2);
+				string headline = TextProvider.GetFromID("Task_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick4 = null;
+				buttonClick4 = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_070;
+					return;
+				};
+				MakeMessageBox(message, headline, buttonClick4);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_070) {
+				foreach (MapObject visible in visibles) {
+					visible.Visible = true;
+				}
+
+				string str = TextProvider.GetFromID("01_Basic_01_TaskTwo_02");
+				string message = string.Format(str, timeLimitTask2);
+				string headline = TextProvider.GetFromID("Task_Headline");
+				MakeTextBox(message, headline);
+
+				state = States.Basic01_080;
+			}
+			if (state == States.Basic01_080) {
+				clickables.Clear();
+				foreach (MapObject child in Map.Instance.Children) {
+					if (child.Type.Name == "RessourceTower") {
+						clickables.Add(child);
+					}
+				}
+				GameMap.Instance.GameWindow.MouseDown += RemoveClickedObjectFromList;
+
+				ShowTimerGUI(timeLimitTask2);
+
+				if (Timer > 0) {
+					state = States.Basic01_090;
+				}
+			}
+			if (state == States.Basic01_090) {
+				if (Timer <= 0) {
+					clickables.Clear();
+					GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+					state = States.Basic01_100;
+				}
+				else if (clickables.Count == 0) {
+					GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+					// Only the second task hides the timer on success; the first task's timer is
+					// replaced when the second one is shown.
+					HideTimerGUI();
+					state = States.Basic01_110;
+				}
+			}
+			if (state == States.Basic01_100) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskTwo_03");
+				string failedHeadline = TextProvider.GetFromID("Task_Failed_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick5 = null;
+				buttonClick5 = delegate (Engine.UISystem.EButton sender)
+				{
+					// Retry returns to 070 so the resource towers are shown again, since
+					// successful clicks had hidden them.
+					state = States.Basic01_070;
+					return;
+				};
+				MakeMessageBox(str, failedHeadline, buttonClick5);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_110) {
+				foreach (MapObject visible in visibles) {
+					visible.Visible = false;
+				}
+
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_01");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick6 = null;
+				buttonClick6 = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_130;
+					return;
+				};
+				MakeMessageBox(str, headline, buttonClick6);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_130) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_02");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				MakeTextBox(str, headline);
+
+				state = States.Basic01_140;
+			}
+			if (state == States.Basic01_140) {
+				Engine.MapSystem.Map map = Engine.MapSystem.Map.Instance;
+				// Center 40% of the screen in both axes; the target counts as found only once the
+				// camera brings it roughly to the middle.
+				Engine.MathEx.Rect screenRect = new Engine.MathEx.Rect(0.3f, 0.3f, 0.7f, 0.7f);
+				Engine.MapSystem.Map.GetObjectsDelegate getObjectsDelegate = null;
+				getObjectsDelegate = delegate (Engine.MapSystem.MapObject candidateMapObject)
+				{
+					// The name lookup runs for each object in the rectangle; a match may be
+					// reported several times in one query, which only sets the same state again.
+					if (candidateMapObject == Engine.EntitySystem.Entities.Instance.GetByName("PigStand_1")) {
+						PlaySound(((Map) GameMap.Instance).GetVirtualFileDirectory() + @"\Test.ogg");
+						state = States.Basic01_150;
+					}
+					return;
+				};
+				map.GetObjectsByScreenRectangle(screenRect, getObjectsDelegate);
+			}
+			if (state == States.Basic01_150) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_03");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick7 = null;
+				buttonClick7 = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_160;
+					return;
+				};
+				MakeMessageBox(str, headline, buttonClick7);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_160) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_04");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick8 = null;
+				buttonClick8 = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_170;
+					return;
+				};
+				MakeMessageBox(str, headline, buttonClick8);
+
+				state = States.Idle;
+			}
+			if (state == States.Basic01_170) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_05");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				MakeTextBox(str, headline);
+
+				state = States.Basic01_180;
+			}
+			if (state == States.Basic01_180) {
+				Engine.MapSystem.Map map = Engine.MapSystem.Map.Instance;
+				Engine.MathEx.Rect screenRect = new Engine.MathEx.Rect(0.3f, 0.3f, 0.7f, 0.7f);
+				Engine.MapSystem.Map.GetObjectsDelegate getObjectsDelegate = null;
+				getObjectsDelegate = delegate (Engine.MapSystem.MapObject candidateMapObject)
+				{
+					if (candidateMapObject == Engine.EntitySystem.Entities.Instance.GetByName("PigStand_0")) {
+						state = States.Basic01_190;
+					}
+					return;
+				};
+				map.GetObjectsByScreenRectangle(screenRect, getObjectsDelegate);
+			}
+			if (state == States.Basic01_190) {
+				var ProductionBuilding = (MagicianUnit) Engine.EntitySystem.Entities.Instance.GetByName("ProductionBuilding_1");
+				// The AI gets 25 money and a spell only when it has no spawned units, so a retry
+				// does not add a second raid on top of a surviving one.
+				if (AI.SpawnedUnits.Count == 0) {
+					CutMoney(AI, 25);
+					ProductionBuilding.Spells[0].Exists = true;
+				}
+				else {
+					CutMoney(AI, 0);
+					ProductionBuilding.Spells[0].Exists = false;
+				}
+
+				GameMap.Instance.GameWindow.MouseDown += RemoveClickedObjectFromList;
+				Entities.CreateDeleteEntityDelegate TeleportHunter = null;
+				// Catches the next Hunter created anywhere and, after its creation finishes, moves
+				// it 2 units along X from PigStand_0. Unsubscribing on the first match limits this
+				// to one hunter per pass.
+				TeleportHunter = delegate (Entity entity2)
+				{
+					Entity.PostCreateDelegate moveHunterToStand = null;
+					// Computed on every created entity, before the type check, so it assumes
+					// PigStand_0 exists.
+					playerPigStand = ((MapObject) Engine.EntitySystem.Entities.Instance.GetByName("PigStand_0")).Position + 2f*Vec3.XAxis;
+					if (entity2.Type.Name == "Hunter") {
+						Engine.EntitySystem.Entities.Instance.CreateEntity -= TeleportHunter;
+						hunter = (MapObject) entity2;
+						Entity createdHunter = entity2;
+						if (moveHunterToStand == null) {
+							moveHunterToStand = delegate (Entity entity, bool loaded)
+							{
+								hunter.Position = playerPigStand;
+								hunter.OldPosition = playerPigStand;
+								return;
+							};
+						}
+						createdHunter.PostCreated += moveHunterToStand;
+					}
+					return;
+				};
+
+				Engine.EntitySystem.Entities.Instance.CreateEntity += TeleportHunter;
+
+				foreach (MapObject visible in visibles2) {
+					visible.Visible = true;
+				}
+				// Tower sets grow with difficulty: bronze gets speed towers, silver adds
+				// protection, gold adds damage.
+				if (silver || gold) {
+					foreach (MapObject visible in visibles3) {
+						visible.Visible = true;
+					}
+				}
+				if (gold) {
+					foreach (MapObject visible in visibles4) {
+						visible.Visible = true;
+					}
+				}
+
+				clickables.Clear();
+				foreach (MapObject child in Map.Instance.Children) {
+					if (child.Type.Name == "SpellTowerA_Speed") {
+						clickables.Add(child);
+					}
+					if (silver || gold) {
+						if (child.Type.Name == "SpellTowerC_Protection") {
+							clickables.Add(child);
+						}
+					}
+					if (gold) {
+						if (child.Type.Name == "SpellTowerD_Damage") {
+							clickables.Add(child);
+						}
+					}
+				}
+
+				PlaySound(((Map) GameMap.Instance).GetVirtualFileDirectory() + @"\Test.ogg");
+				state = States.Basic01_200;
+			}
+			if (state == States.Basic01_200) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_06");
+				string headline = TextProvider.GetFromID("Task_Headline");
+				MakeTextBox(str, headline);
+
+				state = States.Basic01_210;
+			}
+			if (state == States.Basic01_210) {
+				foreach (Flag flag in Flag.Flags) {
+					// A rise in any flag stand's capture count means the raid succeeded. caps
+					// keeps the highest count seen, so each capture fails the task only once.
+					if (flag.FlagStand.Caps > caps) {
+						caps = flag.FlagStand.Caps;
+						GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+						state = States.Basic01_230;
+					}
+				}
+				// When all spell towers are used, the hunter itself becomes the last target to
+				// click.
+				if (clickables.Count == 0) {
+					// If no Hunter has been created yet, hunter is null here.
+					clickables.Add(hunter);
+					state = States.Basic01_220;
+				}
+			}
+			if (state == States.Basic01_220) {
+				foreach (Flag flag in Flag.Flags) {
+					if (flag.FlagStand.Caps > caps) {
+						caps = flag.FlagStand.Caps;
+						GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+						state = States.Basic01_230;
+					}
+				}
+				// Success only after the hunter is clicked; the capture check above runs first, so
+				// a capture on the same tick wins.
+				if (clickables.Count == 0) {
+					GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+					state = States.Basic01_260;
+				}
+			}
+			if (state == States.Basic01_230) {
+				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_07");
+				string failedHeadline = TextProvider.GetFromID("Task_Failed_Headline");
+				Engine.UISystem.EButton.ClickDelegate buttonClick9 = null;
+				buttonClick9 = delegate (Engine.UISystem.EButton sender)
+				{
+					state = States.Basic01_240;
+					return;
+				};
+				MakeMessageBox(str, failedHeadline, buttonClick9);
+				GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
+				state = States.Idle;
+			}
+			if (state == States.Basic01_240) {
+				clickables.Clear();
+				// Towers used in the failed attempt were hidden by clicks, so the lists are
+				// rebuilt and all eligible towers are shown again.
+				visibles2.Clear();
+				visibles3.Clear();
+				visibles4.Clear();
+				foreach (MapObject child in Map.Instance.Children) {
+					if (child.Type.Name == "SpellTowerA_Speed") {
+						visibles2.Add(child);
+						child.Visible = true;
+					}
+				}
+				if (silver || gold) {
+					foreach (MapObject child in Map.Instance.Children) {
+						if (child.Type.Name == "SpellTowerC_Protection") {
+							visibles3.Add(child);
+							child.Visible = true;
+						}
+					}
+				}
+				if (gold) {
+					foreach (MapObject child in Map.Instance.Children) {
+						if (child.Type.Name == "SpellTowerD_Damage") {
+							visibles4.Add(child);
+							child.Visible = true;
+						}
+					}
+				}
+
+				state = States.Basic01_250;
+			}
+			if (state == States.Basic01_250) {
+				// Puts the surviving hunter back at the stand before 190 re-arms the task; this
+				// needs hunter to have been set by an earlier pass.
+				hunter.Position = playerPigStand;
+				hunter.OldPosition = playerPigStand;
+				state = States.Basic01_190;
+			}
+			if (state == States.Basic01_260) {
+				ChallengeResultWindow.SetCurrentMissionWon(medal);
+				state = States.Idle;
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using Engine;
+using Engine.UISystem;
+using Engine.MapSystem;
+
+namespace GameCommon
+{
+    public abstract class ImageUsages
+    {
+    }
+}

@@ -1,0 +1,159 @@
+using System.ComponentModel;
+using System.Drawing.Design;
+using Engine;
+using Engine.MathEx;
+using Engine.EntitySystem;
+using Engine.PhysicsSystem;
+using Engine.FileSystem;
+using Engine.UISystem;
+using Engine.MapSystem;
+using Engine.Renderer;
+using Engine.SoundSystem;
+
+namespace GameCommon
+{
+    [Browsable( false )]
+    public partial class WaterPlaneHighLevelMaterial : HighLevelMaterial
+    {
+        WaterPlane owner;
+        TextureUnitState reflectionTexture;
+
+        public WaterPlaneHighLevelMaterial()
+        {
+        }
+
+        internal void AttachWaterPlane( WaterPlane owner )
+        {
+            this.owner = owner;
+
+            SceneManager.Instance.FogChanged += SceneManager_FogChanged;
+        }
+
+        public override void Dispose()
+        {
+            SceneManager.Instance.FogChanged -= SceneManager_FogChanged;
+
+            base.Dispose();
+        }
+
+        static void CreateGpuProgramParameters( GpuProgramParameters parameters )
+        {
+            parameters.SetNamedAutoConstant( "worldMatrix", GpuProgramParameters.AutoConstantType.WorldViewProjMatrix );
+            parameters.SetNamedAutoConstant( "viewInverseMatrix", GpuProgramParameters.AutoConstantType.WorldViewMatrix );
+            parameters.SetNamedAutoConstant(
+                StringDecoder.DecodeBase64Unicode( "YwBhAG0AZQByAGEAUABvAHMAaQB0AGkAbwBuAE8AYgBqAGUAYwB0AFMAcABhAGMAZQA=" ),
+                GpuProgramParameters.AutoConstantType.CameraPositionObjectSpace );
+            parameters.SetNamedAutoConstant( "fogParams", GpuProgramParameters.AutoConstantType.FogParams );
+            parameters.SetNamedAutoConstant( "depthMapNearFarInvDist", GpuProgramParameters.AutoConstantType.FogColor );
+
+            parameters.SetNamedAutoConstantFloat( "time", GpuProgramParameters.AutoConstantType.Time_0_X, 1000 );
+        }
+
+        void CreateFixedPipelineTechnique()
+        {
+            Technique technique = (Technique)BaseMaterial.CreateTechnique();
+            Pass pass = (Pass)technique.CreatePass();
+            pass.Ambient = new ColorValue( 0.2f, 0.5f, 0.8f );
+            pass.Diffuse = new ColorValue( 0, 0, 0 );
+            pass.Specular = new ColorValue( 0, 0, 0 );
+        }
+
+        protected override bool OnInitBaseMaterial()
+        {
+            if( !base.OnInitBaseMaterial() )
+                return false;
+
+            bool needFixedPipeline;
+            CreateShaderTechnique( out needFixedPipeline );
+            if( needFixedPipeline )
+                CreateFixedPipelineTechnique();
+
+            return true;
+        }
+
+        protected override void OnClearBaseMaterial()
+        {
+            reflectionTexture = null;
+
+            //destroy programs
+            {
+                foreach( Technique technique in BaseMaterial.Techniques )
+                {
+                    foreach( Pass pass in technique.Passes )
+                    {
+                        GpuProgram program = GpuProgramManager.Instance.GetByName( pass.VertexProgramName );
+                        if( program != null )
+                            GpuProgramCacheManager.Instance.RemoveProgram( program );
+
+                        program = GpuProgramManager.Instance.GetByName( pass.FragmentProgramName );
+                        if( program != null )
+                            GpuProgramCacheManager.Instance.RemoveProgram( program );
+                    }
+                }
+
+                BaseMaterial.RemoveAllTechniques();
+            }
+
+            base.OnClearBaseMaterial();
+        }
+
+        void SceneManager_FogChanged( bool fogModeChanged )
+        {
+            if( !fogModeChanged )
+                return;
+            if( !IsBaseMaterialInitialized() )
+                return;
+            UpdateBaseMaterial();
+        }
+
+        void SetParameter( string name, Vec4 value )
+        {
+            foreach( Technique t in BaseMaterial.Techniques )
+            {
+                foreach( Pass pass in t.Passes )
+                {
+                    GpuProgramParameters parameters = pass.VertexProgramParameters;
+                    if( parameters != null )
+                        parameters.SetNamedConstant( name, value );
+
+                    parameters = pass.FragmentProgramParameters;
+                    if( parameters != null )
+                        parameters.SetNamedConstant( name, value );
+                }
+            }
+        }
+
+        public void RemoveReflectionMapFromMaterial()
+        {
+            if( reflectionTexture != null )
+                reflectionTexture.SetTextureName( "" );
+        }
+
+        void SetParameters()
+        {
+            bool compositorEnabled = false;
+            foreach( CompositorInstance instance in RendererWorld.Instance.DefaultViewport.CompositorInstances )
+            {
+                if( instance.RealEnabled )
+                    compositorEnabled = true;
+            }
+
+            Vec2 depthTexelOffset;
+            if( RenderSystem.Instance.IsDirect3D() || !compositorEnabled )
+                depthTexelOffset = new Vec2( 1, 0 );
+            else
+                depthTexelOffset = new Vec2( 0, 1 );
+
+            SetParameter( StringDecoder.DecodeBase64Unicode( "eQBQAHIAbwBqAGUAYwB0AGkAbwBuAEMAbwBvAHIAZABTAGMAYQBsAGUA" ),
+                new Vec4( depthTexelOffset.X, depthTexelOffset.Y, 0, 0 ) );
+        }
+
+        internal void UpdateParameters()
+        {
+            SetParameters();
+            SetParameter( StringDecoder.DecodeBase64Unicode( "ZABlAGUAcABDAG8AbABvAHIA" ), owner.DeepColor.ToVec4() );
+            SetParameter( StringDecoder.DecodeBase64Unicode( "cwBoAGEAbABsAG8AdwBDAG8AbABvAHIA" ), owner.ShallowColor.ToVec4() );
+            SetParameter( "reflectionColor", owner.ReflectionColor.ToVec4() );
+        }
+    }
+}

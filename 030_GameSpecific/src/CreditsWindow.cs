@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using System.Text;
+using Engine;
+using Engine.EntitySystem;
+using Engine.Renderer;
+using Engine.UISystem;
+using Engine.MapSystem;
+using Engine.Utils;
+using Engine.FileSystem;
+using Engine.MathEx;
+using GameCommon;
+
+namespace GameSpecific
+{
+	public class CreditsWindow : DefaultMenuWindow
+	{
+		protected override string GUI
+		{
+			get { return "GUI/CreditsWindow.gui"; }
+		}
+
+		protected override DefaultMenuWindow DefaultDetachWindow
+		{
+			get { return new MainMenuWindow(); }
+		}
+
+		protected override Pair<HorizontalAlign, VerticalAlign> AnimationAlignment
+		{
+			get { return new Pair<HorizontalAlign, VerticalAlign>(HorizontalAlign.Right, VerticalAlign.Center); }
+		}
+
+		protected override void OnAttach()
+		{
+			base.OnAttach();
+
+			// start music here so it starts at very beginning of croll
+			GameMusic.MusicPlay("Sounds/Music/Credits.ogg", true);
+
+			OnDefaultAttach();
+
+			EControl lastControl = null;
+
+			try
+			{
+				EControl windowPrototype = (EControl)window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Clone();
+				EControl middlePrototype = (EControl)window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Clone();
+				EControl.ScaleValue position = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype2"].Position;
+				EControl.ScaleValue size = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Position;
+				Vec2 composedPosition = position.Value - size.Value;
+				EControl.ScaleValue middleMenuPrototypePosition = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype2"].Position;
+				composedPosition = composedPosition - middleMenuPrototypePosition.Value;
+				Vec2 deltaY = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Position.Value;
+				Vec2 deltaYOffset = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype2"].Position.Value -
+					window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Position.Value;
+				Vec2 beginningPos = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Position.Value;
+
+				window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].SetShouldDetach();
+				window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Name = "";
+				window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype2"].SetShouldDetach();
+				window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype2"].Name = "";
+				Vec2 currentOffset = beginningPos;
+				bool isTitle = true;
+				int controlIndex = -1;
+				using (StringReader reader = new StringReader(new StreamReader(VirtualFile.Open("GUI/Credits.txt"), Encoding.UTF8).ReadToEnd()))
+				{
+					string line;
+					while ((line = reader.ReadLine()) != null)
+					{
+						if (string.IsNullOrEmpty(line))
+						{
+							isTitle = true;
+							continue;
+						}
+
+						if (isTitle)
+						{
+							controlIndex++;
+
+							try
+							{
+								Vec2 offset = window.Controls["WindowPrototype"].Controls["MenuNamePrototype" + (controlIndex - 1)].Position.Value;
+
+								currentOffset = offset + lastControl.Position.Value + composedPosition;
+							}
+							catch (Exception)
+							{
+							}
+
+							EControl _genCtrlMenuTitlePrototype = (EControl)middlePrototype.Clone();
+							_genCtrlMenuTitlePrototype.Text = line;
+							_genCtrlMenuTitlePrototype.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, currentOffset);
+							window.Controls["WindowPrototype"].Controls.Add(_genCtrlMenuTitlePrototype);
+							_genCtrlMenuTitlePrototype.Name = "MenuNamePrototype" + controlIndex;
+							isTitle = false;
+							currentOffset = deltaY;
+						}
+						else
+						{
+							// we add a new control each new line
+							EControl _genCtrlMenuItemPrototype = (EControl)windowPrototype.Clone();
+							_genCtrlMenuItemPrototype.Text = line;
+							_genCtrlMenuItemPrototype.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, currentOffset);
+							window.Controls["WindowPrototype"].Controls["MenuNamePrototype" + controlIndex].Controls.Add(_genCtrlMenuItemPrototype);
+							lastControl = _genCtrlMenuItemPrototype;
+							currentOffset = currentOffset + deltaYOffset;
+						}
+					}
+				}
+			}
+			catch (Exception)
+			{
+			}
+
+			RenderUI += delegate(EControl sender, GuiRenderer renderer)
+			{
+				Vec2 position = window.Controls["WindowPrototype"].GetScreenPosition();
+				position = position - 0.1f * RendererWorld.Instance.FrameRenderTimeStep * Vec2.YAxis;
+				if (lastControl.GetScreenPosition().Y < -0.005f)
+				{
+					position.Y = 1.0f;
+				}
+				window.Controls["WindowPrototype"].HorizontalAlign = HorizontalAlign.Left;
+				window.Controls["WindowPrototype"].VerticalAlign = VerticalAlign.Top;
+				window.Controls["WindowPrototype"].Position = new EControl.ScaleValue(EControl.ScaleType.ScaleByResolution, position);
+			};
+		}
+	}
+}

@@ -1,0 +1,124 @@
+using System.IO;
+using Engine;
+using Engine.EntitySystem;
+using Engine.FileSystem;
+using Engine.SoundSystem;
+using Engine.UISystem;
+using GameEntities;
+using GameSpecificEntities;
+
+namespace GameSpecific
+{
+	public class CupResultWinTrophyWindow : PostMapWindow
+	{
+		public enum CupChangeValue
+		{
+			InProgress,
+			Lost,
+			Won,
+		}
+
+		public static CupChangeValue CupChange;
+
+		protected override string GUI
+		{
+			get
+			{
+				return "";
+			}
+		}
+
+		protected override DefaultMenuWindow DefaultDetachWindow
+		{
+			get
+			{
+				return new ContinueCupWindow();
+			}
+		}
+
+		protected override void OnAttach()
+		{
+			string text3 = null;
+			if (CupChange != CupChangeValue.InProgress)
+			{
+				if (CupChange == CupChangeValue.Won)
+				{
+					int famePointsBefore = ProfilesWindow.CurrentProfile.FamePoints;
+					int num = 0;
+					EntityTypes.ClassInfo challengesClass = EntityTypes.Instance.GetClassInfoByEntityClassName(typeof(Challenges).Name);
+					foreach (EntityType entityType in EntityTypes.Instance.GetTypesBasedOnClass(challengesClass))
+					{
+						ChallengesType challengesType = (ChallengesType)entityType;
+						if (num < challengesType.FamePointsCupWon[TournamentWindow.Settings.Day])
+						{
+							num = challengesType.FamePointsCupWon[TournamentWindow.Settings.Day];
+						}
+					}
+					text3 = LanguageManager.Instance.Translate("", "TournamentWon" + TournamentWindow.Settings.Day);
+					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement(d.aq("QwB1AHAA") + TournamentWindow.Settings.Day, num, TournamentWindow.DifficultyMultipliers[TournamentWindow.Settings.Difficulty]));
+					ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
+					int famePointsGained = ProfilesWindow.CurrentProfile.FamePoints - famePointsBefore;
+					if (famePointsGained > 0)
+					{
+						text3 += string.Format(d.aq("CgA=") + LanguageManager.Instance.Translate("", ""), famePointsGained);
+						string[] array2 = new string[]
+						{
+							"",
+							d.aq("dABnAGEA"),
+							d.aq("ZABkAHMA"),
+							"",
+							d.aq("YgBtAHAA"),
+							d.aq("ZwBpAGYA"),
+							d.aq("cABzAGQA"),
+							d.aq("aABkAHIA")
+						};
+						for (int n = 0; n < array2.Length; n++)
+						{
+							string text = array2[n];
+							string imagePath = string.Concat(Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, d.aq("LgA="), text);
+							if (VirtualFile.Exists(imagePath))
+							{
+								text3 = string.Concat(d.aq("PABpAG0AYQBnAGUAIAA9ACAAIgA="), Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, d.aq("LgA="), text, "", text3);
+								break;
+							}
+							if (VirtualFile.Exists(Path.GetDirectoryName(GUI) + ""))
+							{
+								Sound sound = SoundWorld.Instance.SoundCreate(Path.GetDirectoryName(GUI) + "", SoundMode.None);
+								if (sound != null)
+								{
+									VirtualChannel virtualChannel = SoundWorld.Instance.SoundPlay(sound, null, 0.5f, true);
+									if (virtualChannel != null)
+									{
+										virtualChannel.Pause = false;
+									}
+								}
+							}
+						}
+					}
+				}
+				else if (CupChange == CupChangeValue.Lost)
+				{
+					text3 = LanguageManager.Instance.Translate("", d.aq("QwB1AHAATABvAHMAdAA="));
+				}
+			}
+			bool mouseRelativeMode = EngineApp.Instance.MouseRelativeMode;
+			base.OnAttach();
+			if (text3 != null)
+			{
+				string buttonText = LanguageManager.Instance.Translate("", "");
+				ScreenControlManager.Instance.Controls.Add(new DefaultMenuWindow.InfoMessageBoxWindow(text3, buttonText, new EButton.ClickDelegate(OnMessageBoxClick), MessageBoxWindow.Attribute.OkButton | MessageBoxWindow.Attribute.Modal | MessageBoxWindow.Attribute.Info));
+			}
+			else
+			{
+				EngineApp.Instance.MouseRelativeMode = mouseRelativeMode;
+				SetShouldDetach();
+			}
+			CupChange = CupChangeValue.InProgress;
+		}
+
+		private void OnMessageBoxClick(EButton e)
+		{
+			SetShouldDetach();
+		}
+	}
+}

@@ -1,0 +1,128 @@
+using System;
+using System.IO;
+using System.Text;
+using Engine;
+using Engine.EntitySystem;
+using Engine.FileSystem;
+using Engine.UISystem;
+using Engine.SoundSystem;
+using Game;
+using GameSpecificEntities;
+
+namespace GameSpecific
+{
+	/// <summary>
+	/// Defines a window which is opened after the result window has been confirmed if the player has played a challenge of the all out anarchy league and won additional trophies.
+	/// </summary>
+	public class LeagueResultWinTrophyWindow : ContinueOnlyWindow
+	{
+		protected override String GUI
+		{
+			get { return "Windows\\LeagueResultWinTrophyWindow.gui"; }
+		}
+
+		//the number of places gained (or lost, if negative) in the league by the last challenge
+		public static Int32 LeagueChange;
+
+		protected override DefaultMenuWindow DefaultDetachWindow
+		{
+			get { return new ContinueLeagueWindow(); }
+		}
+
+		protected override void OnAttach()
+		{
+			String message = null;
+
+			if (LeagueChange != 0)
+			{
+				message = LanguageManager.Instance.Translate("InfoBox2", Decode("TABlAGEAZwB1AGUATABvAHMAdAA="));
+
+				if (LeagueChange > 0)
+				{
+					Int32 tournament = ProfilesWindow.CurrentProfile.FamePoints;
+					Int32 bla = 0;
+
+					//take the highest fame reward of all challenges for the reached league rank
+					foreach (EntityType type in EntityTypes.Instance.GetTypesBasedOnClass(EntityTypes.Instance.GetClassInfoByEntityClassName(typeof(Challenges).Name)))
+					{
+						if (bla < ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1])
+							bla = ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1];
+					}
+
+					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement("LeagueWon" + (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1), bla, TournamentWindow.DifficultyMultipliers[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty]));
+
+					ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
+
+					String win = String.Concat(new Object[] { Path.GetDirectoryName(GUI), "\\slideout", ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty, Decode("LgA=") });
+
+					if (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament == ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments)
+					{
+						((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament = ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments - 1;
+						message = LanguageManager.Instance.Translate("InfoBox2", "Title");
+					}
+					else
+						message = LanguageManager.Instance.Translate("InfoBox2", Decode("TABlAGEAZwB1AGUAQQBkAHYAYQBuAGMAZQBkAA=="));
+
+					tournament = ProfilesWindow.CurrentProfile.FamePoints - tournament;
+
+					if (tournament > 0)
+					{
+						message = message + String.Format(Decode("CgA=") + LanguageManager.Instance.Translate("InfoBox2", "Fame"), tournament);
+
+						//show the trophy image in the first format that exists
+						foreach (String extension in new String[] { "png", Decode("dABnAGEA"), Decode("ZABkAHMA"), "jpg", Decode("YgBtAHAA"), Decode("ZwBpAGYA"), Decode("cABzAGQA"), Decode("aABkAHIA") })
+						{
+							if (VirtualFile.Exists(win + extension))
+							{
+								message = String.Concat(new String[] { Decode("PABpAG0AYQBnAGUAIAA9ACAAIgA="), win, extension, "\"\n", message });
+								break;
+							}
+						}
+
+						if (VirtualFile.Exists(Path.GetDirectoryName(GUI) + "\\Trophy.ogg"))
+						{
+							Sound sound2 = SoundWorld.Instance.SoundCreate(Path.GetDirectoryName(GUI) + "\\Trophy.ogg", default(SoundMode));
+
+							if (sound2 != null)
+							{
+								VirtualChannel new2 = SoundWorld.Instance.SoundPlay(sound2, null, 0.5f, true);
+
+								if (new2 != null)
+									new2.Pause = false;
+							}
+						}
+					}
+				}
+			}
+
+			Boolean mouseRelativeMode = EngineApp.Instance.MouseRelativeMode;
+
+			base.OnAttach();
+			OnDefaultAttach();
+
+			if (message != null)
+			{
+				EControl.ControlCollection controls = ScreenControlManager.Instance.Controls;
+
+				DefaultMenuWindow.InfoMessageBoxWindow infobox = new DefaultMenuWindow.InfoMessageBoxWindow(String.Format(message, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments - ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament + LeagueChange, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments - ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament), LanguageManager.Instance.Translate("InfoBoxDismiss1", "Title"), delegate
+				{
+					SetShouldDetach();
+				}, GameEntities.MessageBoxWindow.Attribute.Yes);
+
+				controls.Add(infobox);
+			}
+			else
+			{
+				EngineApp.Instance.MouseRelativeMode = mouseRelativeMode;
+				SetShouldDetach();
+			}
+
+			LeagueChange = 0;
+		}
+
+		private static String Decode(String text)
+		{
+			return Encoding.Unicode.GetString(Convert.FromBase64String(text));
+		}
+	}
+}

@@ -1,0 +1,147 @@
+#region Using Directives
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
+using Engine.Renderer;
+using Engine.EntitySystem;
+using Engine.ResourceManagement;
+using Engine.MapSystem;
+using Engine.UISystem;
+using GameCommon;
+
+using Engine;
+using Engine.MathEx;
+using Engine.FileSystem;
+using Engine.MathEx;
+using GameEntities;
+using GameEntities.Statistics;
+#endregion
+
+namespace GameSpecific
+{
+	public abstract partial class MapLaunchWindow : FileBrowsingWindow
+	{
+		/// <summary>
+		/// Color collection.
+		/// </summary>
+		public partial class ColorCollection : ReadOnlyCollection<object[]>
+		{
+			private sealed partial class ColorLoader
+			{
+				[MethodImpl( MethodImplOptions.NoInlining )]
+				public void OnMainScreenEnabledChanged( object sender )
+				{
+					Game.Screens.MainScreen -= (Action<object>)JDUhctG9K;
+
+					ControlDeclarationManager instance = ControlDeclarationManager.Instance;
+					EControl control = instance.CreateControl( "Root\\Control Declarations\\ListBox.colors.template" );
+					if( control == null )
+						return;
+
+					foreach( EControl child in control.Controls )
+					{
+						if( child.BackColor != ColorValue.Zero )
+						{
+							( (List<object[]>)ColorCollection.HJLJZyHjd ).Add( new object[] { child.BackColor, child.Name } );
+
+							ColorValue color = child.BackColor;
+							string prefix = child.Name + "_";
+							string coloredPrefix =
+								string.Format( "{0:X}", (int)( color.Red * 255f + 0.5f ) ) +
+								string.Format( "{0:X}", (int)( color.Green * 255f + 0.5f ) ) +
+								string.Format( "{0:X}", (int)( color.Blue * 255f + 0.5f ) ) +
+								string.Format( "{0:X}", (int)( color.Alpha * 255f + 0.5f ) ) + "_";
+
+							List<HighLevelMaterial> founded = new List<HighLevelMaterial>();
+							foreach( HighLevelMaterial material in HighLevelMaterialManager.Instance.Materials )
+							{
+								if( material.Name.StartsWith( prefix ) )
+									founded.Add( material );
+							}
+
+							foreach( HighLevelMaterial material in founded )
+							{
+								HighLevelMaterial clone = HighLevelMaterialManager.Instance.Clone( material,
+									material.Name.Replace( prefix, coloredPrefix ) );
+								clone.UpdateBaseMaterial();
+							}
+
+							List<Material> container = new List<Material>();
+							foreach( Material material in MaterialManager.Instance.Materials )
+							{
+								if( !material.Name.StartsWith( prefix ) )
+									continue;
+								if( MaterialManager.Instance.GetByName( material.Name.Replace( prefix, coloredPrefix ) ) != null )
+									continue;
+								container.Add( material );
+							}
+
+							foreach( Material material in container )
+								MaterialManager.Instance.Clone( material, material.Name.Replace( prefix, coloredPrefix ) );
+						}
+					}
+				}
+			}
+		}
+
+		private sealed class FactionColorUpdater
+		{
+			public rOUNs0vrNT5NIyQ4cQ7 factionScope;
+			public object handler;
+			public EControl colorControl;
+
+			public void OnFactionSelectedIndexChange( EComboBox sender )
+			{
+				for( int i = 0; i < 2; i++ )
+				{
+					if( (object)Factions[ Faction[ i ] ] != (object)factionScope.Pumvt19aD )
+						continue;
+
+					if( ( (MapLaunchSettings)Settings ).Color[ i ] == -1 )
+					{
+						colorControl.Visible = false;
+						return;
+					}
+
+					try
+					{
+						colorControl.BackColor = (ColorValue)Colors[ ( (MapLaunchSettings)Settings ).Color[ i ] ][ 0 ];
+					}
+					catch( ArgumentOutOfRangeException )
+					{
+					}
+					colorControl.Visible = true;
+					return;
+				}
+			}
+		}
+
+		private sealed class AIDifficultyRestorer
+		{
+			public BfDuWGvAuLwA0pixlT0 aiScope;
+			public AIDifficultyType difficulty;
+			public Entity.DestroyingDelegate destroyingHandler;
+
+			public void OnEntityDestroying( Entity entity )
+			{
+				entity.Destroying -= destroyingHandler;
+				( (AI)aiScope.Pumvt19aD ).Difficulty = difficulty;
+			}
+		}
+
+		private sealed class DifficultyCheckBoxHandler
+		{
+			public Gl91UGv9GkHK4VN4f4W changeScope;
+			public OxAhX2vbjZWA0ZnsX0Z comboScope;
+			public object checkBox;
+			public int index;
+
+			public void OnCheckedChange( ECheckBox sender )
+			{
+				( (MapLaunchSettings)Settings ).ShowVeryEasyHard[ index ] = sender.Checked;
+				( (EComboBox.SelectedIndexChangeDelegate)changeScope.Pumvt19aD )( (EComboBox)comboScope.dSomtIFRE );
+			}
+		}
+	}
+}

@@ -1,0 +1,360 @@
+namespace GameSpecific;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+using Engine.FileSystem;
+using Engine.MathEx;
+using Engine.Renderer;
+using Engine.UISystem;
+using GameCommon;
+using GameEntities;
+
+public abstract partial class MapLaunchWindow : FileBrowsingWindow
+{
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private static void OnMapLaunched(GameMap e)
+	{
+		if (jq != null)
+		{
+			((GameMap.LaunchedDelegate)jq)(e);
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	protected override void OnDetach()
+	{
+		MenuWindow.CurrentMap.Detached();
+		MenuWindow.ResetProgressBars();
+		base.OnDetach();
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	protected override void OnSelectionChange(string file)
+	{
+		if (window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")] == null)
+		{
+			return;
+		}
+
+		DifficultyComboReference difficultyCombo = new DifficultyComboReference();
+		difficultyCombo.Combo = (EComboBox)window.Controls[d.aq("RABpAGYAZgBpAGMAdQBsAHQAeQBDAG8AbQBiAG8AIQBJAG0A") + 0 + d.aq("IQA=")];
+
+		Texture texture = null;
+		string[] extensions = new string[8];
+		extensions[0] = d.aq("");
+		extensions[1] = d.aq("dABnAGEA");
+		extensions[2] = d.aq("ZABkAHMA");
+		extensions[3] = d.aq("");
+		extensions[4] = d.aq("YgBtAHAA");
+		extensions[5] = d.aq("ZwBpAGYA");
+		extensions[6] = d.aq("cABzAGQA");
+		extensions[7] = d.aq("aABkAHIA");
+		foreach (string extension in extensions)
+		{
+			if (VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq(""), extension)))
+			{
+				texture = (Texture)TextureManager.Instance.Load(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq(""), extension));
+				break;
+			}
+		}
+
+		window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].BackTexture = texture;
+		if (window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].Visible && texture != null)
+		{
+			window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].Size = new EControl.ScaleValue(EControl.ScaleType.Pixel, texture.Size.ToVec2());
+		}
+
+		if (!VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq(""))))
+		{
+			return;
+		}
+
+		IFormatter formatter = new BinaryFormatter();
+		formatter.Binder = new MarkerDataBinder();
+		object data = null;
+		Stream stream = VirtualFile.Open(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq("")));
+		try
+		{
+			data = formatter.Deserialize(stream);
+		}
+		finally
+		{
+			if (stream != null)
+			{
+				stream.Close();
+			}
+		}
+
+		foreach (object[] entry in (List<object[]>)data)
+		{
+			FactionReference faction = new FactionReference();
+			MapObjectExtendedType objectType = (MapObjectExtendedType)EntityTypes.Instance.GetByName((string)entry[0]);
+			faction.Faction = (FactionType)EntityTypes.Instance.GetByName((string)entry[1]);
+			Vec2 position = new Vec2(((float[])entry[2])[0], ((float[])entry[2])[1]);
+			_ = (bool)entry[3];
+			Rect entryPointBounds = new Rect(0f, 0f, 1f, 1f);
+			if (!entryPointBounds.IsContainsPoint(position))
+			{
+				continue;
+			}
+
+			MarkerState state = new MarkerState();
+			state.Faction = faction;
+			state.DifficultyCombo = difficultyCombo;
+			state.Marker = new EControl();
+			if (objectType.Data == null)
+			{
+				continue;
+			}
+
+			foreach (CollectionEditorType.TextureCollectionItem image in ((ImageListType)objectType.Data).Images)
+			{
+				foreach (CollectionEditorType.ImageUsageCollectionItem usage in image.Usages)
+				{
+					if (usage.Name == d.aq(""))
+					{
+						state.Marker.BackTexture = image.Texture;
+						break;
+					}
+				}
+
+				if (state.Marker.BackTexture == null)
+				{
+					continue;
+				}
+
+				MarkerBinding binding = new MarkerBinding();
+				binding.State = state;
+				binding.Faction = faction;
+				binding.DifficultyCombo = difficultyCombo;
+				binding.Owner = this;
+				window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].Controls.Add(state.Marker);
+				state.Marker.Visible = true;
+				state.Marker.Position = new EControl.ScaleValue(EControl.ScaleType.Parent, position - 0.5f * (state.Marker.GetScreenSize() / state.Marker.Parent.GetScreenSize()));
+				binding.ComboHandler = new EComboBox.SelectedIndexChangeDelegate(state.OnComboSelectedIndexChange);
+				if (difficultyCombo.Combo != null)
+				{
+					difficultyCombo.Combo.SelectedIndexChange += binding.ComboHandler;
+				}
+				for (int num = 0; num < 2; num++)
+				{
+					EComboBox child = (EComboBox)window.Controls[d.aq("") + num + d.aq("")];
+					if (child != null)
+					{
+						child.SelectedIndexChange += binding.ComboHandler;
+					}
+				}
+				binding.SelectionChangeHandler = new SelectionChangeDelegate(binding.OnSelectionChange);
+				SelectionChange += (SelectionChangeDelegate)binding.SelectionChangeHandler;
+				binding.ComboHandler(null);
+				break;
+			}
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	protected virtual string GetPlayerName(int player)
+	{
+		try
+		{
+			if (DifficultyPreset == null || DifficultyPreset[player] == null)
+			{
+				return ((List<AIDifficultyType>)QdnboClHUS)[((MapLaunchSettings)MenuWindow.Settings).Difficulty[player]].Name;
+			}
+		}
+		catch (Exception)
+		{
+		}
+		return null;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	protected override void Load(string file)
+	{
+		LoadRequest request = new LoadRequest();
+		request.FileName = file;
+		request.Owner = this;
+		if (string.IsNullOrEmpty(request.FileName))
+		{
+			return;
+		}
+
+		LoadState loadState = new LoadState();
+		loadState.Request = request;
+		GameMap.Launched -= new GameMap.LaunchedDelegate(OnMapLaunched);
+		GameMap.Launched += new GameMap.LaunchedDelegate(OnMapLaunched);
+		MenuWindow.Instance.Disabled = true;
+		GameMap.LaunchedDelegate val;
+		loadState.LaunchedHandler = val = new GameMap.LaunchedDelegate(loadState.OnMapLaunched);
+		GameMap.Launched += val;
+		ShowAnimation(new DefaultMenuWindow.ShowAnimationCallbackDelegate(loadState.OnShowAnimation));
+	}
+
+	protected virtual float Countdown
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		get
+		{
+			return jr - Time;
+		}
+	}
+
+	protected virtual bool AllowPause
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		get
+		{
+			return true;
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void LoadExtensionAssemblies(string p)
+	{
+		List<string> list = new List<string>();
+		string[] array = new string[0];
+		if (Directory.Exists(p))
+		{
+			array = Directory.GetFiles(p, d.aq(""), SearchOption.TopDirectoryOnly);
+		}
+		if (!string.IsNullOrEmpty(ExtensionAssemblyPath) && VirtualFile.Exists(ExtensionAssemblyPath))
+		{
+			Array.Resize(ref array, array.Length + 1);
+			array[array.Length - 1] = ExtensionAssemblyPath;
+		}
+
+		for (int num = 0; num < array.Length; num++)
+		{
+			string text = array[num];
+			if (File.Exists(string.Concat(VirtualFileSystem.ResourceDirectory, d.aq("XAA="), text)))
+			{
+				text = string.Concat(new string[]
+				{
+					Path.GetDirectoryName(Path.GetFullPath(Assembly.GetExecutingAssembly().Location)),
+					d.aq("XAA="),
+					VirtualFileSystem.ResourceDirectory,
+					d.aq("XAA="),
+					array[num]
+				});
+			}
+			else
+			{
+				Directory.CreateDirectory(string.Concat(VirtualFileSystem.GetRealPathByVirtual(d.aq("")), d.aq("XAA="), Path.GetDirectoryName(text)));
+				Stream stream = VirtualFile.Open(text);
+				try
+				{
+					text = string.Concat(VirtualFileSystem.GetRealPathByVirtual(d.aq("")), d.aq("XAA="), text);
+					byte[] array2 = new byte[stream.Length];
+					stream.Read(array2, 0, (int)stream.Length);
+					try
+					{
+						File.WriteAllBytes(text, array2);
+					}
+					catch (Exception)
+					{
+					}
+				}
+				finally
+				{
+					if (stream != null)
+					{
+						stream.Close();
+					}
+				}
+			}
+			list.Add(text);
+
+			try
+			{
+				if (Assembly.ReflectionOnlyLoadFrom(text).GetName().Name == d.aq(""))
+				{
+					list.Remove(text);
+				}
+			}
+			catch (FileLoadException)
+			{
+				list.Remove(text);
+			}
+			catch (BadImageFormatException)
+			{
+				list.Remove(text);
+			}
+		}
+
+		List<ConstructorInfo> constructors = new List<ConstructorInfo>();
+		foreach (string assemblyFile in list)
+		{
+			Module[] modules = Assembly.LoadFrom(assemblyFile).GetModules(false);
+			foreach (Module module in modules)
+			{
+				Type[] types = module.GetTypes();
+				foreach (Type type in types)
+				{
+					Attribute[] attributes = Attribute.GetCustomAttributes(type, typeof(InitializableAttribute), false);
+					if (attributes.Length != 0)
+					{
+						ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+						if (constructor != null && !constructors.Contains(constructor))
+						{
+							constructors.Add(constructor);
+						}
+					}
+				}
+			}
+		}
+
+		for (int index = 0; index < constructors.Count; index++)
+		{
+			InitializerState initializer = new InitializerState();
+			initializer.Constructor = constructors[index];
+			initializer.LaunchedHandler = new GameMap.LaunchedDelegate(initializer.OnMapLaunched);
+			GameMap.Launched += initializer.LaunchedHandler;
+		}
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private static string Identity(string e)
+	{
+		return e;
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private static int CompareDifficulties(AIDifficultyType e, AIDifficultyType i)
+	{
+		return string.Compare(e.Name, i.Name);
+	}
+
+	[MethodImpl(MethodImplOptions.NoInlining)]
+	private void OnMapComboSelectedIndexChange(EComboBox sender)
+	{
+		((EListBox)window.Controls[d.aq("RwBhAG0AZQBNAGEAcAAhAG0A")]).SelectedIndex = ((EComboBox)window.Controls[d.aq("RwBhAG0AZQBNAGEAcAAh")]).SelectedIndex;
+	}
+
+	private sealed class MarkerDataBinder : SerializationBinder
+	{
+		private static readonly Type[] allowedTypes = new Type[]
+		{
+			typeof(List<object[]>),
+			typeof(object[]),
+			typeof(float[]),
+			typeof(string),
+			typeof(bool),
+			typeof(float)
+		};
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName, false);
+			if (type == null || Array.IndexOf(allowedTypes, type) < 0)
+			{
+				throw new SerializationException("Unexpected type in marker data: " + typeName);
+			}
+			return type;
+		}
+	}
+}

@@ -1,0 +1,19 @@
+#region Using Directives
+using Engine.Renderer;
+using Engine.EntitySystem;
+using Engine.ResourceManagement;
+using Engine.MapSystem;
+using Engine.UISystem;
+using GameCommon;
+
+using Engine;
+using Engine.MathEx;
+using Engine.FileSystem;
+using Engine.MathEx;
+using GameEntities;
+using GameEntities.Statistics;
+#endregion
+
+namespace GameSpecific
+{
+}

@@ -1,0 +1,179 @@
+namespace GameSpecific;
+
+using System.Collections.Generic;
+using System.IO;
+using Engine;
+using Engine.FileSystem;
+using Engine.MathEx;
+using Engine.Renderer;
+using Engine.UISystem;
+using GameEntities;
+
+public abstract partial class MapLaunchWindow : FileBrowsingWindow
+{
+    private sealed partial class vFaVC0v4AylfiVUuFH1
+    {
+        public void Pumvt19aD(GameMap e)
+        {
+            L9DcTPv1SJceRSAxYDl overlayHolder = new L9DcTPv1SJceRSAxYDl();
+            GameMap.Launched -= (GameMap.LaunchedDelegate)qbBDcpG1g;
+
+            EControl display = new EControl();
+            display.Name = d.aq("RABpAHMAcABsAGEAeQA=");
+            display.HorizontalAlign = HorizontalAlign.Center;
+            display.VerticalAlign = VerticalAlign.Center;
+
+            ETextBox textBox = new ETextBox();
+            Z8qMvfw4L = textBox;
+            textBox.Font = FontManager.Instance.LoadFont(EngineApp.Instance.ScreenGuiRenderer.DefaultFont.Name, 1f);
+            textBox.TextColor = new ColorValue(1f, 0f, 0f);
+            textBox.MouseCover = true;
+            textBox.TopMost = true;
+            textBox.Controls.Add(display);
+
+            EControl overlay = new EControl();
+            overlayHolder.Pumvt19aD = overlay;
+            overlay.Controls.Add(new EControl());
+            overlay.BackColor = new ColorValue(0f, 0f, 0f, 1f);
+            overlay.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, AspectRatio.Correct(new Vec2(0f, 0f), false));
+            overlay.Size = new EControl.ScaleValue(EControl.ScaleType.Screen, AspectRatio.Correct(new Rect(0f, 0f, 1f, 1f), false).GetSize());
+
+            EControl picture = overlay.Controls[0];
+            picture.HorizontalAlign = HorizontalAlign.Center;
+            picture.VerticalAlign = VerticalAlign.Center;
+            picture.SizeByBackTexture = true;
+            picture.BackTexture = (Texture)eOZKN0QRQ;
+
+            display.Controls.Add(overlay);
+            ScreenControlManager.Instance.Controls.Add(textBox);
+
+            vuUHvivktqfbZsNgmf2 fade = new vuUHvivktqfbZsNgmf2();
+            fade.MVHx8ZaS7 = overlayHolder;
+            fade.wqejaSXaM = this;
+            fade.Aj2Gryb4C = F4HekUoYe;
+            fade.kXbwjIQQQ = 0;
+            fade.CQU5ehLHN = 5f;
+            fade.cbY3Z0wy0 = 0;
+            EControl.RenderUIDelegate render;
+            fade.D1FTSTqnO = render = new EControl.RenderUIDelegate(fade.Pumvt19aD);
+            ScreenControlManager.Instance.RenderUI += render;
+        }
+
+        public void SnibrdVbK()
+        {
+            UPSwMCv0qpQW9mgAll6 launch = (UPSwMCv0qpQW9mgAll6)F4HekUoYe;
+            MapLaunchWindow window = (MapLaunchWindow)launch.Pumvt19aD;
+            string mapPath = (string)launch.SnibrdVbK;
+
+            MapLaunchWindow.Map = string.Concat(window.DisplayName(mapPath), '\0', mapPath);
+
+            MapLaunchSettings settings = (MapLaunchSettings)MapLaunchWindow.Settings;
+            MapLaunchWindow.cHubpie1xy = new int[settings.Difficulty.Length];
+            for (int i = 0; i < 2; i++)
+            {
+                MapLaunchWindow.cHubpie1xy[i] = settings.Difficulty[i];
+                if (MapLaunchWindow.Colors.Count > 0)
+                {
+                    MapLaunchWindow.Factions[MapLaunchWindow.Faction[i]].Color = (ColorValue)MapLaunchWindow.Colors[settings.Color[i]][0];
+                }
+                string playerName = window.GetPlayerName(i);
+                if (playerName != null)
+                {
+                    ((List<string>)MapLaunchWindow.jp)[i] = playerName;
+                }
+            }
+
+            if (MapLaunchWindow.ComputerVsComputer)
+            {
+                PlayerAvatar.Faction = null;
+            }
+            else
+            {
+                PlayerAvatar.Faction = MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]];
+                ((List<string>)MapLaunchWindow.jp)[0] = ((ProfilesWindow.CurrentProfile.DisplayName == null) ? "" : ProfilesWindow.CurrentProfile.DisplayName);
+            }
+
+            MainMenuWindow.ResultWindow = (ResultWindow)window.ResultWindow;
+            window.DetachWindow = null;
+            if (!(window is ReplaysWindow))
+            {
+                window.SnibrdVbK(Path.GetDirectoryName(mapPath));
+                List<string> texts = new List<string>();
+                for (int j = 0; j < 2; j++)
+                {
+                    texts.Add(MapLaunchWindow.ComputerVsComputer || j != 0 ? LanguageManager.Instance.Translate(string.Empty, MapLaunchWindow.DifficultyName(MapLaunchWindow.PlayerName[j])) : MapLaunchWindow.PlayerName[j]);
+                }
+                ReplaysWindow.StartRecording(mapPath, MapLaunchWindow.CapsToWin, texts[0], texts[1], settings.Color[0], settings.Color[1], MapLaunchWindow.Faction[0]);
+            }
+
+            uEcx7UvgtAyNhdnqHkq preview = new uEcx7UvgtAyNhdnqHkq();
+            EControl previewControl = new EControl();
+            preview.Pumvt19aD = previewControl;
+            previewControl.Controls.Add(new EControl());
+            EControl previewImage = previewControl.Controls[0];
+
+            string[] extensions = new string[]
+            {
+                "",
+                d.aq("dABnAGEA"),
+                d.aq("ZABkAHMA"),
+                "",
+                d.aq("YgBtAHAA"),
+                d.aq("ZwBpAGYA"),
+                d.aq("cABzAGQA"),
+                d.aq("aABkAHIA")
+            };
+            foreach (string extension in extensions)
+            {
+                string imagePath = Path.GetDirectoryName(mapPath) + "" + extension;
+                if (VirtualFile.Exists(imagePath))
+                {
+                    previewImage.BackTexture = TextureManager.Instance.Load(imagePath);
+                }
+                if (previewImage.BackTexture != null)
+                {
+                    break;
+                }
+            }
+            eOZKN0QRQ = previewImage.BackTexture;
+
+            window.Visible = false;
+            previewControl.BackColor = new ColorValue(0f, 0f, 0f, 0f);
+            previewControl.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, AspectRatio.Correct(new Vec2(0f, 0f), false));
+            previewControl.Size = new EControl.ScaleValue(EControl.ScaleType.Screen, AspectRatio.Correct(new Rect(0f, 0f, 1f, 1f), false).GetSize());
+            previewImage.ColorMultiplier = new ColorValue(1f, 1f, 1f, 0f);
+            previewImage.HorizontalAlign = HorizontalAlign.Center;
+            previewImage.VerticalAlign = VerticalAlign.Center;
+            previewImage.SizeByBackTexture = true;
+            ScreenControlManager.Instance.Controls.Add(previewControl);
+
+            met48HvtRk8KF0JIyO2 fadeIn = new met48HvtRk8KF0JIyO2();
+            fadeIn.WiKVGQEhr = preview;
+            fadeIn.PxbrijJYt = this;
+            fadeIn.chTQNKuVq = F4HekUoYe;
+            GameEntities.Input.Enabled = false;
+            fadeIn.vZUSa8Msn = 0;
+            EControl.RenderUIDelegate render;
+            fadeIn.lr = render = new EControl.RenderUIDelegate(fadeIn.Pumvt19aD);
+            previewControl.RenderUI += render;
+        }
+
+        private sealed class L9DcTPv1SJceRSAxYDl
+        {
+            public object Pumvt19aD;
+        }
+
+        private sealed partial class met48HvtRk8KF0JIyO2
+        {
+            public object WiKVGQEhr;
+
+            public object PxbrijJYt;
+
+            public object chTQNKuVq;
+
+            public int vZUSa8Msn;
+
+            public object lr;
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using GameEntities;
+using GameEntities.Message;
+using Engine.UISystem;
+using Engine.Renderer;
+using Engine.SoundSystem;
+using Engine;
+using Engine.MapSystem;
+using Engine.MathEx;
+using Engine.Utils;
+using Engine.FileSystem;
+using Modules.EventSerialization;
+
+namespace GameSpecific
+{
+	///<summary>
+	/// handles the a map launch process including selection of map, faction and difficulty
+	///</summary>
+	public abstract partial class MapLaunchWindow : FileBrowsingWindow
+	{
+		protected MapLaunchWindow() 
+		{
+		}
+	}
+}

@@ -1,0 +1,229 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
+using Engine;
+using Engine.MathEx;
+using Engine.Renderer;
+using Engine.MapSystem;
+using Engine.UISystem;
+using Engine.SoundSystem;
+using GameCommon;
+using GameEntities;
+
+namespace GameSpecific
+{
+	public partial class OptionsWindow : DefaultMenuWindow
+	{
+		[GameCommon.Initializable]
+		class Initializer
+		{
+			static Initializer()
+			{
+				Engine.EngineApp.Instance.Config.RegisterClassParameters( typeof( OptionsWindow ) );
+
+				GameMap.Launched += new GameMap.LaunchedDelegate( OptionsWindow.pVQvRoxEw );
+
+				//fall back to simpler shadows when shader model 3 is not available
+				if( RenderSystem.Instance.HasShaderModel3() == false )
+				{
+					if( OptionsWindow.aaf != ShadowTechniques.None )
+					{
+						OptionsWindow.aaf = (ShadowTechniques)1;
+						OptionsWindow.gOqbdrh6DA = (Map.ShadowTextureSizes)2;
+					}
+				}
+
+				OptionsWindow.tgibYUUWvM = OptionsWindow.tgibYUUWvM;
+			}
+		}
+
+		private partial class psvTlMbT8snRModG9nh : EButton
+		{
+			private static object rv;
+			private object MZwv7MYYWV;
+			private readonly object Ua2vCXSYsI;
+			private readonly object c0ivTVP7ei;
+			private readonly Type dHCvPLmu7X;
+			private readonly int ggjvqg8lQO;
+			private static object blZv6jEgdp;
+
+			public override bool CanFocus
+			{
+				get
+				{
+					return rv != null;
+				}
+			}
+
+			public GameEntities.Input.Event d8DvM64L0s()
+			{
+				return (GameEntities.Input.Event)MZwv7MYYWV;
+			}
+
+			public static event hpZpCeblwQmvTOatVGM aaj
+			{
+				[MethodImpl( MethodImplOptions.Synchronized )]
+				add
+				{
+					blZv6jEgdp = (hpZpCeblwQmvTOatVGM)Tw8sRLpgT( blZv6jEgdp, value );
+				}
+				[MethodImpl( MethodImplOptions.Synchronized )]
+				remove
+				{
+					blZv6jEgdp = (hpZpCeblwQmvTOatVGM)rw( blZv6jEgdp, value );
+				}
+			}
+
+			protected override void OnAttach()
+			{
+				DAwy9DDL3( this );
+				pVQvRoxEw();
+			}
+		}
+
+		private class lQVnekbU0B4PVoMRb0Q
+		{
+			public readonly object irxb7XBkk;
+			public readonly Type aaVJSsRwQ;
+			public readonly object wdmfRae3m;
+			public object iULRObjyy;
+			public readonly uint pVQvRoxEw = uint.MaxValue;
+			public readonly object OuxOy6S1b = new List<psvTlMbT8snRModG9nh>();
+
+			public lQVnekbU0B4PVoMRb0Q( uint group, ReadOnlyCollection<uint> excludeGroups, Type owner, ReadOnlyCollection<string> methods )
+			{
+				pVQvRoxEw = group;
+				irxb7XBkk = excludeGroups;
+				aaVJSsRwQ = owner;
+				wdmfRae3m = methods;
+			}
+		}
+
+		private sealed class koO9UObdhOsXNiHONob
+		{
+			public object wdmfRae3m;
+			public object iULRObjyy;
+
+			public void pVQvRoxEw( EButton button )
+			{
+				( (OptionsWindow)wdmfRae3m ).DAwy9DDL3( null, null, true );
+				( (OptionsWindow)wdmfRae3m ).wdmfRae3m( (dH9SOVJbGniS91Z3v9R)iULRObjyy );
+			}
+		}
+
+		private sealed class GwPWp7b1BnVwLTX2vEa
+		{
+			public object GTWpPT1sJ;
+
+			public void pVQvRoxEw( float delta )
+			{
+				EngineApp.Instance.Tick -= (EngineApp.TickDelegate)GTWpPT1sJ;
+
+				//saved volumes are stored as "name:volume:name:volume..."
+				string[] values = ( (string)OptionsWindow.cjsbaYukM1 ).Split( new char[] { ':' } );
+				for( int n = 0; n < values.Length; n += 2 )
+				{
+					foreach( SoundWorldExtended.ChannelGroupDescription description in SoundWorldExtended.ChannelGroups )
+					{
+						if( description.Name == values[ n ] )
+						{
+							description.ChannelGroup.Volume = float.Parse( values[ n + 1 ] );
+							break;
+						}
+					}
+				}
+			}
+		}
+
+		private sealed class mnkvX3bgEes8pY4hZQi
+		{
+			public object pVQvRoxEw;
+		}
+
+		private sealed class OY5jxfbPtMyjko5acuy
+		{
+			public object PmyjsgqNS;
+			public VerticalAlign iqSo0NQTJ;
+
+			public void pVQvRoxEw( EControl control, GuiRenderer renderer )
+			{
+				EControl arrow = control.Controls[ iqSo0NQTJ.ToString() ];
+
+				Vec2 center = control.GetScreenPosition() + 0.5f * control.GetScreenSize();
+				float edgeY = iqSo0NQTJ == VerticalAlign.Top ? 0f : 1f;
+				bool visible = control.GetScreenRectangle().IsContainsPoint( new Vec2( center.X, edgeY ) );
+				arrow.Visible = visible;
+				if( !visible )
+					return;
+
+				Rect arrowRectangle = AspectRatio.Correct( control.Controls[ iqSo0NQTJ.ToString() ].GetScreenRectangle(), true );
+				if( !arrowRectangle.IsContainsPoint( EngineApp.Instance.MousePosition ) )
+					return;
+
+				//scroll the list while the mouse is over the arrow
+				float direction = iqSo0NQTJ == VerticalAlign.Top ? 1f : -1f;
+				Vec2 offset = ( 0.25f * direction * RendererWorld.Instance.FrameRenderTimeStep ) * Vec2.YAxis;
+				control.Position = new EControl.ScaleValue( EControl.ScaleType.Screen, control.GetScreenPosition() + offset );
+
+				EComboBox comboBox = (EComboBox)control.Parent;
+				for( int n = 0; n < comboBox.Items.Count; n++ )
+				{
+					EControl item = control.Parent.Controls[ n + control.Parent.Controls.Count - comboBox.Items.Count ];
+					item.Position = new EControl.ScaleValue( EControl.ScaleType.Screen, item.GetScreenPosition() + offset );
+				}
+
+				EngineApp.Instance.DoMouseMove();
+			}
+		}
+
+		private sealed partial class C6vVbQbVMg3hsWh6psE
+		{
+			public void pVQvRoxEw( EButton button )
+			{
+				OptionsWindow owner = (OptionsWindow)rh;
+
+				ButtonsRefresher refresher = new ButtonsRefresher();
+				refresher.parent = this;
+
+				if( GTWpPT1sJ != null )
+					owner.ShowAnimation( refresher.DetachControl );
+
+				OptionsWindow.aah = (string)ri;
+				owner.DAwy9DDL3( null, null, true );
+
+				refresher.refresh = refresher.RefreshButtons;
+				refresher.refresh( owner.window.Controls[ "" ] );
+
+				if( owner.Ws3bPw6UFA != null )
+					( (dH9SOVJbGniS91Z3v9R)owner.Ws3bPw6UFA )();
+			}
+
+			public void irxb7XBkk()
+			{
+				( (EControl)GTWpPT1sJ ).SetShouldDetach();
+			}
+
+			private sealed class ButtonsRefresher
+			{
+				public C6vVbQbVMg3hsWh6psE parent;
+				public EControl.DefaultEventDelegate refresh;
+
+				public void DetachControl()
+				{
+					( (EControl)parent.GTWpPT1sJ ).SetShouldDetach();
+				}
+
+				public void RefreshButtons( EControl control )
+				{
+					psvTlMbT8snRModG9nh button = control as psvTlMbT8snRModG9nh;
+					if( button != null )
+						button.pVQvRoxEw();
+
+					foreach( EControl child in control.Controls )
+						refresh( child );
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,124 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using Engine;
+using Engine.UISystem;
+
+namespace GameSpecific
+{
+    public partial class OptionsWindow : DefaultMenuWindow 
+	{
+        #region Nested taypes
+
+		private partial class ControlConfiguration : EButton
+		{
+		}
+
+		private class ControlConfigurationInfo
+		{
+			#region Fields
+
+			public readonly Type ControlType;
+			public readonly int Code;
+			public readonly Type Owner;
+			public readonly string Method;
+			public readonly string Value;
+			public readonly uint Group = uint.MaxValue;
+			public readonly ReadOnlyCollection<uint> ExcludeGroups = null;
+
+			public readonly EButton Button;
+			public readonly ReadOnlyCollection<ControlConfiguration> ControlConfigurations;
+
+			#endregion
+
+			#region Constructors
+
+			public ControlConfigurationInfo( Type type, int code, Type owner, string method, string value, uint group, ReadOnlyCollection<uint> excludeGroups, EButton button, ReadOnlyCollection<ControlConfiguration> controlConfigurations )
+			{
+				ControlType = type;
+				Code = code;
+				Owner = owner;
+				Method = method;
+				Value = value;
+				Group = group;
+				ExcludeGroups = excludeGroups;
+
+				Button = button;
+				ControlConfigurations = controlConfigurations;
+			}
+
+			#endregion
+		}
+
+		private sealed class ChoiceItem
+		{
+			private readonly string name;
+
+			public static readonly ChoiceItem FirstChoice;
+			public static readonly ChoiceItem SecondChoice;
+
+			private ChoiceItem( string name )
+			{
+				this.name = name;
+			}
+
+			static ChoiceItem()
+			{
+				FirstChoice = new ChoiceItem( d.aq( "TQBvAHUAcwBlAEIAdQB0AHQAbwBuAFMAYwBoAGUAbQBlAEwAZQBmAHQAUgBpAGcAaAB0AA==" ) );
+				SecondChoice = new ChoiceItem( d.aq( "TQBvAHUAcwBlAEIAdQB0AHQAbwBuAFMAYwBoAGUAbQBlAFIAaQBnAGgAdABMAGUAZgB0AA==" ) );
+			}
+
+			public override string ToString()
+			{
+				return LanguageManager.Instance.Translate( d.aq( "" ), name );
+			}
+		}
+
+		private partial class ConfigFilesBrowser : FileBrowsingWindow
+		{
+			private const string FileExtension = "cnt";
+
+			private static readonly string ConfigsDirectory;
+			private static object current;
+
+			public ConfigFilesBrowser()
+			{
+			}
+
+			static ConfigFilesBrowser()
+			{
+				ConfigsDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + d.aq( "XABNAHkAIABHAGEAbQBlAHMAXAA=" ) + EngineApp.Instance.WindowTitle + d.aq( "XABDAG8AbgB0AHIAbwBsAHMA" );
+				current = null;
+			}
+
+			protected override DefaultMenuWindow DefaultDetachWindow
+			{
+				get { return null; }
+			}
+
+			protected override string[] GetFiles()
+			{
+				if( !Directory.Exists( ConfigsDirectory ) )
+					return null;
+				return Directory.GetFiles( ConfigsDirectory, d.aq( "KgAuAGMAbgB0AA==" ), SearchOption.TopDirectoryOnly );
+			}
+
+			protected override string GUI
+			{
+				get { return d.aq( "" ); }
+			}
+
+			protected override bool HideListWhenNoFileChoice
+			{
+				get { return false; }
+			}
+
+			protected override string DisplayName( string fileName )
+			{
+				return Path.GetFileNameWithoutExtension( fileName );
+			}
+		}
+
+        #endregion
+    }
+}

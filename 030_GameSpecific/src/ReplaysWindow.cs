@@ -1,0 +1,426 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Diagnostics.CodeAnalysis;
+using Engine;
+using Engine.EntitySystem;
+using Engine.UISystem;
+using Engine.MathEx;
+using Engine.Renderer;
+using GameEntities;
+using EventSerialization.Replay;
+
+namespace GameSpecific
+{
+	public partial class ReplaysWindow : MapLaunchWindow
+	{
+		public const string ReplaysExtension = "rpl";
+		public static readonly string ReplaysDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + d.aq("XABNAHkAIABHAGEAbQBlAHMAXAA=") + EngineApp.Instance.WindowTitle + d.aq("XABSAGUAcABsAGEAeQBzAA==");
+
+		const string DialogClosedText = "\0";
+
+		static string fileToSelect = null;
+		protected int[] keepSettingsColor;
+
+		protected override string[] GetFiles()
+		{
+			if( !Directory.Exists( ReplaysDirectory ) )
+				return null;
+			return Directory.GetFiles( ReplaysDirectory, d.aq(""), SearchOption.TopDirectoryOnly );
+		}
+		protected override ResultWindow ResultWindow { get { return new ReplayResultWindow(); } }
+		protected override string GUI { get { return d.aq(""); } }
+		protected override bool HideListWhenNoFileChoice { get { return false; } }
+
+		protected override string DisplayName( string file )
+		{
+			if( string.IsNullOrEmpty( file ) )
+				return "";
+			if( !file.EndsWith( d.aq("LgByAHAAbAA=") ) )
+				return base.DisplayName( file );
+
+			var info = new ReplayInfo( file );
+			int minutes = (int)( info.TimeDuration / 60.0f );
+			int seconds = (int)( info.TimeDuration - minutes * 60.0f );
+			object[] objs = new object[ 8 ];
+			objs[ 0 ] = Path.GetFileNameWithoutExtension( file );
+			objs[ 1 ] = d.aq("LAAgAA==");
+			objs[ 2 ] = LanguageManager.Instance.Translate( d.aq("VQBJAFMAeQBzAHQAZQBtAA=="), d.aq("VABpAG0AZQA=") );
+			objs[ 3 ] = d.aq("OgAgAA==");
+			objs[ 4 ] = minutes;
+			objs[ 5 ] = d.aq("OgA=");
+			objs[ 6 ] = seconds < 10 ? d.aq("MAA=") : "";
+			objs[ 7 ] = seconds;
+			return string.Concat( objs );
+		}
+
+		protected override int CapsToWinPreset { get { return 0; } }
+		protected override bool ComputerVsComputerCustomizable { get { return false; } }
+		protected override ReadOnlyCollection<AIDifficultyType> DifficultyPreset { get { return Array.AsReadOnly( new AIDifficultyType[] { new ReplaysAIDifficultyType(), new ReplaysAIDifficultyType() } ); } }
+
+		protected override void OnAttach()
+		{
+			keepSettingsColor = new int[ 2 ];
+			for( int i = 0; i < 2; i++ )
+			{
+				keepSettingsColor[ i ] = ( (MapLaunchSettings)Settings ).Color[ i ];
+				if( i != 0 )
+					( (MapLaunchSettings)Settings ).Color[ i ] = -1;
+			}
+
+			base.OnAttach();
+
+			if( fileToSelect == null )
+				SelectedIndex = -1;
+			else
+			{
+				for( int i = 0; i < SelectableFiles.Count; i++ )
+				{
+					if( SelectableFiles[ i ] == fileToSelect )
+					{
+						SelectedIndex = -1;
+						SelectedIndex = i;
+						break;
+					}
+				}
+				fileToSelect = null;
+			}
+
+			if( window.Controls[ d.aq("") ] != null )
+				window.Controls[ d.aq("") ].Visible = true;
+			if( window.Controls[ d.aq("") ] != null )
+				window.Controls[ d.aq("") ].Visible = false;
+			if( window.Controls[ d.aq("") ] != null )
+				window.Controls[ d.aq("") ].Visible = false;
+			if( window.Controls[ d.aq("") ] != null )
+				window.Controls[ d.aq("") ].Enable = false;
+			if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMABGAGEAYwB0AGkAbwBuAA==") ] != null )
+				window.Controls[ d.aq("UABsAGEAeQBlAHIAMABGAGEAYwB0AGkAbwBuAA==") ].Visible = false;
+			if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBGAGEAYwB0AGkAbwBuAA==") ] != null )
+				window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBGAGEAYwB0AGkAbwBuAA==") ].Visible = false;
+			if( window.Controls[ d.aq("UgBlAG4AYQBtAGUA") ] != null )
+				( (EButton)window.Controls[ d.aq("UgBlAG4AYQBtAGUA") ] ).Click += RenameButton_Click;
+			if( window.Controls[ d.aq("") ] != null )
+				( (EButton)window.Controls[ d.aq("") ] ).Click += DeleteButton_Click;
+
+			if( window.Controls[ d.aq("") ] is EListBox )
+			{
+				EComboBox replays = (EComboBox)window.Controls[ d.aq("") ];
+				replays.Items.Clear();
+				foreach( string file in SelectableFiles )
+				{
+					if( string.IsNullOrEmpty( file ) || !file.EndsWith( d.aq("LgByAHAAbAA=") ) )
+						continue;
+					replays.Items.Add( base.DisplayName( new ReplayInfo( file ).map ) );
+				}
+
+				( (EListBox)window.Controls[ d.aq("") ] ).SelectedIndexChange += ListBox_SelectedIndexChange;
+				window.Controls[ d.aq("") ].MouseDown += Deselect_MouseDown;
+				ListBox_SelectedIndexChange( null );
+			}
+
+			if( window.Controls[ d.aq("QwBvAGQAZQA=") ] != null )
+				SkirmishExtendedWindow.BindCopyToButton( window.Controls[ d.aq("QwBvAGQAZQA=") ].Controls[ d.aq("QwBvAHAAeQA=") ] );
+
+			EControl exit = window.Controls[ d.aq("RQB4AGkAdAA=") ];
+			if( exit != null )
+			{
+				Rect rect = window.Controls[ d.aq("TABvAGEAZAA=") ].GetScreenRectangle();
+				if( rect.Left - 0.05f < exit.GetScreenRectangle().Right )
+				{
+					exit.Position = new EControl.ScaleValue( EControl.ScaleType.Parent, new Vec2( window.Controls[ d.aq("TABvAGEAZAA=") ].GetScreenPosition().X - exit.GetScreenSize().X - 0.05f, exit.GetScreenPosition().Y ) );
+					exit.HorizontalAlign = HorizontalAlign.Left;
+					exit.VerticalAlign = VerticalAlign.Top;
+				}
+			}
+		}
+
+		protected override void OnDetach()
+		{
+			for( int i = 0; i < 2; i++ )
+				( (MapLaunchSettings)Settings ).Color[ i ] = keepSettingsColor[ i ];
+			keepSettingsColor = null;
+			base.OnDetach();
+		}
+
+		protected override void OnSelectionChange( string file )
+		{
+			try
+			{
+				var info = new ReplayInfo( file );
+
+				if( window.Controls[ d.aq("") ] is ETextBox && window.Controls[ d.aq("") ] is EComboBox && window.Controls[ d.aq("") ] is EEditBox )
+				{
+					window.Controls[ d.aq("") ].Text = d.aq("MAA=");
+					window.Controls[ d.aq("") ].Text = info.capsToWin;
+				}
+
+				if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==") ] != null )
+					window.Controls[ d.aq("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==") ].Text = info.player0Name;
+				if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==") ] != null )
+					window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==") ].Text = info.player1Name;
+
+				EComboBox color0 = window.Controls[ d.aq("QwBvAGwAbwByAA==") + 0 + d.aq("") ] as EComboBox;
+				EComboBox color1 = window.Controls[ d.aq("QwBvAGwAbwByAA==") + 1 + d.aq("") ] as EComboBox;
+				if( color0 != null && color1 != null && color0.Items.Count > 0 && color1.Items.Count > 0 )
+				{
+					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 1 ] == info.player0Color; i++ )
+						color1.SelectedIndex = i;
+					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 0 ] != info.player0Color; i++ )
+						color0.SelectedIndex = i;
+					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 1 ] != info.player1Color; i++ )
+						color1.SelectedIndex = i;
+				}
+
+				EComboBox faction0 = window.Controls[ d.aq("") + 0 + d.aq("") ] as EComboBox;
+				if( faction0 != null && faction0.Items.Count > 0 )
+				{
+					for( int i = 0; Faction[ 0 ] != info.player0Faction; i++ )
+						faction0.SelectedIndex = i;
+				}
+
+				EControl code = window.Controls[ d.aq("QwBvAGQAZQA=") ];
+				if( code != null )
+				{
+					if( string.IsNullOrEmpty( info.code ) )
+						code.Visible = false;
+					else
+					{
+						code.Text = info.code;
+						EEditBox codeEditBox = code as EEditBox;
+						if( codeEditBox != null && codeEditBox.TextControl != null )
+							codeEditBox.TextControl.ColorMultiplier = new ColorValue( 0, 1, 0 );
+						code.Visible = true;
+					}
+				}
+
+				base.OnSelectionChange( info.map );
+			}
+			catch( Exception )
+			{
+				SelectedIndex = -1;
+			}
+		}
+
+		protected override string GetPlayerName( int player )
+		{
+			try
+			{
+				EControl control = window.Controls[ d.aq("QwBvAGwAbwByAA==") + player + d.aq("TgBhAG0AZQA=") ];
+				if( control != null )
+					return control.Text;
+			}
+			catch( Exception )
+			{
+			}
+			return base.GetPlayerName( player );
+		}
+
+		protected override void Load( string file )
+		{
+			var launched = new MapLaunchedHandler();
+			new Playback( file, OnPlaybackActivity );
+			launched.Handler = new GameMap.LaunchedDelegate( launched.OnMapLaunched );
+			GameMap.Launched += launched.Handler;
+			base.Load( new ReplayInfo( file ).map );
+		}
+
+		void ShowRenameDialog( EControl.DefaultEventDelegate accept, string text )
+		{
+			EEditBox editBox = (EEditBox)window.Controls[ d.aq("TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==") ].Clone();
+
+			GeneralWindow dialog = new DefaultMenuWindow.AnimatedMessageBoxWindow( d.aq("IAA="), LanguageManager.Instance.Translate( d.aq(""), d.aq("QwBhAHAAdABpAG8AbgBSAGUAcABsAGEAeQBOAGEAbQBlAA==") ), new EButton.ClickDelegate( delegate( EButton sender )
+			{
+				if( accept == null )
+					return;
+				accept( editBox );
+				if( editBox.Text == DialogClosedText )
+					return;
+
+				GeneralWindow.TickDelegate reopen = null;
+				reopen = delegate( EControl control, float delta )
+				{
+					Tick -= reopen;
+					ShowRenameDialog( accept, editBox.Text );
+				};
+				Tick += reopen;
+			} ), MessageBoxWindow.Attribute.Critical, null, LanguageManager.Instance.Translate( d.aq(""), d.aq("") ) );
+			ScreenControlManager.Instance.Controls.Add( dialog );
+
+			editBox.TextControl = (ETextBox)( (EEditBox)window.Controls[ d.aq("TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==") ] ).TextControl.Clone();
+			editBox.Text = text != null ? text : "";
+			editBox.Visible = true;
+			Font font = editBox.TextControl.Font != null ? editBox.TextControl.Font : EngineApp.Instance.ScreenGuiRenderer.DefaultFont;
+			float maxWidth = editBox.TextControl.GetScreenSize().X;
+			editBox.TextChange += delegate( EControl sender )
+			{
+				if( font.GetTextLength( sender.Text + d.aq("XwA=") ) > maxWidth )
+					sender.Text = sender.Text.Substring( 0, sender.Text.Length - 1 );
+			};
+			dialog.Controls.Add( editBox );
+
+			dialog.Size = new EControl.ScaleValue( EControl.ScaleType.Screen, new Vec2( editBox.GetScreenSize().X + ( 0.75f * ( dialog.GetScreenSize() - editBox.GetScreenSize() ) ).Y, dialog.GetScreenSize().Y ) );
+			EngineApp.Instance.DoMouseMove();
+			dialog.Tick += delegate( EControl sender, float delta )
+			{
+				if( !editBox.Focused )
+					editBox.Focus();
+			};
+		}
+
+		void RenameReplay( EControl sender )
+		{
+			string newFile = ReplaysDirectory + d.aq("XAA=") + sender.Text + d.aq("LgByAHAAbAA=");
+			if( SelectableFiles[ SelectedIndex ] == newFile )
+			{
+				sender.Text = DialogClosedText;
+				return;
+			}
+			if( string.IsNullOrEmpty( sender.Text ) || File.Exists( newFile ) )
+				return;
+
+			try
+			{
+				File.Move( SelectableFiles[ SelectedIndex ], newFile );
+			}
+			catch( Exception )
+			{
+			}
+			if( !File.Exists( newFile ) )
+				return;
+
+			sender.Text = DialogClosedText;
+			fileToSelect = newFile;
+			DefaultMenuWindow.SkipAnimation = true;
+			DetachWindow = new ReplaysWindow();
+			SetShouldDetach();
+		}
+
+		public static void StartRecording( string map, int capsToWin, string player0Name, string player1Name, int player0Color, int player1Color, int player0Faction )
+		{
+			var info = new ReplayInfo( map, capsToWin, player0Name, player1Name, player0Color, player1Color, player0Faction );
+			string header = info.ToString();
+			new Recording( header, OnRecordingActivity );
+		}
+
+		void RenameButton_Click( EButton sender )
+		{
+			ShowRenameDialog( RenameReplay, Path.GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ) );
+		}
+
+		void DeleteButton_Click( EButton sender )
+		{
+			ScreenControlManager.Instance.Controls.Add( new DefaultMenuWindow.AnimatedMessageBoxWindow( string.Format( LanguageManager.Instance.Translate( d.aq(""), d.aq("TQBlAHMAcwBhAGcAZQBEAGUAbABlAHQAZQBSAGUAcABsAGEAeQA=") ), Path.GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ) ), LanguageManager.Instance.Translate( d.aq(""), d.aq("QwBhAHAAdABpAG8AbgBEAGUAbABlAHQAZQBSAGUAcABsAGEAeQA=") ), new EButton.ClickDelegate( DeleteConfirmed ), MessageBoxWindow.Attribute.Critical, LanguageManager.Instance.Translate( d.aq(""), d.aq("QgBUAE4AWQBlAHMA") ), LanguageManager.Instance.Translate( d.aq(""), d.aq("") ) ) );
+		}
+
+		void ListBox_SelectedIndexChange( EListBox sender )
+		{
+			string[] names = new string[ 12 ];
+			names[ 0 ] = d.aq("TABvAGEAZAA=");
+			names[ 1 ] = d.aq("UgBlAG4AYQBtAGUA");
+			names[ 2 ] = d.aq("");
+			names[ 3 ] = d.aq("TQBpAG4AaQBNAGEAcABCAG8AcgBkAGUAcgA=");
+			names[ 4 ] = d.aq("TQBpAG4AaQBNAGEAcAA=");
+			names[ 5 ] = d.aq("TQBhAHAA");
+			names[ 6 ] = d.aq("");
+			names[ 7 ] = d.aq("");
+			names[ 8 ] = d.aq("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==");
+			names[ 9 ] = d.aq("UABsAGEAeQBlAHIAMABDAG8AbABvAHIA");
+			names[ 10 ] = d.aq("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==");
+			names[ 11 ] = d.aq("UABsAGEAeQBlAHIAMQBDAG8AbABvAHIA");
+
+			foreach( string name in names )
+			{
+				EControl control = window.Controls[ name ];
+				if( control is EButton )
+					control.Enable = SelectedIndex != -1;
+				else
+					control.Visible = SelectedIndex != -1;
+			}
+
+			window.Controls[ d.aq("") ].Visible = false;
+			window.Controls[ d.aq("") ].Visible = false;
+			window.Controls[ d.aq("") ].Visible = false;
+			window.Controls[ d.aq("") ].Visible = false;
+			window.Controls[ d.aq("") ].Enable = false;
+
+			if( SelectedIndex == -1 )
+				window.Controls[ d.aq("QwBvAGQAZQA=") ].Visible = false;
+
+			( (EComboBox)window.Controls[ d.aq("") ] ).SelectedIndex = ( (EListBox)window.Controls[ d.aq("") ] ).SelectedIndex;
+		}
+
+		void Deselect_MouseDown( EControl sender, EMouseButtons button )
+		{
+			SelectedIndex = -1;
+		}
+
+		void DeleteConfirmed( EButton sender )
+		{
+			try
+			{
+				File.Delete( SelectableFiles[ SelectedIndex ] );
+			}
+			catch( Exception )
+			{
+				return;
+			}
+
+			int newIndex = Math.Min( SelectedIndex + 1, SelectableFiles.Count - 1 );
+			if( SelectedIndex == SelectableFiles.Count - 1 )
+				newIndex--;
+			if( SelectableFiles.Count > 1 )
+				fileToSelect = SelectableFiles[ newIndex ];
+
+			DefaultMenuWindow.SkipAnimation = true;
+			DetachWindow = new ReplaysWindow();
+			SetShouldDetach();
+		}
+
+		private partial class ReplayInfo
+		{
+			public readonly string capsToWin;
+			public readonly string code;
+			public readonly string map;
+			public readonly int player0Color;
+			public readonly int player0Faction;
+			public readonly string player0Name;
+			public readonly int player1Color;
+			public readonly string player1Name;
+			public readonly float TimeDuration;
+
+			public override string ToString()
+			{
+				object[] objs = new object[ 16 ];
+				objs[ 0 ] = map;
+				objs[ 1 ] = d.aq("DQAKAA==");
+				objs[ 2 ] = capsToWin;
+				objs[ 3 ] = d.aq("DQAKAA==");
+				objs[ 4 ] = player0Name;
+				objs[ 5 ] = d.aq("DQAKAA==");
+				objs[ 6 ] = player1Name;
+				objs[ 7 ] = d.aq("DQAKAA==");
+				objs[ 8 ] = player0Color;
+				objs[ 9 ] = d.aq("DQAKAA==");
+				objs[ 10 ] = player1Color;
+				objs[ 11 ] = d.aq("DQAKAA==");
+				objs[ 12 ] = player0Faction;
+				objs[ 13 ] = d.aq("DQAKAA==");
+				objs[ 14 ] = code;
+				objs[ 15 ] = d.aq("DQAKAA==");
+				return string.Concat( objs );
+			}
+		}
+
+		private sealed partial class MapLaunchedHandler
+		{
+			public GameMap.LaunchedDelegate Handler;
+		}
+
+		private class ReplaysAIDifficultyType : AIDifficultyType
+		{
+		}
+	}
+}

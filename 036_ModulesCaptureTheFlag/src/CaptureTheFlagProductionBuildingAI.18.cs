@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using Engine.EntitySystem;
+using Engine.MapSystem;
+using Engine.MathEx;
+using GameEntities;
+
+namespace Modules.CaptureTheFlag
+{
+    public partial class CaptureTheFlagProductionBuildingAI : AI
+    {
+        private partial class mYhJqswm1OoU96TDVXf
+        {
+            public partial class uNi23MwNoLUlIBGHsye
+            {
+                private sealed partial class VXn2UYwjsUqbDgF7UIv
+                {
+                    private sealed partial class YuoIX2w52axni2EwsWh
+                    {
+                        public void YiowGRsGD(Entity entity)
+                        {
+                            SJWgVAwPZRBMLwoptGi owner = (SJWgVAwPZRBMLwoptGi)BA2FVJCv6;
+                            VXn2UYwjsUqbDgF7UIv outer = (VXn2UYwjsUqbDgF7UIv)VVsIHdj6u;
+
+                            PB3pRebuKvndmeWEi9y timer = new PB3pRebuKvndmeWEi9y();
+                            timer.qORdYJkrU = this;
+                            timer.ha = BA2FVJCv6;
+                            timer.hb = VVsIHdj6u;
+
+                            // The handler is detached before anything else, so this capture
+                            // sequence runs once per subscription even if the entity keeps
+                            // ticking.
+                            entity.Tick -= (Entity.TickDelegate)WwmMOuNOH;
+
+                            //stop summoning spells
+                            List<Spell> spellsToStop = (List<Spell>)q1Qr0gUlZ;
+                            // The shared list is emptied first so it holds only the spells stopped
+                            // by this call.
+                            spellsToStop.Clear();
+                            foreach (Spell spell in ((MagicianUnit)owner.YiowGRsGD).Spells)
+                            {
+                                // Only summoning spells that still exist are stopped; setting
+                                // Exists to false removes them, and the list keeps them for later
+                                // use.
+                                if (spell is SpellSpawn && spell.Exists)
+                                {
+                                    spellsToStop.Add(spell);
+                                    spell.Exists = false;
+                                }
+                            }
+
+                            //explosion at the flag stand of the faction
+                            Map.GetObjectsDelegate getObjects = null;
+                            Cto9ONbbQ3ynAa4eKof flagScope = new Cto9ONbbQ3ynAa4eKof();
+                            flagScope.fqNxWamCX = timer;
+                            flagScope.gv = this;
+                            flagScope.nn0q0rLyb = BA2FVJCv6;
+                            flagScope.gw = VVsIHdj6u;
+
+                            foreach (Flag flag in Flag.Flags)
+                            {
+                                flagScope.y1xgRRwCX = flag;
+
+                                if (flag.FlagStand.Faction != ((IFactioned)owner.YiowGRsGD).Faction)
+                                    continue;
+
+                                // Explosion effect and radius both come from the
+                                // PowerPlantManagement settings of the EachPlayer section of the
+                                // AI type.
+                                CaptureTheFlagProductionBuildingAIType.EachPlayerType.PowerPlantManagementType powerPlantManagement =
+                                    ((CaptureTheFlagProductionBuildingAIType)outer.nn0q0rLyb).EachPlayer.PowerPlantManagement;
+
+                                if (powerPlantManagement.ExplosionMapObjectType != null)
+                                {
+                                    MapObject explosion = (MapObject)Entities.Instance.Create(powerPlantManagement.ExplosionMapObjectType, Map.Instance);
+                                    // Creation can return null, in which case no visual explosion
+                                    // is placed but the radius search below still runs.
+                                    if (explosion != null)
+                                    {
+                                        explosion.Position = flag.FlagStand.Position;
+                                        explosion.OldPosition = flag.FlagStand.OldPosition;
+                                        explosion.Rotation = flag.FlagStand.Rotation;
+                                        explosion.OldRotation = flag.FlagStand.OldRotation;
+                                        explosion.PostCreate();
+                                    }
+                                }
+
+                                if (powerPlantManagement.ExplosionRadius > 0f)
+                                {
+                                    Map map = Map.Instance;
+                                    // The search sphere reaches 2 units past ExplosionRadius, so
+                                    // objects whose centre lies just outside the radius are still
+                                    // passed to the callback.
+                                    Sphere sphere = new Sphere(flag.FlagStand.Position, powerPlantManagement.ExplosionRadius + 2f);
+                                    // The callback delegate is built lazily and at most once,
+                                    // since the flag scope object is shared across iterations.
+                                    if (getObjects == null)
+                                        getObjects = new Map.GetObjectsDelegate(flagScope.YiowGRsGD);
+                                    map.GetObjects(sphere, getObjects);
+                                }
+
+                                // Only the first flag whose stand belongs to the owner's faction
+                                // gets an explosion; any later matching flags are skipped.
+                                break;
+                            }
+
+                            //recreate the building
+                            uNi23MwNoLUlIBGHsye buildingScope = (uNi23MwNoLUlIBGHsye)outer.y1xgRRwCX;
+                            MapObject building = (MapObject)buildingScope.s0ySZAuGt();
+
+                            // The replacement is built from the old building's type; only units
+                            // receive the owner's faction, other map objects keep their default.
+                            MapObject recreated = (MapObject)Entities.Instance.Create(building.Type, Map.Instance);
+                            if (recreated is Unit)
+                                ((Unit)recreated).Faction = ((IFactioned)owner.YiowGRsGD).Faction;
+
+                            // Old position and rotation are copied along with the current ones so
+                            // the new object does not appear to move from its origin.
+                            recreated.Position = building.Position;
+                            recreated.OldPosition = building.OldPosition;
+                            recreated.Rotation = building.Rotation;
+                            recreated.OldRotation = building.OldRotation;
+                            recreated.Name = building.Name;
+
+                            bool allowEmptyName = recreated.Type.AllowEmptyName;
+                            // PostCreate is run with empty names allowed on the type, and the
+                            // type's own setting is put back right after, so only this one
+                            // creation bypasses the check.
+                            recreated.Type.AllowEmptyName = true;
+                            recreated.PostCreate();
+                            recreated.Type.AllowEmptyName = allowEmptyName;
+
+                            //invulnerability
+                            CaptureTheFlagProductionBuildingAIType.EachPlayerType.PowerPlantManagementType management =
+                                ((CaptureTheFlagProductionBuildingAIType)outer.nn0q0rLyb).EachPlayer.PowerPlantManagement;
+
+                            InfluenceType invulnerableInfluenceType = (InfluenceType)management.InvulnerableInfluenceType;
+                            // With no influence type configured, one is looked up by a fixed name
+                            // instead.
+                            if (invulnerableInfluenceType == null)
+                                invulnerableInfluenceType = (InfluenceType)NZc967QbJ(a.x("UABvAHcAZQByAFAAbABhAG4AdABSAGUAYwByAGUAYQB0AGkAbwBuAEkAbgB2AHUAbABuAGUAcgBhAGIAaQBsAGkAdAB5AA=="));
+
+                            // The influence can only be attached to a Dynamic object, and the code
+                            // casts it to Unit as well.
+                            if (recreated is Dynamic)
+                            {
+                                // As with the building, empty names are allowed only while the
+                                // influence is created, then the type's setting is restored.
+                                bool influenceAllowEmptyName = invulnerableInfluenceType.AllowEmptyName;
+                                invulnerableInfluenceType.AllowEmptyName = true;
+
+                                Influence influence = (Influence)SgRCdsQQN(invulnerableInfluenceType, (Dynamic)recreated,
+                                    FdypNEUm0(management) + CEj4CPtwY(management), (Unit)recreated);
+
+                                invulnerableInfluenceType.AllowEmptyName = influenceAllowEmptyName;
+
+                                if (influence != null)
+                                {
+                                    // The destroying handler is cached so the same delegate
+                                    // instance is reused on every capture.
+                                    if (gn == null)
+                                        gn = new Entity.DestroyingDelegate(InfluenceDestroying);
+                                    MnDaJqn19(influence, gn);
+                                }
+                            }
+
+                            buildingScope.J1P8N46BN(null);
+                            qyGePeheN(owner.YiowGRsGD, outer.gi);
+
+                            // The follow-up timer gets its value from the management settings and
+                            // is then hooked to the owner's tick.
+                            timer.e4Yhghy4p = FdypNEUm0(((CaptureTheFlagProductionBuildingAIType)outer.nn0q0rLyb).EachPlayer.PowerPlantManagement);
+                            timer.fqNxWamCX = null;
+                            timer.fqNxWamCX = new Entity.TickDelegate(timer.YiowGRsGD);
+                            qyGePeheN(owner.YiowGRsGD, timer.fqNxWamCX);
+                        }
+
+                        public void go(Entity entity)
+                        {
+                            // The handler is called only when it has been assigned; the map
+                            // subscription below happens either way.
+                            if (CaptureTheFlagProductionBuildingAI.vnJUdTNkA != null)
+                                Q2Tfn98FE(CaptureTheFlagProductionBuildingAI.vnJUdTNkA, (MapObject)entity);
+
+                            qyGePeheN(Map.Instance, WwmMOuNOH);
+                        }
+
+                        private static void InfluenceDestroying(Entity entity)
+                        {
+                            if (CaptureTheFlagProductionBuildingAI.erVlMSnbR != null)
+                                vW1ONnBaQ(CaptureTheFlagProductionBuildingAI.erVlMSnbR, (MapObject)x5eoZm1Pv(entity));
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,86 @@
+#region Using Directives
+
+using GameEntities;
+using Engine.EntitySystem;
+using GameEntities.Utils;
+using Engine;
+using System.Collections.Generic;
+using System;
+using System.Collections.ObjectModel;
+
+#endregion
+
+namespace Modules.CaptureTheFlag
+{
+	//AI for player's production building (for situation when the player is artificial).
+
+	public partial class CaptureTheFlagProductionBuildingAI : AI
+	{
+		protected partial class ArtificialPlayerClass
+		{
+			private partial class ProductionChain
+			{
+				public bool IsSpawnSpellExists( UnitType unitType )
+				{
+					CaptureTheFlagProductionBuildingAI owner = (CaptureTheFlagProductionBuildingAI)MnDaJqn19;
+					if( owner.ControlledObject == null )
+						return false;
+
+					// Throws InvalidCastException if the controlled object is not a MagicianUnit.
+					MagicianUnit magician = (MagicianUnit)owner.ControlledObject;
+					for( int n = 0; n < magician.Spells.Count; n++ )
+					{
+						SpellSpawn spellSpawn = magician.Spells[ n ] as SpellSpawn;
+						if( spellSpawn == null )
+							continue;
+						// Reference comparison, not Equals: a spell matches only when its type
+						// refers to this exact UnitType instance.
+						if( (object)spellSpawn.Type.UnitType != (object)unitType )
+							continue;
+						// Only the first spawn spell for the unit kind decides the result; later
+						// duplicates are never checked.
+						return magician.Spells[ n ].Exists;
+					}
+
+					return false;
+				}
+
+				public ReadOnlyCollection<UnitType> UnitTypes
+				{
+					get
+					{
+						// Built once on first access; later changes to the index list are not
+						// reflected.
+						if( vW1ONnBaQ == null )
+						{
+							List<UnitType> list = new List<UnitType>();
+							list.Add( ap( Q2Tfn98FE ) );
+							foreach( int index in (List<int>)x5eoZm1Pv )
+								list.Add( ap( index ) );
+							list.Add( ap( vW9k8SYcB ) );
+							vW1ONnBaQ = new ReadOnlyCollection<UnitType>( list );
+						}
+						return (ReadOnlyCollection<UnitType>)vW1ONnBaQ;
+					}
+				}
+
+				public ReadOnlyCollection<UnitType> IntermediateUnitTypes
+				{
+					get
+					{
+						// Rebuilt when the cache is null or empty, so an empty list is recomputed
+						// on every call.
+						if( BA2FVJCv6 == null || ( (ReadOnlyCollection<UnitType>)BA2FVJCv6 ).Count == 0 )
+						{
+							List<UnitType> list = new List<UnitType>();
+							foreach( int index in (List<int>)x5eoZm1Pv )
+								list.Add( ap( index ) );
+							BA2FVJCv6 = new ReadOnlyCollection<UnitType>( list );
+						}
+						return (ReadOnlyCollection<UnitType>)BA2FVJCv6;
+					}
+				}
+			}
+		}
+	}
+}

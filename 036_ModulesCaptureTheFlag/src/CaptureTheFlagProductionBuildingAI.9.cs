@@ -1,0 +1,270 @@
+using System.Collections.Generic;
+using Engine.EntitySystem;
+using Engine.MapSystem;
+using Engine.MathEx;
+using GameEntities;
+
+namespace Modules.CaptureTheFlag
+{
+	public partial class CaptureTheFlagProductionBuildingAI : GameEntities.AI
+	{
+		protected partial class ArtificialPlayerClass
+		{
+			private partial class QttjdVXJJPYPWOo0ry
+			{
+				private sealed partial class Hq1Q0g0UlZ90jiiQX0
+				{
+					internal static bool AlwaysTrue()
+					{
+						return true;
+					}
+
+					internal static bool AlwaysFalse()
+					{
+						return false;
+					}
+				}
+
+				private sealed class KillTargetEstimate
+				{
+					public Unit unit;
+					public GameEntities.Dynamic target;
+
+					[ System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining ) ]
+					public float GetRemainingTime()
+					{
+						return Methods.ETAPlusTimeToKill( unit, target );
+					}
+				}
+
+				private sealed class FlagStandEstimate
+				{
+					public Unit unit;
+					public Flag flag;
+
+					[ System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining ) ]
+					public float GetRemainingTime()
+					{
+						return Methods.ETA( unit, flag.FlagStand.Position, Flag.GrabCapRadius( unit ) );
+					}
+				}
+			}
+
+			private partial class RsRAbORuBEkZpRhimH
+			{
+				private CaptureTheFlagProductionBuildingAI owner;
+				private List<List<Unit>> unitsByGroup;
+				private object data;
+
+				public void AssignFighterOrders( List<Unit>[] groups )
+				{
+					List<Unit>[] groupsToProcess = groups;
+
+					for( int groupIndex = 0; groupIndex < groupsToProcess.Length; groupIndex++ )
+					{
+						List<Unit> group = groupsToProcess[ groupIndex ];
+
+						for( int n = 0; n < erVlMSnbR( group ); n++ )
+						{
+							ArtificialPlayerClass artificialPlayer = (ArtificialPlayerClass)owner.y1xgRRwCX;
+							if( e4Yhghy4p( artificialPlayer.H0qGQuKGi, dn( group[ n ] ) ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Fighter )
+								continue;
+
+							Unit unit = group[ n ];
+							// Removing the unit at n shifts later units down one slot, so n is
+							// stepped back to visit the element that moved into this position.
+							fqNxWamCX( group, n );
+							n--;
+
+							AttackAI.AttackOrder storedOrder;
+							UserDataBlock.Get<AttackAI.AttackOrder>( unit, out storedOrder );
+
+							// A stored order whose target fails the dp check is discarded, and the
+							// unit falls through to the same handling as a unit with no stored
+							// order.
+							if( storedOrder != null && storedOrder.Target != null && dp( storedOrder.Target ) )
+							{
+								nn0q0rLyb( unit );
+								storedOrder = null;
+							}
+
+							if( storedOrder != null )
+							{
+								// A unit with a usable stored order gets that order back and a
+								// remaining-time callback built from the unit and its target, then
+								// skips the default order logic.
+								VttWLmT79HE1EHuO4Y remainingTime = new VttWLmT79HE1EHuO4Y();
+								y1xgRRwCX( (OrderableAI)dq( unit ), storedOrder );
+								remainingTime.s0ySZAuGt = unit;
+								remainingTime.J1P8N46BN = storedOrder.Target;
+								vnJUdTNkA( unit, new DeliverOrderRemainingTimeDelegate( remainingTime.YiowGRsGD ) );
+								continue;
+							}
+
+							if( !( dq( unit ) is OrderableAI ) )
+								continue;
+
+							object currentOrder = v99Bmww78( (OrderableAI)dq( unit ) );
+							// A plain attack order is kept as it is. An aggressive move is kept
+							// only when its target is not IFactioned. Every other order is cleared
+							// below.
+							if( currentOrder is AttackAI.AttackOrder )
+							{
+								AttackAI.AggressiveMoveOrder aggressiveOrder = currentOrder as AttackAI.AggressiveMoveOrder;
+								if( aggressiveOrder == null || aggressiveOrder.Target is IFactioned )
+									continue;
+							}
+
+							y1xgRRwCX( (OrderableAI)dq( unit ), null );
+						}
+					}
+				}
+
+				private void AttackNearestUnit( Unit attacker )
+				{
+					Fv2JGqLqW4rZT1GaNh attackerData = new Fv2JGqLqW4rZT1GaNh();
+					attackerData.dw = attacker;
+					attackerData.YiowGRsGD = this;
+
+					// If every group is empty, nearestUnit stays null and the attack order below
+					// is issued with a null target.
+					Unit nearestUnit = null;
+					float nearestTime = float.PositiveInfinity;
+
+					for( int groupIndex = 0; groupIndex < EfU6GeNk4( unitsByGroup ); groupIndex++ )
+					{
+						foreach( Unit unit in unitsByGroup[ groupIndex ] )
+						{
+							float time = g6gtAWZr4( attackerData.dw, unit );
+							if( SRW00KxoX( unit, MapObjectExtended.ConditionValue.ActiveSelf ) )
+								time += 3600f;
+
+							if( nearestTime > time )
+							{
+								nearestTime = time;
+								nearestUnit = unit;
+							}
+						}
+					}
+
+					if( !( dq( attackerData.dw ) is AttackAI ) )
+						return;
+
+					l tickData = new l();
+					tickData.ln17dw9J6 = attackerData;
+					y1xgRRwCX( (OrderableAI)dq( attackerData.dw ), new AttackAI.AttackOrder( nearestUnit ) );
+					tickData.qORdYJkrU = (AttackAI.AttackOrder)v99Bmww78( (OrderableAI)dq( attackerData.dw ) );
+					tSwRlU95P( attackerData.dw );
+					// The first tick delay is at least half a second, plus a value derived from
+					// the shared source, so repeated ticks do not all start at the same moment.
+					tickData.dt = 0.5f + jdV1JJPYP( dr( s2dZoQuQF() ) );
+					tickData.du = new Entity.TickDelegate( tickData.YiowGRsGD );
+					WOoL0rylv( dq( attackerData.dw ), tickData.du );
+				}
+
+				public Unit FindTarget()
+				{
+					int groupIndex = 0;
+					// Groups are scanned in index order and the first non-empty one wins, so a
+					// lower index always takes precedence over distance.
+					while( groupIndex < EfU6GeNk4( unitsByGroup ) && erVlMSnbR( unitsByGroup[ groupIndex ] ) <= 0 )
+						groupIndex++;
+
+					if( groupIndex >= EfU6GeNk4( unitsByGroup ) )
+						return null;
+
+					// Sorting happens in place, which leaves the nearest unit at index 0 of the
+					// stored list.
+					Methods.Sort.ByDistance( Zhsm7RoPt( CTqDoaOXg( owner ) ), unitsByGroup[ groupIndex ] );
+
+					return unitsByGroup[ groupIndex ][ 0 ];
+				}
+
+				public UnitType FindPriorityTarget( Unit unit )
+				{
+					UnitType priorityTarget = null;
+					// Starting at 0 means a type is chosen only if its factor is positive. When
+					// every factor is 0, the result is null.
+					float maxFactor = 0;
+
+					IEnumerator<UnitType> enumerator = ( (LoZl5lwbJfj52ud11DF)( (ArtificialPlayerClass)owner.y1xgRRwCX ).H0qGQuKGi ).CEj4CPtwY().GetEnumerator();
+					try
+					{
+						while( NZc967QbJ( enumerator ) )
+						{
+							UnitType unitType = enumerator.Current;
+
+							ArtificialPlayerClass artificialPlayer = (ArtificialPlayerClass)owner.y1xgRRwCX;
+							if( !Vr6c96YhH( artificialPlayer.H0qGQuKGi, unitType ) || !( o7lHQwthE( unitType ) is AttackAIType ) )
+								continue;
+
+							float factor = 1;
+
+							foreach( CollectionEditorType.EntityTypeCollectionItem<PropertyIDType> propertyID in ( (MapObjectExtendedType)dn( unit ) ).PropertyIDs )
+							{
+								foreach( CollectionEditorType.PropertyIDFilterCollectionItem filter in ( (AttackAIType)o7lHQwthE( unitType ) ).TargetPriorityPropertyIDFilters )
+								{
+									if( propertyID.EntityType != filter.EntityType )
+										continue;
+
+									factor *= ds( filter );
+									// Only the first matching filter per property ID is applied.
+									// With factors 2 and 0.5 from two matched IDs, the result is
+									// 1.
+									break;
+								}
+							}
+
+							if( maxFactor < factor )
+							{
+								maxFactor = factor;
+								priorityTarget = unitType;
+							}
+						}
+					}
+					finally
+					{
+						if( enumerator != null )
+							FdypNEUm0( enumerator );
+					}
+
+					return priorityTarget;
+				}
+
+				private void OnUnitCreated( Entity entity )
+				{
+					if( !( entity is Unit ) )
+						return;
+
+					// Units that are not yet fully created are registered from the post-create
+					// callback instead, so their AI and fields are set when they are checked.
+					if( CEj4CPtwY( entity ) )
+						RegisterUnit( entity, true );
+					else
+						SgRCdsQQN( entity, new Entity.PostCreateDelegate( RegisterUnit ) );
+				}
+
+				private void RegisterUnit( Entity entity, bool loaded )
+				{
+					Unit unit = (Unit)entity;
+
+					if( dq( unit ) == null )
+						return;
+
+					// Units whose AI matches the owner's side are skipped, so only opposing units
+					// are tracked.
+					if( MnDaJqn19( dq( unit ) ) == MnDaJqn19( owner ) )
+						return;
+
+					if( gBFKw70xK( qyGePeheN( (GameEntities.Dynamic)entity ) ) == 0f )
+						return;
+
+					unitsByGroup[ 0 ].Add( unit );
+					// The destroying handler is attached so the unit can be removed from the list
+					// when it is destroyed.
+					vW9k8SYcB( entity, new Entity.DestroyingDelegate( dm ) );
+				}
+			}
+		}
+	}
+}

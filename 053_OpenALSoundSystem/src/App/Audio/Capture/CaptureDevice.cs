@@ -1,0 +1,31 @@
+namespace App.Audio.Capture
+{
+   using System;
+   using Engine.Utils;
+   using Tao.OpenAl;
+
+   /// <summary>
+   /// Implements the OpenAL sound capture device.
+   /// </summary>
+   sealed class CaptureDevice : SoundResourceBase
+   {
+      internal IntPtr DeviceHandle;
+
+      protected override void OnDispose()
+      {
+         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Enter();
+
+         // release the capture device
+         if (DeviceHandle != IntPtr.Zero)
+         {
+            Alc.alcCaptureCloseDevice(DeviceHandle);
+            DeviceHandle = IntPtr.Zero;
+         }
+
+         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Leave();
+
+         base.OnDispose();
+      }
+   }
+
+}

@@ -1,0 +1,32 @@
+namespace OpenALSoundSystem
+{
+   using Engine.Utils;
+   using Tao.OpenAl;
+
+   /// <summary>
+   /// Implements the OpenAL sound buffer.
+   /// </summary>
+   sealed class SoundBuffer : SoundResourceBase
+   {
+      /// <summary>
+      /// Internal OpenAL handle of the sound buffer.
+      /// </summary>
+      internal int BufferId;
+
+      protected override void OnDispose()
+      {
+         // release the buffer
+         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Enter();
+         if (BufferId != 0)
+         {
+            Al.alDeleteBuffers(1, ref BufferId);
+            GlobalState.LockRegistry.EPItEdEqA();
+            BufferId = 0;
+         }
+         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Leave();
+
+         base.OnDispose();
+      }
+   }
+
+}

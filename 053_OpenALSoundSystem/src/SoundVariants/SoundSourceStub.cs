@@ -1,0 +1,23 @@
+namespace SoundVariants
+{
+	using Tao.OpenAl;
+
+	using Engine;
+	using Engine.SoundSystem;
+
+	internal sealed class SoundSourceStub:SoundCore.SoundObject
+	{
+		internal object SoundRef;
+		internal int StateCode;
+
+		internal static bool IsEnabled()
+		{
+			return true;
+		}
+
+		internal static bool IsSoundLocked()
+		{
+			return false;
+		}
+	}
+}

@@ -1,0 +1,108 @@
+namespace StreamingSounds
+{
+	using System.Runtime.CompilerServices;
+	using System.Text;
+	using Tao.OpenAl;
+	using Engine;
+	using Engine.Utils;
+	using Engine.SoundSystem;
+
+	internal sealed class StreamingSound:SoundCore.SoundObject
+	{
+		internal object Decoder;
+		internal object StreamHandle;
+		internal bool IsClosed;
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		override protected void OnDispose()
+		{
+			EnterLock(GlobalState.LockRegistry.Se5WFN7bI);
+			if(Decoder!=null)
+			{
+				DisposeDecoder(Decoder);
+				Decoder=null;
+			}
+			if(StreamHandle!=null)
+			{
+				DisposeHandle(StreamHandle);
+				StreamHandle=null;
+			}
+			EnterCriticalSection(GlobalState.LockRegistry.Se5WFN7bI);
+			base.OnDispose();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void CreateStream()
+		{
+			if(Decoder!=null)
+			{
+				DisposeDecoder(Decoder);
+				Decoder=null;
+			}
+			CloseHandle(StreamHandle);
+			Decoder=new OggVorbisTheora.VorbisFile.File();
+			if(!TryAttachDecoder(StreamHandle,Decoder))
+			{
+				LogWarning(StringDecoder.u("TwBwAGUAbgBBAEwAUwBvAHUAbgBkAFMAeQBzAHQAZQBtADoAIABDAHIAZQBhAHQAaQBuAGcAIABzAG8AdQBuAGQAIABmAGEAaQBsAGUAZAAgACIAewAwAH0AIgAuAA=="),GetSoundName(this));
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void EnterLock(object criticalSection)
+		{
+			((CriticalSection)criticalSection).Enter();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void DisposeDecoder(object decoder)
+		{
+			((OggVorbisTheora.VorbisFile.File)decoder).Dispose();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void DisposeHandle(object stream)
+		{
+			((cV1sF73dkNl8nWab9R.OggVorbisStream)stream).Dispose();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void EnterCriticalSection(object criticalSection)
+		{
+			((CriticalSection)criticalSection).Leave();
+		}
+
+		internal static bool CanDispose()
+		{
+			return true;
+		}
+
+		internal static bool HasNoSource()
+		{
+			return false;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void CloseHandle(object stream)
+		{
+			((cV1sF73dkNl8nWab9R.OggVorbisStream)stream).Rewind();
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static bool TryAttachDecoder(object stream,object decoder)
+		{
+			return ((cV1sF73dkNl8nWab9R.OggVorbisStream)stream).Open((OggVorbisTheora.VorbisFile.File)decoder);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static object GetSoundName(object sound)
+		{
+			return ((Sound)sound).Name;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		internal static void LogWarning(object format,object argument)
+		{
+			Engine.Log.Warning((string)format,argument);
+		}
+	}
+}
