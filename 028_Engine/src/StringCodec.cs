@@ -1,6 +1,6 @@
 using System;
 
-internal class StringCodec
+internal partial class StringCodec
 {
   [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
   internal static string DecodeBase64Unicode(string p)

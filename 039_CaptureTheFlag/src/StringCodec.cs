@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-internal class StringCodec {
+internal partial class StringCodec {
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static void ApplyFlag(bool flag)
 	{

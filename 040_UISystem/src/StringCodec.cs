@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-internal static class StringCodec {
+internal static partial class StringCodec {
     [MethodImpl(MethodImplOptions.NoInlining)]
     internal static string DecodeBase64String(string string_0) {
         byte[] array = Convert.FromBase64String(string_0);

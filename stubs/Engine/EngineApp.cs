@@ -1,0 +1,129 @@
+// Engine stand-in: Engine.EngineApp, the application and its main loop. The stand-in's input is
+// standard input, one command a line:
+//   click <control path>   a left click on the control ("A/B" path from the screen)
+//   key <key>              a key press (a name of EKeys)
+//   text <chars>           typed characters
+//   tick <seconds>         time passes: the world steps
+//   screen                 prints the control tree (the stand-in's screen)
+//   quit                   ends the loop, as does the end of input
+// Log lines go to standard output.
+using System;
+using System.IO;
+using Engine.EntitySystem;
+using Engine.Renderer;
+using Engine.SoundSystem;
+using Engine.UISystem;
+
+namespace Engine
+{
+	public class EngineApp
+	{
+		static EngineApp instance;
+		GuiRenderer screenGuiRenderer = new GuiRenderer();
+		ChannelGroup defaultSoundChannelGroup;
+		ScreenControlManager screenControlManager;
+		bool needExit;
+		int exitCode;
+
+		public EngineApp()
+		{
+			instance = this;
+			screenControlManager = new ScreenControlManager();
+			defaultSoundChannelGroup = SoundWorld.Instance.CreateChannelGroup();
+			SoundWorld.Instance.MasterChannelGroup.AddGroup( defaultSoundChannelGroup );
+		}
+
+		public static EngineApp Instance { get { return instance; } }
+
+		public GuiRenderer ScreenGuiRenderer { get { return screenGuiRenderer; } }
+
+		public ChannelGroup DefaultSoundChannelGroup { get { return defaultSoundChannelGroup; } }
+
+		internal void Fail()
+		{
+			needExit = true;
+			exitCode = 1;
+		}
+
+		/// <summary>Runs the main loop on the commands read from the input; returns the exit code.</summary>
+		public int Run( TextReader input )
+		{
+			string line;
+			while( !needExit && ( line = input.ReadLine() ) != null )
+				ExecuteCommand( line.Trim() );
+			return exitCode;
+		}
+
+		void ExecuteCommand( string line )
+		{
+			if( line == "" )
+				return;
+			int space = line.IndexOf( ' ' );
+			string command = space == -1 ? line : line.Substring( 0, space );
+			string argument = space == -1 ? "" : line.Substring( space + 1 ).Trim();
+			switch( command )
+			{
+			case "quit":
+				needExit = true;
+				break;
+			case "screen":
+				Console.Write( screenControlManager.DumpScreen() );
+				break;
+			case "tick":
+				float seconds;
+				if( float.TryParse( argument, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds ) )
+					Entities.Instance.Tick( seconds );
+				else
+					Log.Warning( "tick: invalid time \"{0}\".", argument );
+				break;
+			case "key":
+				EKeys key;
+				if( Enum.TryParse( argument, true, out key ) )
+					screenControlManager.DoKeyDown( new KeyEvent( key ) );
+				else
+					Log.Warning( "key: unknown key \"{0}\".", argument );
+				break;
+			case "text":
+				foreach( char c in argument )
+					screenControlManager.DoKeyPress( new KeyPressEvent( c ) );
+				break;
+			case "click":
+				EControl control = screenControlManager.Controls[ argument ];
+				if( control != null )
+					control.DoClick();
+				else
+					Log.Warning( "click: no control \"{0}\" on the screen.", argument );
+				break;
+			default:
+				Log.Warning( "Unknown command \"{0}\".", command );
+				break;
+			}
+		}
+	}
+
+	/// <summary>Engine stand-in: the log, written to standard output. A fatal error ends the main loop.</summary>
+	public static class Log
+	{
+		public static void Warning( string format, params object[] args )
+		{
+			Write( "Warning", format, args );
+		}
+
+		public static void Error( string format, params object[] args )
+		{
+			Write( "Error", format, args );
+		}
+
+		public static void Fatal( string format, params object[] args )
+		{
+			Write( "Fatal", format, args );
+			if( EngineApp.Instance != null )
+				EngineApp.Instance.Fail();
+		}
+
+		static void Write( string level, string format, object[] args )
+		{
+			Console.WriteLine( level + ": " + ( args.Length != 0 ? string.Format( format, args ) : format ) );
+		}
+	}
+}

@@ -1,0 +1,109 @@
+// Engine stand-in: Engine.EntitySystem.Entity, the base of every object of the world.
+// Entities form a tree, tick in fixed steps and are deleted at the end of a step.
+using System;
+using System.Collections.Generic;
+
+namespace Engine.EntitySystem
+{
+	public class Entity
+	{
+		public delegate void TickDelegate( Entity entity );
+		public delegate void DestroyingDelegate( Entity entity );
+		public delegate void PostCreateDelegate( Entity entity, bool loaded );
+
+		/// <summary>The length of one world step, in seconds.</summary>
+		public const float TickDelta = 1.0f / 30.0f;
+
+		internal EntityType type;
+		string name = "";
+		Entity parent;
+		List<Entity> children = new List<Entity>();
+		bool postCreated;
+		bool shouldDelete;
+		bool destroyed;
+
+		public event TickDelegate Tick;
+		public event DestroyingDelegate Destroying;
+		public event PostCreateDelegate PostCreated;
+
+		public EntityType Type { get { return type; } }
+
+		public string Name
+		{
+			get { return name; }
+			set { name = value ?? ""; }
+		}
+
+		public Entity Parent { get { return parent; } }
+
+		public IList<Entity> Children { get { return children.AsReadOnly(); } }
+
+		internal void SetParent( Entity newParent )
+		{
+			parent = newParent;
+			if( parent != null )
+				parent.children.Add( this );
+		}
+
+		public void PostCreate()
+		{
+			if( postCreated )
+				return;
+			postCreated = true;
+			OnPostCreate( false );
+			if( PostCreated != null )
+				PostCreated( this, false );
+		}
+
+		protected virtual void OnPostCreate( bool loaded )
+		{
+		}
+
+		internal void DoTick()
+		{
+			if( destroyed || shouldDelete )
+				return;
+			OnTick();
+			foreach( Entity child in children.ToArray() )
+				child.DoTick();
+		}
+
+		protected virtual void OnTick()
+		{
+			if( Tick != null )
+				Tick( this );
+		}
+
+		public void SetShouldDelete()
+		{
+			if( shouldDelete || destroyed )
+				return;
+			shouldDelete = true;
+			Entities.Instance.AddToDeletionQueue( this );
+		}
+
+		internal void Destroy()
+		{
+			if( destroyed )
+				return;
+			foreach( Entity child in children.ToArray() )
+				child.Destroy();
+			OnDestroy();
+			if( Destroying != null )
+				Destroying( this );
+			destroyed = true;
+			if( parent != null )
+				parent.children.Remove( this );
+			Entities.Instance.Remove( this );
+		}
+
+		protected virtual void OnDestroy()
+		{
+		}
+	}
+
+	/// <summary>Extra properties attached to an entity; the class registry looks for its subclasses.</summary>
+	public class EntityExtendedProperties
+	{
+	}
+}

@@ -1,0 +1,90 @@
+// Engine stand-in: Engine.EntitySystem.EntityType and EntityTypes. A type is read from a text
+// block ("type Name { class = EntityClass  field = value }"); its class is the entity class name
+// with "Type" appended, and its [FieldSerialize] fields take the block's values. A type whose
+// entity class the program lacks loads, but creates no entities.
+using System;
+using System.Collections.Generic;
+using Engine.Utils;
+
+namespace Engine.EntitySystem
+{
+	public class EntityType
+	{
+		internal string name = "";
+		internal Type entityClass;
+
+		public string Name { get { return name; } }
+
+		public override string ToString()
+		{
+			return name;
+		}
+	}
+
+	public sealed class EntityTypes
+	{
+		static EntityTypes instance;
+		Dictionary<string, EntityType> types = new Dictionary<string, EntityType>();
+
+		public static EntityTypes Instance
+		{
+			get
+			{
+				if( instance == null )
+					instance = new EntityTypes();
+				return instance;
+			}
+		}
+
+		public EntityType GetByName( string name )
+		{
+			EntityType type;
+			types.TryGetValue( name ?? "", out type );
+			return type;
+		}
+
+		/// <summary>Creates the type that a "type" block describes and registers it under its name.</summary>
+		public EntityType LoadType( TextBlock block )
+		{
+			string className = block.GetAttribute( "class" );
+			Type typeClass = FindClass( className + "Type" );
+			Type entityClass = FindClass( className );
+			if( typeClass == null || !typeof( EntityType ).IsAssignableFrom( typeClass ) || typeClass.IsAbstract )
+			{
+				Log.Error( "EntityTypes: Unknown entity class \"{0}\" of type \"{1}\".", className, block.Data );
+				return null;
+			}
+			EntityType type = (EntityType)Activator.CreateInstance( typeClass, true );
+			type.name = block.Data;
+			type.entityClass = entityClass;
+			string error;
+			if( !FieldSerializer.Load( type, block, out error ) )
+			{
+				Log.Error( "EntityTypes: Type \"{0}\": {1}", block.Data, error );
+				return null;
+			}
+			types[ type.name ] = type;
+			return type;
+		}
+
+		static Type FindClass( string name )
+		{
+			foreach( System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies() )
+			{
+				Type[] classes;
+				try
+				{
+					classes = assembly.GetTypes();
+				}
+				catch( System.Reflection.ReflectionTypeLoadException e )
+				{
+					classes = e.Types;
+				}
+				foreach( Type type in classes )
+					if( type != null && ( type.Name == name || type.FullName == name ) )
+						return type;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,72 @@
+// Engine stand-in: the attributes of Engine.EntitySystem that mark serialized fields and the field
+// that holds an entity's type, and the reading of such fields from a text block.
+using System;
+using System.Globalization;
+using System.Reflection;
+using Engine.Utils;
+
+namespace Engine.EntitySystem
+{
+	[AttributeUsage( AttributeTargets.Field )]
+	public class FieldSerializeAttribute : Attribute
+	{
+		string propertyName;
+
+		public FieldSerializeAttribute( string propertyName )
+		{
+			this.propertyName = propertyName;
+		}
+
+		public string PropertyName { get { return propertyName; } }
+	}
+
+	[AttributeUsage( AttributeTargets.Field )]
+	public class TypeFieldAttribute : Attribute
+	{
+	}
+
+	static class FieldSerializer
+	{
+		const BindingFlags fieldFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+		/// <summary>Sets each [FieldSerialize] field of the object that the block names.</summary>
+		public static bool Load( object owner, TextBlock block, out string error )
+		{
+			error = null;
+			for( Type type = owner.GetType(); type != null && type != typeof( object ); type = type.BaseType )
+			{
+				foreach( FieldInfo field in type.GetFields( fieldFlags ) )
+				{
+					FieldSerializeAttribute attribute = (FieldSerializeAttribute)Attribute.GetCustomAttribute( field, typeof( FieldSerializeAttribute ) );
+					if( attribute == null || !block.IsAttributeExist( attribute.PropertyName ) )
+						continue;
+					string text = block.GetAttribute( attribute.PropertyName );
+					try
+					{
+						field.SetValue( owner, ParseValue( field.FieldType, text ) );
+					}
+					catch( Exception e )
+					{
+						error = string.Format( "Invalid value \"{0}\" of \"{1}\": {2}", text, attribute.PropertyName, e.Message );
+						return false;
+					}
+				}
+			}
+			return true;
+		}
+
+		static object ParseValue( Type type, string text )
+		{
+			if( type == typeof( string ) )
+				return text;
+			if( type.IsEnum )
+				return Enum.Parse( type, text );
+			if( typeof( EntityType ).IsAssignableFrom( type ) )
+				return text == "" ? null : EntityTypes.Instance.GetByName( text );
+			MethodInfo parse = type.GetMethod( "Parse", BindingFlags.Public | BindingFlags.Static, null, new Type[] { typeof( string ) }, null );
+			if( parse != null && !type.IsPrimitive )
+				return parse.Invoke( null, new object[] { text } );
+			return Convert.ChangeType( text, type, CultureInfo.InvariantCulture );
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Engine stand-in: Engine.MathEx.Rect, an axis-aligned rectangle (left, top, right, bottom).
+using System;
+using System.Globalization;
+
+namespace Engine.MathEx
+{
+	public struct Rect
+	{
+		public float Left;
+		public float Top;
+		public float Right;
+		public float Bottom;
+
+		public Rect( Vec2 leftTop, Vec2 rightBottom )
+		{
+			Left = leftTop.X;
+			Top = leftTop.Y;
+			Right = rightBottom.X;
+			Bottom = rightBottom.Y;
+		}
+
+		public Vec2 LeftTop { get { return new Vec2( Left, Top ); } }
+		public Vec2 RightBottom { get { return new Vec2( Right, Bottom ); } }
+
+		public override string ToString()
+		{
+			return string.Format( CultureInfo.InvariantCulture, "{0} {1} {2} {3}", Left, Top, Right, Bottom );
+		}
+	}
+}
