@@ -18,12 +18,15 @@ namespace Engine
 {
 	public class EngineApp
 	{
+		public delegate void TickDelegate( float delta );
+
 		static EngineApp instance;
 		GuiRenderer screenGuiRenderer = new GuiRenderer();
 		ChannelGroup defaultSoundChannelGroup;
 		ScreenControlManager screenControlManager;
 		bool needExit;
 		int exitCode;
+		float unsteppedTime;
 
 		public EngineApp()
 		{
@@ -34,6 +37,9 @@ namespace Engine
 		}
 
 		public static EngineApp Instance { get { return instance; } }
+
+		/// <summary>Raised at each step of the main loop, before the world steps.</summary>
+		public event TickDelegate Tick;
 
 		public GuiRenderer ScreenGuiRenderer { get { return screenGuiRenderer; } }
 
@@ -54,6 +60,20 @@ namespace Engine
 			return exitCode;
 		}
 
+		/// <summary>Lets the time pass in steps of Entity.TickDelta: the app, the controls, the world.</summary>
+		void DoTick( float seconds )
+		{
+			unsteppedTime += seconds;
+			while( unsteppedTime >= Entity.TickDelta && !needExit )
+			{
+				unsteppedTime -= Entity.TickDelta;
+				if( Tick != null )
+					Tick( Entity.TickDelta );
+				screenControlManager.DoTick( Entity.TickDelta );
+				Entities.Instance.Tick( Entity.TickDelta );
+			}
+		}
+
 		void ExecuteCommand( string line )
 		{
 			if( line == "" )
@@ -72,7 +92,7 @@ namespace Engine
 			case "tick":
 				float seconds;
 				if( float.TryParse( argument, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds ) )
-					Entities.Instance.Tick( seconds );
+					DoTick( seconds );
 				else
 					Log.Warning( "tick: invalid time \"{0}\".", argument );
 				break;

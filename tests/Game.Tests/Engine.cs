@@ -47,7 +47,7 @@ namespace Game.Tests
 		public void StartShowsTheScreenAndQuits()
 		{
 			TextReader oldIn = Console.In;
-			Console.SetIn( new StringReader( "screen\nquit\ntick 1\n" ) );
+			Console.SetIn( new StringReader( "tick 1\nscreen\nquit\n" ) );
 			int exitCode = -1;
 			string output;
 			try

@@ -13,7 +13,6 @@ namespace Engine.EntitySystem
 		static Entities instance;
 		List<Entity> entities = new List<Entity>();
 		List<Entity> deletionQueue = new List<Entity>();
-		float unsteppedTime;
 
 		public event CreateDeleteEntityDelegate CreateEntity;
 
@@ -64,18 +63,14 @@ namespace Engine.EntitySystem
 			entities.Remove( entity );
 		}
 
-		/// <summary>Steps the world by the given time, one Entity.TickDelta at a time.</summary>
-		internal void Tick( float time )
+		/// <summary>One step of the world: the root entities tick with their children, then the
+		/// entities set for deletion are deleted.</summary>
+		internal void Tick( float delta )
 		{
-			unsteppedTime += time;
-			while( unsteppedTime >= Entity.TickDelta )
-			{
-				unsteppedTime -= Entity.TickDelta;
-				foreach( Entity entity in entities.ToArray() )
-					if( entity.Parent == null )
-						entity.DoTick();
-				DeleteQueued();
-			}
+			foreach( Entity entity in entities.ToArray() )
+				if( entity.Parent == null )
+					entity.DoTick();
+			DeleteQueued();
 		}
 
 		void DeleteQueued()

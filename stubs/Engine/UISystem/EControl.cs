@@ -82,6 +82,17 @@ namespace Engine.UISystem
 		{
 		}
 
+		protected virtual void OnTick( float delta )
+		{
+		}
+
+		internal void DoTick( float delta )
+		{
+			OnTick( delta );
+			foreach( EControl child in controls.ToArray() )
+				child.DoTick( delta );
+		}
+
 		protected virtual bool OnKeyDown( KeyEvent e )
 		{
 			return false;
@@ -184,6 +195,11 @@ namespace Engine.UISystem
 					return;
 				control.OnDetach();
 				control.parent = null;
+			}
+
+			internal EControl[] ToArray()
+			{
+				return list.ToArray();
 			}
 
 			public IEnumerator<EControl> GetEnumerator()
