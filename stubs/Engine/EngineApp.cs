@@ -45,6 +45,12 @@ namespace Engine
 
 		public ChannelGroup DefaultSoundChannelGroup { get { return defaultSoundChannelGroup; } }
 
+		/// <summary>Whether the app runs as the map editor or the resource editor; the game runs as
+		/// neither. A host that edits maps sets it.</summary>
+		public bool IsMapEditor { get; set; }
+
+		public bool IsResourceEditor { get; set; }
+
 		internal void Fail()
 		{
 			needExit = true;

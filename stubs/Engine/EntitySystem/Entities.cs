@@ -13,6 +13,7 @@ namespace Engine.EntitySystem
 		static Entities instance;
 		List<Entity> entities = new List<Entity>();
 		List<Entity> deletionQueue = new List<Entity>();
+		internal float time;
 
 		public event CreateDeleteEntityDelegate CreateEntity;
 
@@ -25,6 +26,9 @@ namespace Engine.EntitySystem
 				return instance;
 			}
 		}
+
+		/// <summary>The seconds the world has stepped.</summary>
+		public float Time { get { return time; } }
 
 		public Entity Create( EntityType type, Entity parent )
 		{
@@ -67,6 +71,7 @@ namespace Engine.EntitySystem
 		/// entities set for deletion are deleted.</summary>
 		internal void Tick( float delta )
 		{
+			time += delta;
 			foreach( Entity entity in entities.ToArray() )
 				if( entity.Parent == null )
 					entity.DoTick();

@@ -21,6 +21,7 @@ namespace Engine.EntitySystem
 		bool postCreated;
 		bool shouldDelete;
 		bool destroyed;
+		float createTime = Entities.Instance.time;
 
 		public event TickDelegate Tick;
 		public event DestroyingDelegate Destroying;
@@ -35,6 +36,13 @@ namespace Engine.EntitySystem
 		}
 
 		public Entity Parent { get { return parent; } }
+
+		public bool IsPostCreated { get { return postCreated; } }
+
+		public bool IsSetDeleted { get { return shouldDelete || destroyed; } }
+
+		/// <summary>The world time (seconds stepped) at which the entity was created.</summary>
+		public float CreateTime { get { return createTime; } }
 
 		public IList<Entity> Children { get { return children.AsReadOnly(); } }
 
@@ -82,6 +90,12 @@ namespace Engine.EntitySystem
 			Entities.Instance.AddToDeletionQueue( this );
 		}
 
+		public void SetDeleted()
+		{
+			if( !destroyed )
+				Destroy();
+		}
+
 		internal void Destroy()
 		{
 			if( destroyed )
@@ -99,6 +113,21 @@ namespace Engine.EntitySystem
 
 		protected virtual void OnDestroy()
 		{
+		}
+
+		/// <summary>The attributes as entity classes name them ([Entity.TypeField], [Entity.FieldSerialize]).</summary>
+		[AttributeUsage( AttributeTargets.Field )]
+		public sealed class TypeFieldAttribute : EntitySystem.TypeFieldAttribute
+		{
+		}
+
+		[AttributeUsage( AttributeTargets.Field )]
+		public sealed class FieldSerializeAttribute : EntitySystem.FieldSerializeAttribute
+		{
+			public FieldSerializeAttribute( string propertyName )
+				: base( propertyName )
+			{
+			}
 		}
 	}
 

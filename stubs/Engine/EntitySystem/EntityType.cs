@@ -15,6 +15,22 @@ namespace Engine.EntitySystem
 
 		public string Name { get { return name; } }
 
+		/// <summary>Whether the map editor may place entities of the type.</summary>
+		public bool AllowEditorCreate { get; set; }
+
+		/// <summary>Whether entities of the type may go without a name.</summary>
+		public bool AllowEmptyName { get; set; }
+
+		/// <summary>Called once the type's settings are read.</summary>
+		protected virtual void OnLoaded()
+		{
+		}
+
+		internal void DoLoaded()
+		{
+			OnLoaded();
+		}
+
 		public override string ToString()
 		{
 			return name;
@@ -47,9 +63,9 @@ namespace Engine.EntitySystem
 		public EntityType LoadType( TextBlock block )
 		{
 			string className = block.GetAttribute( "class" );
-			Type typeClass = FindClass( className + "Type" );
-			Type entityClass = FindClass( className );
-			if( typeClass == null || !typeof( EntityType ).IsAssignableFrom( typeClass ) || typeClass.IsAbstract )
+			Type typeClass = FindClass( className + "Type", typeof( EntityType ) );
+			Type entityClass = FindClass( className, typeof( Entity ) );
+			if( typeClass == null || typeClass.IsAbstract )
 			{
 				Log.Error( "EntityTypes: Unknown entity class \"{0}\" of type \"{1}\".", className, block.Data );
 				return null;
@@ -64,10 +80,12 @@ namespace Engine.EntitySystem
 				return null;
 			}
 			types[ type.name ] = type;
+			type.DoLoaded();
 			return type;
 		}
 
-		static Type FindClass( string name )
+		/// <summary>The class of that name (or full name) that derives from the base class.</summary>
+		static Type FindClass( string name, Type baseClass )
 		{
 			foreach( System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies() )
 			{
@@ -81,7 +99,7 @@ namespace Engine.EntitySystem
 					classes = e.Types;
 				}
 				foreach( Type type in classes )
-					if( type != null && ( type.Name == name || type.FullName == name ) )
+					if( type != null && ( type.Name == name || type.FullName == name ) && baseClass.IsAssignableFrom( type ) )
 						return type;
 			}
 			return null;

@@ -1,7 +1,10 @@
 // Engine stand-in: Engine.MapSystem, the map and the kinds of objects placed on it. Map files
 // (scenes) are not read: a map starts empty and its objects are created in code.
 using System;
+using System.Collections.Generic;
 using Engine.EntitySystem;
+using Engine.MathEx;
+using Engine.Renderer;
 
 namespace Engine.MapSystem
 {
@@ -34,6 +37,110 @@ namespace Engine.MapSystem
 
 	public class MapObject : Entity
 	{
+		Vec3 position;
+		Quat rotation = Quat.Identity;
+		Vec3 scale = new Vec3( 1, 1, 1 );
+		bool visible = true;
+		List<MapObjectAttachedObject> attachedObjects = new List<MapObjectAttachedObject>();
+		MapObject attachedMapObjectParent;
+
+		public Vec3 Position
+		{
+			get { return position; }
+			set { SetTransform( value, rotation, scale ); }
+		}
+
+		public Quat Rotation
+		{
+			get { return rotation; }
+			set { SetTransform( position, value, scale ); }
+		}
+
+		public Vec3 Scale
+		{
+			get { return scale; }
+			set { SetTransform( position, rotation, value ); }
+		}
+
+		public bool Visible
+		{
+			get { return visible; }
+			set { visible = value; }
+		}
+
+		/// <summary>The map editor's settings of the object: how it aligns when placed, and its layer.</summary>
+		public EditorAlignmentMethods EditorAlignmentMethod { get; set; }
+
+		public object EditorLayer { get; set; }
+
+		public void SetTransform( Vec3 pos, Quat rot, Vec3 scl )
+		{
+			OnSetTransform( ref pos, ref rot, ref scl );
+			Vec3 move = pos - position;
+			position = pos;
+			rotation = rot;
+			scale = scl;
+			foreach( MapObjectAttachedObject attached in attachedObjects )
+			{
+				MapObjectAttachedMapObject attachedMapObject = attached as MapObjectAttachedMapObject;
+				if( attachedMapObject != null && attachedMapObject.MapObject != null && move != Vec3.Zero )
+					attachedMapObject.MapObject.Position = attachedMapObject.MapObject.Position + move;
+			}
+		}
+
+		public IList<MapObjectAttachedObject> AttachedObjects { get { return attachedObjects.AsReadOnly(); } }
+
+		/// <summary>The object this one is attached to; null when none.</summary>
+		public MapObject AttachedMapObjectParent { get { return attachedMapObjectParent; } }
+
+		public void Attach( MapObjectAttachedObject attached )
+		{
+			if( attached.owner != null )
+				attached.owner.Detach( attached );
+			attached.owner = this;
+			attachedObjects.Add( attached );
+			MapObjectAttachedMapObject attachedMapObject = attached as MapObjectAttachedMapObject;
+			if( attachedMapObject != null && attachedMapObject.MapObject != null )
+				attachedMapObject.MapObject.attachedMapObjectParent = this;
+		}
+
+		public void Detach( MapObjectAttachedObject attached )
+		{
+			if( !attachedObjects.Remove( attached ) )
+				return;
+			attached.owner = null;
+			MapObjectAttachedMapObject attachedMapObject = attached as MapObjectAttachedMapObject;
+			if( attachedMapObject != null && attachedMapObject.MapObject != null && attachedMapObject.MapObject.attachedMapObjectParent == this )
+				attachedMapObject.MapObject.attachedMapObjectParent = null;
+		}
+
+		/// <summary>Attached map objects go with their owner, unless they are to be detached.</summary>
+		protected override void OnDestroy()
+		{
+			foreach( MapObjectAttachedObject attached in attachedObjects.ToArray() )
+			{
+				MapObjectAttachedMapObject attachedMapObject = attached as MapObjectAttachedMapObject;
+				Detach( attached );
+				if( attachedMapObject != null && attachedMapObject.MapObject != null && !attachedMapObject.DetachOnOwnerDestroy )
+					attachedMapObject.MapObject.SetShouldDelete();
+			}
+			base.OnDestroy();
+		}
+
+		/// <summary>Called before a new position, rotation or scale is set; may change them.</summary>
+		protected virtual void OnSetTransform( ref Vec3 pos, ref Quat rot, ref Vec3 scl )
+		{
+		}
+
+		/// <summary>Called when the object would be drawn for the camera (the stand-in draws nothing).</summary>
+		protected virtual void OnRender( Camera camera )
+		{
+		}
+	}
+
+	public enum EditorAlignmentMethods
+	{
+		None,
 	}
 
 	public class MapGeneralObjectType : EntityType

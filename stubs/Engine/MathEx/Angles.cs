@@ -13,6 +13,11 @@ namespace Engine.MathEx
 			this.value = value;
 		}
 
+		public static explicit operator float( Degree degree )
+		{
+			return degree.value;
+		}
+
 		public static Degree Parse( string text )
 		{
 			return new Degree( float.Parse( text, CultureInfo.InvariantCulture ) );

@@ -17,5 +17,24 @@ namespace Engine.Renderer
 		public bool _OutGeometryScalingEnabled { get; set; }
 
 		public Vec2 _OutGeometryScaling { get; set; }
+
+		/// <summary>Text drawn at a screen position (0..1); the stand-in draws nothing.</summary>
+		public void AddText( string text, Vec2 position, HorizontalAlign horizontalAlign, VerticalAlign verticalAlign, ColorValue color )
+		{
+		}
+	}
+
+	public enum HorizontalAlign
+	{
+		Left,
+		Center,
+		Right,
+	}
+
+	public enum VerticalAlign
+	{
+		Top,
+		Center,
+		Bottom,
 	}
 }

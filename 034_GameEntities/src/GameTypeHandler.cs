@@ -1,0 +1,64 @@
+using System;
+using System.Globalization;
+using Engine.MapSystem;
+using Engine.MathEx;
+
+namespace GameEntities
+{
+	/// <summary>The rules of the game played on a map: the object the player points at, and the
+	/// image shown for an object, which listeners of <see cref="DeliverConditionalImage"/> choose.</summary>
+	public class GameTypeHandler
+	{
+		public delegate void DeliverConditionalImageDelegate( MapObject obj, ref string[] typeNames, ref ColorValue color );
+
+		public event DeliverConditionalImageDelegate DeliverConditionalImage;
+
+		MapObject emphasizedObject;
+
+		public MapObject EmphasizedObject
+		{
+			get { return emphasizedObject; }
+			set { emphasizedObject = value; }
+		}
+
+		/// <summary>The image usage type names and colour to show for the object.</summary>
+		public void GetConditionalImage( MapObject obj, ref string[] typeNames, ref ColorValue color )
+		{
+			if( DeliverConditionalImage != null )
+				DeliverConditionalImage( obj, ref typeNames, ref color );
+		}
+	}
+
+	/// <summary>The real-time strategy game: the player selects objects and casts the spells of
+	/// the magician he plays.</summary>
+	public class RTSGameTypeHandler : GameTypeHandler
+	{
+		public delegate void ObjectSelectedDelegate( MapObject obj );
+
+		public static event ObjectSelectedDelegate ObjectSelected;
+
+		public void SelectObject( MapObject obj )
+		{
+			if( ObjectSelected != null )
+				ObjectSelected( obj );
+		}
+
+		/// <summary>Casts the player's spell of that index: at once, or, when it needs a target or a
+		/// place, made the magician's active spell.</summary>
+		public void DoSpell( string spellIndex )
+		{
+			MagicianUnit magician = PlayerAvatar.AssociatedObject as MagicianUnit;
+			int index;
+			if( magician == null || !int.TryParse( spellIndex, NumberStyles.Integer, CultureInfo.InvariantCulture, out index ) ||
+				index < 0 || index >= magician.Spells.Count )
+				return;
+			Spell spell = magician.Spells[ index ];
+			if( !spell.Exists )
+				return;
+			if( spell is SpellOnTarget || spell is SpellConstructBuilding )
+				magician.ActiveSpell = spell;
+			else
+				spell.Perform();
+		}
+	}
+}

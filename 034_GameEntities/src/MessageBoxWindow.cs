@@ -1,0 +1,102 @@
+using System;
+using Engine.Renderer;
+using Engine.UISystem;
+
+namespace GameEntities
+{
+	/// <summary>
+	/// A message on the screen with a headline and an OK button; the button calls the handler
+	/// given and closes the box. There is no GUI file for it: its controls are made here.
+	/// </summary>
+	public class MessageBoxWindow : EControl
+	{
+		[Flags]
+		public enum Attribute
+		{
+			None = 0,
+			OkButton = 1,
+			Yes = 2,
+			No = 4,
+			Modal = 8,
+			Critical = 16,
+			Info = 32,
+			InfoMessage = 64,
+			ShowInGame = 128,
+		}
+
+		Attribute attributes;
+		HorizontalAlign horizontalAlign;
+		VerticalAlign verticalAlign;
+
+		public MessageBoxWindow( string text, string description, EButton.ClickDelegate clickHandler, HorizontalAlign horizontalAlign,
+			VerticalAlign verticalAlign, Attribute attributes )
+		{
+			this.attributes = attributes;
+			this.horizontalAlign = horizontalAlign;
+			this.verticalAlign = verticalAlign;
+			Name = "MessageBoxWindow";
+			TextBoxWindow.AddText( this, "Description", description );
+			TextBoxWindow.AddText( this, "Text", text );
+			EButton button = new EButton();
+			button.Name = "OK";
+			button.Text = "OK";
+			button.Click += delegate( EButton sender )
+			{
+				if( clickHandler != null )
+					clickHandler( sender );
+				if( Parent != null )
+					Parent.Controls.Remove( this );
+			};
+			Controls.Add( button );
+		}
+
+		public Attribute Attributes { get { return attributes; } }
+
+		public HorizontalAlign HorizontalAlign { get { return horizontalAlign; } }
+
+		public VerticalAlign VerticalAlign { get { return verticalAlign; } }
+	}
+
+	/// <summary>A text with a headline on the screen; minimized, only the headline stays.</summary>
+	public class TextBoxWindow : EControl
+	{
+		HorizontalAlign horizontalAlign;
+		VerticalAlign verticalAlign;
+
+		public TextBoxWindow( string description, string text, HorizontalAlign horizontalAlign, VerticalAlign verticalAlign )
+		{
+			this.horizontalAlign = horizontalAlign;
+			this.verticalAlign = verticalAlign;
+			Name = "TextBoxWindow";
+			AddText( this, "Description", description );
+			AddText( this, "Text", text );
+		}
+
+		public HorizontalAlign HorizontalAlign { get { return horizontalAlign; } }
+
+		public VerticalAlign VerticalAlign { get { return verticalAlign; } }
+
+		public void Minimize()
+		{
+			Controls[ "Text" ].Visible = false;
+		}
+
+		internal static void AddText( EControl window, string name, string text )
+		{
+			EControl control = new EControl();
+			control.Name = name;
+			control.Text = text;
+			window.Controls.Add( control );
+		}
+	}
+
+	/// <summary>A text box that stays as it is shown.</summary>
+	public class SimpleTextBoxWindow : TextBoxWindow
+	{
+		public SimpleTextBoxWindow( string description, string text, HorizontalAlign horizontalAlign, VerticalAlign verticalAlign )
+			: base( description, text, horizontalAlign, verticalAlign )
+		{
+			Name = "SimpleTextBoxWindow";
+		}
+	}
+}

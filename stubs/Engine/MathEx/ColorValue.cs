@@ -1,0 +1,44 @@
+// Engine stand-in: Engine.MathEx.ColorValue, a colour of four float components.
+using System;
+using System.Globalization;
+
+namespace Engine.MathEx
+{
+	public struct ColorValue
+	{
+		public float Red;
+		public float Green;
+		public float Blue;
+		public float Alpha;
+
+		public ColorValue( float red, float green, float blue )
+			: this( red, green, blue, 1 )
+		{
+		}
+
+		public ColorValue( float red, float green, float blue, float alpha )
+		{
+			Red = red;
+			Green = green;
+			Blue = blue;
+			Alpha = alpha;
+		}
+
+		/// <summary>Reads "r g b" or "r g b a".</summary>
+		public static ColorValue Parse( string text )
+		{
+			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
+			if( parts.Length != 3 && parts.Length != 4 )
+				throw new FormatException( "ColorValue: three or four numbers expected: \"" + text + "\"." );
+			float[] v = new float[ 4 ] { 0, 0, 0, 1 };
+			for( int n = 0; n < parts.Length; n++ )
+				v[ n ] = float.Parse( parts[ n ], CultureInfo.InvariantCulture );
+			return new ColorValue( v[ 0 ], v[ 1 ], v[ 2 ], v[ 3 ] );
+		}
+
+		public override string ToString()
+		{
+			return string.Format( CultureInfo.InvariantCulture, "{0} {1} {2} {3}", Red, Green, Blue, Alpha );
+		}
+	}
+}

@@ -1,0 +1,52 @@
+// Engine stand-in: Engine.Renderer.Camera, data only (nothing is drawn): the camera's place and
+// view, and the projection of a point of the world to the screen.
+using System;
+using Engine.MathEx;
+
+namespace Engine.Renderer
+{
+	public class Camera
+	{
+		Vec3 position;
+		Vec3 direction = Vec3.XAxis;
+		Degree fov = new Degree( 90 );
+
+		public Vec3 Position
+		{
+			get { return position; }
+			set { position = value; }
+		}
+
+		public Vec3 Direction
+		{
+			get { return direction; }
+			set { direction = value; }
+		}
+
+		public Degree Fov
+		{
+			get { return fov; }
+			set { fov = value; }
+		}
+
+		/// <summary>The point's place on the screen (0..1 from the left top), seen from the camera
+		/// with the Z axis up; a point behind the camera lands outside the screen.</summary>
+		public Vec2 ProjectToScreenCoordinates( Vec3 point )
+		{
+			Vec3 forward = direction;
+			forward.Normalize();
+			Vec3 right = Vec3.Cross( forward, Vec3.ZAxis );
+			right.Normalize();
+			Vec3 up = Vec3.Cross( right, forward );
+			Vec3 v = point - position;
+			float depth = v.X * forward.X + v.Y * forward.Y + v.Z * forward.Z;
+			if( depth <= 0 )
+				return new Vec2( -1, -1 );
+			float scale = 1.0f / (float)Math.Tan( (float)fov * Math.PI / 360.0 ) / depth;
+			float aspect = EngineApp.Instance != null ? EngineApp.Instance.ScreenGuiRenderer.AspectRatio : 1;
+			float x = ( v.X * right.X + v.Y * right.Y + v.Z * right.Z ) * scale / aspect;
+			float y = ( v.X * up.X + v.Y * up.Y + v.Z * up.Z ) * scale;
+			return new Vec2( 0.5f + x * 0.5f, 0.5f - y * 0.5f );
+		}
+	}
+}
