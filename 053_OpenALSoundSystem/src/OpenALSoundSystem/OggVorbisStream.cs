@@ -14,9 +14,11 @@ namespace OpenALSoundSystem
       GCHandle handle;
       ov_callbacks callbacks;
 
-      public OggVorbisStream()
+      public OggVorbisStream(VirtualFileStream stream, bool closeStream)
       {
-         handle = GCHandle.Alloc(this, GCHandleType.Normal);
+         allocatedMemory = stream;
+         this.closeStream = closeStream;
+         handle = GCHandle.Alloc(stream, GCHandleType.Normal);
          callbacks = new ov_callbacks();
          callbacks.read_func = Read;
          callbacks.seek_func = Seek;

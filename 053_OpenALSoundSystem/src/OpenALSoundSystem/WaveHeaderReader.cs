@@ -82,7 +82,7 @@ namespace OpenALSoundSystem
          AsUInt32(stream, out chunkSize);
          if (uintResult != (uint)SignatureKind.FirstSignature)
          {
-            error = StringDecoder.u("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
+            error = StringCodec.DecodeBase64Unicode("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
             return false;
          }
 
@@ -126,7 +126,7 @@ namespace OpenALSoundSystem
 
                   if (bitsPerSample != 16)
                   {
-                     error = string.Format(StringDecoder.u("QwBhAG4AYAB0ACAAbwBwAGUAbgAgAHsAMAB9ACAAYgBpAHQAIABwAGUAcgAgAHMAYQBtAHAAbABlACAAZgBvAHIAbQBhAHQA"), bitsPerSample);
+                     error = string.Format(StringCodec.DecodeBase64Unicode("QwBhAG4AYAB0ACAAbwBwAGUAbgAgAHsAMAB9ACAAYgBpAHQAIABwAGUAcgAgAHMAYQBtAHAAbABlACAAZgBvAHIAbQBhAHQA"), bitsPerSample);
                      return false;
                   }
 
@@ -141,14 +141,14 @@ namespace OpenALSoundSystem
                case (uint)SignatureKind.FourthSignature:
                   if (chunkSize > int.MaxValue || (stream.CanSeek && chunkSize > stream.Length - stream.Position))
                   {
-                     error = StringDecoder.u("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
+                     error = StringCodec.DecodeBase64Unicode("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
                      return false;
                   }
                   size = (int)chunkSize;
                   data = new byte[size];
                   if (stream.Read(data, 0, size) != size)
                   {
-                     error = StringDecoder.u("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
+                     error = StringCodec.DecodeBase64Unicode("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
                      return false;
                   }
                   break;
@@ -162,7 +162,7 @@ namespace OpenALSoundSystem
          // EOF?
          if (data == null)
          {
-            error = StringDecoder.u("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
+            error = StringCodec.DecodeBase64Unicode("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
             return false;
          }
 

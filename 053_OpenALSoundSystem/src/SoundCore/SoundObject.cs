@@ -7,7 +7,7 @@ namespace SoundCore
 	using Engine.Utils;
 	using Engine.SoundSystem;
 
-	internal class SoundObject:xxTl2Ef0VIQeN1MRs4.SoundResourceBase
+	internal class SoundObject:SoundResourceBase
 	{
 		internal int[]BufferIds;
 
@@ -42,7 +42,7 @@ namespace SoundCore
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void DisposeSound(object sound)
 		{
-			((Sound)sound).OnDispose();
+			((Sound)sound).Dispose();
 		}
 	}
 }

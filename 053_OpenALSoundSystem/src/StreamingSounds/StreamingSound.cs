@@ -43,7 +43,7 @@ namespace StreamingSounds
 			Decoder=new OggVorbisTheora.VorbisFile.File();
 			if(!TryAttachDecoder(StreamHandle,Decoder))
 			{
-				LogWarning(StringDecoder.u("TwBwAGUAbgBBAEwAUwBvAHUAbgBkAFMAeQBzAHQAZQBtADoAIABDAHIAZQBhAHQAaQBuAGcAIABzAG8AdQBuAGQAIABmAGEAaQBsAGUAZAAgACIAewAwAH0AIgAuAA=="),GetSoundName(this));
+				LogWarning(StringCodec.DecodeBase64Unicode("TwBwAGUAbgBBAEwAUwBvAHUAbgBkAFMAeQBzAHQAZQBtADoAIABDAHIAZQBhAHQAaQBuAGcAIABzAG8AdQBuAGQAIABmAGEAaQBsAGUAZAAgACIAewAwAH0AIgAuAA=="),GetSoundName(this));
 			}
 		}
 
@@ -62,7 +62,7 @@ namespace StreamingSounds
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void DisposeHandle(object stream)
 		{
-			((cV1sF73dkNl8nWab9R.OggVorbisStream)stream).Dispose();
+			((OpenALSoundSystem.OggVorbisStream)stream).Dispose();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -84,13 +84,13 @@ namespace StreamingSounds
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void CloseHandle(object stream)
 		{
-			((cV1sF73dkNl8nWab9R.OggVorbisStream)stream).Rewind();
+			((OpenALSoundSystem.OggVorbisStream)stream).Rewind();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool TryAttachDecoder(object stream,object decoder)
 		{
-			return ((cV1sF73dkNl8nWab9R.OggVorbisStream)stream).Open((OggVorbisTheora.VorbisFile.File)decoder);
+			return ((OpenALSoundSystem.OggVorbisStream)stream).Open((OggVorbisTheora.VorbisFile.File)decoder);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

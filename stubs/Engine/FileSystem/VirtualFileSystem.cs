@@ -36,12 +36,12 @@ namespace Engine.FileSystem
 				File.Exists( VirtualFileSystem.GetRealPathByVirtual( path ) );
 		}
 
-		public static Stream Open( string path )
+		public static VirtualFileStream Open( string path )
 		{
 			string text = global::RamArchive.RamArchive.Read( VirtualFileSystem.NormalizePath( path ) );
 			if( text != null )
-				return new MemoryStream( Encoding.UTF8.GetBytes( text ) );
-			return File.OpenRead( VirtualFileSystem.GetRealPathByVirtual( path ) );
+				return new VirtualFileStream( new MemoryStream( Encoding.UTF8.GetBytes( text ) ) );
+			return new VirtualFileStream( File.OpenRead( VirtualFileSystem.GetRealPathByVirtual( path ) ) );
 		}
 	}
 }

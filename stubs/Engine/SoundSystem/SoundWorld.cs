@@ -1,6 +1,8 @@
 // Engine stand-in: Engine.SoundSystem, data only (no audio output): the sound world and its tree
-// of channel groups under the master group.
+// of channel groups under the master group, sounds created from files and the channels that play them.
+using System;
 using System.Collections.Generic;
+using Engine.FileSystem;
 
 namespace Engine.SoundSystem
 {
@@ -10,6 +12,8 @@ namespace Engine.SoundSystem
 		List<ChannelGroup> groups = new List<ChannelGroup>();
 
 		public ChannelGroup Parent { get { return parent; } }
+
+		public float Volume { get; set; } = 1;
 
 		public void AddGroup( ChannelGroup group )
 		{
@@ -40,6 +44,88 @@ namespace Engine.SoundSystem
 		public ChannelGroup CreateChannelGroup()
 		{
 			return new ChannelGroup();
+		}
+
+		/// <summary>Creates the sound of a file; null when the file does not exist.</summary>
+		public Sound SoundCreate( string fileName, SoundMode mode )
+		{
+			if( !VirtualFile.Exists( fileName ) )
+				return null;
+			return new Sound( fileName );
+		}
+
+		/// <summary>Plays the sound on a new channel of the group; null when there is no sound.</summary>
+		public VirtualChannel SoundPlay( Sound sound, ChannelGroup group, float priority, bool pause )
+		{
+			if( sound == null )
+				return null;
+			return new VirtualChannel( sound, pause );
+		}
+	}
+
+	[Flags]
+	public enum SoundMode
+	{
+		Loop = 1,
+		Stream = 2,
+	}
+
+	public class Sound : IDisposable
+	{
+		string name;
+
+		protected Sound()
+		{
+		}
+
+		internal Sound( string name )
+		{
+			this.name = name;
+		}
+
+		public string Name { get { return name; } }
+
+		public void Dispose()
+		{
+			OnDispose();
+		}
+
+		/// <summary>Releases what the sound holds; a sound system's own sounds add their part.</summary>
+		protected virtual void OnDispose()
+		{
+		}
+	}
+
+	/// <summary>A channel playing a sound; it plays until it is stopped.</summary>
+	public class VirtualChannel
+	{
+		Sound currentSound;
+		bool stopped;
+
+		internal VirtualChannel( Sound sound, bool pause )
+		{
+			currentSound = sound;
+			Pause = pause;
+			Pitch = 1;
+			Volume = 1;
+		}
+
+		public Sound CurrentSound { get { return currentSound; } }
+
+		public float Pitch { get; set; }
+
+		public float Volume { get; set; }
+
+		public bool Pause { get; set; }
+
+		public bool IsStopped()
+		{
+			return stopped;
+		}
+
+		public void Stop()
+		{
+			stopped = true;
 		}
 	}
 }

@@ -1,0 +1,176 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Engine;
+using Engine.FileSystem;
+using Engine.SoundSystem;
+using GameCommon;
+using OpenALSoundSystem;
+using StreamingSounds;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class WaveHeaderTests
+	{
+		static bool Read( Stream stream, out int channels, out int frequency, out byte[] data, out string error )
+		{
+			int size;
+			bool result = WaveHeaderReader.ReadHeader( stream, out channels, out frequency, out data, out size, out error );
+			Assert.Equal( data != null ? data.Length : 0, size );
+			return result;
+		}
+
+		/// <summary>A RIFF file of the given signatures with a fmt chunk and a data chunk that claims dataSize bytes.</summary>
+		static Stream Wave( string riff, string wave, ushort format, ushort bits, int dataSize, int dataBytes )
+		{
+			MemoryStream stream = new MemoryStream();
+			BinaryWriter writer = new BinaryWriter( stream );
+			writer.Write( Encoding.ASCII.GetBytes( riff ) );
+			writer.Write( 36 + dataSize );
+			writer.Write( Encoding.ASCII.GetBytes( wave + "fmt " ) );
+			writer.Write( 16 );
+			writer.Write( format );
+			writer.Write( (ushort)2 );
+			writer.Write( 22050 );
+			writer.Write( 22050 * 2 * bits / 8 );
+			writer.Write( (ushort)( 2 * bits / 8 ) );
+			writer.Write( bits );
+			if( dataSize >= 0 )
+			{
+				writer.Write( Encoding.ASCII.GetBytes( "data" ) );
+				writer.Write( dataSize );
+				writer.Write( new byte[ dataBytes ] );
+			}
+			stream.Position = 0;
+			return stream;
+		}
+
+		[Fact]
+		public void ReadHeaderReadsTheFormatAndSamplesOfAWaveFile()
+		{
+			int channels, frequency;
+			byte[] data;
+			string error;
+			using( Stream stream = VirtualFile.Open( "Sounds/tone.wav" ) )
+				Assert.True( Read( stream, out channels, out frequency, out data, out error ) );
+			Assert.Null( error );
+			Assert.Equal( 1, channels );
+			Assert.Equal( 8000, frequency );
+			Assert.Equal( 800, data.Length );
+		}
+
+		[Fact]
+		public void ReadHeaderRefusesOtherFormats()
+		{
+			int channels, frequency;
+			byte[] data;
+			string error;
+			Assert.False( Read( Wave( "RIFX", "WAVE", 1, 16, 4, 4 ), out channels, out frequency, out data, out error ) );
+			Assert.NotNull( error );
+			Assert.False( Read( Wave( "RIFF", "AVI ", 1, 16, 4, 4 ), out channels, out frequency, out data, out error ) );
+			Assert.Equal( "Internal invalid format", error );
+			Assert.False( Read( Wave( "RIFF", "WAVE", 3, 16, 4, 4 ), out channels, out frequency, out data, out error ) );
+			Assert.Equal( "Compressed Wave File", error );
+			Assert.False( Read( Wave( "RIFF", "WAVE", 1, 8, 4, 4 ), out channels, out frequency, out data, out error ) );
+			Assert.Contains( "8", error );
+		}
+
+		[Fact]
+		public void ReadHeaderFailsWhenTheStreamEndsBeforeTheSamples()
+		{
+			int channels, frequency;
+			byte[] data;
+			string error;
+			Assert.False( Read( Wave( "RIFF", "WAVE", 1, 16, 100, 10 ), out channels, out frequency, out data, out error ) );
+			Assert.NotNull( error );
+			Assert.False( Read( Wave( "RIFF", "WAVE", 1, 16, -1, 0 ), out channels, out frequency, out data, out error ) );
+			Assert.NotNull( error );
+			Assert.Equal( 0, channels );
+		}
+	}
+
+	public class StreamingSoundTests
+	{
+		static StreamingSound Open( VirtualFileStream stream, out string output )
+		{
+			StreamingSound sound = new StreamingSound();
+			sound.StreamHandle = new OggVorbisStream( stream, true );
+			output = Run.Captured( sound.CreateStream );
+			return sound;
+		}
+
+		[Fact]
+		public void CreateStreamOpensTheDecoderOnTheFileAndDisposeClosesIt()
+		{
+			VirtualFileStream stream = VirtualFile.Open( "Sounds/tone.ogg" );
+			string output;
+			StreamingSound sound = Open( stream, out output );
+			Assert.Equal( "", output );
+			Assert.NotEqual( 0, stream.Position );
+			Assert.Equal( "", Run.Captured( sound.CreateStream ) );
+			sound.Dispose();
+			Assert.Null( sound.Decoder );
+			Assert.False( stream.CanRead );
+		}
+
+		[Fact]
+		public void CreateStreamWarnsWhenTheStreamEndsBeforeTheVorbisHeaders()
+		{
+			byte[] bytes = File.ReadAllBytes( VirtualFileSystem.GetRealPathByVirtual( "Sounds/tone.ogg" ) );
+			File.WriteAllBytes( VirtualFileSystem.GetRealPathByVirtual( "Sounds/cut.ogg" ), bytes.Take( 1000 ).ToArray() );
+			string output;
+			Open( VirtualFile.Open( "Sounds/cut.ogg" ), out output ).Dispose();
+			Assert.StartsWith( "Warning: ", output );
+		}
+	}
+
+	public class OpenAlLoaderTests
+	{
+		[Fact]
+		public void LoaderResolvesTheNamedProceduresOfOpenAl()
+		{
+			// The other 14 names are blank hidden strings: those loads stay null.
+			FieldInfo[] loads = typeof( OpenAlNative.OpenAlLoader ).GetFields( BindingFlags.Static | BindingFlags.NonPublic );
+			Assert.Equal( 35, loads.Length );
+			Assert.Equal( 21, loads.Count( field => field.GetValue( null ) != null ) );
+			Assert.Null( OpenAlNative.OpenAlLoader.LoadedProc01 );
+			Assert.IsAssignableFrom<Delegate>( OpenAlNative.OpenAlLoader.LoadedProc03 );
+		}
+	}
+
+	public class GameMusicTests
+	{
+		static float Volume()
+		{
+			return ( (VirtualChannel)typeof( GameMusic ).GetField( "musicChannel", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null ) ).Volume;
+		}
+
+		[Fact]
+		public void MusicPlaysSwitchesWithAFadeAndStops()
+		{
+			EngineApp app = new EngineApp();
+			RamArchive.RamArchive.Write( "Sounds/Music/First.ogg", "" );
+			RamArchive.RamArchive.Write( "Sounds/Music/Second.ogg", "" );
+			GameMusic.MusicPlay( "Sounds/Music/First.ogg", true );
+			Assert.Equal( "Sounds/Music/First.ogg", GameMusic.Music );
+			Assert.Equal( 1, Volume() );
+
+			GameMusic.MusicPlay( "Sounds/Music/Second.ogg", true );
+			app.Run( new StringReader( "tick 1\n" ) );
+			Assert.Equal( "Sounds/Music/First.ogg", GameMusic.Music );
+			Assert.InRange( Volume(), 0.01f, 0.99f );
+			app.Run( new StringReader( "tick 0.5\n" ) );
+			Assert.Equal( "Sounds/Music/Second.ogg", GameMusic.Music );
+			Assert.InRange( Volume(), 0.01f, 0.99f );
+			app.Run( new StringReader( "tick 1\n" ) );
+			Assert.Equal( 1, Volume() );
+
+			GameMusic.MusicStop();
+			app.Run( new StringReader( "tick 2\n" ) );
+			Assert.Null( GameMusic.Music );
+		}
+	}
+}
