@@ -10,6 +10,7 @@
 using System;
 using System.IO;
 using Engine.EntitySystem;
+using Engine.PhysicsSystem;
 using Engine.Renderer;
 using Engine.SoundSystem;
 using Engine.UISystem;
@@ -34,6 +35,7 @@ namespace Engine
 			screenControlManager = new ScreenControlManager();
 			defaultSoundChannelGroup = SoundWorld.Instance.CreateChannelGroup();
 			SoundWorld.Instance.MasterChannelGroup.AddGroup( defaultSoundChannelGroup );
+			PhysicsWorld.Init();
 		}
 
 		public static EngineApp Instance { get { return instance; } }
@@ -70,6 +72,7 @@ namespace Engine
 				if( Tick != null )
 					Tick( Entity.TickDelta );
 				screenControlManager.DoTick( Entity.TickDelta );
+				PhysicsWorld.Instance.Simulate( Entity.TickDelta );
 				Entities.Instance.Tick( Entity.TickDelta );
 			}
 		}

@@ -13,6 +13,11 @@ namespace Engine.MathEx
 			this.value = value;
 		}
 
+		public Radian InRadians()
+		{
+			return new Radian( value * MathFunctions.PI / 180 );
+		}
+
 		public static Degree Parse( string text )
 		{
 			return new Degree( float.Parse( text, CultureInfo.InvariantCulture ) );

@@ -249,12 +249,12 @@ namespace Engine.PhysicsSystem
 
 			if( !IsIdentityTransform )
 			{
-				Vec3 localOffset = LocalPosition * Body.Rotation;
+				Vec3 localOffset = Position * Body.Rotation;
 				globalPosition.X += localOffset.X;
 				globalPosition.Y += localOffset.Y;
 				globalPosition.Z += localOffset.Z;
 
-				Quat localRotation = LocalRotation;
+				Quat localRotation = Rotation;
 				Quat globalRotation2;
 				Quat.Multiply( ref globalRotation, ref localRotation, out globalRotation2 );
 				globalRotation = globalRotation2;
