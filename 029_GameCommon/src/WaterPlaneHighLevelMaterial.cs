@@ -3,7 +3,6 @@ using System.Drawing.Design;
 using Engine;
 using Engine.MathEx;
 using Engine.EntitySystem;
-using Engine.PhysicsSystem;
 using Engine.FileSystem;
 using Engine.UISystem;
 using Engine.MapSystem;
@@ -41,7 +40,7 @@ namespace GameCommon
             parameters.SetNamedAutoConstant( "worldMatrix", GpuProgramParameters.AutoConstantType.WorldViewProjMatrix );
             parameters.SetNamedAutoConstant( "viewInverseMatrix", GpuProgramParameters.AutoConstantType.WorldViewMatrix );
             parameters.SetNamedAutoConstant(
-                StringDecoder.DecodeBase64Unicode( "YwBhAG0AZQByAGEAUABvAHMAaQB0AGkAbwBuAE8AYgBqAGUAYwB0AFMAcABhAGMAZQA=" ),
+                StringCodec.DecodeBase64Unicode( "YwBhAG0AZQByAGEAUABvAHMAaQB0AGkAbwBuAE8AYgBqAGUAYwB0AFMAcABhAGMAZQA=" ),
                 GpuProgramParameters.AutoConstantType.CameraPositionObjectSpace );
             parameters.SetNamedAutoConstant( "fogParams", GpuProgramParameters.AutoConstantType.FogParams );
             parameters.SetNamedAutoConstant( "depthMapNearFarInvDist", GpuProgramParameters.AutoConstantType.FogColor );
@@ -56,6 +55,37 @@ namespace GameCommon
             pass.Ambient = new ColorValue( 0.2f, 0.5f, 0.8f );
             pass.Diffuse = new ColorValue( 0, 0, 0 );
             pass.Specular = new ColorValue( 0, 0, 0 );
+        }
+
+        /// <summary>
+        /// Builds the water's shader technique; without shader model 3 (or its programs) the
+        /// fixed pipeline technique is needed instead.
+        /// </summary>
+        void CreateShaderTechnique( out bool needFixedPipeline )
+        {
+            needFixedPipeline = true;
+            if( !RenderSystem.Instance.HasShaderModel3() )
+                return;
+
+            const string source = "Materials/Common/WaterPlane.cg_hlsl";
+            string error;
+            GpuProgram vertexProgram = GpuProgramCacheManager.Instance.AddProgram( Name + "_Vertex", GpuProgramType.Vertex, source, "main_vp", out error );
+            GpuProgram fragmentProgram = vertexProgram == null ? null :
+                GpuProgramCacheManager.Instance.AddProgram( Name + "_Fragment", GpuProgramType.Fragment, source, "main_fp", out error );
+            if( fragmentProgram == null )
+            {
+                Log.Warning( error );
+                return;
+            }
+            needFixedPipeline = false;
+
+            Pass pass = BaseMaterial.CreateTechnique().CreatePass();
+            pass.VertexProgramName = vertexProgram.Name;
+            pass.FragmentProgramName = fragmentProgram.Name;
+            CreateGpuProgramParameters( pass.VertexProgramParameters );
+            CreateGpuProgramParameters( pass.FragmentProgramParameters );
+            reflectionTexture = pass.CreateTextureUnitState( "", 0 );
+            UpdateParameters();
         }
 
         protected override bool OnInitBaseMaterial()
@@ -83,11 +113,11 @@ namespace GameCommon
                     {
                         GpuProgram program = GpuProgramManager.Instance.GetByName( pass.VertexProgramName );
                         if( program != null )
-                            GpuProgramCacheManager.Instance.RemoveProgram( program );
+                            GpuProgramCacheManager.Instance.RemoveFromCache( program );
 
                         program = GpuProgramManager.Instance.GetByName( pass.FragmentProgramName );
                         if( program != null )
-                            GpuProgramCacheManager.Instance.RemoveProgram( program );
+                            GpuProgramCacheManager.Instance.RemoveFromCache( program );
                     }
                 }
 
@@ -144,15 +174,15 @@ namespace GameCommon
             else
                 depthTexelOffset = new Vec2( 0, 1 );
 
-            SetParameter( StringDecoder.DecodeBase64Unicode( "eQBQAHIAbwBqAGUAYwB0AGkAbwBuAEMAbwBvAHIAZABTAGMAYQBsAGUA" ),
+            SetParameter( StringCodec.DecodeBase64Unicode( "eQBQAHIAbwBqAGUAYwB0AGkAbwBuAEMAbwBvAHIAZABTAGMAYQBsAGUA" ),
                 new Vec4( depthTexelOffset.X, depthTexelOffset.Y, 0, 0 ) );
         }
 
         internal void UpdateParameters()
         {
             SetParameters();
-            SetParameter( StringDecoder.DecodeBase64Unicode( "ZABlAGUAcABDAG8AbABvAHIA" ), owner.DeepColor.ToVec4() );
-            SetParameter( StringDecoder.DecodeBase64Unicode( "cwBoAGEAbABsAG8AdwBDAG8AbABvAHIA" ), owner.ShallowColor.ToVec4() );
+            SetParameter( StringCodec.DecodeBase64Unicode( "ZABlAGUAcABDAG8AbABvAHIA" ), owner.DeepColor.ToVec4() );
+            SetParameter( StringCodec.DecodeBase64Unicode( "cwBoAGEAbABsAG8AdwBDAG8AbABvAHIA" ), owner.ShallowColor.ToVec4() );
             SetParameter( "reflectionColor", owner.ReflectionColor.ToVec4() );
         }
     }

@@ -74,10 +74,10 @@ namespace Engine.UISystem
 						// the caption length divided by the screen aspect ratio. The pair is
 						// multiplied by a factor obtained by passing the inverse screen size
 						// through the manager's pixel-offset conversion.
-						Size = new ScaleValue( ScaleType.Pixels, new Vec2( ( Font ?? EngineApp.Instance.ScreenGuiRenderer.DefaultFont ).GetTextLength(
+						Size = new ScaleValue( ScaleType.Pixel, new Vec2( ( Font ?? EngineApp.Instance.ScreenGuiRenderer.DefaultFont ).GetTextLength(
 							SupportLocalization == NullableBool.True ? LanguageManager.Instance.Translate( "System", Text ) : Text ) /
 							EngineApp.Instance.ScreenGuiRenderer.AspectRatio, ( Font ?? EngineApp.Instance.ScreenGuiRenderer.DefaultFont )
-							.Height ) * ScreenControlManager.Instance.GetOffsetByTypeFromLocal( ScaleType.Pixels, 1.0f / ScreenControlManager.Instance.GetScreenSize() ) );
+							.Height ) * ScreenControlManager.Instance.GetOffsetByTypeFromLocal( ScaleType.Pixel, 1.0f / ScreenControlManager.Instance.GetScreenSize() ) );
 					}
 				};
 			handler( this );

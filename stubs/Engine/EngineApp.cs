@@ -5,6 +5,7 @@
 //   text <chars>           typed characters
 //   tick <seconds>         time passes: the world steps
 //   screen                 prints the control tree (the stand-in's screen)
+//   resize <width> <height>  resizes the screen (in pixels)
 //   quit                   ends the loop, as does the end of input
 // Log lines go to standard output.
 using System;
@@ -45,6 +46,9 @@ namespace Engine
 
 		public ChannelGroup DefaultSoundChannelGroup { get { return defaultSoundChannelGroup; } }
 
+		/// <summary>The stand-in runs the game, never the resource editor.</summary>
+		public bool IsResourceEditor { get { return false; } }
+
 		internal void Fail()
 		{
 			needExit = true;
@@ -71,6 +75,7 @@ namespace Engine
 					Tick( Entity.TickDelta );
 				screenControlManager.DoTick( Entity.TickDelta );
 				Entities.Instance.Tick( Entity.TickDelta );
+				screenControlManager.RenderFrame( screenGuiRenderer );
 			}
 		}
 
@@ -95,6 +100,18 @@ namespace Engine
 					DoTick( seconds );
 				else
 					Log.Warning( "tick: invalid time \"{0}\".", argument );
+				break;
+			case "resize":
+				string[] size = argument.Split( ' ' );
+				int width, height;
+				if( size.Length == 2 && int.TryParse( size[ 0 ], out width ) && int.TryParse( size[ 1 ], out height ) && width > 0 && height > 0 )
+				{
+					screenGuiRenderer.screenPixelSize = new Engine.MathEx.Vec2( width, height );
+					screenGuiRenderer.AspectRatio = (float)width / height;
+					screenControlManager.DoResize();
+				}
+				else
+					Log.Warning( "resize: invalid size \"{0}\".", argument );
 				break;
 			case "key":
 				EKeys key;

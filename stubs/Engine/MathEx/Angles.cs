@@ -23,4 +23,19 @@ namespace Engine.MathEx
 			return value.ToString( CultureInfo.InvariantCulture );
 		}
 	}
+
+	public struct Radian
+	{
+		float value;
+
+		public Radian( float value )
+		{
+			this.value = value;
+		}
+
+		public override string ToString()
+		{
+			return value.ToString( CultureInfo.InvariantCulture );
+		}
+	}
 }

@@ -19,6 +19,27 @@ namespace Engine.MathEx
 			Bottom = rightBottom.Y;
 		}
 
+		public Rect( float left, float top, float right, float bottom )
+		{
+			Left = left;
+			Top = top;
+			Right = right;
+			Bottom = bottom;
+		}
+
+		/// <summary>The side of this index: 0 Left, 1 Top, 2 Right, 3 Bottom.</summary>
+		public float this[ int index ]
+		{
+			get { return index == 0 ? Left : index == 1 ? Top : index == 2 ? Right : Bottom; }
+			set
+			{
+				if( index == 0 ) Left = value;
+				else if( index == 1 ) Top = value;
+				else if( index == 2 ) Right = value;
+				else Bottom = value;
+			}
+		}
+
 		public Vec2 LeftTop { get { return new Vec2( Left, Top ); } }
 		public Vec2 RightBottom { get { return new Vec2( Right, Bottom ); } }
 

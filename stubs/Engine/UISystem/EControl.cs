@@ -39,7 +39,7 @@ namespace Engine.UISystem
 		public char KeyChar { get { return keyChar; } }
 	}
 
-	public class EControl
+	public partial class EControl
 	{
 		string name = "";
 		string text = "";
@@ -145,12 +145,14 @@ namespace Engine.UISystem
 				builder.Append( " \"" ).Append( text ).Append( '"' );
 			if( !visible )
 				builder.Append( " (hidden)" );
+			AppendLayout( builder );
 			builder.Append( '\n' );
+			AppendDrawnTexts( builder, indent + 1 );
 			foreach( EControl child in controls )
 				child.DumpTree( builder, indent + 1 );
 		}
 
-		public class ControlCollection : IEnumerable<EControl>
+		public partial class ControlCollection : IEnumerable<EControl>
 		{
 			EControl owner;
 			List<EControl> list = new List<EControl>();
@@ -187,6 +189,7 @@ namespace Engine.UISystem
 				control.parent = owner;
 				list.Add( control );
 				control.OnAttach();
+				owner.OnControlAttach( control );
 			}
 
 			public void Remove( EControl control )

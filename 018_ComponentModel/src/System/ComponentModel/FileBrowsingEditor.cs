@@ -13,6 +13,11 @@ namespace System.ComponentModel
 		{
 			private readonly object extensions;
 
+			public ExtensionAttribute(params string[] extensions)
+			{
+				this.extensions = extensions;
+			}
+
 			public string[] Extensions
 			{
 				[MethodImpl(MethodImplOptions.NoInlining)]

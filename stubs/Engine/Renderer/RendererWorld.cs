@@ -1,0 +1,71 @@
+// Engine stand-in: the renderer's world as data: the render system (no device: not Direct3D, no
+// shader model, so materials build their fixed-function techniques), the scene manager's fog, and
+// the default viewport with its compositors.
+using System;
+using System.Collections.Generic;
+
+namespace Engine.Renderer
+{
+	public class RenderSystem
+	{
+		static RenderSystem instance = new RenderSystem();
+
+		public static RenderSystem Instance { get { return instance; } }
+
+		public bool IsDirect3D()
+		{
+			return false;
+		}
+
+		public bool HasShaderModel3()
+		{
+			return false;
+		}
+	}
+
+	public class SceneManager
+	{
+		public delegate void FogChangedDelegate( bool fogModeChanged );
+
+		static SceneManager instance = new SceneManager();
+		FogMode fogMode;
+
+		public static SceneManager Instance { get { return instance; } }
+
+		public event FogChangedDelegate FogChanged;
+
+		public FogMode FogMode
+		{
+			get { return fogMode; }
+			set
+			{
+				bool changed = fogMode != value;
+				fogMode = value;
+				if( FogChanged != null )
+					FogChanged( changed );
+			}
+		}
+	}
+
+	public class CompositorInstance
+	{
+		public bool RealEnabled { get; set; }
+	}
+
+	public class Viewport
+	{
+		List<CompositorInstance> compositorInstances = new List<CompositorInstance>();
+
+		public IList<CompositorInstance> CompositorInstances { get { return compositorInstances; } }
+	}
+
+	public class RendererWorld
+	{
+		static RendererWorld instance = new RendererWorld();
+		Viewport defaultViewport = new Viewport();
+
+		public static RendererWorld Instance { get { return instance; } }
+
+		public Viewport DefaultViewport { get { return defaultViewport; } }
+	}
+}
