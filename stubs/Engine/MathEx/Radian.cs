@@ -28,6 +28,11 @@ namespace Engine.MathEx
 		public override bool Equals( object obj ) { return obj is Radian && this == (Radian)obj; }
 		public override int GetHashCode() { return value.GetHashCode(); }
 
+		public override string ToString()
+		{
+			return value.ToString( System.Globalization.CultureInfo.InvariantCulture );
+		}
+
 		public Degree InDegrees()
 		{
 			return new Degree( value * 180 / MathFunctions.PI );
