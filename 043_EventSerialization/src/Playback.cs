@@ -13,6 +13,17 @@ namespace EventSerialization
     {
         public class Playback : EventSerializer
         {
+			/// <summary>
+			/// Plays the replay file back once the next map starts up.
+			/// </summary>
+			public Playback(string file, EventSerializer.DefaultEventDelegate activity) : base(activity)
+			{
+				PlaybackStarter starter = new PlaybackStarter();
+				starter.fileName = file;
+				starter.startingUpHandler = new EventSerializer.DefaultEventDelegate(starter.OnStartingUp);
+				EventSerializer.StartingUp += starter.startingUpHandler;
+			}
+			
             private sealed class PlaybackStarter
             {
 				public string fileName;

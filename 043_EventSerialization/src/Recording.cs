@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using GameEntities;
+using ICSharpCode.SharpZipLib.GZip;
 using Lidgren.Network;
 
 namespace EventSerialization
@@ -27,6 +28,21 @@ namespace EventSerialization
 				EventSerializer.ShuttingDown += OnShuttingDown;
 			}
 			
+			/// <summary>
+			/// Starts a replay file (LastReplay): room for the plain time header, then the compressed
+			/// data: the header text ending in a zero byte, then the records that OnSend writes.
+			/// </summary>
+			public Recording(string header, EventSerializer.DefaultEventDelegate activity) : base(activity)
+			{
+				lastReplay = Path.GetTempFileName();
+				fileStream = new FileStream(lastReplay, FileMode.Create, FileAccess.Write);
+				fileStream.Write(BitConverter.GetBytes(0f), 0, sizeof(float));
+				stream = new GZipOutputStream(fileStream);
+				byte[] text = Encoding.UTF8.GetBytes(header);
+				stream.Write(text, 0, text.Length);
+				stream.WriteByte(0);
+			}
+			
 			public static string LastReplay { 
 				get {
 					return lastReplay;
@@ -36,6 +52,12 @@ namespace EventSerialization
 			private partial class LocalTickMassage {
 				public readonly float tickTime;
 				public readonly NetBuffer buffer;
+				
+				public LocalTickMassage(float tickTime, NetBuffer buffer)
+				{
+					this.tickTime = tickTime;
+					this.buffer = buffer;
+				}
 			}
 			
             protected override void OnSend(NetBuffer buffer, float time)

@@ -13,6 +13,7 @@ namespace Engine.EntitySystem
 		static Entities instance;
 		List<Entity> entities = new List<Entity>();
 		List<Entity> deletionQueue = new List<Entity>();
+		uint lastIdentifier;
 
 		public event CreateDeleteEntityDelegate CreateEntity;
 
@@ -32,6 +33,10 @@ namespace Engine.EntitySystem
 				return null;
 			Entity entity = (Entity)Activator.CreateInstance( type.entityClass, true );
 			entity.type = type;
+			// Numbered from each map on, so that the entities of a map are numbered alike each time it is played.
+			if( entity is MapSystem.Map )
+				lastIdentifier = 0;
+			entity.Identifier = ++lastIdentifier;
 			for( Type c = entity.GetType(); c != null && c != typeof( object ); c = c.BaseType )
 			{
 				foreach( FieldInfo field in c.GetFields( BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly ) )
@@ -49,6 +54,14 @@ namespace Engine.EntitySystem
 		{
 			foreach( Entity entity in entities )
 				if( entity.Name == name )
+					return entity;
+			return null;
+		}
+
+		public Entity GetByIdentifier( uint identifier )
+		{
+			foreach( Entity entity in entities )
+				if( entity.Identifier == identifier )
 					return entity;
 			return null;
 		}

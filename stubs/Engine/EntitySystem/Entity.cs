@@ -28,6 +28,9 @@ namespace Engine.EntitySystem
 
 		public EntityType Type { get { return type; } }
 
+		/// <summary>The entity's number in the world, the same at both ends of a game (see Entities.Create).</summary>
+		public uint Identifier { get; internal set; }
+
 		public string Name
 		{
 			get { return name; }
