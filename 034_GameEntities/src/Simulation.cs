@@ -7,12 +7,28 @@ namespace GameEntities
 	/// <summary>
 	/// The clock of the running map: the seconds of world steps since the map was created.
 	/// </summary>
-	public static class Simulation
+	[GameCommon.Initializable]
+	public class Simulation
 	{
-		public static float TickTime
+		static float tickTime;
+
+		static Simulation()
 		{
-			get { return Running ? Entities.Instance.Time - Map.Instance.CreateTime : 0; }
+			Entities.Instance.CreateEntity += OnCreateEntity;
 		}
+
+		static void OnCreateEntity( Entity entity )
+		{
+			if( !( entity is Map ) )
+				return;
+			tickTime = 0;
+			entity.Tick += delegate( Entity sender )
+			{
+				tickTime += Entity.TickDelta;
+			};
+		}
+
+		public static float TickTime { get { return tickTime; } }
 
 		/// <summary>Whether a map runs.</summary>
 		public static bool Running

@@ -5,11 +5,13 @@
 //   text <chars>           typed characters
 //   tick <seconds>         time passes: the world steps
 //   screen                 prints the control tree (the stand-in's screen)
+//   resize <width> <height>  resizes the screen (in pixels)
 //   quit                   ends the loop, as does the end of input
 // Log lines go to standard output.
 using System;
 using System.IO;
 using Engine.EntitySystem;
+using Engine.PhysicsSystem;
 using Engine.Renderer;
 using Engine.SoundSystem;
 using Engine.UISystem;
@@ -34,6 +36,7 @@ namespace Engine
 			screenControlManager = new ScreenControlManager();
 			defaultSoundChannelGroup = SoundWorld.Instance.CreateChannelGroup();
 			SoundWorld.Instance.MasterChannelGroup.AddGroup( defaultSoundChannelGroup );
+			PhysicsWorld.Init();
 		}
 
 		public static EngineApp Instance { get { return instance; } }
@@ -45,11 +48,12 @@ namespace Engine
 
 		public ChannelGroup DefaultSoundChannelGroup { get { return defaultSoundChannelGroup; } }
 
-		/// <summary>Whether the app runs as the map editor or the resource editor; the game runs as
-		/// neither. A host that edits maps sets it.</summary>
-		public bool IsMapEditor { get; set; }
+		/// <summary>The stand-in runs the game, never the resource editor.</summary>
+		public bool IsResourceEditor { get { return false; } }
 
-		public bool IsResourceEditor { get; set; }
+		/// <summary>Whether the app runs as the map editor; the game runs as the game. A host that
+		/// edits maps sets it.</summary>
+		public bool IsMapEditor { get; set; }
 
 		internal void Fail()
 		{
@@ -76,7 +80,9 @@ namespace Engine
 				if( Tick != null )
 					Tick( Entity.TickDelta );
 				screenControlManager.DoTick( Entity.TickDelta );
+				PhysicsWorld.Instance.Simulate( Entity.TickDelta );
 				Entities.Instance.Tick( Entity.TickDelta );
+				screenControlManager.RenderFrame( screenGuiRenderer );
 			}
 		}
 
@@ -101,6 +107,18 @@ namespace Engine
 					DoTick( seconds );
 				else
 					Log.Warning( "tick: invalid time \"{0}\".", argument );
+				break;
+			case "resize":
+				string[] size = argument.Split( ' ' );
+				int width, height;
+				if( size.Length == 2 && int.TryParse( size[ 0 ], out width ) && int.TryParse( size[ 1 ], out height ) && width > 0 && height > 0 )
+				{
+					screenGuiRenderer.screenPixelSize = new Engine.MathEx.Vec2( width, height );
+					screenGuiRenderer.AspectRatio = (float)width / height;
+					screenControlManager.DoResize();
+				}
+				else
+					Log.Warning( "resize: invalid size \"{0}\".", argument );
 				break;
 			case "key":
 				EKeys key;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Engine.EntitySystem;
 using Engine.MathEx;
+using Engine.PhysicsSystem;
 using Engine.Renderer;
 
 namespace Engine.MapSystem
@@ -33,16 +34,26 @@ namespace Engine.MapSystem
 
 	public class MapObjectType : EntityType
 	{
+		[FieldSerialize( "physicsModel" )]
+		string physicsModel = "";
+
+		/// <summary>The physics model file of the objects of this type.</summary>
+		public string PhysicsModel { get { return physicsModel; } }
 	}
 
+	/// <summary>An object placed on the map. When its type names a physics model, the object gets a
+	/// copy of the model (loaded once through the model cache) in the physics world.</summary>
 	public class MapObject : Entity
 	{
+		PhysicsModel physicsModel;
 		Vec3 position;
 		Quat rotation = Quat.Identity;
 		Vec3 scale = new Vec3( 1, 1, 1 );
 		bool visible = true;
 		List<MapObjectAttachedObject> attachedObjects = new List<MapObjectAttachedObject>();
 		MapObject attachedMapObjectParent;
+
+		public PhysicsModel PhysicsModel { get { return physicsModel; } }
 
 		public Vec3 Position
 		{
@@ -88,6 +99,16 @@ namespace Engine.MapSystem
 			}
 		}
 
+		/// <summary>Called before a new position, rotation or scale is set; may change them.</summary>
+		protected virtual void OnSetTransform( ref Vec3 pos, ref Quat rot, ref Vec3 scl )
+		{
+		}
+
+		/// <summary>Called when the object would be drawn for the camera (the stand-in draws nothing).</summary>
+		protected virtual void OnRender( Camera camera )
+		{
+		}
+
 		public IList<MapObjectAttachedObject> AttachedObjects { get { return attachedObjects.AsReadOnly(); } }
 
 		/// <summary>The object this one is attached to; null when none.</summary>
@@ -114,9 +135,27 @@ namespace Engine.MapSystem
 				attachedMapObject.MapObject.attachedMapObjectParent = null;
 		}
 
+		protected override void OnPostCreate( bool loaded )
+		{
+			base.OnPostCreate( loaded );
+			MapObjectType type = Type as MapObjectType;
+			if( type == null || type.PhysicsModel == "" )
+				return;
+			PhysicsModel declaration = ModelCache.ModelRegistry.GetInstance().LoadModel( type.PhysicsModel );
+			if( declaration == null )
+				return;
+			physicsModel = declaration.CreateCopy( Vec3.Zero, Quat.Identity );
+			physicsModel.PushedToWorld = true;
+		}
+
 		/// <summary>Attached map objects go with their owner, unless they are to be detached.</summary>
 		protected override void OnDestroy()
 		{
+			if( physicsModel != null )
+			{
+				physicsModel.Dispose();
+				physicsModel = null;
+			}
 			foreach( MapObjectAttachedObject attached in attachedObjects.ToArray() )
 			{
 				MapObjectAttachedMapObject attachedMapObject = attached as MapObjectAttachedMapObject;
@@ -125,16 +164,6 @@ namespace Engine.MapSystem
 					attachedMapObject.MapObject.SetShouldDelete();
 			}
 			base.OnDestroy();
-		}
-
-		/// <summary>Called before a new position, rotation or scale is set; may change them.</summary>
-		protected virtual void OnSetTransform( ref Vec3 pos, ref Quat rot, ref Vec3 scl )
-		{
-		}
-
-		/// <summary>Called when the object would be drawn for the camera (the stand-in draws nothing).</summary>
-		protected virtual void OnRender( Camera camera )
-		{
 		}
 	}
 

@@ -18,6 +18,11 @@ namespace Engine.MathEx
 			return degree.value;
 		}
 
+		public Radian InRadians()
+		{
+			return new Radian( value * MathFunctions.PI / 180 );
+		}
+
 		public static Degree Parse( string text )
 		{
 			return new Degree( float.Parse( text, CultureInfo.InvariantCulture ) );

@@ -36,6 +36,13 @@ namespace Engine.MathEx
 			return new ColorValue( v[ 0 ], v[ 1 ], v[ 2 ], v[ 3 ] );
 		}
 
+		public static ColorValue operator *( ColorValue c, float s ) { return new ColorValue( c.Red * s, c.Green * s, c.Blue * s, c.Alpha ); }
+
+		public Vec4 ToVec4()
+		{
+			return new Vec4( Red, Green, Blue, Alpha );
+		}
+
 		public override string ToString()
 		{
 			return string.Format( CultureInfo.InvariantCulture, "{0} {1} {2} {3}", Red, Green, Blue, Alpha );

@@ -25,40 +25,21 @@ namespace Engine.MathEx
 		public static Vec3 operator -( Vec3 a, Vec3 b ) { return new Vec3( a.X - b.X, a.Y - b.Y, a.Z - b.Z ); }
 		public static Vec3 operator -( Vec3 v ) { return new Vec3( -v.X, -v.Y, -v.Z ); }
 		public static Vec3 operator *( Vec3 v, float s ) { return new Vec3( v.X * s, v.Y * s, v.Z * s ); }
-		public static Vec3 operator *( float s, Vec3 v ) { return new Vec3( v.X * s, v.Y * s, v.Z * s ); }
-		public static Vec3 operator /( Vec3 v, float s ) { return new Vec3( v.X / s, v.Y / s, v.Z / s ); }
+		public static Vec3 operator *( Vec3 a, Vec3 b ) { return new Vec3( a.X * b.X, a.Y * b.Y, a.Z * b.Z ); }
 		public static bool operator ==( Vec3 a, Vec3 b ) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
 		public static bool operator !=( Vec3 a, Vec3 b ) { return !( a == b ); }
 
-		public override bool Equals( object obj )
-		{
-			return obj is Vec3 && this == (Vec3)obj;
-		}
+		public override bool Equals( object obj ) { return obj is Vec3 && this == (Vec3)obj; }
+		public override int GetHashCode() { return X.GetHashCode() ^ Y.GetHashCode() * 31 ^ Z.GetHashCode() * 961; }
 
-		public override int GetHashCode()
-		{
-			return X.GetHashCode() ^ Y.GetHashCode() * 31 ^ Z.GetHashCode() * 961;
-		}
+		public float LengthSqr() { return X * X + Y * Y + Z * Z; }
+		public float Length() { return (float)Math.Sqrt( LengthSqr() ); }
+		public float LengthFast() { return Length(); }
 
 		/// <summary>True when each component differs by no more than the epsilon.</summary>
 		public bool Equals( Vec3 v, float epsilon )
 		{
 			return Math.Abs( X - v.X ) <= epsilon && Math.Abs( Y - v.Y ) <= epsilon && Math.Abs( Z - v.Z ) <= epsilon;
-		}
-
-		public float LengthSqr()
-		{
-			return X * X + Y * Y + Z * Z;
-		}
-
-		public float Length()
-		{
-			return (float)Math.Sqrt( LengthSqr() );
-		}
-
-		public float LengthFast()
-		{
-			return Length();
 		}
 
 		/// <summary>Makes the vector unit length; returns the length it had.</summary>
@@ -74,21 +55,18 @@ namespace Engine.MathEx
 			return length;
 		}
 
-		public Vec2 ToVec2()
-		{
-			return new Vec2( X, Y );
-		}
+		public Vec2 ToVec2() { return new Vec2( X, Y ); }
 
-		public static Vec3 Cross( Vec3 a, Vec3 b )
+		public static void Cross( ref Vec3 a, ref Vec3 b, out Vec3 result )
 		{
-			return new Vec3( a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X );
+			result = new Vec3( a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X );
 		}
 
 		public static Vec3 Parse( string text )
 		{
 			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
 			if( parts.Length != 3 )
-				throw new FormatException( "Vec3: three numbers expected: \"" + text + "\"." );
+				throw new FormatException( string.Format( "Cannot parse \"{0}\" as Vec3: three numbers expected.", text ) );
 			return new Vec3( float.Parse( parts[ 0 ], CultureInfo.InvariantCulture ), float.Parse( parts[ 1 ], CultureInfo.InvariantCulture ),
 				float.Parse( parts[ 2 ], CultureInfo.InvariantCulture ) );
 		}

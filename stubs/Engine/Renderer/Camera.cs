@@ -35,9 +35,11 @@ namespace Engine.Renderer
 		{
 			Vec3 forward = direction;
 			forward.Normalize();
-			Vec3 right = Vec3.Cross( forward, Vec3.ZAxis );
+			Vec3 zAxis = Vec3.ZAxis;
+			Vec3 right, up;
+			Vec3.Cross( ref forward, ref zAxis, out right );
 			right.Normalize();
-			Vec3 up = Vec3.Cross( right, forward );
+			Vec3.Cross( ref right, ref forward, out up );
 			Vec3 v = point - position;
 			float depth = v.X * forward.X + v.Y * forward.Y + v.Z * forward.Z;
 			if( depth <= 0 )
