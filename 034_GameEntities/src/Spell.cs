@@ -242,8 +242,9 @@ namespace GameEntities
 		}
 	}
 
-	/// <summary>Creates a unit of its type beside the magician, of the magician's faction and
-	/// controlled by a new intellect of the unit type's AI.</summary>
+	/// <summary>Creates a unit of its type, of the magician's faction and controlled by a new
+	/// intellect of the unit type's AI: at the nearest open spawn point of the faction, or beside
+	/// the magician when the faction has no spawn point. With all of them closed it is not possible.</summary>
 	public class SpellSpawn : Spell
 	{
 		public delegate void CreateUnitDelegate( Unit unit, float time, ResourceType resourceType, MagicianUnit magician );
@@ -264,13 +265,37 @@ namespace GameEntities
 
 		protected override bool OnIsPossible()
 		{
-			return Type.UnitType != null && Owner.SpawnedUnits.Count < Owner.Type.MaxSpawnedUnits;
+			Vec3 place;
+			return Type.UnitType != null && Owner.SpawnedUnits.Count < Owner.Type.MaxSpawnedUnits && GetPlace( out place );
+		}
+
+		bool GetPlace( out Vec3 place )
+		{
+			place = Owner.Position + Vec3.XAxis * 2;
+			bool any = false;
+			float best = float.MaxValue;
+			foreach( Entity entity in Map.Instance.Children )
+			{
+				SpawnPoint point = entity as SpawnPoint;
+				if( point == null || point.Faction != Owner.Faction || point.IsSetDeleted )
+					continue;
+				any = true;
+				float distance = ( point.Position - Owner.Position ).LengthSqr();
+				if( point.NumberSpawnSlots > 0 && distance < best )
+				{
+					best = distance;
+					place = point.Position;
+				}
+			}
+			return !any || best != float.MaxValue;
 		}
 
 		protected override void OnPerform()
 		{
+			Vec3 place;
+			GetPlace( out place );
 			Unit unit = (Unit)Entities.Instance.Create( Type.UnitType, Map.Instance );
-			unit.Position = Owner.Position + Vec3.XAxis * 2;
+			unit.Position = place;
 			unit.Faction = Owner.Faction;
 			unit.PostCreate();
 			if( Type.UnitType.InitialAI != null )

@@ -104,7 +104,7 @@ namespace GameEntities
 		[TypeField]
 		WeaponType type = null;
 
-		float readyTime;
+		float reloadTimeRemaining;
 
 		public new WeaponType Type { get { return type; } }
 
@@ -126,13 +126,20 @@ namespace GameEntities
 		/// by the target's property IDs.</summary>
 		internal void Fire( WeaponType.WeaponMode mode, Unit shooter, Dynamic target )
 		{
-			if( Simulation.TickTime < readyTime )
+			if( reloadTimeRemaining > 0 )
 				return;
-			readyTime = Simulation.TickTime + mode.BetweenFireTime;
+			reloadTimeRemaining = mode.BetweenFireTime;
 			float damage = 0;
 			foreach( WeaponType.Effect effect in mode.Effects )
 				damage += effect.Damage * effect.GetPropertyIDFilteredMultiplier( target.Type.PropertyIDs );
 			target.DoDamage( shooter, damage );
+		}
+
+		protected override void OnTick()
+		{
+			base.OnTick();
+			if( reloadTimeRemaining > 0 )
+				reloadTimeRemaining -= TickDelta;
 		}
 	}
 }

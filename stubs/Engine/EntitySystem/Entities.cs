@@ -59,11 +59,13 @@ namespace Engine.EntitySystem
 			return null;
 		}
 
+		/// <summary>The newest entity of that number: the current map's, not one that outlives the
+		/// maps (the world ...) numbered before it.</summary>
 		public Entity GetByIdentifier( uint identifier )
 		{
-			foreach( Entity entity in entities )
-				if( entity.Identifier == identifier )
-					return entity;
+			for( int n = entities.Count - 1; n >= 0; n-- )
+				if( entities[ n ].Identifier == identifier )
+					return entities[ n ];
 			return null;
 		}
 

@@ -1,4 +1,4 @@
-// Engine stand-in: Engine.MathEx.Range (a span of two floats) and Vec2i (two integers).
+// Engine stand-in: Engine.MathEx.Range, a span of two floats.
 using System;
 using System.Globalization;
 
@@ -26,33 +26,6 @@ namespace Engine.MathEx
 		public override string ToString()
 		{
 			return string.Format( CultureInfo.InvariantCulture, "{0} {1}", Minimum, Maximum );
-		}
-	}
-
-	public struct Vec2i
-	{
-		public int X;
-		public int Y;
-
-		public static readonly Vec2i Zero = new Vec2i( 0, 0 );
-
-		public Vec2i( int x, int y )
-		{
-			X = x;
-			Y = y;
-		}
-
-		public static Vec2i Parse( string text )
-		{
-			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
-			if( parts.Length != 2 )
-				throw new FormatException( "Vec2i: two integers expected: \"" + text + "\"." );
-			return new Vec2i( int.Parse( parts[ 0 ], CultureInfo.InvariantCulture ), int.Parse( parts[ 1 ], CultureInfo.InvariantCulture ) );
-		}
-
-		public override string ToString()
-		{
-			return string.Format( CultureInfo.InvariantCulture, "{0} {1}", X, Y );
 		}
 	}
 }
