@@ -37,9 +37,6 @@ namespace GameEntities
 		static GameMap instance;
 		static GameMapSettings settings = new GameMapSettings();
 
-		[TypeField]
-		GameMapType type = null;
-
 		// Unset ranges (maximum below minimum, negative offset) are taken from the settings.
 		[FieldSerialize( "camera_Free_AngleRange" )]
 		Range camera_Free_AngleRange = new Range( 0, -1 );
@@ -61,8 +58,6 @@ namespace GameEntities
 		public static new GameMap Instance { get { return instance; } }
 
 		public static GameMapSettings Settings { get { return settings; } }
-
-		public new GameMapType Type { get { return type; } }
 
 		/// <summary>The rules of the game played on the map; made when the map is launched.</summary>
 		public GameTypeHandler GameTypeHandler { get { return gameTypeHandler; } }

@@ -31,14 +31,8 @@ namespace GameEntities
 		InfluenceType type = null;
 
 		float remainingTime;
-		Unit owner;
 
 		public new InfluenceType Type { get { return type; } }
-
-		/// <summary>The unit that caused the influence.</summary>
-		public Unit Owner { get { return owner; } }
-
-		public float RemainingTime { get { return remainingTime; } }
 
 		public static bool IsCanAdd( InfluenceType type, Dynamic target, Unit owner )
 		{
@@ -64,7 +58,6 @@ namespace GameEntities
 				return null;
 			Influence influence = (Influence)Entities.Instance.Create( type, target );
 			influence.remainingTime = time;
-			influence.owner = owner;
 			influence.PostCreate();
 			return influence;
 		}

@@ -13,13 +13,8 @@ namespace GameEntities
 	/// </summary>
 	public class Intellect : Entity
 	{
-		[TypeField]
-		IntellectType type = null;
-
 		FactionType faction;
 		Unit controlledObject;
-
-		public new IntellectType Type { get { return type; } }
 
 		public FactionType Faction
 		{

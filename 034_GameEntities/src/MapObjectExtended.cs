@@ -76,11 +76,6 @@ namespace GameEntities.CollectionEditorType
 		{
 			return new EntityTypeCollectionItem<T>( (T)EntityTypes.Instance.GetByName( text ) );
 		}
-
-		public override string ToString()
-		{
-			return entityType != null ? entityType.Name : "";
-		}
 	}
 
 	/// <summary>A property ID with the multiplier that applies to objects carrying it.</summary>
@@ -102,15 +97,8 @@ namespace GameEntities.CollectionEditorType
 		}
 	}
 
-	/// <summary>A named part of a mesh.</summary>
+	/// <summary>A part of a mesh.</summary>
 	public class SubMeshCollectionItem
 	{
-		string name = "";
-
-		public string Name
-		{
-			get { return name; }
-			set { name = value ?? ""; }
-		}
 	}
 }

@@ -24,17 +24,12 @@ namespace GameEntities
 			ShowInGame = 128,
 		}
 
-		Attribute attributes;
-		HorizontalAlign horizontalAlign;
-		VerticalAlign verticalAlign;
-
 		public MessageBoxWindow( string text, string description, EButton.ClickDelegate clickHandler, HorizontalAlign horizontalAlign,
 			VerticalAlign verticalAlign, Attribute attributes )
 		{
-			this.attributes = attributes;
-			this.horizontalAlign = horizontalAlign;
-			this.verticalAlign = verticalAlign;
 			Name = "MessageBoxWindow";
+			HorizontalAlign = horizontalAlign;
+			VerticalAlign = verticalAlign;
 			TextBoxWindow.AddText( this, "Description", description );
 			TextBoxWindow.AddText( this, "Text", text );
 			EButton button = new EButton();
@@ -44,37 +39,23 @@ namespace GameEntities
 			{
 				if( clickHandler != null )
 					clickHandler( sender );
-				if( Parent != null )
-					Parent.Controls.Remove( this );
+				SetShouldDetach();
 			};
 			Controls.Add( button );
 		}
-
-		public Attribute Attributes { get { return attributes; } }
-
-		public HorizontalAlign HorizontalAlign { get { return horizontalAlign; } }
-
-		public VerticalAlign VerticalAlign { get { return verticalAlign; } }
 	}
 
 	/// <summary>A text with a headline on the screen; minimized, only the headline stays.</summary>
 	public class TextBoxWindow : EControl
 	{
-		HorizontalAlign horizontalAlign;
-		VerticalAlign verticalAlign;
-
 		public TextBoxWindow( string description, string text, HorizontalAlign horizontalAlign, VerticalAlign verticalAlign )
 		{
-			this.horizontalAlign = horizontalAlign;
-			this.verticalAlign = verticalAlign;
 			Name = "TextBoxWindow";
+			HorizontalAlign = horizontalAlign;
+			VerticalAlign = verticalAlign;
 			AddText( this, "Description", description );
 			AddText( this, "Text", text );
 		}
-
-		public HorizontalAlign HorizontalAlign { get { return horizontalAlign; } }
-
-		public VerticalAlign VerticalAlign { get { return verticalAlign; } }
 
 		public void Minimize()
 		{

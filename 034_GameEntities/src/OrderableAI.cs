@@ -81,11 +81,6 @@ namespace GameEntities
 				this.target = target;
 			}
 
-			public MoveOrder( Vec3 targetPosition )
-			{
-				this.targetPosition = targetPosition;
-			}
-
 			public MapObject Target
 			{
 				get { return target; }

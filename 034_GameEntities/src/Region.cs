@@ -18,15 +18,10 @@ namespace GameEntities
 	{
 		public delegate void ObjectInOutDelegate( Entity sender, MapObject obj );
 
-		[TypeField]
-		RegionType type = null;
-
 		List<MapObject> objectsInRegion = new List<MapObject>();
 
 		public event ObjectInOutDelegate ObjectIn;
 		public event ObjectInOutDelegate ObjectOut;
-
-		public new RegionType Type { get { return type; } }
 
 		public IList<MapObject> ObjectsInRegion { get { return objectsInRegion.AsReadOnly(); } }
 
@@ -54,39 +49,6 @@ namespace GameEntities
 			foreach( MapObject obj in inside )
 				if( !before.Contains( obj ) && ObjectIn != null )
 					ObjectIn( this, obj );
-		}
-	}
-
-	public class SpawnPointType : MapObjectExtendedType
-	{
-	}
-
-	/// <summary>A place where the spawn spells of its faction's magician put the new units, while
-	/// it has spawn slots.</summary>
-	public class SpawnPoint : MapObjectExtended, IFactioned
-	{
-		[TypeField]
-		SpawnPointType type = null;
-
-		[FieldSerialize( "faction" )]
-		FactionType faction;
-
-		[FieldSerialize( "numberSpawnSlots" )]
-		int numberSpawnSlots = 1;
-
-		public new SpawnPointType Type { get { return type; } }
-
-		public FactionType Faction
-		{
-			get { return faction; }
-			set { faction = value; }
-		}
-
-		/// <summary>0 closes the spawn point.</summary>
-		public int NumberSpawnSlots
-		{
-			get { return numberSpawnSlots; }
-			set { numberSpawnSlots = value; }
 		}
 	}
 }
