@@ -76,6 +76,7 @@ namespace Modules.Matchmaking
 				WriteString(netBuffer, "");
 				WriteBoolean(netBuffer, false);
 				WriteString(netBuffer, "");
+				WriteInt32(netBuffer, 0);
 				return netBuffer;
 			}
 
@@ -97,24 +98,24 @@ namespace Modules.Matchmaking
 				object[] parts = new object[21];
 				parts[0] = '\0';
 				parts[1] = currentGame.ID;
-				parts[2] = a.i("AAA=");
+				parts[2] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[3] = currentGame.Name;
-				parts[4] = a.i("AAA=");
+				parts[4] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[5] = currentGame.Type;
-				parts[6] = a.i("AAA=");
+				parts[6] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[7] = currentGame.Map;
-				parts[8] = a.i("AAA=");
+				parts[8] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[9] = IsChatActive() ? "" : ConcatObject('\u0001');
 				parts[10] = GetUserName();
-				parts[11] = a.i("AAA=");
+				parts[11] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[12] = currentGame.MaxPlayers;
-				parts[13] = a.i("AAA=");
+				parts[13] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[14] = currentGame.NumPlayers;
-				parts[15] = a.i("AAA=");
+				parts[15] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[16] = GetFileVersion((global::System.Reflection.AssemblyFileVersionAttribute)((object[])GetCustomAttributes(GetEntryAssembly(), GetTypeFromHandle(typeof(global::System.Reflection.AssemblyFileVersionAttribute).TypeHandle), false))[0]);
-				parts[17] = a.i("AAA=");
+				parts[17] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[18] = currentGame.Password;
-				parts[19] = a.i("AAA=");
+				parts[19] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[20] = channel;
 
 				byte[] data = GetBytes(encoding, ConcatObjects(parts));
@@ -133,10 +134,24 @@ namespace Modules.Matchmaking
 				try
 				{
 					ReadPacket(packet, ref array);
+					TagLanPeer((global::Lidgren.Network.NetConnection)GetSender(packet));
 					CallHandleMessage(array, GetSender(packet));
 				}
 				catch (System.Exception)
 				{
+				}
+			}
+
+			/// <summary>
+			/// Tags a connection that another game made with the LAN hail as a LAN peer.
+			/// </summary>
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+			static void TagLanPeer(global::Lidgren.Network.NetConnection connection)
+			{
+				object prefix = Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName);
+				if (connection != null && connection.Tag == null && GetRemoteHailData(connection) != null && StringEquals(GetString(GetAsciiEncoding(), GetRemoteHailData(connection)), prefix))
+				{
+					connection.Tag = prefix;
 				}
 			}
 
@@ -171,7 +186,7 @@ namespace Modules.Matchmaking
 				string[] words = (string[])Split(message, new char[0]);
 				if (StringEquals(words[1], ""))
 				{
-					message = (string)Concat4(a.i("LQAtAD4A"), words[0], a.i("IAA="), TrimStart(Substring(TrimStart(Substring(TrimStart(Substring(message, GetLength(words[0])), new char[0]), GetLength(words[1])), new char[0]), GetLength(words[2])), new char[0]));
+					message = (string)Concat4(TextUtilities.DecodeBase64Unicode("LQAtAD4A"), words[0], TextUtilities.DecodeBase64Unicode("IAA="), TrimStart(Substring(TrimStart(Substring(TrimStart(Substring(message, GetLength(words[0])), new char[0]), GetLength(words[1])), new char[0]), GetLength(words[2])), new char[0]));
 				}
 				DeliverChatMessage(chatChannel, message);
 			}
@@ -214,7 +229,7 @@ namespace Modules.Matchmaking
 					{
 						return;
 					}
-					text = (string)Substring(parts[1], IndexOf(parts[1], a.i("XQA6ACAA")) + GetLength(a.i("XQA6ACAA")));
+					text = (string)Substring(parts[1], IndexOf(parts[1], TextUtilities.DecodeBase64Unicode("XQA6ACAA")) + GetLength(TextUtilities.DecodeBase64Unicode("XQA6ACAA")));
 					global::Matchmaking.Matchmaking.Provider.CheckForPrivateChatMessage(ref text);
 					if (IsNullOrEmpty(text))
 					{
@@ -273,6 +288,87 @@ namespace Modules.Matchmaking
 					CallSendToLanPeers(GetEmptyPacket());
 					currentGame = (global::Matchmaking.Matchmaking.Game)NewGame(0u, "", 0u, "", "", 0, 0, "", "", false);
 					CallSendToLanPeers(GetGameInfoPacket());
+				}
+				catch (System.Exception)
+				{
+				}
+			}
+
+			/// <summary>
+			/// Seconds between two searches for the games on this machine's ports.
+			/// </summary>
+			const float BroadcastInterval = 1f;
+
+			/// <summary>
+			/// While looking for games: searches the ports again when the broadcast timer runs out;
+			/// connects to the games found as a LAN peer and asks for their info (an empty packet);
+			/// reads the LAN packets; keeps the games found and the users on the channel, in order.
+			/// </summary>
+			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+			static void k46LBpRqL(float delta)
+			{
+				try
+				{
+					object prefix = Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName);
+					broadcastTimer -= GetTickDelta();
+					if (broadcastTimer <= 0f)
+					{
+						broadcastTimer = BroadcastInterval;
+						for (int n = -2; n <= 2; n++)
+						{
+							DiscoverLocalPeers(EventSerialization.Network.Peer, GetPort(GetConfiguration(EventSerialization.Network.Peer)) + n);
+						}
+					}
+
+					global::Lidgren.Network.NetMessageType type;
+					global::Lidgren.Network.NetConnection sender;
+					ResetBuffer(packetBuffer);
+					while (EventSerialization.Network.Peer.ReadMessage(packetBuffer, out type, out sender))
+					{
+						if (type == global::Lidgren.Network.NetMessageType.ServerDiscovered)
+						{
+							sender = (global::Lidgren.Network.NetConnection)ConnectPeer(EventSerialization.Network.Peer, ReadIPEndPoint(packetBuffer), GetBytes(GetAsciiEncoding(), prefix));
+							if (sender.Tag == null)
+							{
+								sender.Tag = prefix;
+							}
+							SendToConnection(EventSerialization.Network.Peer, GetEmptyPacket(), sender, global::Lidgren.Network.NetChannel.ReliableInOrder1);
+						}
+						else
+						{
+							TagLanPeer(sender);
+							CallReadLanPacket(packetBuffer, sender);
+						}
+						ResetBuffer(packetBuffer);
+					}
+
+					global::System.Collections.Generic.List<string> infos = new global::System.Collections.Generic.List<string>();
+					foreach (global::Lidgren.Network.NetConnection item in ((global::Lidgren.Network.NetServer)EventSerialization.Network.Peer).Connections)
+					{
+						if (GetStatus(item) == global::Lidgren.Network.NetConnectionStatus.Connected && item.Tag is string && StartsWith(item.Tag, prefix) && StringNotEquals(item.Tag, prefix))
+						{
+							infos.Add((string)Substring(item.Tag, GetLength(prefix)));
+						}
+					}
+					SortStrings(infos);
+					global::System.Collections.Generic.List<global::Matchmaking.Matchmaking.Game> games = new global::System.Collections.Generic.List<global::Matchmaking.Matchmaking.Game>();
+					global::System.Collections.Generic.List<string> users = new global::System.Collections.Generic.List<string>();
+					foreach (string info in infos)
+					{
+						string[] array = (string[])Split(info, new char[1]);
+						global::Matchmaking.Matchmaking.Game game = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(array[0]), array[1], ParseUInt32(array[2]), array[3], array[4], ParseInt32(array[5]), ParseInt32(array[6]), array[7], "", false);
+						if (game.ID != 0)
+						{
+							games.Add(game);
+						}
+						if (StringEquals(array[9], channel) && !StartsWith(array[4], ConcatObject('\u0001')))
+						{
+							users.Add(array[4]);
+						}
+					}
+					SortStrings(users);
+					Games = (global::Matchmaking.Matchmaking.Game[])GamesToArray(games);
+					ChannelUsers = (string[])StringsToArray(users);
 				}
 				catch (System.Exception)
 				{
@@ -404,7 +500,7 @@ namespace Modules.Matchmaking
 				string[] array2 = default(string[]);
 				string text = default(string);
 
-				message = (string)Concat4(a.i("WwA="), GetUserName(), a.i("XQA6ACAA"), message);
+				message = (string)Concat4(TextUtilities.DecodeBase64Unicode("WwA="), GetUserName(), TextUtilities.DecodeBase64Unicode("XQA6ACAA"), message);
 
 				netBuffer = new global::Lidgren.Network.NetBuffer();
 				WriteSingle(netBuffer, 0f);
@@ -417,7 +513,7 @@ namespace Modules.Matchmaking
 				object[] parts = new object[4];
 				parts[0] = '\u0001';
 				parts[1] = channel;
-				parts[2] = a.i("AAA=");
+				parts[2] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[3] = message;
 				array = GetBytes(encoding, ConcatObjects(parts));
 				WriteInt32(netBuffer, array.Length);
@@ -425,7 +521,7 @@ namespace Modules.Matchmaking
 				CallSendToLanPeers(netBuffer);
 
 				array2 = (string[])Split(Substring(GetString(GetAsciiEncoding(), array), 1), new char[1]);
-				text = (string)Substring(array2[1], IndexOf(array2[1], a.i("XQA6ACAA")) + GetLength(a.i("XQA6ACAA")));
+				text = (string)Substring(array2[1], IndexOf(array2[1], TextUtilities.DecodeBase64Unicode("XQA6ACAA")) + GetLength(TextUtilities.DecodeBase64Unicode("XQA6ACAA")));
 				global::Matchmaking.Matchmaking.Provider.CheckForPrivateChatMessage(ref text);
 				if (IsNullOrEmpty(text))
 				{
@@ -455,7 +551,7 @@ namespace Modules.Matchmaking
 					RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(k46LBpRqL));
 				}
 				RemoveListenHandler(new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket));
-				CallShutdown(this);
+				base.Shutdown();
 			}
 
 			/// <summary>

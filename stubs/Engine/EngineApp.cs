@@ -48,6 +48,9 @@ namespace Engine
 
 		public ChannelGroup DefaultSoundChannelGroup { get { return defaultSoundChannelGroup; } }
 
+		/// <summary>The configuration (see Config.cs).</summary>
+		public EngineConfig Config { get; } = new EngineConfig();
+
 		/// <summary>The stand-in runs the game, never the resource editor.</summary>
 		public bool IsResourceEditor { get { return false; } }
 

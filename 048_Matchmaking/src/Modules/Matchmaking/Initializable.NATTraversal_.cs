@@ -4,7 +4,7 @@ using System.Net;
 using GameCommon;
 using Engine;
 using Lidgren.Network;
-using Modules.EventSerialization;
+using EventSerialization;
 
 namespace Modules.Matchmaking
 {
