@@ -6,8 +6,8 @@ using Engine.MathEx;
 using GameEntities;
 using GameEntities.CollectionEditorType;
 using Engine.Utils;
-using GameEntities.MoveAI;
-using GameEntities.AttackAI;
+using static GameEntities.MoveAI;
+using static GameEntities.AttackAI;
 
 namespace Modules.CaptureTheFlag
 {
@@ -18,7 +18,7 @@ namespace Modules.CaptureTheFlag
             partial class AttackerTracker
             {
                 /// <summary>
-                /// Keeps dk (target -&gt; attackers) and the count buckets q1Qr0gUlZ in step when a
+                /// Keeps dk (target -&gt; attackers) and the count buckets unitsByGroup in step when a
                 /// unit of this faction changes order; a target sits in the bucket indexed by its
                 /// attacker count.
                 /// </summary>
@@ -29,24 +29,24 @@ namespace Modules.CaptureTheFlag
                     MoveOrder newMove = newOrder as MoveOrder;
 
                     // Orders given to other factions' units are not tracked.
-                    if (intellect.Faction != WwmMOuNOH.Faction)
+                    if (intellect.Faction != owner.Faction)
                         return;
 
                     // A friendly unit is never counted as a target, so a move onto an ally neither
                     // adds nor removes an attacker.
-                    Unit oldTarget = oldMove.Target as Unit;
+                    Unit oldTarget = oldMove?.Target as Unit;
                     if (oldTarget != null && oldTarget.Intellect != null &&
-                        oldTarget.Intellect.Faction == WwmMOuNOH.Faction)
+                        oldTarget.Intellect.Faction == owner.Faction)
                         oldTarget = null;
 
                     Unit newTarget = null;
                     // The exact type is compared, so only a plain AttackOrder records a new
                     // target, not a subclass of it.
-                    if (newMove.GetType() == typeof(AttackOrder))
+                    if (newMove?.GetType() == typeof(AttackOrder))
                     {
                         newTarget = newMove.Target as Unit;
                         if (newTarget != null && newTarget.Intellect != null &&
-                            newTarget.Intellect.Faction == WwmMOuNOH.Faction)
+                            newTarget.Intellect.Faction == owner.Faction)
                             newTarget = null;
                     }
 
@@ -95,22 +95,22 @@ namespace Modules.CaptureTheFlag
                     {
                         // One pass moves each changed target from its old bucket to the bucket of
                         // its new count; a target already in the right bucket stops the search.
-                        for (int i = 0; i < q1Qr0gUlZ.Count; i++)
+                        for (int i = 0; i < unitsByGroup.Count; i++)
                         {
                             if (newAttackers != null)
                             {
                                 if (newAttackers.Count == i)
                                 {
-                                    if (q1Qr0gUlZ[i].Contains(newTarget))
+                                    if (unitsByGroup[i].Contains(newTarget))
                                         newAttackers = null;
                                 }
-                                else if (q1Qr0gUlZ[i].Remove(newTarget))
+                                else if (unitsByGroup[i].Remove(newTarget))
                                 {
                                     // Buckets grow on demand: a target reaching 3 attackers needs
                                     // index 3, so lists 0..3 must exist.
-                                    while (q1Qr0gUlZ.Count <= newAttackers.Count)
-                                        q1Qr0gUlZ.Add(new List<Unit>());
-                                    q1Qr0gUlZ[newAttackers.Count].Add(newTarget);
+                                    while (unitsByGroup.Count <= newAttackers.Count)
+                                        unitsByGroup.Add(new List<Unit>());
+                                    unitsByGroup[newAttackers.Count].Add(newTarget);
                                     newAttackers = null;
                                 }
                             }
@@ -119,14 +119,14 @@ namespace Modules.CaptureTheFlag
                             {
                                 if (oldAttackers.Count == i)
                                 {
-                                    if (q1Qr0gUlZ[i].Contains(oldTarget))
+                                    if (unitsByGroup[i].Contains(oldTarget))
                                         oldAttackers = null;
                                 }
-                                else if (q1Qr0gUlZ[i].Remove(oldTarget))
+                                else if (unitsByGroup[i].Remove(oldTarget))
                                 {
                                     // A count that dropped is always lower than the index it came
                                     // from, so that bucket already exists.
-                                    q1Qr0gUlZ[oldAttackers.Count].Add(oldTarget);
+                                    unitsByGroup[oldAttackers.Count].Add(oldTarget);
                                     oldAttackers = null;
                                 }
                             }
@@ -139,22 +139,20 @@ namespace Modules.CaptureTheFlag
                     // The remaining steps run only for a unit left without a target, and only
                     // while the unit, its intellect and this player's controlled object are still
                     // alive.
-                    if (newMove.Target != null)
-                        return;
-                    if (newMove == null)
+                    if (newMove?.Target != null)
                         return;
                     if (unit.IsSetDeleted)
                         return;
                     if (intellect.IsSetDeleted)
                         return;
-                    if (!WwmMOuNOH.y1xgRRwCX.H0qGQuKGi.CEj4CPtwY().Contains(unit.Type))
+                    if (!owner.ArtificialPlayer.Production.UnitTypes.Contains(unit.Type))
                         return;
-                    if (WwmMOuNOH.ControlledObject == null)
+                    if (owner.ControlledObject == null)
                         return;
-                    if (!WwmMOuNOH.y1xgRRwCX.H0qGQuKGi.o7lHQwthE().Contains(unit))
+                    if (!owner.ArtificialPlayer.Production.SpawnedUnits.Contains(unit))
                         return;
 
-                    dl(unit);
+                    AttackNearestUnit(unit);
                 }
 
                 void OnTargetDestroying(Entity entity)
@@ -171,17 +169,17 @@ namespace Modules.CaptureTheFlag
                 /// </summary>
                 void OnOwnerDestroying(Entity entity)
                 {
-                    Entities.Instance.CreateEntity -= s0ySZAuGt;
+                    Entities.Instance.CreateEntity -= OnUnitCreated;
                     OrderableAI.Global.OrderChange -= OnOrderChange;
                 }
 
                 void RemoveFromGroups(Entity entity)
                 {
-                    for (int i = 0; i < q1Qr0gUlZ.Count; i++)
+                    for (int i = 0; i < unitsByGroup.Count; i++)
                     {
                         // A target is kept in at most one bucket, so the search stops after the
                         // first removal.
-                        if (q1Qr0gUlZ[i].Remove((Unit)entity))
+                        if (unitsByGroup[i].Remove((Unit)entity))
                             break;
                     }
                 }

@@ -12,11 +12,11 @@ namespace Modules.CaptureTheFlag {
 
 	public partial class CaptureTheFlagProductionBuildingAI : AI {
 		protected partial class ArtificialPlayerClass {
-			private partial class tm0bf9wLCo17MUACE9s {
+			private partial class GroupWeights {
 
 				public void UpdateProduction() {
-					var owner = (CaptureTheFlagProductionBuildingAI)s2dZoQuQF;
-					if( !( (CaptureTheFlagProductionBuildingAI)owner.ArtificialPlayer.Owner ).ArtificialPlayer.Production.IsProductionAvailable() ) {
+					var owner = (CaptureTheFlagProductionBuildingAI)this.owner;
+					if( !( (CaptureTheFlagProductionBuildingAI)owner.ArtificialPlayer.Owner ).ArtificialPlayer.Production.CanProduce() ) {
 						return;
 					}
 
@@ -26,28 +26,28 @@ namespace Modules.CaptureTheFlag {
 					}
 					// The global pause is measured from the last successful production. The
 					// comparison is strict, so production waits until the pause has fully elapsed.
-					if( !( dy + pauseSecondsBetweenUnitProductions < Simulation.TickTime ) ) {
+					if( !( delay + pauseSecondsBetweenUnitProductions < Simulation.TickTime ) ) {
 						return;
 					}
 
 					// The handler index must match the numeric UnitGroupID value, since the
 					// scheduled group indexes this array directly.
-					var productionHandlers = new Action<object>[ jdV1JJPYP ];
+					var productionHandlers = new Action<object>[ numberOfGroup ];
 					productionHandlers[ 0 ] = ClusteringProductionGroup_BuildingInvasionWithFighters;
 					productionHandlers[ 1 ] = ClusteringProductionGroup_BuildingInvasionWithShockWave;
 					productionHandlers[ 2 ] = ClusteringProductionGroup_BuildingCountered;
 
 					var production = owner.ArtificialPlayer.Production;
-					var producibleGroups = new bool[ jdV1JJPYP ];
-					foreach( UnitType unitType in production.GetUnitTypes() ) {
-						if( production.CanProduceUnitType( unitType ) ) {
-							producibleGroups[ (int)production.GetUnitGroup( unitType ) ] = true;
+					var producibleGroups = new bool[ numberOfGroup ];
+					foreach( UnitType unitType in production.UnitTypes ) {
+						if( production.IsSpawnSpellExists( unitType ) ) {
+							producibleGroups[ (int)production.GetUnitGroupID( unitType ) ] = true;
 						}
 					}
 
-					var units = new int[ jdV1JJPYP ];
-					foreach( Unit unit in production.GetUnits() ) {
-						units[ (int)production.GetUnitGroup( unit.Type ) ]++;
+					var units = new int[ numberOfGroup ];
+					foreach( Unit unit in production.SpawnedUnits ) {
+						units[ (int)production.GetUnitGroupID( unit.Type ) ]++;
 					}
 
 					// Determine unit group rules that are not in dependence of other unit groups
@@ -69,8 +69,8 @@ namespace Modules.CaptureTheFlag {
 										// The produced-count table is read in both orders: [ratio
 										// group, option group] and [option group, ratio group]
 										// count different things.
-										var producedOfRatioGroup = WOoL0rylv[ (int)groupRatio.Group, (int)productionOption.Group ];
-										var producedOfOptionGroup = WOoL0rylv[ (int)productionOption.Group, (int)groupRatio.Group ];
+										var producedOfRatioGroup = clampedTexture[ (int)groupRatio.Group, (int)productionOption.Group ];
+										var producedOfOptionGroup = clampedTexture[ (int)productionOption.Group, (int)groupRatio.Group ];
 										if( producedOfRatioGroup == 0 && producedOfOptionGroup == 0 ) {
 											continue;
 										}
@@ -85,7 +85,7 @@ namespace Modules.CaptureTheFlag {
 										if( !( ratioBalance > 0 || ( ratioBalance == 0 && producedOfRatioGroup < producedOfOptionGroup ) ) ) {
 											continue;
 										}
-										if( !( CTqDoaOXg[ (int)groupRatio.Group ] < Simulation.TickTime ) ) {
+										if( !( weights[ (int)groupRatio.Group ] < Simulation.TickTime ) ) {
 											continue;
 										}
 										if( !producibleGroups[ (int)groupRatio.Group ] ) {
@@ -98,7 +98,7 @@ namespace Modules.CaptureTheFlag {
 									// The option is kept only when its own group is off its pause.
 									// Otherwise the previous choice is restored and the next
 									// option is tried, so a later option can still win.
-									if( CTqDoaOXg[ (int)productionOption.Group ] < Simulation.TickTime ) {
+									if( weights[ (int)productionOption.Group ] < Simulation.TickTime ) {
 										break;
 									}
 									scheduledGroup = unitGroupCandidate;
@@ -108,7 +108,7 @@ namespace Modules.CaptureTheFlag {
 						}
 					}
 
-					if( !( CTqDoaOXg[ (int)scheduledGroup ] < Simulation.TickTime ) ) {
+					if( !( weights[ (int)scheduledGroup ] < Simulation.TickTime ) ) {
 						return;
 					}
 					// A non-positive count stops production here.
@@ -124,14 +124,14 @@ namespace Modules.CaptureTheFlag {
 						return;
 					}
 
-					dy = Simulation.TickTime;
+					delay = Simulation.TickTime;
 					if( owner.Difficulty is TheBuildingAITypeType ) {
 						foreach( var groupPause in ( ( TheBuildingAITypeType )owner.Difficulty ).UnitProduction.PauseSecondsBetweenSameUnitProduction ) {
 							if( scheduledGroup == groupPause.Group ) {
 								// The same group can be scheduled again only after this time has
 								// passed. Groups with no configured pause keep their previous
 								// deadline.
-								CTqDoaOXg[ (int)scheduledGroup ] = Simulation.TickTime + groupPause.PauseSeconds;
+								weights[ (int)scheduledGroup ] = Simulation.TickTime + groupPause.PauseSeconds;
 								break;
 							}
 						}
@@ -139,36 +139,36 @@ namespace Modules.CaptureTheFlag {
 					// After each production, every group's count toward the scheduled group rises
 					// by one, and the scheduled group's counts toward all others reset. This
 					// bookkeeping drives the ratio rules on the next call.
-					for( var i = 0; i < jdV1JJPYP; i++ ) {
-						WOoL0rylv[ i, (int)scheduledGroup ]++;
-						WOoL0rylv[ (int)scheduledGroup, i ] = 0;
+					for( var i = 0; i < numberOfGroup; i++ ) {
+						clampedTexture[ i, (int)scheduledGroup ]++;
+						clampedTexture[ (int)scheduledGroup, i ] = 0;
 					}
 				}
 
 				private void ClusteringProductionGroup_BuildingInvasionWithFighters( object production ) {
-					((bool[])production)[ 0 ] = ( (CaptureTheFlagProductionBuildingAI)s2dZoQuQF ).ArtificialPlayer.Production.BuildingInvasionWithFighters( null );
+					((bool[])production)[ 0 ] = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer.Production.ProduceBuilder( null );
 				}
 
 				private void ClusteringProductionGroup_BuildingInvasionWithShockWave( object production ) {
-					((bool[])production)[ 0 ] = ( (CaptureTheFlagProductionBuildingAI)s2dZoQuQF ).ArtificialPlayer.Production.BuildingInvasionWithShockWave( null );
+					((bool[])production)[ 0 ] = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer.Production.ProduceCapper( null );
 				}
 
 				private void ClusteringProductionGroup_BuildingCountered( object production ) {
-					var artificialPlayer = ( (CaptureTheFlagProductionBuildingAI)s2dZoQuQF ).ArtificialPlayer;
-					var attackTarget = (Unit)artificialPlayer.AttackPlanner.GetAttackTarget();
+					var artificialPlayer = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer;
+					var attackTarget = (Unit)artificialPlayer.AttackPlanner.FindTarget();
 					// With no attacker to counter, the result stays false and nothing is produced.
 					if( attackTarget == null ) {
 						return;
 					}
 
 					// Counter-strike with the most efficient unit against the players attack unit
-					var strongestShooter = (UnitType)artificialPlayer.AttackPlanner.SuitableCounterStrikeShooterForType( attackTarget );
+					var strongestShooter = (UnitType)artificialPlayer.AttackPlanner.FindPriorityTarget( attackTarget );
 
 					// A category is produced only if it matches the chosen shooter. When none
 					// matches, the result stays false.
-					for( int i = 0; i < artificialPlayer.Production.GetUnitCategories().Count; i++ ) {
-						if( artificialPlayer.Production.GetUnitCategories()[ i ] == strongestShooter ) {
-							((bool[])production)[ 0 ] = artificialPlayer.Production.BuildingProduce( i, new object[] { new GameEntities.AttackAI.AttackOrder( attackTarget ) } );
+					for( int i = 0; i < artificialPlayer.Production.IntermediateUnitTypes.Count; i++ ) {
+						if( artificialPlayer.Production.IntermediateUnitTypes[ i ] == strongestShooter ) {
+							((bool[])production)[ 0 ] = artificialPlayer.Production.ProduceFighter( i, new object[] { new GameEntities.AttackAI.AttackOrder( attackTarget ) } );
 							break;
 						}
 					}

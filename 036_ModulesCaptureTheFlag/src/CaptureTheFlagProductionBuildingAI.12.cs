@@ -181,11 +181,8 @@ namespace Modules.CaptureTheFlag
 				#endregion
 			}
 
-			private partial class YI7FLSwhNVP3x58noLV
+			private partial class ReturnerManager
 			{
-				object owner;
-				object state;
-				float time;
 			}
 		}
 

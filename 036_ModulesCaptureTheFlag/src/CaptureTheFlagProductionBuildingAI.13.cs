@@ -23,7 +23,7 @@ namespace Modules.CaptureTheFlag
             /// Chooses and holds the units that chase the flag bearer or pick up the dropped
             /// friendly flag.
             /// </summary>
-            private class ReturnerManager
+            private partial class ReturnerManager
             {
                 public CaptureTheFlagProductionBuildingAI ai;
                 public List<Unit> returnerAssets;
@@ -34,7 +34,7 @@ namespace Modules.CaptureTheFlag
                 /// </summary>
                 public void OrderUpdate(List<Unit>[] prisonersOfWar)
                 {
-                    Flag friendlyFlag = (Flag)ai.ArtificialPlayer.OwnFlag.GetFlag();
+                    Flag friendlyFlag = (Flag)ai.ArtificialPlayer.Production.OwnFlag;
                     // If the flag is missing or already back on its stand, no returners are needed
                     // and every held unit is released.
                     if (friendlyFlag == null || friendlyFlag.FlagStand.IsFlagPresent)

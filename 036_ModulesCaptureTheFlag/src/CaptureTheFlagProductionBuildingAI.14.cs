@@ -24,7 +24,7 @@ protected partial class ArtificialPlayerClass
 
             // Does nothing while flags exist but the lookup returns null; with no flags at all it
             // goes on.
-            if( ((LoZl5lwbJfj52ud11DF)owner.H0qGQuKGi).Zhsm7RoPt() == null && Flag.Flags.Count > 0 )
+            if( owner.Production.EnemyFlag == null && Flag.Flags.Count > 0 )
                 return;
 
             var difficulty = ((GameEntities.AI)XZ5W2OIki).Difficulty as CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType;
@@ -36,10 +36,10 @@ protected partial class ArtificialPlayerClass
                 building.CreateTime - Map.Instance.CreateTime + difficulty.PauseSecondsInitially > GameEntities.Simulation.TickTime )
                 return;
 
-            ((tm0bf9wLCo17MUACE9s)owner.ag).YiowGRsGD();
+            ((GroupWeights)owner.data3).UpdateProduction();
 
             var unitsList = new List<GameEntities.Unit>();
-            foreach( var unit in ((LoZl5lwbJfj52ud11DF)owner.H0qGQuKGi).o7lHQwthE() )
+            foreach( var unit in owner.Production.SpawnedUnits )
                 unitsList.Add( unit );
 
             // All of the player's units form a single group, and every behaviour step below gets
@@ -47,12 +47,12 @@ protected partial class ArtificialPlayerClass
             var groups = new List<GameEntities.Unit>[1];
             groups[ 0 ] = unitsList;
 
-            ((Xnyly7wRrtTbL9nVyj7)owner.VRcJIsOtl).YiowGRsGD( groups );
-            ((Xnyly7wRrtTbL9nVyj7)owner.VRcJIsOtl).ee( groups );
-            ((YI7FLSwhNVP3x58noLV)owner.s0ySZAuGt).YiowGRsGD( groups );
-            ((QttjdVXJJPYPWOo0ry)owner.t3SsZdLyZ).YiowGRsGD( groups );
-            ((mKue4Y8ghy4pfqNWam)owner.qORdYJkrU).YiowGRsGD( groups );
-            ((RsRAbORuBEkZpRhimH)owner.ln17dw9J6).YiowGRsGD( groups );
+            ((Xnyly7wRrtTbL9nVyj7)owner.data4).YiowGRsGD( groups );
+            ((Xnyly7wRrtTbL9nVyj7)owner.data4).ee( groups );
+            ((ReturnerManager)owner.data5).OrderUpdate( groups );
+            ((FlagGroupCommander)owner.data6).AssignFlagOrders( groups );
+            ((mKue4Y8ghy4pfqNWam)owner.data7).YiowGRsGD( groups );
+            owner.AttackPlanner.AssignFighterOrders( groups );
         }
     }
 }
@@ -68,6 +68,14 @@ protected partial class ArtificialPlayerClass
          new SpellSharing(productionBuildingAI); }private class SpellSharing
             {
                 object emphasizedObject; object spellOwner;
+            public SpellSharing(CaptureTheFlagProductionBuildingAI productionBuildingAI)
+            {
+                SpellSharingHandlers handlers = new SpellSharingHandlers();
+                handlers.playerUnit = productionBuildingAI.ControlledObject;
+                handlers.owner = this;
+                handlers.destroyingHandler = new Entity.DestroyingDelegate(handlers.OnCasterDestroying);
+                productionBuildingAI.ControlledObject.Tick += handlers.UpdateSharedSpells;
+            }
 private sealed class SpellSharingHandlers
 {
  public object playerUnit; public object destroyingHandler; public object owner;public SpellSharingHandlers()
@@ -141,12 +149,23 @@ public void UpdateSharedSpells(Entity sender)
 		}
     }
 
-    private partial class mYhJqswm1OoU96TDVXf
+    private partial class Planning
     {
         private object VRcJIsOtl;
 
 		internal class n
 		{
+			/// <summary>Deletes the units of the faction that construct a building.</summary>
+			public n(CaptureTheFlagProductionBuildingAI ai)
+			{
+				FactionCleanup cleanup = new FactionCleanup();
+				cleanup.owner = ai;
+				cleanup.faction = ai.Faction;
+				cleanup.buildingConstructedHandler = new GameEntities.SpellConstructBuilding.BuildingConstructedDelegate(cleanup.DeleteUnitOfFaction);
+				GameEntities.SpellConstructBuilding.BuildingConstructed += (GameEntities.SpellConstructBuilding.BuildingConstructedDelegate)cleanup.buildingConstructedHandler;
+				ai.ControlledObject.Destroying += cleanup.OnDestroying;
+			}
+
 			private sealed class FactionCleanup
 			{
  public object owner; public object faction; public object buildingConstructedHandler;public FactionCleanup()

@@ -12,7 +12,7 @@ namespace Modules.CaptureTheFlag
 {
 	public partial class CaptureTheFlagProductionBuildingAI : AI
 	{
-		private partial class ProductionController
+		private partial class ProductionManager
 		{
 			private partial class ResourceLinker
 			{
@@ -73,7 +73,7 @@ namespace Modules.CaptureTheFlag
 							building.Attach( attached );
 						}
 
-						var settings = Scope.Owner.controller.settings;
+						var settings = Scope.Owner.productionManager.settings;
 						var target = ResourceRegenerator.Get( BaseObject, settings.GetResourceType() );
 						if( target == null )
 							return;
@@ -104,7 +104,7 @@ namespace Modules.CaptureTheFlag
 							attached.MapObject.SetDeleted();
 						}
 
-						var settings = Scope.Owner.controller.settings;
+						var settings = Scope.Owner.productionManager.settings;
 						var target = ResourceRegenerator.Get( BaseObject, settings.GetResourceType() );
 						if( target == null )
 							return;

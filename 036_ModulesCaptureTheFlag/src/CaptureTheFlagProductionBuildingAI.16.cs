@@ -12,11 +12,11 @@ namespace Modules.CaptureTheFlag
 {
 	public partial class CaptureTheFlagProductionBuildingAI : AI
 	{
-		private partial class mYhJqswm1OoU96TDVXf
+		private partial class Planning
 		{
-			private partial class oujdNIw4jwIJGnAb2f8
+			private partial class TypeCounter
 			{
-				private sealed partial class caHaYSwaUsfTeT6scrJ
+				private sealed partial class CounterScope
 				{
 					public void OnDeliverSpellPossible( Spell spell, MagicianUnit unit, ref bool possible )
 					{
@@ -28,7 +28,7 @@ namespace Modules.CaptureTheFlag
 						if( unit.Intellect.Faction != Zhsm7RoPt )
 							return;
 
-						oujdNIw4jwIJGnAb2f8 manager = (oujdNIw4jwIJGnAb2f8)CEj4CPtwY;
+						TypeCounter manager = (TypeCounter)CEj4CPtwY;
 						CaptureTheFlagProductionBuildingAIType.EachPlayerType.LimitBuildingConstructionType limit =
 							( (CaptureTheFlagProductionBuildingAIType)Vr6c96YhH ).EachPlayer.LimitBuildingConstruction;
 						MapObjectType buildingType = constructSpell.Type.BuildingType;
@@ -113,32 +113,32 @@ namespace Modules.CaptureTheFlag
 
 					public void OnBuildingConstructed( MapObject building, MapObjectType buildingType, Unit unit )
 					{
-						mZDW6gwKC1PhGgwPw7v typeHolder = new mZDW6gwKC1PhGgwPw7v();
-						typeHolder.YiowGRsGD = buildingType;
+						TypeScope typeHolder = new TypeScope();
+						typeHolder.type = buildingType;
 
 						CaptureTheFlagProductionBuildingAIType.EachPlayerType.LimitBuildingConstructionType limit =
 							( (CaptureTheFlagProductionBuildingAIType)Vr6c96YhH ).EachPlayer.LimitBuildingConstruction;
 						foreach( GameEntities.CollectionEditorType.EntityTypeCollectionItem<MapObjectType> item in limit.LimitedBuildingTypes )
 						{
-							if( item.EntityType != typeHolder.YiowGRsGD )
+							if( item.EntityType != typeHolder.type )
 								continue;
 
-							Iq366dwfQpZZI2evdEF counter = new Iq366dwfQpZZI2evdEF();
+							CountReleaseHandler counter = new CountReleaseHandler();
 							counter.typeHolder = typeHolder;
 							counter.owner = this;
 
 							//add to production list
 							Dictionary<MapObjectType, int> productions =
-								(Dictionary<MapObjectType, int>)( (oujdNIw4jwIJGnAb2f8)CEj4CPtwY ).ft;
+								(Dictionary<MapObjectType, int>)( (TypeCounter)CEj4CPtwY ).ft;
 							// TryGetValue leaves the count at 0 for a new type, so the first
 							// building stores 1.
-							productions.TryGetValue( (MapObjectType)typeHolder.YiowGRsGD, out counter.count );
-							productions.Remove( (MapObjectType)typeHolder.YiowGRsGD );
+							productions.TryGetValue( (MapObjectType)typeHolder.type, out counter.count );
+							productions.Remove( (MapObjectType)typeHolder.type );
 							counter.count = counter.count + 1;
-							productions.Add( (MapObjectType)typeHolder.YiowGRsGD, counter.count );
+							productions.Add( (MapObjectType)typeHolder.type, counter.count );
 
 							//subscribe building events for removing
-							building.Destroying += counter.YiowGRsGD;
+							building.Destroying += counter.OnEntityDestroying;
 							break;
 						}
 					}
@@ -158,7 +158,7 @@ namespace Modules.CaptureTheFlag
 						( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)fy )( handler.site, buildingType, handler.unit );
 
 						Dictionary<MapObject, Vec2i> spellToUnitMap =
-							(Dictionary<MapObject, Vec2i>)( (oujdNIw4jwIJGnAb2f8)CEj4CPtwY ).nn0q0rLyb;
+							(Dictionary<MapObject, Vec2i>)( (TypeCounter)CEj4CPtwY ).nn0q0rLyb;
 						spellToUnitMap.Remove( handler.unit );
 						// Remove then Add keeps a single entry per unit, so a newer site replaces
 						// the earlier one.
@@ -184,14 +184,14 @@ namespace Modules.CaptureTheFlag
 
 					internal sealed class SiteDestroyingHandler
 					{
-						public caHaYSwaUsfTeT6scrJ owner;
+						public CounterScope owner;
 						public MapObject site;
 						public Unit unit;
 
 						public void OnSiteDestroying( Entity entity )
 						{
 							Dictionary<MapObject, Vec2i> spellToUnitMap =
-								(Dictionary<MapObject, Vec2i>)( (oujdNIw4jwIJGnAb2f8)owner.CEj4CPtwY ).nn0q0rLyb;
+								(Dictionary<MapObject, Vec2i>)( (TypeCounter)owner.CEj4CPtwY ).nn0q0rLyb;
 
 							Vec2i value;
 							spellToUnitMap.TryGetValue( unit, out value );
@@ -202,10 +202,10 @@ namespace Modules.CaptureTheFlag
 						}
 					}
 
-					private sealed partial class Iq366dwfQpZZI2evdEF
+					private sealed partial class CountReleaseHandler
 					{
-						public mZDW6gwKC1PhGgwPw7v typeHolder;
-						public caHaYSwaUsfTeT6scrJ owner;
+						public TypeScope typeHolder;
+						public CounterScope owner;
 						public int count;
 					}
 				}

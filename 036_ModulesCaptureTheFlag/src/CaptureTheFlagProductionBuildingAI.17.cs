@@ -27,23 +27,23 @@ namespace Modules.CaptureTheFlag
 							// Both the count table and the counted type come from enclosing
 							// scopes, so this handler only works while those scopes stay alive and
 							// the table is shared with the code that raised the count.
-							Dictionary<Engine.MapSystem.MapObjectType, int> counts = (Dictionary<Engine.MapSystem.MapObjectType, int>)((TypeCounter)((CounterScope)s0ySZAuGt).CEj4CPtwY).ft;
-							Engine.MapSystem.MapObjectType type = (Engine.MapSystem.MapObjectType)((TypeScope)H0qGQuKGi).type;
+							Dictionary<Engine.MapSystem.MapObjectType, int> counts = (Dictionary<Engine.MapSystem.MapObjectType, int>)((TypeCounter)((CounterScope)owner).CEj4CPtwY).ft;
+							Engine.MapSystem.MapObjectType type = (Engine.MapSystem.MapObjectType)((TypeScope)typeHolder).type;
 
 							// If the type has no entry, TryGetValue yields 0, so the early return
 							// below leaves the table without an entry for it.
-							counts.TryGetValue(type, out J1P8N46BN);
+							counts.TryGetValue(type, out count);
 							counts.Remove(type);
 							// A count of 0 or 1 drops the entry rather than storing 0, so an
 							// absent key means no live objects of this type. For example, a count
 							// of 3 becomes 2, and a count of 1 removes the key.
-							if (J1P8N46BN <= 1)
+							if (count <= 1)
 								return;
 
-							J1P8N46BN = J1P8N46BN - 1;
+							count = count - 1;
 							// Add is safe after Remove because the key was taken out above.
 							// Calling Add without the Remove first would throw on a duplicate key.
-							counts.Add(type, J1P8N46BN);
+							counts.Add(type, count);
 						}
 					}
 
@@ -74,7 +74,7 @@ namespace Modules.CaptureTheFlag
 							return;
 						// The shared list stops the same plant from being subscribed to twice,
 						// which would otherwise attach a second Destroying handler to it.
-						if (((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.XZ5W2OIki).Contains((Engine.MapSystem.MapObject)powerPlant))
+						if (((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.powerPlantsList).Contains((Engine.MapSystem.MapObject)powerPlant))
 							return;
 
 						object target = powerPlant;
@@ -83,14 +83,14 @@ namespace Modules.CaptureTheFlag
 						if (powerPlantDestroyingHandler == null)
 							powerPlantDestroyingHandler = new Engine.EntitySystem.Entity.DestroyingDelegate(OnTrackedPowerPlantDestroying);
 						SubscribeDestroying(target, powerPlantDestroyingHandler);
-						((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.XZ5W2OIki).Add((Engine.MapSystem.MapObject)powerPlant);
+						((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.powerPlantsList).Add((Engine.MapSystem.MapObject)powerPlant);
 					}
 				}
 
 				[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 				private static void OnTrackedPowerPlantDestroying(Engine.EntitySystem.Entity entity)
 				{
-					((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.XZ5W2OIki).Remove((Engine.MapSystem.MapObject)(object)entity);
+					((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.powerPlantsList).Remove((Engine.MapSystem.MapObject)(object)entity);
 				}
 
 				[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -8,35 +8,35 @@ namespace Modules.CaptureTheFlag
 {
     public partial class CaptureTheFlagProductionBuildingAI : AI
     {
-        private partial class mYhJqswm1OoU96TDVXf
+        private partial class Planning
         {
-            public partial class uNi23MwNoLUlIBGHsye
+            public partial class PowerPlantFinder
             {
-                private sealed partial class VXn2UYwjsUqbDgF7UIv
+                private sealed partial class PowerPlantSearch
                 {
-                    private sealed partial class YuoIX2w52axni2EwsWh
+                    private sealed partial class TargetScope
                     {
                         public void YiowGRsGD(Entity entity)
                         {
-                            SJWgVAwPZRBMLwoptGi owner = (SJWgVAwPZRBMLwoptGi)BA2FVJCv6;
-                            VXn2UYwjsUqbDgF7UIv outer = (VXn2UYwjsUqbDgF7UIv)VVsIHdj6u;
+                            EntityScope owner = (EntityScope)entityScope;
+                            PowerPlantSearch outer = (PowerPlantSearch)search;
 
                             PB3pRebuKvndmeWEi9y timer = new PB3pRebuKvndmeWEi9y();
                             timer.qORdYJkrU = this;
-                            timer.ha = BA2FVJCv6;
-                            timer.hb = VVsIHdj6u;
+                            timer.ha = entityScope;
+                            timer.hb = search;
 
                             // The handler is detached before anything else, so this capture
                             // sequence runs once per subscription even if the entity keeps
                             // ticking.
-                            entity.Tick -= (Entity.TickDelegate)WwmMOuNOH;
+                            entity.Tick -= (Entity.TickDelegate)tickHandler;
 
                             //stop summoning spells
-                            List<Spell> spellsToStop = (List<Spell>)q1Qr0gUlZ;
+                            List<Spell> spellsToStop = (List<Spell>)spells;
                             // The shared list is emptied first so it holds only the spells stopped
                             // by this call.
                             spellsToStop.Clear();
-                            foreach (Spell spell in ((MagicianUnit)owner.YiowGRsGD).Spells)
+                            foreach (Spell spell in ((MagicianUnit)owner.entity).Spells)
                             {
                                 // Only summoning spells that still exist are stopped; setting
                                 // Exists to false removes them, and the list keeps them for later
@@ -53,21 +53,21 @@ namespace Modules.CaptureTheFlag
                             Cto9ONbbQ3ynAa4eKof flagScope = new Cto9ONbbQ3ynAa4eKof();
                             flagScope.fqNxWamCX = timer;
                             flagScope.gv = this;
-                            flagScope.nn0q0rLyb = BA2FVJCv6;
-                            flagScope.gw = VVsIHdj6u;
+                            flagScope.nn0q0rLyb = entityScope;
+                            flagScope.gw = search;
 
                             foreach (Flag flag in Flag.Flags)
                             {
                                 flagScope.y1xgRRwCX = flag;
 
-                                if (flag.FlagStand.Faction != ((IFactioned)owner.YiowGRsGD).Faction)
+                                if (flag.FlagStand.Faction != ((IFactioned)owner.entity).Faction)
                                     continue;
 
                                 // Explosion effect and radius both come from the
                                 // PowerPlantManagement settings of the EachPlayer section of the
                                 // AI type.
                                 CaptureTheFlagProductionBuildingAIType.EachPlayerType.PowerPlantManagementType powerPlantManagement =
-                                    ((CaptureTheFlagProductionBuildingAIType)outer.nn0q0rLyb).EachPlayer.PowerPlantManagement;
+                                    ((CaptureTheFlagProductionBuildingAIType)outer.aiType).EachPlayer.PowerPlantManagement;
 
                                 if (powerPlantManagement.ExplosionMapObjectType != null)
                                 {
@@ -104,14 +104,14 @@ namespace Modules.CaptureTheFlag
                             }
 
                             //recreate the building
-                            uNi23MwNoLUlIBGHsye buildingScope = (uNi23MwNoLUlIBGHsye)outer.y1xgRRwCX;
-                            MapObject building = (MapObject)buildingScope.s0ySZAuGt();
+                            PowerPlantFinder buildingScope = (PowerPlantFinder)outer.owner;
+                            MapObject building = (MapObject)buildingScope.PowerPlant;
 
                             // The replacement is built from the old building's type; only units
                             // receive the owner's faction, other map objects keep their default.
                             MapObject recreated = (MapObject)Entities.Instance.Create(building.Type, Map.Instance);
                             if (recreated is Unit)
-                                ((Unit)recreated).Faction = ((IFactioned)owner.YiowGRsGD).Faction;
+                                ((Unit)recreated).Faction = ((IFactioned)owner.entity).Faction;
 
                             // Old position and rotation are copied along with the current ones so
                             // the new object does not appear to move from its origin.
@@ -131,13 +131,13 @@ namespace Modules.CaptureTheFlag
 
                             //invulnerability
                             CaptureTheFlagProductionBuildingAIType.EachPlayerType.PowerPlantManagementType management =
-                                ((CaptureTheFlagProductionBuildingAIType)outer.nn0q0rLyb).EachPlayer.PowerPlantManagement;
+                                ((CaptureTheFlagProductionBuildingAIType)outer.aiType).EachPlayer.PowerPlantManagement;
 
                             InfluenceType invulnerableInfluenceType = (InfluenceType)management.InvulnerableInfluenceType;
                             // With no influence type configured, one is looked up by a fixed name
                             // instead.
                             if (invulnerableInfluenceType == null)
-                                invulnerableInfluenceType = (InfluenceType)NZc967QbJ(a.x("UABvAHcAZQByAFAAbABhAG4AdABSAGUAYwByAGUAYQB0AGkAbwBuAEkAbgB2AHUAbABuAGUAcgBhAGIAaQBsAGkAdAB5AA=="));
+                                invulnerableInfluenceType = (InfluenceType)NZc967QbJ(StringCodec.DecodeBase64Text("UABvAHcAZQByAFAAbABhAG4AdABSAGUAYwByAGUAYQB0AGkAbwBuAEkAbgB2AHUAbABuAGUAcgBhAGIAaQBsAGkAdAB5AA=="));
 
                             // The influence can only be attached to a Dynamic object, and the code
                             // casts it to Unit as well.
@@ -157,37 +157,37 @@ namespace Modules.CaptureTheFlag
                                 {
                                     // The destroying handler is cached so the same delegate
                                     // instance is reused on every capture.
-                                    if (gn == null)
-                                        gn = new Entity.DestroyingDelegate(InfluenceDestroying);
-                                    MnDaJqn19(influence, gn);
+                                    if (sharedState == null)
+                                        sharedState = new Entity.DestroyingDelegate(InfluenceDestroying);
+                                    MnDaJqn19(influence, sharedState);
                                 }
                             }
 
-                            buildingScope.J1P8N46BN(null);
-                            qyGePeheN(owner.YiowGRsGD, outer.gi);
+                            buildingScope.PowerPlant = null;
+                            qyGePeheN(owner.entity, outer.tickHandler);
 
                             // The follow-up timer gets its value from the management settings and
                             // is then hooked to the owner's tick.
-                            timer.e4Yhghy4p = FdypNEUm0(((CaptureTheFlagProductionBuildingAIType)outer.nn0q0rLyb).EachPlayer.PowerPlantManagement);
+                            timer.e4Yhghy4p = FdypNEUm0(((CaptureTheFlagProductionBuildingAIType)outer.aiType).EachPlayer.PowerPlantManagement);
                             timer.fqNxWamCX = null;
                             timer.fqNxWamCX = new Entity.TickDelegate(timer.YiowGRsGD);
-                            qyGePeheN(owner.YiowGRsGD, timer.fqNxWamCX);
+                            qyGePeheN(owner.entity, timer.fqNxWamCX);
                         }
 
                         public void go(Entity entity)
                         {
                             // The handler is called only when it has been assigned; the map
                             // subscription below happens either way.
-                            if (CaptureTheFlagProductionBuildingAI.vnJUdTNkA != null)
-                                Q2Tfn98FE(CaptureTheFlagProductionBuildingAI.vnJUdTNkA, (MapObject)entity);
+                            if (CaptureTheFlagProductionBuildingAI.PowerPlantDestroyed != null)
+                                Q2Tfn98FE(CaptureTheFlagProductionBuildingAI.PowerPlantDestroyed, (MapObject)entity);
 
-                            qyGePeheN(Map.Instance, WwmMOuNOH);
+                            qyGePeheN(Map.Instance, tickHandler);
                         }
 
                         private static void InfluenceDestroying(Entity entity)
                         {
-                            if (CaptureTheFlagProductionBuildingAI.erVlMSnbR != null)
-                                vW1ONnBaQ(CaptureTheFlagProductionBuildingAI.erVlMSnbR, (MapObject)x5eoZm1Pv(entity));
+                            if (CaptureTheFlagProductionBuildingAI.PowerPlantNoMoreInvulnerable != null)
+                                vW1ONnBaQ(CaptureTheFlagProductionBuildingAI.PowerPlantNoMoreInvulnerable, (MapObject)x5eoZm1Pv(entity));
                         }
                     }
                 }

@@ -2,13 +2,13 @@ namespace Modules.CaptureTheFlag
 {
 	public partial class CaptureTheFlagProductionBuildingAI : GameEntities.AI 
 	{
-		private partial class mYhJqswm1OoU96TDVXf 
+		private partial class Planning 
 		{
-			public partial class uNi23MwNoLUlIBGHsye 
+			public partial class PowerPlantFinder 
 			{
-				private sealed partial class VXn2UYwjsUqbDgF7UIv 
+				private sealed partial class PowerPlantSearch 
 				{
-					private sealed partial class YuoIX2w52axni2EwsWh 
+					private sealed partial class TargetScope 
 					{
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -146,7 +146,7 @@ namespace Modules.CaptureTheFlag
 								// the radius may fall either side of it.
 								if (!(offset.LengthFast () <=
 										GetExplosionRadius (GetPowerPlantManagement (
-										GetEachPlayer (((VXn2UYwjsUqbDgF7UIv)this.gw).nn0q0rLyb)))))
+										GetEachPlayer (((PowerPlantSearch)this.gw).aiType)))))
 								{
 									return;
 								}
@@ -173,8 +173,8 @@ namespace Modules.CaptureTheFlag
 								// closure, so death handlers see that object as the killer.
 								Kill (dynamic,
 									(Engine.MapSystem.MapObject)(
-									(VXn2UYwjsUqbDgF7UIv.SJWgVAwPZRBMLwoptGi)this.nn0q0rLyb)
-										.YiowGRsGD);
+									(PowerPlantSearch.EntityScope)this.nn0q0rLyb)
+										.entity);
 							}
 
 							[System.Runtime.CompilerServices.MethodImpl(
@@ -242,7 +242,7 @@ namespace Modules.CaptureTheFlag
 							internal static GameEntities.RemoteAccess.Activity GetActivity (
 								System.Object mapObject)
 							{
-								return GameEntities.RemoteAccess.GetActivity (mapObject);
+								return GameEntities.RemoteAccess.GetActivity ((Engine.MapSystem.MapObject)mapObject);
 							}
 
 							[System.Runtime.CompilerServices.MethodImpl(
@@ -296,7 +296,7 @@ namespace Modules.CaptureTheFlag
 
 								System.Collections.Generic.List<GameEntities.Spell> spells =
 									(System.Collections.Generic.List<GameEntities.Spell>)
-									((YuoIX2w52axni2EwsWh)this.qORdYJkrU).q1Qr0gUlZ;
+									((TargetScope)this.qORdYJkrU).spells;
 								// Every suspended spell is made to exist again before the list is
 								// cleared; clearing first would lose them.
 								foreach (GameEntities.Spell spell in spells)
@@ -307,17 +307,17 @@ namespace Modules.CaptureTheFlag
 
 								// With no listener subscribed the spells are still restored; only
 								// the notification is skipped.
-								if (CaptureTheFlagProductionBuildingAI.v99Bmww78 == null)
+								if (CaptureTheFlagProductionBuildingAI.PowerPlantRebuilt == null)
 								{
 									return;
 								}
 								// Listeners receive the power plant object reported by the owning
 								// helper, not the ticking entity.
 								RaiseRebuilt (
-									CaptureTheFlagProductionBuildingAI.v99Bmww78,
-									((uNi23MwNoLUlIBGHsye)
-									((VXn2UYwjsUqbDgF7UIv)this.hb).y1xgRRwCX).
-										s0ySZAuGt ());
+									CaptureTheFlagProductionBuildingAI.PowerPlantRebuilt,
+									((PowerPlantFinder)
+									((PowerPlantSearch)this.hb).owner).
+										PowerPlant);
 							}
 
 							[System.Runtime.CompilerServices.MethodImpl(
@@ -441,7 +441,7 @@ namespace Modules.CaptureTheFlag
 
 						System.Boolean matchFound = false;
 						// Spells whose Exists flag is false are not shared.
-						for (System.Int32 index = 0; index < e4Yhghy4p (source.Spells); index++)
+						for (System.Int32 index = 0; index < GetSpellCount (source.Spells); index++)
 						{
 							GameEntities.Spell spell = source.Spells[index];
 							if (!J1P8N46BN (spell))
@@ -452,7 +452,7 @@ namespace Modules.CaptureTheFlag
 							spellIndices.Add (spell, index);
 							// The shared spell's value is reset from its type before it is handed
 							// over.
-							qORdYJkrU (spell, ln17dw9J6 (t3SsZdLyZ (spell)));
+							SetSpellRecoveryTimeRemaining (spell, GetSpellTypeRecoveryTime (t3SsZdLyZ (spell)));
 							if (destroyingHandler == null)
 							{
 								destroyingHandler = new Engine.EntitySystem.Entity.DestroyingDelegate (
@@ -460,7 +460,7 @@ namespace Modules.CaptureTheFlag
 							}
 							// Subscribed before the target check, so every shared spell is tracked
 							// even if the target already has one of its type.
-							hf (spell, destroyingHandler);
+							AddDestroyingHandler (spell, destroyingHandler);
 
 							System.Boolean noMatch = true;
 							// A target spell of the same type counts as a match; if it had been
@@ -475,7 +475,7 @@ namespace Modules.CaptureTheFlag
 								noMatch = false;
 								if (!J1P8N46BN (existing))
 								{
-									hg (existing, true);
+									SetSpellExists (existing, true);
 								}
 								break;
 							}
@@ -504,7 +504,7 @@ namespace Modules.CaptureTheFlag
 					{
 						// Forwards the destroyed entity's notification for the object held in
 						// g6gtAWZr4.
-						nn0q0rLyb (this.g6gtAWZr4);
+						RemoveBuildingConstructedHandler (this.g6gtAWZr4);
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(
@@ -533,11 +533,11 @@ namespace Modules.CaptureTheFlag
 						{
 							System.Int32 sameTypeCount = 0;
 							entries = (System.Collections.IEnumerator)spellIndices.GetEnumerator ();
-							while (y1xgRRwCX (entries))
+							while (MoveEnumeratorNext (entries))
 							{
 								System.Collections.Generic.KeyValuePair<GameEntities.Spell, System.Int32> entry =
 									(System.Collections.Generic.KeyValuePair<GameEntities.Spell, System.Int32>)
-									hi (entries);
+									GetEnumeratorCurrent (entries);
 								if (t3SsZdLyZ (entry.Key) == t3SsZdLyZ (spell))
 								{
 									sameTypeCount++;
@@ -548,11 +548,11 @@ namespace Modules.CaptureTheFlag
 							// after each removal so the next element is not skipped.
 							if (sameTypeCount <= 1)
 							{
-								for (System.Int32 index = 0; index < e4Yhghy4p (target.Spells); index++)
+								for (System.Int32 index = 0; index < GetSpellCount (target.Spells); index++)
 								{
 									if (t3SsZdLyZ (target.Spells[index]) == t3SsZdLyZ (spell))
 									{
-										vnJUdTNkA (target.Spells, index);
+										RemoveSpellAt (target.Spells, index);
 										index--;
 									}
 								}
@@ -570,20 +570,20 @@ namespace Modules.CaptureTheFlag
 						// The first tracked spell of the same type takes the destroyed spell's
 						// place in the same slot, so slot order is kept.
 						entries = (System.Collections.IEnumerator)spellIndices.GetEnumerator ();
-						while (y1xgRRwCX (entries))
+						while (MoveEnumeratorNext (entries))
 						{
 							GameEntities.Spell replacement =
 								((System.Collections.Generic.KeyValuePair<GameEntities.Spell, System.Int32>)
-								hi (entries)).Key;
-							if (t3SsZdLyZ (replacement) != v99Bmww78 (entity))
+								GetEnumeratorCurrent (entries)).Key;
+							if (t3SsZdLyZ (replacement) != GetEntityType (entity))
 							{
 								continue;
 							}
 							// A positive remaining value carries over to the replacement; zero or
 							// less leaves the replacement's own value.
-							if (erVlMSnbR (spell) > (System.Single)0)
+							if (GetSpellRecoveryTimeRemaining (spell) > (System.Single)0)
 							{
-								qORdYJkrU (replacement, erVlMSnbR (spell));
+								SetSpellRecoveryTimeRemaining (replacement, GetSpellRecoveryTimeRemaining (spell));
 							}
 							target.Spells.Insert (position, replacement);
 							break;

@@ -2,7 +2,6 @@
 
 using GameEntities;
 using Engine.EntitySystem;
-using GameEntities.Utils;
 using Engine;
 using System.Collections.Generic;
 using System;
@@ -18,11 +17,11 @@ namespace Modules.CaptureTheFlag
 	{
 		protected partial class ArtificialPlayerClass
 		{
-			private partial class ProductionChain
+			private partial class UnitProduction
 			{
 				public bool IsSpawnSpellExists( UnitType unitType )
 				{
-					CaptureTheFlagProductionBuildingAI owner = (CaptureTheFlagProductionBuildingAI)MnDaJqn19;
+					CaptureTheFlagProductionBuildingAI owner = (CaptureTheFlagProductionBuildingAI)this.owner;
 					if( owner.ControlledObject == null )
 						return false;
 
@@ -51,16 +50,16 @@ namespace Modules.CaptureTheFlag
 					{
 						// Built once on first access; later changes to the index list are not
 						// reflected.
-						if( vW1ONnBaQ == null )
+						if( data1 == null )
 						{
 							List<UnitType> list = new List<UnitType>();
-							list.Add( ap( Q2Tfn98FE ) );
-							foreach( int index in (List<int>)x5eoZm1Pv )
-								list.Add( ap( index ) );
-							list.Add( ap( vW9k8SYcB ) );
-							vW1ONnBaQ = new ReadOnlyCollection<UnitType>( list );
+							list.Add( GetSpawnUnitType( builderSpellIndex ) );
+							foreach( int index in (List<int>)fighterSpellIndices )
+								list.Add( GetSpawnUnitType( index ) );
+							list.Add( GetSpawnUnitType( capperSpellIndex ) );
+							data1 = new ReadOnlyCollection<UnitType>( list );
 						}
-						return (ReadOnlyCollection<UnitType>)vW1ONnBaQ;
+						return (ReadOnlyCollection<UnitType>)data1;
 					}
 				}
 
@@ -70,14 +69,14 @@ namespace Modules.CaptureTheFlag
 					{
 						// Rebuilt when the cache is null or empty, so an empty list is recomputed
 						// on every call.
-						if( BA2FVJCv6 == null || ( (ReadOnlyCollection<UnitType>)BA2FVJCv6 ).Count == 0 )
+						if( data2 == null || ( (ReadOnlyCollection<UnitType>)data2 ).Count == 0 )
 						{
 							List<UnitType> list = new List<UnitType>();
-							foreach( int index in (List<int>)x5eoZm1Pv )
-								list.Add( ap( index ) );
-							BA2FVJCv6 = new ReadOnlyCollection<UnitType>( list );
+							foreach( int index in (List<int>)fighterSpellIndices )
+								list.Add( GetSpawnUnitType( index ) );
+							data2 = new ReadOnlyCollection<UnitType>( list );
 						}
-						return (ReadOnlyCollection<UnitType>)BA2FVJCv6;
+						return (ReadOnlyCollection<UnitType>)data2;
 					}
 				}
 			}

@@ -12,7 +12,7 @@ namespace Modules.CaptureTheFlag
 	/// </summary>
 	public partial class CaptureTheFlagProductionBuildingAI : AI
 	{
-		private partial class mYhJqswm1OoU96TDVXf
+		private partial class Planning
 		{
 			private partial class VI99TZbX0GFED9Jhmn8
 			{
@@ -142,7 +142,7 @@ namespace Modules.CaptureTheFlag
 				}
 			}
 
-			private class NoMagicScope
+			private partial class NoMagicScope
 			{
 				private sealed class IntellectScope
 				{
@@ -180,8 +180,8 @@ namespace Modules.CaptureTheFlag
 						// The influence type's groups are copied and cleared before the influence
 						// is added, then restored at the front, so the new influence is added
 						// while the type has no groups.
-						List<CollectionEditorType.EntityTypeCollectionItem<InfluenceGroupType>> groups =
-							new List<CollectionEditorType.EntityTypeCollectionItem<InfluenceGroupType>>( influenceType.Groups );
+						List<GameEntities.CollectionEditorType.EntityTypeCollectionItem<InfluenceGroupType>> groups =
+							new List<GameEntities.CollectionEditorType.EntityTypeCollectionItem<InfluenceGroupType>>( influenceType.Groups );
 						influenceType.Groups.Clear();
 
 						// The unit both receives and owns the no-magic influence, for the
@@ -234,7 +234,7 @@ namespace Modules.CaptureTheFlag
 
 			public void OnMapObjectDestroying( Entity entity )
 			{
-				( (List<MapObject>)CaptureTheFlagProductionBuildingAI.nn0q0rLyb ).Remove( mapObject );
+				( (List<MapObject>)CaptureTheFlagProductionBuildingAI.productionBuildingsList ).Remove( mapObject );
 			}
 
 			public void OnControlledObjectPostCreated( Entity entity, bool loaded )
@@ -245,26 +245,26 @@ namespace Modules.CaptureTheFlag
 
 				// Objects outside the player's faction get an artificial player and skip the idle
 				// intellect setup.
-				if ( PlayerAvatar.Faction != t3SsZdLyZ( owner ) )
+				if ( PlayerAvatar.Faction != EngineCalls.GetFaction( owner ) )
 				{
-					owner.y1xgRRwCX = new ArtificialPlayerClass( owner );
+					owner.ArtificialPlayer = new ArtificialPlayerClass( owner );
 					return;
 				}
 
-				ln17dw9J6( owner.ControlledObject );
+				EngineCalls.SetPlayerAvatarObject( owner.ControlledObject );
 				new IkUbembUdPvqNTYOZGa( owner );
 
-				IdleIntellectType intellectType = (IdleIntellectType)e4Yhghy4p( qORdYJkrU(),
-					hw( hv( typeof( IdleIntellect ).TypeHandle ) ) );
+				IdleIntellectType intellectType = (IdleIntellectType)EngineCalls.GetEntityTypeByName( EngineCalls.GetEntityTypes(),
+					EngineCalls.GetMemberName( EngineCalls.GetTypeFromHandle( typeof( IdleIntellect ).TypeHandle ) ) );
 				// The idle intellect type is looked up first and created only if it is missing.
 				if ( intellectType == null )
-					intellectType = (IdleIntellectType)hx( qORdYJkrU(), hw( hv( typeof( IdleIntellect ).TypeHandle ) ),
-						fqNxWamCX( qORdYJkrU(), hw( hv( typeof( IdleIntellect ).TypeHandle ) ) ) );
+					intellectType = (IdleIntellectType)EngineCalls.CreateType( EngineCalls.GetEntityTypes(), EngineCalls.GetMemberName( EngineCalls.GetTypeFromHandle( typeof( IdleIntellect ).TypeHandle ) ),
+						EngineCalls.GetClassInfo( EngineCalls.GetEntityTypes(), EngineCalls.GetMemberName( EngineCalls.GetTypeFromHandle( typeof( IdleIntellect ).TypeHandle ) ) ) );
 
-				IdleIntellect intellect = (IdleIntellect)y1xgRRwCX( nn0q0rLyb(), intellectType, hy( owner ) );
-				vnJUdTNkA( intellect );
-				v99Bmww78( intellect, t3SsZdLyZ( owner ) );
-				erVlMSnbR( owner.ControlledObject, intellect );
+				IdleIntellect intellect = (IdleIntellect)EngineCalls.CreateEntity( EngineCalls.GetEntities(), intellectType, EngineCalls.GetParent( owner ) );
+				EngineCalls.PostCreate( intellect );
+				EngineCalls.SetFaction( intellect, EngineCalls.GetFaction( owner ) );
+				EngineCalls.SetIntellect( owner.ControlledObject, intellect );
 			}
 		}
 	}

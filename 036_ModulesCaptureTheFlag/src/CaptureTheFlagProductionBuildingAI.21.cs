@@ -46,7 +46,7 @@ namespace Modules.CaptureTheFlag
             [MethodImpl(MethodImplOptions.NoInlining)]
             internal static Type GetTypeFromHandle(RuntimeTypeHandle handle)
             {
-                return Type.GetTypeFromHandle(handle);
+                return System.Type.GetTypeFromHandle(handle);
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]

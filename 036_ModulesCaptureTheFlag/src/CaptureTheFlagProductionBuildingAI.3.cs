@@ -10,7 +10,6 @@ using Engine.MapSystem;
 using Engine.PhysicsSystem;
 using Engine.FileSystem;
 using Engine.Utils;
-using Engine.GraphicsCommonSystem;
 using GameCommon;
 using GameEntities;
 using GameEntities.CollectionEditorType;

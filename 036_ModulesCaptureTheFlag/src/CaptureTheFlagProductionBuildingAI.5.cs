@@ -85,16 +85,16 @@ namespace Modules.CaptureTheFlag
 					// The cached list is refilled only when it is empty, so each tick tries one
 					// more untried spell until a cast succeeds or the list runs out.
 					if ( spellsForCast.Count == 0 ) {
-						spellsForCast = MagicManagement_GetSpellsForCast() ;
+						spellsForCast = GetValidSpellAddInfluences() ;
 					}
 					if ( spellsForCast.Count <= 0 ) {
 						return ;
 					}
 					SpellAddInfluence spell = spellsForCast[ World.Instance.Random.Next( spellsForCast.Count ) ] ;
-					Spells spells = MagicManagement_GetSpells( spell ) ;
+					Spells spells = GetSpellTypeBySpell( spell ) ;
 					// A fresh query drops a spell that can no longer be cast, without spending
 					// this tick's attempt on it.
-					if ( !MagicManagement_GetSpellsForCast().Contains( spell ) ) {
+					if ( !GetValidSpellAddInfluences().Contains( spell ) ) {
 						spellsForCast.Remove( spell ) ;
 						return ;
 					}

@@ -11,18 +11,8 @@ using Engine.UISystem;
 using Engine.Utils;
 using GameCommon;
 using GameEntities;
-using Engine.Editor;
 using GameEntities.CollectionEditorType;
-using GameEntities.Utils;
 using Engine.FileSystem;
-using Engine.MapSystem.Features;
-using Engine.EntityLogicSystem;
-using Engine.MaterialSystem;
-using MapAreaDuelMode;
-using MapAreaDuelMode.Interfaces;
-using BELMERIAModSupport;
-using StandardBELMERIAExtensions;
-using StandardFunctionsExtensions;
 
 namespace Modules.CaptureTheFlag
 {
@@ -78,7 +68,7 @@ namespace Modules.CaptureTheFlag
 					WeaponType.WeaponMode weaponMode = null;
 					// The false flag selects the per-second figure, the same one
 					// DamageOnTargetPerSecond returns; only the chosen mode is kept.
-					CalculateDamageOn( shooterType, targetType, false, out weaponMode );
+					GetDamagePerSecond( shooterType, targetType, false, out weaponMode );
 					return weaponMode;
 				}
 
@@ -86,13 +76,13 @@ namespace Modules.CaptureTheFlag
 				public static float DamageOnTargetPerShot( UnitType shooterType, MapObjectExtendedType targetType )
 				{
 					WeaponType.WeaponMode w = null;
-					return CalculateDamageOn( shooterType, targetType, true, out w );
+					return GetDamagePerSecond( shooterType, targetType, true, out w );
 				}
 				[MethodImpl( MethodImplOptions.NoInlining )]
 				public static float DamageOnTargetPerSecond( UnitType shooterType, MapObjectExtendedType targetType )
 				{
 					WeaponType.WeaponMode w = null;
-					return CalculateDamageOn( shooterType, targetType, false, out w );
+					return GetDamagePerSecond( shooterType, targetType, false, out w );
 				}
 			}
 

@@ -29,7 +29,7 @@ namespace Modules.CaptureTheFlag
 				{
 					// tSwRlU95P is cast to this AI; the plan is expected to be a FlagPlan.
 					var owner = ( CaptureTheFlagProductionBuildingAI )tSwRlU95P;
-					var plan = ( FlagPlan )( ( ArtificialPlayerClass )owner.ArtificialPlayer ).Plan;
+					var plan = ( UnitProduction )( ( ArtificialPlayerClass )owner.ArtificialPlayer ).Production;
 
 					//carriers of flags which don't belong to us
 					var carriers = new List<GameEntities.Unit>();
@@ -59,11 +59,11 @@ namespace Modules.CaptureTheFlag
 								continue;
 
 							//own carrier: bring the flag to our flag stand
-							var ownFlag = plan.GetOwnFlag();
-							bool isCapper = plan.GetUnitGroup( bearer.Type ) == CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Capper;
+							var ownFlag = plan.OwnFlag;
+							bool isCapper = plan.GetUnitGroupID( bearer.Type ) == CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Capper;
 							// A capper already moving to our stand keeps its order. Any other
 							// bearer is always given a new order to go there.
-							if( !isCapper || OrderLookup.GetOrderTowards( bearer, ownFlag.FlagStand ) == null )
+							if( !isCapper || Orders.GetMoveOrder( bearer, ownFlag.FlagStand ) == null )
 								( ( GameEntities.OrderableAI )bearer.Intellect ).Order = new GameEntities.MoveAI.MoveOrder( ownFlag.FlagStand );
 
 							UserDataBlock.Set( bearer, new DeliverOrderRemainingTimeDelegate( () => Methods.ETA( bearer, ownFlag.FlagStand.Position, Flag.GrabCapRadius( bearer ) ) ) );
@@ -78,7 +78,7 @@ namespace Modules.CaptureTheFlag
 					{
 						for( int n = 0; n < group.Count; n++ )
 						{
-							if( plan.GetUnitGroup( group[ n ].Type ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Capper )
+							if( plan.GetUnitGroupID( group[ n ].Type ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Capper )
 								continue;
 
 							var unit = group[ n ];
@@ -90,13 +90,13 @@ namespace Modules.CaptureTheFlag
 							if( cappersSent != 0 )
 							{
 								//goto the enemy flag stand
-								var targetFlag = plan.GetTargetFlag();
+								var targetFlag = plan.EnemyFlag;
 								// If the enemy flag is gone from its stand and the unit is within
 								// 2.5 plus the explosion radius of it, it gets an aggressive move
 								// with no target.
 								if( !targetFlag.FlagStand.IsFlagPresent && ( unit.Position - targetFlag.FlagStand.Position ).LengthFast() < 2.5f + owner.Type.EachPlayer.PowerPlantManagement.ExplosionRadius )
 									( ( GameEntities.OrderableAI )unit.Intellect ).Order = new GameEntities.AttackAI.AggressiveMoveOrder( ( MapObject )null );
-								else if( OrderLookup.GetOrderTowards( unit, targetFlag.FlagStand ) == null )
+								else if( Orders.GetMoveOrder( unit, targetFlag.FlagStand ) == null )
 									( ( GameEntities.OrderableAI )unit.Intellect ).Order = new GameEntities.MoveAI.MoveOrder( targetFlag.FlagStand );
 
 								UserDataBlock.Set( unit, new DeliverOrderRemainingTimeDelegate( () => Methods.ETA( unit, targetFlag.FlagStand.Position, Flag.GrabCapRadius( unit ) ) ) );
@@ -127,11 +127,11 @@ namespace Modules.CaptureTheFlag
 								if( carriers.Count == 0 )
 								{
 									//nobody carries a flag: goto the enemy flag
-									var targetFlag = plan.GetTargetFlag();
+									var targetFlag = plan.EnemyFlag;
 									bool keepOrder = false;
 									// Keeps an order towards the flag only while the flag still
 									// sits on its stand.
-									if( targetFlag.FlagStand.IsFlagPresent && OrderLookup.GetOrderTowards( unit, targetFlag ) != null )
+									if( targetFlag.FlagStand.IsFlagPresent && Orders.GetMoveOrder( unit, targetFlag ) != null )
 										keepOrder = true;
 
 									if( !keepOrder )

@@ -10,7 +10,7 @@ namespace Modules.CaptureTheFlag
 	{
 		protected partial class ArtificialPlayerClass
 		{
-			private partial class QttjdVXJJPYPWOo0ry
+			private partial class FlagGroupCommander
 			{
 				private sealed partial class Hq1Q0g0UlZ90jiiQX0
 				{
@@ -25,7 +25,7 @@ namespace Modules.CaptureTheFlag
 					}
 				}
 
-				private sealed class KillTargetEstimate
+				internal sealed class KillTargetEstimate
 				{
 					public Unit unit;
 					public GameEntities.Dynamic target;
@@ -50,7 +50,7 @@ namespace Modules.CaptureTheFlag
 				}
 			}
 
-			private partial class RsRAbORuBEkZpRhimH
+			private partial class AttackerTracker
 			{
 				private CaptureTheFlagProductionBuildingAI owner;
 				private List<List<Unit>> unitsByGroup;
@@ -66,8 +66,8 @@ namespace Modules.CaptureTheFlag
 
 						for( int n = 0; n < erVlMSnbR( group ); n++ )
 						{
-							ArtificialPlayerClass artificialPlayer = (ArtificialPlayerClass)owner.y1xgRRwCX;
-							if( e4Yhghy4p( artificialPlayer.H0qGQuKGi, dn( group[ n ] ) ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Fighter )
+							ArtificialPlayerClass artificialPlayer = owner.ArtificialPlayer;
+							if( e4Yhghy4p( artificialPlayer.Production, dn( group[ n ] ) ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Fighter )
 								continue;
 
 							Unit unit = group[ n ];
@@ -93,11 +93,11 @@ namespace Modules.CaptureTheFlag
 								// A unit with a usable stored order gets that order back and a
 								// remaining-time callback built from the unit and its target, then
 								// skips the default order logic.
-								VttWLmT79HE1EHuO4Y remainingTime = new VttWLmT79HE1EHuO4Y();
+								FlagGroupCommander.KillTargetEstimate remainingTime = new FlagGroupCommander.KillTargetEstimate();
 								y1xgRRwCX( (OrderableAI)dq( unit ), storedOrder );
-								remainingTime.s0ySZAuGt = unit;
-								remainingTime.J1P8N46BN = storedOrder.Target;
-								vnJUdTNkA( unit, new DeliverOrderRemainingTimeDelegate( remainingTime.YiowGRsGD ) );
+								remainingTime.unit = unit;
+								remainingTime.target = storedOrder.Target as GameEntities.Dynamic;
+								vnJUdTNkA( unit, new DeliverOrderRemainingTimeDelegate( remainingTime.GetRemainingTime ) );
 								continue;
 							}
 
@@ -187,22 +187,22 @@ namespace Modules.CaptureTheFlag
 					// every factor is 0, the result is null.
 					float maxFactor = 0;
 
-					IEnumerator<UnitType> enumerator = ( (LoZl5lwbJfj52ud11DF)( (ArtificialPlayerClass)owner.y1xgRRwCX ).H0qGQuKGi ).CEj4CPtwY().GetEnumerator();
+					IEnumerator<UnitType> enumerator = owner.ArtificialPlayer.Production.UnitTypes.GetEnumerator();
 					try
 					{
 						while( NZc967QbJ( enumerator ) )
 						{
 							UnitType unitType = enumerator.Current;
 
-							ArtificialPlayerClass artificialPlayer = (ArtificialPlayerClass)owner.y1xgRRwCX;
-							if( !Vr6c96YhH( artificialPlayer.H0qGQuKGi, unitType ) || !( o7lHQwthE( unitType ) is AttackAIType ) )
+							ArtificialPlayerClass artificialPlayer = owner.ArtificialPlayer;
+							if( !Vr6c96YhH( artificialPlayer.Production, unitType ) || !( o7lHQwthE( unitType ) is AttackAIType ) )
 								continue;
 
 							float factor = 1;
 
-							foreach( CollectionEditorType.EntityTypeCollectionItem<PropertyIDType> propertyID in ( (MapObjectExtendedType)dn( unit ) ).PropertyIDs )
+							foreach( GameEntities.CollectionEditorType.EntityTypeCollectionItem<PropertyIDType> propertyID in ( (MapObjectExtendedType)dn( unit ) ).PropertyIDs )
 							{
-								foreach( CollectionEditorType.PropertyIDFilterCollectionItem filter in ( (AttackAIType)o7lHQwthE( unitType ) ).TargetPriorityPropertyIDFilters )
+								foreach( GameEntities.CollectionEditorType.PropertyIDFilterCollectionItem filter in ( (AttackAIType)o7lHQwthE( unitType ) ).TargetPriorityPropertyIDFilters )
 								{
 									if( propertyID.EntityType != filter.EntityType )
 										continue;
@@ -262,7 +262,7 @@ namespace Modules.CaptureTheFlag
 					unitsByGroup[ 0 ].Add( unit );
 					// The destroying handler is attached so the unit can be removed from the list
 					// when it is destroyed.
-					vW9k8SYcB( entity, new Entity.DestroyingDelegate( dm ) );
+					vW9k8SYcB( entity, new Entity.DestroyingDelegate( RemoveFromGroups ) );
 				}
 			}
 		}

@@ -69,11 +69,12 @@ namespace Modules.CaptureTheFlag
 			// The handler unsubscribes itself on its first call. When the unit has already
 			// finished post-creation, the handler is invoked directly, because the event would not
 			// fire again.
+			RcIsOtblH0qQuKGis0 scope = new RcIsOtblH0qQuKGis0();
+			scope.owner = this;
+			scope.mapObject = controlledObject;
+			controlledObject.Destroying += scope.OnMapObjectDestroying;
 			Entity.PostCreateDelegate postCreated = null;
-			postCreated = delegate
-			{
-				controlledObject.PostCreated -= postCreated;
-			};
+			postCreated = scope.postCreatedHandler = scope.OnControlledObjectPostCreated;
 			ControlledObject.PostCreated += postCreated;
 			if( ControlledObject.IsPostCreated )
 				postCreated( ControlledObject, true );
@@ -109,6 +110,17 @@ namespace Modules.CaptureTheFlag
 				public static OrderableAI.GeneralOrder GetMoveOrder( Unit unit, MapObject target )
 				{
 					return GetMoveOrder( unit, target.Position );
+				}
+
+				/// <summary>The unit's move order that heads to the position; null when it has none.</summary>
+				public static OrderableAI.GeneralOrder GetMoveOrder( Unit unit, Vec3 position )
+				{
+					OrderableAI ai = unit.Intellect as OrderableAI;
+					MoveAI.MoveOrder order = ai != null ? ai.Order as MoveAI.MoveOrder : null;
+					Vec3 destination;
+					if( order != null && order.GetDestination( out destination ) && destination == position )
+						return order;
+					return null;
 				}
 
 				internal class OrderData

@@ -84,6 +84,33 @@ namespace Engine.EntitySystem
 			return type;
 		}
 
+		/// <summary>An entity class with its type class.</summary>
+		public sealed class ClassInfo
+		{
+			internal Type typeClass;
+			internal Type entityClass;
+		}
+
+		/// <summary>The entity class of that name and its type class; null when the program lacks either.</summary>
+		public ClassInfo GetClassInfoByEntityClassName( string className )
+		{
+			ClassInfo info = new ClassInfo();
+			info.typeClass = FindClass( className + "Type", typeof( EntityType ) );
+			info.entityClass = FindClass( className, typeof( Entity ) );
+			return info.typeClass != null && info.entityClass != null ? info : null;
+		}
+
+		/// <summary>Creates a type of the class with its default settings, registered under the name.</summary>
+		public EntityType ManualCreateType( string name, ClassInfo classInfo )
+		{
+			EntityType type = (EntityType)Activator.CreateInstance( classInfo.typeClass, true );
+			type.name = name;
+			type.entityClass = classInfo.entityClass;
+			types[ name ] = type;
+			type.DoLoaded();
+			return type;
+		}
+
 		/// <summary>The class of that name (or full name) that derives from the base class.</summary>
 		static Type FindClass( string name, Type baseClass )
 		{

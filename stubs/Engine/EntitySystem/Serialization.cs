@@ -1,5 +1,6 @@
 // Engine stand-in: the attributes of Engine.EntitySystem that mark serialized fields and the field
-// that holds an entity's type, and the reading of such fields from a text block.
+// that holds an entity's type, and the reading of such fields from a text block (settings objects
+// and lists from its child blocks).
 using System;
 using System.Globalization;
 using System.Reflection;
@@ -38,8 +39,15 @@ namespace Engine.EntitySystem
 				foreach( FieldInfo field in type.GetFields( fieldFlags ) )
 				{
 					FieldSerializeAttribute attribute = (FieldSerializeAttribute)Attribute.GetCustomAttribute( field, typeof( FieldSerializeAttribute ) );
-					if( attribute == null || !block.IsAttributeExist( attribute.PropertyName ) )
+					if( attribute == null )
 						continue;
+					if( !block.IsAttributeExist( attribute.PropertyName ) )
+					{
+						TextBlock child = block.FindChild( attribute.PropertyName );
+						if( child != null && field.GetValue( owner ) != null && !LoadChild( field.GetValue( owner ), child, out error ) )
+							return false;
+						continue;
+					}
 					string text = block.GetAttribute( attribute.PropertyName );
 					try
 					{
@@ -51,6 +59,25 @@ namespace Engine.EntitySystem
 						return false;
 					}
 				}
+			}
+			return true;
+		}
+
+		/// <summary>Reads a settings object (the child block's values) or a list (one child block an
+		/// item: the item's values, or its text as the block's data).</summary>
+		static bool LoadChild( object value, TextBlock block, out string error )
+		{
+			System.Collections.IList list = value as System.Collections.IList;
+			if( list == null )
+				return Load( value, block, out error );
+			error = null;
+			Type itemType = value.GetType().GetGenericArguments()[ 0 ];
+			foreach( TextBlock itemBlock in block.Children )
+			{
+				object item = itemBlock.Data != "" ? ParseValue( itemType, itemBlock.Data ) : Activator.CreateInstance( itemType, true );
+				if( itemBlock.Data == "" && !Load( item, itemBlock, out error ) )
+					return false;
+				list.Add( item );
 			}
 			return true;
 		}

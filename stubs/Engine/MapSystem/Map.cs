@@ -24,6 +24,19 @@ namespace Engine.MapSystem
 
 		public static Map Instance { get { return instance; } }
 
+		public delegate void GetObjectsDelegate( MapObject obj );
+
+		/// <summary>Calls the delegate for each object of the map whose position lies in the sphere.</summary>
+		public void GetObjects( Sphere sphere, GetObjectsDelegate callback )
+		{
+			foreach( Entity child in Children )
+			{
+				MapObject obj = child as MapObject;
+				if( obj != null && !obj.IsSetDeleted && ( obj.Position - sphere.Origin ).Length() <= sphere.Radius )
+					callback( obj );
+			}
+		}
+
 		protected override void OnDestroy()
 		{
 			if( instance == this )
@@ -55,6 +68,8 @@ namespace Engine.MapSystem
 
 		public PhysicsModel PhysicsModel { get { return physicsModel; } }
 
+		public new MapObjectType Type { get { return (MapObjectType)base.Type; } }
+
 		public Vec3 Position
 		{
 			get { return position; }
@@ -72,6 +87,11 @@ namespace Engine.MapSystem
 			get { return scale; }
 			set { SetTransform( position, rotation, value ); }
 		}
+
+		/// <summary>The position and rotation of the step before (the stand-in keeps what is set).</summary>
+		public Vec3 OldPosition { get; set; }
+
+		public Quat OldRotation { get; set; }
 
 		public bool Visible
 		{

@@ -17,6 +17,26 @@ namespace Engine.MathEx
 			Y = y;
 		}
 
+		/// <summary>The component of the index: 0 is X, 1 is Y.</summary>
+		public int this[ int index ]
+		{
+			get
+			{
+				if( index == 0 )
+					return X;
+				if( index == 1 )
+					return Y;
+				throw new ArgumentOutOfRangeException( "index" );
+			}
+		}
+
+		public static bool operator ==( Vec2i a, Vec2i b ) { return a.X == b.X && a.Y == b.Y; }
+		public static bool operator !=( Vec2i a, Vec2i b ) { return !( a == b ); }
+
+		public override bool Equals( object obj ) { return obj is Vec2i && this == (Vec2i)obj; }
+
+		public override int GetHashCode() { return X ^ ( Y * 397 ); }
+
 		public static Vec2i Parse( string text )
 		{
 			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
