@@ -61,10 +61,11 @@ namespace GameEntities
 			lifeTime += TickDelta;
 		}
 
-		/// <summary>Takes life away; a damageable object whose life ends dies, credited to the prejudicial.</summary>
+		/// <summary>Takes life away (none under an invulnerable influence); a damageable object whose
+		/// life ends dies, credited to the prejudicial.</summary>
 		public void DoDamage( MapObject prejudicial, float damage )
 		{
-			if( died || type.LifeMax == 0 || damage <= 0 )
+			if( died || type.LifeMax == 0 || damage <= 0 || InvulnerableInfluence.IsOn( this ) )
 				return;
 			Life = life - damage;
 			if( life <= 0 )

@@ -218,9 +218,10 @@ namespace GameEntities
 	{
 		public new SpellAddInfluenceType Type { get { return (SpellAddInfluenceType)base.Type; } }
 
+		/// <summary>Possible before a target is chosen; a chosen target must take the influence.</summary>
 		protected override bool OnIsPossible()
 		{
-			return Target != null && base.OnIsPossible() && Influence.IsCanAdd( Type.InfluenceType, Target, Owner );
+			return Target == null || ( base.OnIsPossible() && Influence.IsCanAdd( Type.InfluenceType, Target, Owner ) );
 		}
 
 		protected override void OnPerform()
@@ -242,8 +243,8 @@ namespace GameEntities
 		}
 	}
 
-	/// <summary>Creates a unit of its type, of the magician's faction and controlled by a new
-	/// intellect of the unit type's AI: at the nearest open spawn point of the faction, or beside
+	/// <summary>Creates a unit of its type, of the magician's faction (the unit gets the intellect
+	/// of its type's AI): at the nearest open spawn point of the faction, or beside
 	/// the magician when the faction has no spawn point. With all of them closed it is not possible.</summary>
 	public class SpellSpawn : Spell
 	{
@@ -298,13 +299,6 @@ namespace GameEntities
 			unit.Position = place;
 			unit.Faction = Owner.Faction;
 			unit.PostCreate();
-			if( Type.UnitType.InitialAI != null )
-			{
-				Intellect intellect = (Intellect)Entities.Instance.Create( Type.UnitType.InitialAI, World.Instance );
-				intellect.Faction = Owner.Faction;
-				intellect.PostCreate();
-				unit.Intellect = intellect;
-			}
 			Owner.AddSpawnedUnit( unit );
 			Global.OnCreateUnit( unit, Simulation.TickTime, Type.Resource, Owner );
 		}
@@ -324,7 +318,7 @@ namespace GameEntities
 	}
 
 	/// <summary>Constructs its building at the place it is cast at (SetTarget): first the
-	/// construction site is announced, then the building.</summary>
+	/// construction site is announced, which then gives way to the building.</summary>
 	public class SpellConstructBuilding : Spell
 	{
 		public delegate void BuildingConstructedDelegate( MapObject building, Unit builder );
@@ -345,15 +339,23 @@ namespace GameEntities
 
 		protected override void OnPerform()
 		{
+			Unit site = Construct();
+			if( ConstructionSiteConstructed != null )
+				ConstructionSiteConstructed( site, Type.BuildingType, Owner );
+			site.SetDeleted();
+			Unit building = Construct();
+			SetTarget( new Vec3( float.NaN, float.NaN, float.NaN ) );
+			if( BuildingConstructed != null )
+				BuildingConstructed( building, Owner );
+		}
+
+		Unit Construct()
+		{
 			Unit building = (Unit)Entities.Instance.Create( Type.BuildingType, Map.Instance );
 			building.Position = TargetPosition;
 			building.Faction = Owner.Faction;
 			building.PostCreate();
-			SetTarget( new Vec3( float.NaN, float.NaN, float.NaN ) );
-			if( ConstructionSiteConstructed != null )
-				ConstructionSiteConstructed( building, Type.BuildingType, Owner );
-			if( BuildingConstructed != null )
-				BuildingConstructed( building, Owner );
+			return building;
 		}
 	}
 }

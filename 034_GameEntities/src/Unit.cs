@@ -31,7 +31,7 @@ namespace GameEntities
 		[FieldSerialize( "initialAI" )]
 		AIType initialAI;
 
-		/// <summary>The AI that controls a unit of this type when it is created by a spell.</summary>
+		/// <summary>The AI that controls a unit of this type from its creation.</summary>
 		public AIType InitialAI
 		{
 			get { return initialAI; }
@@ -79,6 +79,18 @@ namespace GameEntities
 				if( intellect != null )
 					intellect.ControlledObject = this;
 			}
+		}
+
+		/// <summary>A unit without an intellect gets one of its type's initial AI, of its faction.</summary>
+		protected override void OnPostCreate( bool loaded )
+		{
+			base.OnPostCreate( loaded );
+			if( intellect != null || type.InitialAI == null )
+				return;
+			Intellect initial = (Intellect)Entities.Instance.Create( type.InitialAI, World.Instance );
+			initial.Faction = faction;
+			Intellect = initial;
+			initial.PostCreate();
 		}
 
 		protected override void OnDestroy()

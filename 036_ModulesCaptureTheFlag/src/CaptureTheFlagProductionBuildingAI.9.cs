@@ -126,8 +126,7 @@ namespace Modules.CaptureTheFlag
 					attackerData.dw = attacker;
 					attackerData.YiowGRsGD = this;
 
-					// If every group is empty, nearestUnit stays null and the attack order below
-					// is issued with a null target.
+					// If every group is empty, nearestUnit stays null and no order is given.
 					Unit nearestUnit = null;
 					float nearestTime = float.PositiveInfinity;
 
@@ -147,7 +146,7 @@ namespace Modules.CaptureTheFlag
 						}
 					}
 
-					if( !( dq( attackerData.dw ) is AttackAI ) )
+					if( nearestUnit == null || !( dq( attackerData.dw ) is AttackAI ) )
 						return;
 
 					l tickData = new l();
