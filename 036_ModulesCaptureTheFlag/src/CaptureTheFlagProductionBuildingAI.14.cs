@@ -124,9 +124,9 @@ public void UpdateSharedSpells(Entity sender)
     // Shares only between magician units of the same faction; a unit without an intellect is
     // skipped.
     if( spellSharing.emphasizedObject != null &&
+        spellSharing.emphasizedObject is GameEntities.MagicianUnit &&
         ((GameEntities.Unit)spellSharing.emphasizedObject).Intellect != null &&
         ((GameEntities.Unit)spellSharing.emphasizedObject).Intellect.Faction == ((GameEntities.Unit)playerUnit).Intellect.Faction &&
-        spellSharing.emphasizedObject is GameEntities.MagicianUnit &&
         playerUnit is GameEntities.MagicianUnit )
     {
         foreach( var spell in ((GameEntities.MagicianUnit)spellSharing.emphasizedObject).Spells )

@@ -47,14 +47,14 @@ namespace Modules.CaptureTheFlag
 			{
 				public MapSettings( CaptureTheFlagProductionBuildingAI ai )
 				{
-					context = ai;
+					context = ai.ControlledObject;
 					Map.Instance.Destroying += ClearLimits;
 				}
 
 				/// <summary>The resource of the building's spells (its first spell's).</summary>
 				public ResourceType GetResourceType()
 				{
-					MagicianUnit magician = ( (CaptureTheFlagProductionBuildingAI)context ).ControlledObject;
+					MagicianUnit magician = (MagicianUnit)context;
 					return magician.Spells.Count != 0 ? magician.Spells[ 0 ].Type.Resource : null;
 				}
 

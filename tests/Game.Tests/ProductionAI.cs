@@ -358,6 +358,8 @@ type Normal
 		{
 			map.Ctf.Map.PostCreate();
 			MagicianUnit builder = map.Create<MagicianUnit>( "Builder", map.Ctf.Red, new Vec3( -30, 0, 0 ) );
+			map.Ctf.Map.GameTypeHandler.EmphasizedObject = map.Ctf.RedStand;
+			CtfMap.Step( 0.1f );
 			map.Ctf.Map.GameTypeHandler.EmphasizedObject = builder;
 			CtfMap.Step( 0.1f );
 			Spell build = map.RedBase.Spells[ 4 ];
