@@ -6,7 +6,7 @@ using Engine.PhysicsSystem;
 using Engine.SoundSystem;
 using GameEntities;
 
-internal class TextDecoder
+internal partial class TextDecoder
 {
     [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
     internal static void Unused(bool x)

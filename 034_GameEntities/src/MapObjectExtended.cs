@@ -18,6 +18,8 @@ namespace GameEntities
 		[FieldSerialize( "data" )]
 		EntityType data;
 
+		List<SoundUsageCollectionItem> sounds = new List<SoundUsageCollectionItem>();
+
 		public List<EntityTypeCollectionItem<PropertyIDType>> PropertyIDs
 		{
 			get { return propertyIDs; }
@@ -27,6 +29,12 @@ namespace GameEntities
 		{
 			get { return data; }
 			set { data = value; }
+		}
+
+		/// <summary>The sounds of the objects of this type, each for its usage.</summary>
+		public List<SoundUsageCollectionItem> Sounds
+		{
+			get { return sounds; }
 		}
 	}
 

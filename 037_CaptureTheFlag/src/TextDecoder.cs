@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Text;
 
-internal class TextDecoder
+internal partial class TextDecoder
 {
     [MethodImpl( MethodImplOptions.NoInlining )]
     internal static void ApplyFlag( bool flag )
@@ -51,32 +51,9 @@ internal class TextDecoder
         return ( (string)text )[ index ];
     }
     [MethodImpl( MethodImplOptions.NoInlining )]
-    internal static object ConcatObjects( object first, object second )
-    {
-        return string.Concat( first, second );
-    }
-    [MethodImpl( MethodImplOptions.NoInlining )]
-    internal static int GetLength( object text )
-    {
-        return ( (string)text ).Length;
-    }
-    internal static bool AlwaysTrue()
-    {
-        return true;
-    }
-    internal static bool AlwaysFalse()
-    {
-        return false;
-    }
-    [MethodImpl( MethodImplOptions.NoInlining )]
     internal static byte[] FromBase64( object text )
     {
         return Convert.FromBase64String( (string)text );
-    }
-    [MethodImpl( MethodImplOptions.NoInlining )]
-    internal static object GetUnicodeEncoding()
-    {
-        return Encoding.Unicode;
     }
     [MethodImpl( MethodImplOptions.NoInlining )]
     internal static object GetEncodedString( object encoding, byte[] bytes, int index, int count )

@@ -9,7 +9,7 @@ using Engine.Utils;
 using Game;
 using GameEntities;
 using GameCommon;
-using GameEntities.MoveAI;
+using static GameEntities.MoveAI;
 
 namespace Modules
 {

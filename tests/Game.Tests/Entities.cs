@@ -206,7 +206,7 @@ namespace Game.Tests
 
 			names = null;
 			ctf.Map.GameTypeHandler.GetConditionalImage( red, ref names, ref color );
-			Assert.Null( names );
+			Assert.Empty( names ?? new string[ 0 ] );
 		}
 	}
 

@@ -79,6 +79,9 @@ namespace Engine.MapSystem
 			set { visible = value; }
 		}
 
+		/// <summary>The position at the step before, from which the object would be drawn moving.</summary>
+		public Vec3 OldPosition { get; set; }
+
 		/// <summary>The map editor's settings of the object: how it aligns when placed, and its layer.</summary>
 		public EditorAlignmentMethods EditorAlignmentMethod { get; set; }
 

@@ -53,6 +53,14 @@ namespace Engine.MathEx
 			return q * v;
 		}
 
+		/// <summary>The rotation that turns the X axis along the direction, the Z axis kept upward.</summary>
+		public static Quat FromDirectionZAxisUp( Vec3 direction )
+		{
+			float yaw = (float)Math.Atan2( direction.Y, direction.X ) / 2;
+			float pitch = -(float)Math.Atan2( direction.Z, Math.Sqrt( direction.X * direction.X + direction.Y * direction.Y ) ) / 2;
+			return new Quat( 0, 0, (float)Math.Sin( yaw ), (float)Math.Cos( yaw ) ) * new Quat( 0, (float)Math.Sin( pitch ), 0, (float)Math.Cos( pitch ) );
+		}
+
 		public static bool operator ==( Quat a, Quat b ) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z && a.W == b.W; }
 		public static bool operator !=( Quat a, Quat b ) { return !( a == b ); }
 

@@ -11,6 +11,8 @@ namespace Engine.SoundSystem
 		ChannelGroup parent;
 		List<ChannelGroup> groups = new List<ChannelGroup>();
 
+		internal List<VirtualChannel> channels = new List<VirtualChannel>();
+
 		public ChannelGroup Parent { get { return parent; } }
 
 		public float Volume { get; set; } = 1;
@@ -59,7 +61,10 @@ namespace Engine.SoundSystem
 		{
 			if( sound == null )
 				return null;
-			return new VirtualChannel( sound, pause );
+			VirtualChannel channel = new VirtualChannel( sound, pause );
+			if( group != null )
+				group.channels.Add( channel );
+			return channel;
 		}
 	}
 
@@ -84,6 +89,10 @@ namespace Engine.SoundSystem
 		}
 
 		public string Name { get { return name; } }
+
+		/// <summary>The seconds the sound lasts; the stand-in reads no sound data, so 0 unless a sound
+		/// system that decodes it sets it.</summary>
+		public float Length { get; protected set; }
 
 		public void Dispose()
 		{
@@ -117,6 +126,9 @@ namespace Engine.SoundSystem
 		public float Volume { get; set; }
 
 		public bool Pause { get; set; }
+
+		/// <summary>The seconds played; the stand-in outputs no audio, so it stays where it is set.</summary>
+		public float Time { get; set; }
 
 		public bool IsStopped()
 		{

@@ -32,7 +32,7 @@ namespace Modules.CaptureTheFlag
 
 		internal static void AttachControl( object control )
 		{
-			( (EControl)control ).OnAttach();
+			( (ECaptureTheFlagDisplayManager)control ).OnAttach();
 		}
 
 		internal static object GetMapInstance()
@@ -242,7 +242,7 @@ namespace Modules.CaptureTheFlag
 
 		internal static void DetachControl( object control )
 		{
-			( (EControl)control ).OnDetach();
+			( (ECaptureTheFlagDisplayManager)control ).OnDetach();
 		}
 
 		internal static bool IsNotANumber( float value )
@@ -632,7 +632,7 @@ namespace Modules.CaptureTheFlag
 								// The tick handler removes itself before moving the entity, so the
 								// position is copied from the holder's map object on the first
 								// tick only; later movement of that object is not followed.
-								SetPosition( TickEntity, GetPosition( (MapObject)( (MapObjectHolder)TickTargetObject ).MapObject ) );
+								SetMapObjectPosition( TickEntity, GetMapObjectPosition( (MapObject)( (MapObjectHolder)TickTargetObject ).MapObject ) );
 							}
 
 							internal static void MarkForDeletion( object entity )

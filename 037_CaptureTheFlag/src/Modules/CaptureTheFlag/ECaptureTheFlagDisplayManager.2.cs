@@ -48,31 +48,31 @@ namespace Modules.CaptureTheFlag
 
 			public void HandleUnitFlagEvents( Entity sender )
 			{
-				Owner.lastDropPosition = GetPosition( (MapObject)sender );
+				Owner.lastDropPosition = GetMapObjectPosition( (MapObject)sender );
 
 				Unit unit = (Unit)sender;
 
-				bool ownFaction = Owner.ownControlledObject != null &&
-					GetUnitFaction( unit ) == GetUnitFaction( Owner.ownControlledObject );
+				bool ownFaction = Owner.PlayerUnit != null &&
+					GetUnitFaction( unit ) == GetUnitFaction( Owner.PlayerUnit );
 
 				if( !ownFaction && WinConditions.FactionNames != null && GetUnitFaction( unit ) != null )
-					ownFaction = TextEquals( GetFactionName( GetUnitFaction( unit ) ), WinConditions.FactionNames[ 0 ][ 0 ] );
+					ownFaction = NamesEqual( GetEntityTypeName( GetUnitFaction( unit ) ), WinConditions.FactionNames[ 0 ][ 0 ] );
 
 				string section = TextDecoder.DecodeBase64Unicode( "RQB2AGUAbgB0AE0AZQBzAHMAYQBnAGUAcwA=" );
 
 				if( ownFaction )
 				{
 					string key = TextDecoder.DecodeBase64Unicode( "RQBuAGUAbQB5AEYAbABhAGcARAByAG8AcABwAGUAZAA=" );
-					string message = Translate( GetLanguageManager(), section, key );
+					string message = (string)TranslateText( GetLanguageManager(), section, key );
 
-					if( !IsTextEmpty( message ) && TextDiffers( key, message ) )
-						AddOwnerMessage( Owner, FormatText( message,
+					if( !IsTextEmpty( message ) && TextNotEqual( key, message ) )
+						SendColoredMessage( Owner, FormatText( message,
 							LabelOf( (MapObject)sender ),
 							CarrierNameConverter( (MapObject)sender ) ),
 							ColorConverter( (MapObject)sender ) );
 
-					MessageSender( new object[] { GetPosition( (MapObject)sender ),
-						GetSoundName( Owner.EnemyFlagDropped ),
+					MessageSender( new object[] { GetMapObjectPosition( (MapObject)sender ),
+						GetCollectionMapObject( Owner.EnemyFlagDropped ),
 						FactionConverter( (MapObject)sender ) } );
 
 					SoundItems.RemoveAll( IsStaleEnemyFlagSound );
@@ -81,16 +81,16 @@ namespace Modules.CaptureTheFlag
 				}
 				else
 				{
-					string message = Translate( GetLanguageManager(), section, "OwnFlagWarning" );
+					string message = (string)TranslateText( GetLanguageManager(), section, "OwnFlagWarning" );
 
-					if( !IsTextEmpty( message ) && TextDiffers( "OwnFlagWarning", message ) )
-						AddOwnerMessage( Owner, FormatText( message,
+					if( !IsTextEmpty( message ) && TextNotEqual( "OwnFlagWarning", message ) )
+						SendColoredMessage( Owner, FormatText( message,
 							LabelOf( (MapObject)sender ),
 							CarrierNameConverter( (MapObject)sender ) ),
 							ColorConverter( (MapObject)sender ) );
 
-					MessageSender( new object[] { GetPosition( (MapObject)sender ),
-						GetSoundName( Owner.OwnFlagDropped ),
+					MessageSender( new object[] { GetMapObjectPosition( (MapObject)sender ),
+						GetCollectionMapObject( Owner.OwnFlagDropped ),
 						FactionConverter( (MapObject)sender ) } );
 
 					SoundItems.RemoveAll( IsStaleOwnFlagSound );
@@ -101,10 +101,10 @@ namespace Modules.CaptureTheFlag
 
 			public void RefreshFlagStands( object sender )
 			{
-				if( IsExpired( GetUpdateTime() ) )
+				if( IsExpired( GetStandOffTimer() ) )
 					return;
 
-				if( IsNotANumber( GetUpdateTime() ) )
+				if( IsNotANumber( GetStandOffTimer() ) )
 					return;
 
 				List<FlagStand> stands = new List<FlagStand>();
@@ -119,12 +119,12 @@ namespace Modules.CaptureTheFlag
 						for( int i = 0; i < stands.Count; i++ )
 						{
 							string factionName;
-							if( GetStandFaction( stands[ i ] ) != null )
-								factionName = GetFactionName( GetStandFaction( stands[ i ] ) );
+							if( GetFaction( stands[ i ] ) != null )
+								factionName = (string)GetEntityTypeName( GetFaction( stands[ i ] ) );
 							else
 								factionName = LabelOf( (MapObject)stands[ i ] );
 
-							if( TextDiffers( factionName, WinConditions.FactionNames[ factionNameIndex ][ 0 ] ) )
+							if( TextNotEqual( factionName, WinConditions.FactionNames[ factionNameIndex ][ 0 ] ) )
 							{
 								FlagStand tempStand = stands[ i ];
 								stands.RemoveAt( i );
@@ -146,45 +146,45 @@ namespace Modules.CaptureTheFlag
 						foreach( EControl ec in (EControl.ControlCollection)GetChildControls( standControl ) )
 						{
 							if( AsImage( ec ) != null )
-								SetControlColor( ec, GetFactionColorValue( GetStandFaction( stands[ i ] ) ) );
+								SetControlColor( ec, GetFactionColor( GetFaction( stands[ i ] ) ) );
 						}
 					}
 				}
 
-				SetDisplayVisible( Owner, true );
+				SetControlVisible( Owner, true );
 			}
 
 			public void HandleFlagCapture( Flag sender, Unit enemy, int factionNumber )
 			{
 				if( enemy != null )
 				{
-					ApplyFlagKey( enemy, FlagKey );
+					AddTickHandler( enemy, FlagKey );
 
 					string section = TextDecoder.DecodeBase64Unicode( "RQB2AGUAbgB0AE0AZQBzAHMAYQBnAGUAcwA=" );
 
 					foreach( Flag f in Flag.Flags )
 					{
-						if( GetFlagFaction( f ) != GetUnitFaction( enemy ) )
+						if( GetFaction( f ) != GetUnitFaction( enemy ) )
 							continue;
 
-						bool ownStand = Owner.ownControlledObject != null &&
-							GetStandFaction( sender.FlagStand ) == GetUnitFaction( Owner.ownControlledObject );
+						bool ownStand = Owner.PlayerUnit != null &&
+							GetFaction( sender.FlagStand ) == GetUnitFaction( Owner.PlayerUnit );
 
 						if( !ownStand && WinConditions.FactionNames != null )
-							ownStand = TextEquals( GetFactionName( GetStandFaction( sender.FlagStand ) ), WinConditions.FactionNames[ 0 ][ 0 ] );
+							ownStand = NamesEqual( GetEntityTypeName( GetFaction( sender.FlagStand ) ), WinConditions.FactionNames[ 0 ][ 0 ] );
 
 						if( ownStand )
 						{
-							string message = Translate( GetLanguageManager(), section, "OwnFlagCaptured" );
+							string message = (string)TranslateText( GetLanguageManager(), section, "OwnFlagCaptured" );
 
-							if( !IsTextEmpty( message ) && TextDiffers( "OwnFlagCaptured", message ) )
-								AddOwnerMessage( Owner, FormatText( message,
+							if( !IsTextEmpty( message ) && TextNotEqual( "OwnFlagCaptured", message ) )
+								SendColoredMessage( Owner, FormatText( message,
 									LabelOf( (MapObject)sender.FlagStand ),
 									CarrierNameConverter( (MapObject)enemy ) ),
 									ColorConverter( (MapObject)enemy ) );
 
-							MessageSender( new object[] { GetPosition( f ),
-								GetSoundName( Owner.OwnFlagCapped ),
+							MessageSender( new object[] { GetMapObjectPosition( f ),
+								GetCollectionMapObject( Owner.OwnFlagCapped ),
 								FactionConverter( (MapObject)enemy ) } );
 
 							SoundItems.RemoveAll( IsStaleOwnCaptureSound );
@@ -193,16 +193,16 @@ namespace Modules.CaptureTheFlag
 						}
 						else
 						{
-							string message = Translate( GetLanguageManager(), section, "OwnFlagAttackedByEnemy" );
+							string message = (string)TranslateText( GetLanguageManager(), section, "OwnFlagAttackedByEnemy" );
 
-							if( !IsTextEmpty( message ) && TextDiffers( "OwnFlagAttackedByEnemy", message ) )
-								AddOwnerMessage( Owner, FormatText( message,
+							if( !IsTextEmpty( message ) && TextNotEqual( "OwnFlagAttackedByEnemy", message ) )
+								SendColoredMessage( Owner, FormatText( message,
 									LabelOf( (MapObject)sender.FlagStand ),
 									CarrierNameConverter( (MapObject)enemy ) ),
 									ColorConverter( (MapObject)enemy ) );
 
-							MessageSender( new object[] { GetPosition( f ),
-								GetSoundName( Owner.EnemyFlagCapped ),
+							MessageSender( new object[] { GetMapObjectPosition( f ),
+								GetCollectionMapObject( Owner.EnemyFlagCapped ),
 								FactionConverter( (MapObject)enemy ) } );
 
 							SoundItems.RemoveAll( IsStaleEnemyCaptureSound );

@@ -32,7 +32,7 @@ namespace Modules.CaptureTheFlag
 				if (owner.PlayerUnit != null && unit != null && GetFaction(unit) == GetFaction(owner.PlayerUnit))
 					isOwn = true;
 				else if (Modules.WinConditions.FactionNames != null && unit != null && GetFaction(unit) != null &&
-					NamesEqual(GetFactionName(GetFaction(unit)), Modules.WinConditions.FactionNames[0][0]))
+					NamesEqual(GetEntityTypeName(GetFaction(unit)), Modules.WinConditions.FactionNames[0][0]))
 					isOwn = true;
 
 				if (isOwn)
@@ -62,13 +62,13 @@ namespace Modules.CaptureTheFlag
 				ECaptureTheFlagDisplayManager owner = (ECaptureTheFlagDisplayManager)Owner;
 				List<SoundCollectionItem> items = (List<SoundCollectionItem>)SoundItems;
 
-				owner.ReturningFlagPosition = GetPosition(unit);
+				owner.ReturningFlagPosition = GetMapObjectPosition(unit);
 
 				bool isOwn = false;
 				if (owner.PlayerUnit != null && GetFaction(unit) == GetFaction(owner.PlayerUnit))
 					isOwn = true;
 				else if (Modules.WinConditions.FactionNames != null &&
-					NamesEqual(GetFactionName(GetFaction(unit)), Modules.WinConditions.FactionNames[0][0]))
+					NamesEqual(GetEntityTypeName(GetFaction(unit)), Modules.WinConditions.FactionNames[0][0]))
 					isOwn = true;
 
 				if (isOwn)
@@ -114,7 +114,7 @@ namespace Modules.CaptureTheFlag
 
 				foreach (SoundMapObjectCoefficientCollectionItem standOffTimerElapsedCoefficientItem in owner.StandOffTimerElapsedCoefficient)
 				{
-					if (GetTimeCoefficient(standOffTimerElapsedCoefficientItem) == 1f)
+					if (GetCoefficientValue(standOffTimerElapsedCoefficientItem) == 1f)
 					{
 						foreach (Flag flagElem in Flag.Flags)
 						{
@@ -164,7 +164,7 @@ namespace Modules.CaptureTheFlag
 				Converter<object[], MapObject> sender = (Converter<object[], MapObject>)MessageSender;
 				Converter<MapObject, FactionType> factionOf = (Converter<MapObject, FactionType>)FactionConverter;
 
-				sender(new object[] { GetPosition(target), GetSoundOf(item), factionOf(factionSource) });
+				sender(new object[] { GetMapObjectPosition(target), GetCollectionMapObject(item), factionOf(factionSource) });
 			}
 		}
 	}

@@ -20,7 +20,7 @@ namespace Modules.CaptureTheFlag
 		{
 			internal static void RemoveInputListener(object listener)
 			{
-				GameEntities.Input.RemoveListener(listener);
+				GameEntities.Input.RemoveListener((EControl)listener);
 			}
 
 			internal static object GetItemSound(object item)
@@ -154,7 +154,7 @@ namespace Modules.CaptureTheFlag
 
 		/////////////////////////////////////////
 
-		private sealed partial class EventHelpers
+		private sealed partial class DisplayState
 		{
 			/// <summary>
 			/// These wrappers take and return object and cast to the concrete engine type. An
@@ -317,10 +317,6 @@ namespace Modules.CaptureTheFlag
 				return ((Sound)sound).Length;
 			}
 
-			internal static object GetItemSound(object item)
-			{
-				return ((SoundCollectionItem)item).Sound;
-			}
 		}
 	}
 }

@@ -11,7 +11,6 @@ using Engine.UISystem;
 using Engine.SoundSystem;
 using GameCommon;
 using GameEntities;
-using Modules.CaptureTheFlag.GameSpecific.WinConditions;
 
 namespace Modules.CaptureTheFlag
 {

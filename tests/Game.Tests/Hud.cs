@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Engine;
+using Engine.EntitySystem;
+using Engine.MapSystem;
+using Engine.MathEx;
+using Engine.Renderer;
+using Engine.SoundSystem;
+using Engine.UISystem;
+using GameEntities;
+using GameEntities.CollectionEditorType;
+using Modules;
+using Modules.CaptureTheFlag;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The capture-the-flag HUD, the unit feedback and the map-launch hooks, with the modules
+	/// constructed as the start constructs them.</summary>
+	public class HudTests : IDisposable
+	{
+		CtfMap ctf = new CtfMap();
+
+		public HudTests()
+		{
+			Program.CreateModules();
+		}
+
+		public void Dispose()
+		{
+			ctf.Dispose();
+		}
+
+		[Fact]
+		public void TheHudShowsTheFlagEventsQueuesTheirSoundsAndCountsTheCaps()
+		{
+			// The texts of the event messages, in the group and under the keys that the HUD names.
+			string group = TextDecoder.DecodeBase64Unicode( "RQB2AGUAbgB0AE0AZQBzAHMAYQBnAGUAcwA=" );
+			Dictionary<KeyValuePair<string, string>, string> texts = LanguageManager.Instance.translations;
+			texts[ new KeyValuePair<string, string>( group, TextDecoder.DecodeBase64Unicode( "RQBuAGUAbQB5AEYAbABhAGcARAByAG8AcABwAGUAZAA=" ) ) ] = "{0} {1} dropped";
+			texts[ new KeyValuePair<string, string>( group, "OwnFlagAttackedByEnemy" ) ] = "{1} capped at {0}";
+			ECaptureTheFlagDisplayManager hud = new ECaptureTheFlagDisplayManager();
+			EControl caps = new EControl();
+			caps.Name = TextDecoder.DecodeBase64Unicode( "XwA=" ) + 0;
+			hud.Controls.Add( caps );
+			hud.EnemyFlagDropped.Sound = "Sounds/tone.wav";
+			hud.EnemyFlagCapped.Sound = "Sounds/tone.ogg";
+			ScreenControlManager.Instance.Controls.Add( hud );
+			Unit red = ctf.Runner( ctf.Red, ctf.BlueStand.Position );
+			Unit red2 = ctf.Runner( ctf.Red, new Vec3( 0, -60, 0 ) );
+			PlayerAvatar.AssociatedObject = ctf.Runner( ctf.Red, new Vec3( 0, 60, 0 ) );
+			try
+			{
+				ctf.Map.PostCreate();
+				CtfMap.Step( 0.1f );
+				red.Position = Vec3.Zero;
+				CtfMap.Step( 0.1f );
+				red.Die( null );
+				CtfMap.Step( Entity.TickDelta );
+				Assert.Equal( new[] { hud.EnemyFlagDropped }, hud.soundItems );
+				Assert.Contains( "text \"Red Runner dropped\"", ScreenControlManager.Instance.DumpScreen() );
+
+				red2.Position = Vec3.Zero;
+				CtfMap.Step( 0.1f );
+				red2.Position = ctf.RedStand.Position;
+				CtfMap.Step( Entity.TickDelta );
+				Assert.Equal( new[] { hud.EnemyFlagCapped }, hud.soundItems );
+				Assert.Contains( "text \"Runner capped at Blue\"", ScreenControlManager.Instance.DumpScreen() );
+				Assert.Equal( "1", caps.Text );
+
+				CtfMap.Step( Entity.TickDelta );
+				Assert.Empty( hud.soundItems );
+				List<VirtualChannel> played = ECaptureTheFlagDisplayManager.V5husgf3c0.channels;
+				Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.ConvertAll( c => c.CurrentSound.Name ).GetRange( played.Count - 2, 2 ) );
+			}
+			finally
+			{
+				PlayerAvatar.AssociatedObject = null;
+				ScreenControlManager.Instance.Controls.Remove( hud );
+			}
+		}
+
+		[Fact]
+		public void AnOrderedOrSelectedUnitGivesItsTypesSoundOfThatUsage()
+		{
+			MapObjectExtendedType type = (MapObjectExtendedType)EntityTypes.Instance.GetByName( "Runner" );
+			type.Sounds.Clear();
+			type.Sounds.Add( new SoundUsageCollectionItem { Usage = "Ordered", Sound = "Sounds/tone.wav" } );
+			type.Sounds.Add( new SoundUsageCollectionItem { Usage = "Selected", Sound = "Sounds/tone.ogg" } );
+			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero, true );
+			ctf.Map.PostCreate();
+			List<VirtualChannel> played = ( (ChannelGroup)typeof( UnitFeedback ).GetField( "deltaChannelGroup", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null ) ).channels;
+			int before = played.Count;
+
+			( (OrderableAI)unit.Intellect ).Order = new MoveAI.MoveOrder( ctf.BlueStand );
+			( (RTSGameTypeHandler)ctf.Map.GameTypeHandler ).SelectObject( unit );
+			( (OrderableAI)unit.Intellect ).Order = null;
+
+			Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
+		}
+
+		[Fact]
+		public void LaunchHooksGiveTheChildrenAsImageArgumentsAndKeepParticlesAtTheObjectsAge()
+		{
+			ctf.Map.PostCreate();
+			CtfMap.Step( Entity.TickDelta );
+			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero );
+			Entities.Instance.Create( EntityTypes.Instance.GetByName( "Mover" ), unit ).PostCreate();
+			string[] names = null;
+			ColorValue color = new ColorValue();
+			ctf.Map.GameTypeHandler.GetConditionalImage( unit, ref names, ref color );
+			Assert.Equal( new[] { "Mover" }, names );
+
+			ParticleSystem system = new ParticleSystem();
+			ParticleEmitter burst = new ParticleEmitter { Duration = new Range( 1, 1 ), EmissionRate = 10 };
+			ParticleEmitter pulse = new ParticleEmitter { Duration = new Range( .5f, .5f ), RepeatDelay = new Range( 1, 1 ), EmissionRate = 4 };
+			system.Emitters.Add( burst );
+			system.Emitters.Add( pulse );
+			MapObjectAttachedParticle particle = new MapObjectAttachedParticle { ParticleSystem = system, StartTime = .2f };
+			unit.Attach( particle );
+			CtfMap.Step( .5f );
+			Assert.Equal( 10, burst.EmissionRate );
+			Assert.Equal( 0, pulse.EmissionRate );
+			Assert.InRange( particle.StartTime, .65f, .75f );
+			CtfMap.Step( 1 );
+			Assert.Equal( 0, burst.EmissionRate );
+			Assert.Equal( 4, pulse.EmissionRate );
+		}
+
+		[Fact]
+		public void WhileABuildingIsPlacedEveryOtherObjectGetsItsConditionalMinimapIcon()
+		{
+			ctf.Map.PostCreate();
+			Unit placed = ctf.Runner( ctf.Red, Vec3.Zero );
+			Unit other = ctf.Runner( ctf.Blue, Vec3.Zero );
+			Assert.False( EMiniMap.IsConditionalIconDrawn( other ) );
+			SpellConstructBuilding.ChoosingBuildingPlace = new MapObject[] { placed };
+			try
+			{
+				Assert.True( EMiniMap.IsConditionalIconDrawn( other ) );
+				Assert.False( EMiniMap.IsConditionalIconDrawn( placed ) );
+			}
+			finally
+			{
+				SpellConstructBuilding.ChoosingBuildingPlace = null;
+			}
+		}
+	}
+}
