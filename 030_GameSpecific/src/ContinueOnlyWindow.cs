@@ -32,7 +32,7 @@ namespace GameSpecific
 		public override bool Exit( string value )
 		{
 			if( string.IsNullOrEmpty( value ) )
-				Continue( d.aq( "MQA=" ) );
+				Continue( StringCodec.DecodeBase64Text( "MQA=" ) );
 			return true;
 		}
 

@@ -55,30 +55,30 @@ namespace GameSpecific
 						}
 					}
 					text3 = LanguageManager.Instance.Translate("", "TournamentWon" + TournamentWindow.Settings.Day);
-					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement(d.aq("QwB1AHAA") + TournamentWindow.Settings.Day, num, TournamentWindow.DifficultyMultipliers[TournamentWindow.Settings.Difficulty]));
+					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement(StringCodec.DecodeBase64Text("QwB1AHAA") + TournamentWindow.Settings.Day, num, TournamentWindow.DifficultyMultipliers[TournamentWindow.Settings.Difficulty]));
 					ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
 					int famePointsGained = ProfilesWindow.CurrentProfile.FamePoints - famePointsBefore;
 					if (famePointsGained > 0)
 					{
-						text3 += string.Format(d.aq("CgA=") + LanguageManager.Instance.Translate("", ""), famePointsGained);
+						text3 += string.Format(StringCodec.DecodeBase64Text("CgA=") + LanguageManager.Instance.Translate("", ""), famePointsGained);
 						string[] array2 = new string[]
 						{
 							"",
-							d.aq("dABnAGEA"),
-							d.aq("ZABkAHMA"),
+							StringCodec.DecodeBase64Text("dABnAGEA"),
+							StringCodec.DecodeBase64Text("ZABkAHMA"),
 							"",
-							d.aq("YgBtAHAA"),
-							d.aq("ZwBpAGYA"),
-							d.aq("cABzAGQA"),
-							d.aq("aABkAHIA")
+							StringCodec.DecodeBase64Text("YgBtAHAA"),
+							StringCodec.DecodeBase64Text("ZwBpAGYA"),
+							StringCodec.DecodeBase64Text("cABzAGQA"),
+							StringCodec.DecodeBase64Text("aABkAHIA")
 						};
 						for (int n = 0; n < array2.Length; n++)
 						{
 							string text = array2[n];
-							string imagePath = string.Concat(Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, d.aq("LgA="), text);
+							string imagePath = string.Concat(Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), text);
 							if (VirtualFile.Exists(imagePath))
 							{
-								text3 = string.Concat(d.aq("PABpAG0AYQBnAGUAIAA9ACAAIgA="), Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, d.aq("LgA="), text, "", text3);
+								text3 = string.Concat(StringCodec.DecodeBase64Text("PABpAG0AYQBnAGUAIAA9ACAAIgA="), Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), text, "", text3);
 								break;
 							}
 							if (VirtualFile.Exists(Path.GetDirectoryName(GUI) + ""))
@@ -98,7 +98,7 @@ namespace GameSpecific
 				}
 				else if (CupChange == CupChangeValue.Lost)
 				{
-					text3 = LanguageManager.Instance.Translate("", d.aq("QwB1AHAATABvAHMAdAA="));
+					text3 = LanguageManager.Instance.Translate("", StringCodec.DecodeBase64Text("QwB1AHAATABvAHMAdAA="));
 				}
 			}
 			bool mouseRelativeMode = EngineApp.Instance.MouseRelativeMode;

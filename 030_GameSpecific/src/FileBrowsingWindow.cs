@@ -146,6 +146,8 @@ namespace GameSpecific {
 			};
 		}
 
+		protected delegate void SelectionChangeDelegate(string file);
+
 		protected event SelectionChangeDelegate SelectionChange;
 
 		private void LoadSelected()

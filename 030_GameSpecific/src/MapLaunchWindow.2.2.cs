@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Runtime.CompilerServices;
 using Engine.Renderer;
 using Engine.EntitySystem;
-using Engine.ResourceManagement;
 using Engine.MapSystem;
 using Engine.UISystem;
 using GameCommon;
@@ -15,7 +14,6 @@ using Engine.MathEx;
 using Engine.FileSystem;
 using Engine.MathEx;
 using GameEntities;
-using GameEntities.Statistics;
 #endregion
 
 namespace GameSpecific

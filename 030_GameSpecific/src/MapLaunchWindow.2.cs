@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using Engine.EntitySystem;
 using Engine.FileSystem;
 using Engine.MathEx;
 using Engine.Renderer;
@@ -36,40 +37,40 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	protected override void OnSelectionChange(string file)
 	{
-		if (window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")] == null)
+		if (window.Controls[StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcAA=")] == null)
 		{
 			return;
 		}
 
 		DifficultyComboReference difficultyCombo = new DifficultyComboReference();
-		difficultyCombo.Combo = (EComboBox)window.Controls[d.aq("RABpAGYAZgBpAGMAdQBsAHQAeQBDAG8AbQBiAG8AIQBJAG0A") + 0 + d.aq("IQA=")];
+		difficultyCombo.Combo = (EComboBox)window.Controls[StringCodec.DecodeBase64Text("RABpAGYAZgBpAGMAdQBsAHQAeQBDAG8AbQBiAG8AIQBJAG0A") + 0 + StringCodec.DecodeBase64Text("IQA=")];
 
 		Texture texture = null;
 		string[] extensions = new string[8];
-		extensions[0] = d.aq("");
-		extensions[1] = d.aq("dABnAGEA");
-		extensions[2] = d.aq("ZABkAHMA");
-		extensions[3] = d.aq("");
-		extensions[4] = d.aq("YgBtAHAA");
-		extensions[5] = d.aq("ZwBpAGYA");
-		extensions[6] = d.aq("cABzAGQA");
-		extensions[7] = d.aq("aABkAHIA");
+		extensions[0] = StringCodec.DecodeBase64Text("");
+		extensions[1] = StringCodec.DecodeBase64Text("dABnAGEA");
+		extensions[2] = StringCodec.DecodeBase64Text("ZABkAHMA");
+		extensions[3] = StringCodec.DecodeBase64Text("");
+		extensions[4] = StringCodec.DecodeBase64Text("YgBtAHAA");
+		extensions[5] = StringCodec.DecodeBase64Text("ZwBpAGYA");
+		extensions[6] = StringCodec.DecodeBase64Text("cABzAGQA");
+		extensions[7] = StringCodec.DecodeBase64Text("aABkAHIA");
 		foreach (string extension in extensions)
 		{
-			if (VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq(""), extension)))
+			if (VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text(""), extension)))
 			{
-				texture = (Texture)TextureManager.Instance.Load(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq(""), extension));
+				texture = (Texture)TextureManager.Instance.Load(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text(""), extension));
 				break;
 			}
 		}
 
-		window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].BackTexture = texture;
-		if (window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].Visible && texture != null)
+		window.Controls[StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcAA=")].BackTexture = texture;
+		if (window.Controls[StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcAA=")].Visible && texture != null)
 		{
-			window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].Size = new EControl.ScaleValue(EControl.ScaleType.Pixel, texture.Size.ToVec2());
+			window.Controls[StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcAA=")].Size = new EControl.ScaleValue(EControl.ScaleType.Pixel, texture.Size.ToVec2());
 		}
 
-		if (!VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq(""))))
+		if (!VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text(""))))
 		{
 			return;
 		}
@@ -77,7 +78,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		IFormatter formatter = new BinaryFormatter();
 		formatter.Binder = new MarkerDataBinder();
 		object data = null;
-		Stream stream = VirtualFile.Open(string.Concat(file.Substring(0, file.LastIndexOf('.')), d.aq("")));
+		Stream stream = VirtualFile.Open(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text("")));
 		try
 		{
 			data = formatter.Deserialize(stream);
@@ -112,11 +113,11 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 				continue;
 			}
 
-			foreach (CollectionEditorType.TextureCollectionItem image in ((ImageListType)objectType.Data).Images)
+			foreach (GameEntities.CollectionEditorType.TextureCollectionItem image in ((ImageListType)objectType.Data).Images)
 			{
-				foreach (CollectionEditorType.ImageUsageCollectionItem usage in image.Usages)
+				foreach (GameEntities.CollectionEditorType.ImageUsageCollectionItem usage in image.Usages)
 				{
-					if (usage.Name == d.aq(""))
+					if (usage.Name == StringCodec.DecodeBase64Text(""))
 					{
 						state.Marker.BackTexture = image.Texture;
 						break;
@@ -133,7 +134,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 				binding.Faction = faction;
 				binding.DifficultyCombo = difficultyCombo;
 				binding.Owner = this;
-				window.Controls[d.aq("TQBpAG4AaQBNAGEAcAA=")].Controls.Add(state.Marker);
+				window.Controls[StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcAA=")].Controls.Add(state.Marker);
 				state.Marker.Visible = true;
 				state.Marker.Position = new EControl.ScaleValue(EControl.ScaleType.Parent, position - 0.5f * (state.Marker.GetScreenSize() / state.Marker.Parent.GetScreenSize()));
 				binding.ComboHandler = new EComboBox.SelectedIndexChangeDelegate(state.OnComboSelectedIndexChange);
@@ -143,7 +144,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 				}
 				for (int num = 0; num < 2; num++)
 				{
-					EComboBox child = (EComboBox)window.Controls[d.aq("") + num + d.aq("")];
+					EComboBox child = (EComboBox)window.Controls[StringCodec.DecodeBase64Text("") + num + StringCodec.DecodeBase64Text("")];
 					if (child != null)
 					{
 						child.SelectedIndexChange += binding.ComboHandler;
@@ -164,7 +165,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		{
 			if (DifficultyPreset == null || DifficultyPreset[player] == null)
 			{
-				return ((List<AIDifficultyType>)QdnboClHUS)[((MapLaunchSettings)MenuWindow.Settings).Difficulty[player]].Name;
+				return ((List<AIDifficultyType>)QdnboClHUS)[((MapLaunchSettings)Settings).Difficulty[player]].Name;
 			}
 		}
 		catch (Exception)
@@ -220,7 +221,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		string[] array = new string[0];
 		if (Directory.Exists(p))
 		{
-			array = Directory.GetFiles(p, d.aq(""), SearchOption.TopDirectoryOnly);
+			array = Directory.GetFiles(p, StringCodec.DecodeBase64Text(""), SearchOption.TopDirectoryOnly);
 		}
 		if (!string.IsNullOrEmpty(ExtensionAssemblyPath) && VirtualFile.Exists(ExtensionAssemblyPath))
 		{
@@ -231,24 +232,24 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		for (int num = 0; num < array.Length; num++)
 		{
 			string text = array[num];
-			if (File.Exists(string.Concat(VirtualFileSystem.ResourceDirectory, d.aq("XAA="), text)))
+			if (File.Exists(string.Concat(VirtualFileSystem.ResourceDirectory, StringCodec.DecodeBase64Text("XAA="), text)))
 			{
 				text = string.Concat(new string[]
 				{
 					Path.GetDirectoryName(Path.GetFullPath(Assembly.GetExecutingAssembly().Location)),
-					d.aq("XAA="),
+					StringCodec.DecodeBase64Text("XAA="),
 					VirtualFileSystem.ResourceDirectory,
-					d.aq("XAA="),
+					StringCodec.DecodeBase64Text("XAA="),
 					array[num]
 				});
 			}
 			else
 			{
-				Directory.CreateDirectory(string.Concat(VirtualFileSystem.GetRealPathByVirtual(d.aq("")), d.aq("XAA="), Path.GetDirectoryName(text)));
+				Directory.CreateDirectory(string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), Path.GetDirectoryName(text)));
 				Stream stream = VirtualFile.Open(text);
 				try
 				{
-					text = string.Concat(VirtualFileSystem.GetRealPathByVirtual(d.aq("")), d.aq("XAA="), text);
+					text = string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), text);
 					byte[] array2 = new byte[stream.Length];
 					stream.Read(array2, 0, (int)stream.Length);
 					try
@@ -271,7 +272,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 
 			try
 			{
-				if (Assembly.ReflectionOnlyLoadFrom(text).GetName().Name == d.aq(""))
+				if (Assembly.ReflectionOnlyLoadFrom(text).GetName().Name == StringCodec.DecodeBase64Text(""))
 				{
 					list.Remove(text);
 				}
@@ -332,7 +333,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private void OnMapComboSelectedIndexChange(EComboBox sender)
 	{
-		((EListBox)window.Controls[d.aq("RwBhAG0AZQBNAGEAcAAhAG0A")]).SelectedIndex = ((EComboBox)window.Controls[d.aq("RwBhAG0AZQBNAGEAcAAh")]).SelectedIndex;
+		((EListBox)window.Controls[StringCodec.DecodeBase64Text("RwBhAG0AZQBNAGEAcAAhAG0A")]).SelectedIndex = ((EComboBox)window.Controls[StringCodec.DecodeBase64Text("RwBhAG0AZQBNAGEAcAAh")]).SelectedIndex;
 	}
 
 	private sealed class MarkerDataBinder : SerializationBinder

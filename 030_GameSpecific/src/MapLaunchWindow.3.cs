@@ -1,7 +1,6 @@
 #region Using Directives
 using Engine.Renderer;
 using Engine.EntitySystem;
-using Engine.ResourceManagement;
 using Engine.MapSystem;
 using Engine.UISystem;
 using GameCommon;
@@ -11,7 +10,6 @@ using Engine.MathEx;
 using Engine.FileSystem;
 using Engine.MathEx;
 using GameEntities;
-using GameEntities.Statistics;
 #endregion
 
 namespace GameSpecific

@@ -11,15 +11,15 @@ using GameEntities;
 
 public abstract partial class MapLaunchWindow : FileBrowsingWindow
 {
-    private sealed partial class vFaVC0v4AylfiVUuFH1
+    private sealed partial class LoadState
     {
-        public void Pumvt19aD(GameMap e)
+        public void OnMapLaunched(GameMap e)
         {
             L9DcTPv1SJceRSAxYDl overlayHolder = new L9DcTPv1SJceRSAxYDl();
-            GameMap.Launched -= (GameMap.LaunchedDelegate)qbBDcpG1g;
+            GameMap.Launched -= (GameMap.LaunchedDelegate)LaunchedHandler;
 
             EControl display = new EControl();
-            display.Name = d.aq("RABpAHMAcABsAGEAeQA=");
+            display.Name = StringCodec.DecodeBase64Text("RABpAHMAcABsAGEAeQA=");
             display.HorizontalAlign = HorizontalAlign.Center;
             display.VerticalAlign = VerticalAlign.Center;
 
@@ -50,7 +50,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             vuUHvivktqfbZsNgmf2 fade = new vuUHvivktqfbZsNgmf2();
             fade.MVHx8ZaS7 = overlayHolder;
             fade.wqejaSXaM = this;
-            fade.Aj2Gryb4C = F4HekUoYe;
+            fade.Aj2Gryb4C = Request;
             fade.kXbwjIQQQ = 0;
             fade.CQU5ehLHN = 5f;
             fade.cbY3Z0wy0 = 0;
@@ -59,11 +59,11 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             ScreenControlManager.Instance.RenderUI += render;
         }
 
-        public void SnibrdVbK()
+        public void OnShowAnimation()
         {
-            UPSwMCv0qpQW9mgAll6 launch = (UPSwMCv0qpQW9mgAll6)F4HekUoYe;
-            MapLaunchWindow window = (MapLaunchWindow)launch.Pumvt19aD;
-            string mapPath = (string)launch.SnibrdVbK;
+            LoadRequest launch = (LoadRequest)Request;
+            MapLaunchWindow window = (MapLaunchWindow)launch.Owner;
+            string mapPath = (string)launch.FileName;
 
             MapLaunchWindow.Map = string.Concat(window.DisplayName(mapPath), '\0', mapPath);
 
@@ -97,11 +97,11 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             window.DetachWindow = null;
             if (!(window is ReplaysWindow))
             {
-                window.SnibrdVbK(Path.GetDirectoryName(mapPath));
+                window.LoadExtensionAssemblies(Path.GetDirectoryName(mapPath));
                 List<string> texts = new List<string>();
                 for (int j = 0; j < 2; j++)
                 {
-                    texts.Add(MapLaunchWindow.ComputerVsComputer || j != 0 ? LanguageManager.Instance.Translate(string.Empty, MapLaunchWindow.DifficultyName(MapLaunchWindow.PlayerName[j])) : MapLaunchWindow.PlayerName[j]);
+                    texts.Add(MapLaunchWindow.ComputerVsComputer || j != 0 ? LanguageManager.Instance.Translate(string.Empty, MapLaunchWindow.Identity(MapLaunchWindow.PlayerName[j])) : MapLaunchWindow.PlayerName[j]);
                 }
                 ReplaysWindow.StartRecording(mapPath, MapLaunchWindow.CapsToWin, texts[0], texts[1], settings.Color[0], settings.Color[1], MapLaunchWindow.Faction[0]);
             }
@@ -115,13 +115,13 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             string[] extensions = new string[]
             {
                 "",
-                d.aq("dABnAGEA"),
-                d.aq("ZABkAHMA"),
+                StringCodec.DecodeBase64Text("dABnAGEA"),
+                StringCodec.DecodeBase64Text("ZABkAHMA"),
                 "",
-                d.aq("YgBtAHAA"),
-                d.aq("ZwBpAGYA"),
-                d.aq("cABzAGQA"),
-                d.aq("aABkAHIA")
+                StringCodec.DecodeBase64Text("YgBtAHAA"),
+                StringCodec.DecodeBase64Text("ZwBpAGYA"),
+                StringCodec.DecodeBase64Text("cABzAGQA"),
+                StringCodec.DecodeBase64Text("aABkAHIA")
             };
             foreach (string extension in extensions)
             {
@@ -150,7 +150,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             met48HvtRk8KF0JIyO2 fadeIn = new met48HvtRk8KF0JIyO2();
             fadeIn.WiKVGQEhr = preview;
             fadeIn.PxbrijJYt = this;
-            fadeIn.chTQNKuVq = F4HekUoYe;
+            fadeIn.chTQNKuVq = Request;
             GameEntities.Input.Enabled = false;
             fadeIn.vZUSa8Msn = 0;
             EControl.RenderUIDelegate render;

@@ -1,5 +1,4 @@
 using GameEntities;
-using GameEntities.Message;
 using Engine.UISystem;
 using Engine.Renderer;
 using Engine.SoundSystem;
@@ -8,7 +7,6 @@ using Engine.MapSystem;
 using Engine.MathEx;
 using Engine.Utils;
 using Engine.FileSystem;
-using Modules.EventSerialization;
 
 namespace GameSpecific
 {

@@ -27,7 +27,7 @@ namespace GameSpecific
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return Ensurbs.aq("");
+				return StringCodec.DecodeBase64Text("");
 			}
 		}
 

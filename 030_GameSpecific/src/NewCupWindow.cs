@@ -4,7 +4,6 @@ namespace GameSpecific
 	using Engine.UISystem;
 	using GameEntities;
 	using GameSpecificEntities;
-	using Modules.CaptureTheFlag.CaptureTheFlagDisplayManager;
 	using System.Runtime.CompilerServices;
 
 	public class NewCupWindow : NewTournamentWindow
@@ -25,7 +24,7 @@ namespace GameSpecific
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return Ensurbs.aq("");
+				return StringCodec.DecodeBase64Text("");
 			}
 		}
 

@@ -5,7 +5,6 @@ namespace GameSpecific
 	using Engine.UISystem;
 	using GameEntities;
 	using GameSpecificEntities;
-	using Modules.CaptureTheFlag.CaptureTheFlagDisplayManager;
 	using System;
 	using System.Runtime.CompilerServices;
 
@@ -21,7 +20,7 @@ namespace GameSpecific
 		{
 			base.OnAttach();
 
-			this.tournamentComboBox = window.Controls[Ensurbs.aq("")] as EComboBox;
+			this.tournamentComboBox = window.Controls[StringCodec.DecodeBase64Text("")] as EComboBox;
 			if (this.tournamentComboBox == null)
 			{
 				return;
@@ -48,7 +47,7 @@ namespace GameSpecific
 				if (famePoints[index] <= ProfilesWindow.CurrentProfile.FamePoints)
 				{
 					this.tournamentComboBox.Items.Add(string.Format(
-						LanguageManager.Instance.Translate(Ensurbs.aq(""), Ensurbs.aq("")),
+						LanguageManager.Instance.Translate(StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("")),
 						TournamentWindow.Settings.Tournaments - index));
 				}
 			}
@@ -76,7 +75,7 @@ namespace GameSpecific
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return Ensurbs.aq("");
+				return StringCodec.DecodeBase64Text("");
 			}
 		}
 

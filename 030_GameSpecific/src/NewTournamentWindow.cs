@@ -5,7 +5,6 @@ namespace GameSpecific
 	using Engine.EntitySystem;
 	using GameEntities;
 	using GameSpecificEntities;
-	using Modules.CaptureTheFlag.CaptureTheFlagDisplayManager;
 	using System;
 	using System.Runtime.CompilerServices;
 
@@ -24,36 +23,36 @@ namespace GameSpecific
 			base.OnAttach();
 			OnDefaultAttach();
 
-			if (window.Controls[Ensurbs.aq("")] != null)
+			if (window.Controls[StringCodec.DecodeBase64Text("")] != null)
 			{
-				EButton button = (EButton)window.Controls[Ensurbs.aq("")];
+				EButton button = (EButton)window.Controls[StringCodec.DecodeBase64Text("")];
 				button.Click += new EButton.ClickDelegate(this.ContinueButton_Click);
 			}
 
-			if (window.Controls[Ensurbs.aq("")] == null)
+			if (window.Controls[StringCodec.DecodeBase64Text("")] == null)
 			{
 				return;
 			}
 
 			for (int index = 0; index < TournamentWindow.DifficultyMultipliers.Count; index++)
 			{
-				((EComboBox)window.Controls[Ensurbs.aq("")]).Items.Add(
-					LanguageManager.Instance.Translate(Ensurbs.aq(""), Ensurbs.aq("") + index));
+				((EComboBox)window.Controls[StringCodec.DecodeBase64Text("")]).Items.Add(
+					LanguageManager.Instance.Translate(StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("") + index));
 			}
 
-			((EComboBox)window.Controls[Ensurbs.aq("")]).SelectedIndex = TournamentWindow.Settings.Difficulty;
+			((EComboBox)window.Controls[StringCodec.DecodeBase64Text("")]).SelectedIndex = TournamentWindow.Settings.Difficulty;
 
-			if (((EComboBox)window.Controls[Ensurbs.aq("")]).Items.Count <= 0)
+			if (((EComboBox)window.Controls[StringCodec.DecodeBase64Text("")]).Items.Count <= 0)
 			{
 				return;
 			}
 
-			if (((EComboBox)window.Controls[Ensurbs.aq("")]).SelectedIndex != -1)
+			if (((EComboBox)window.Controls[StringCodec.DecodeBase64Text("")]).SelectedIndex != -1)
 			{
 				return;
 			}
 
-			((EComboBox)window.Controls[Ensurbs.aq("")]).SelectedIndex = 0;
+			((EComboBox)window.Controls[StringCodec.DecodeBase64Text("")]).SelectedIndex = 0;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -61,7 +60,7 @@ namespace GameSpecific
 		{
 			ProfilesWindow.CurrentProfile.Reset(
 				TournamentWindow.Settings,
-				((EComboBox)window.Controls[Ensurbs.aq("")]).SelectedIndex,
+				((EComboBox)window.Controls[StringCodec.DecodeBase64Text("")]).SelectedIndex,
 				(this.tournamentComboBox != null) ? this.tournamentComboBox.SelectedIndex : 0);
 			ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
 			this.ShowAnimation(new DefaultMenuWindow.ShowAnimationCallbackDelegate(this.OnShowAnimationFinished));
@@ -73,7 +72,7 @@ namespace GameSpecific
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void ContinueButton_Click(EButton button)
 		{
-			this.Continue(Ensurbs.aq(""));
+			this.Continue(StringCodec.DecodeBase64Text(""));
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

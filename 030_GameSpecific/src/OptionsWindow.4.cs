@@ -64,13 +64,13 @@ namespace GameSpecific
 
 			static ChoiceItem()
 			{
-				FirstChoice = new ChoiceItem( d.aq( "TQBvAHUAcwBlAEIAdQB0AHQAbwBuAFMAYwBoAGUAbQBlAEwAZQBmAHQAUgBpAGcAaAB0AA==" ) );
-				SecondChoice = new ChoiceItem( d.aq( "TQBvAHUAcwBlAEIAdQB0AHQAbwBuAFMAYwBoAGUAbQBlAFIAaQBnAGgAdABMAGUAZgB0AA==" ) );
+				FirstChoice = new ChoiceItem( StringCodec.DecodeBase64Text( "TQBvAHUAcwBlAEIAdQB0AHQAbwBuAFMAYwBoAGUAbQBlAEwAZQBmAHQAUgBpAGcAaAB0AA==" ) );
+				SecondChoice = new ChoiceItem( StringCodec.DecodeBase64Text( "TQBvAHUAcwBlAEIAdQB0AHQAbwBuAFMAYwBoAGUAbQBlAFIAaQBnAGgAdABMAGUAZgB0AA==" ) );
 			}
 
 			public override string ToString()
 			{
-				return LanguageManager.Instance.Translate( d.aq( "" ), name );
+				return LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text( "" ), name );
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace GameSpecific
 
 			static ConfigFilesBrowser()
 			{
-				ConfigsDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + d.aq( "XABNAHkAIABHAGEAbQBlAHMAXAA=" ) + EngineApp.Instance.WindowTitle + d.aq( "XABDAG8AbgB0AHIAbwBsAHMA" );
+				ConfigsDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + StringCodec.DecodeBase64Text( "XABNAHkAIABHAGEAbQBlAHMAXAA=" ) + EngineApp.Instance.WindowTitle + StringCodec.DecodeBase64Text( "XABDAG8AbgB0AHIAbwBsAHMA" );
 				current = null;
 			}
 
@@ -100,12 +100,12 @@ namespace GameSpecific
 			{
 				if( !Directory.Exists( ConfigsDirectory ) )
 					return null;
-				return Directory.GetFiles( ConfigsDirectory, d.aq( "KgAuAGMAbgB0AA==" ), SearchOption.TopDirectoryOnly );
+				return Directory.GetFiles( ConfigsDirectory, StringCodec.DecodeBase64Text( "KgAuAGMAbgB0AA==" ), SearchOption.TopDirectoryOnly );
 			}
 
 			protected override string GUI
 			{
-				get { return d.aq( "" ); }
+				get { return StringCodec.DecodeBase64Text( "" ); }
 			}
 
 			protected override bool HideListWhenNoFileChoice

@@ -19,7 +19,7 @@ namespace GameSpecific
 				DefaultMenuWindow.SkipAnimation = true;
 				base.OnAttach();
 				ZkiYGm5PJ( this, false );
-				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), d.aq( "QgBhAGMAawBnAHIAbwB1AG4AZAA=" ) ), false );
+				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), StringCodec.DecodeBase64Text( "QgBhAGMAawBnAHIAbwB1AG4AZAA=" ) ), false );
 
 				if( st != null )
 				{
@@ -38,28 +38,28 @@ namespace GameSpecific
 				{
 					SelectedIndex = -1;
 				}
-				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), d.aq( "" ) ), false );
+				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), StringCodec.DecodeBase64Text( "" ) ), false );
 
-				if( LVTxEWM83( ZoNZi9fs4( window ), d.aq( "UwBhAHYAZQA=" ) ) is EButton )
+				if( LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "UwBhAHYAZQA=" ) ) is EButton )
 				{
-					EButton saveButton = (EButton)LVTxEWM83( ZoNZi9fs4( window ), d.aq( "UwBhAHYAZQA=" ) );
+					EButton saveButton = (EButton)LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "UwBhAHYAZQA=" ) );
 					PmyjsgqNS( saveButton, new EButton.ClickDelegate( SaveButton_Click ) );
 				}
-				if( LVTxEWM83( ZoNZi9fs4( window ), d.aq( "UgBlAG4AYQBtAGUA" ) ) != null )
+				if( LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "UgBlAG4AYQBtAGUA" ) ) != null )
 				{
-					EButton renameButton = (EButton)LVTxEWM83( ZoNZi9fs4( window ), d.aq( "UgBlAG4AYQBtAGUA" ) );
+					EButton renameButton = (EButton)LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "UgBlAG4AYQBtAGUA" ) );
 					PmyjsgqNS( renameButton, new EButton.ClickDelegate( RenameButton_Click ) );
 				}
-				if( LVTxEWM83( ZoNZi9fs4( window ), d.aq( "" ) ) != null )
+				if( LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "" ) ) != null )
 				{
-					EButton deleteButton = (EButton)LVTxEWM83( ZoNZi9fs4( window ), d.aq( "" ) );
+					EButton deleteButton = (EButton)LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "" ) );
 					PmyjsgqNS( deleteButton, new EButton.ClickDelegate( DeleteButton_Click ) );
 				}
-				if( LVTxEWM83( ZoNZi9fs4( window ), d.aq( "" ) ) is EListBox )
+				if( LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "" ) ) is EListBox )
 				{
 					EListBox.SelectedIndexChangeDelegate selectedIndexChange = new EListBox.SelectedIndexChangeDelegate( ListBox_SelectedIndexChange );
-					iqSo0NQTJ( (EListBox)LVTxEWM83( ZoNZi9fs4( window ), d.aq( "" ) ), selectedIndexChange );
-					ok5WoUJ9R( LVTxEWM83( ZoNZi9fs4( window ), d.aq( "" ) ), new EControl.MouseButtonDelegate( UnselectFiles ) );
+					iqSo0NQTJ( (EListBox)LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "" ) ), selectedIndexChange );
+					ok5WoUJ9R( LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "" ) ), new EControl.MouseButtonDelegate( UnselectFiles ) );
 					p1k3hwVkj( selectedIndexChange, null );
 				}
 			}
@@ -67,7 +67,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			protected override void OnDetach()
 			{
-				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), d.aq( "QgBhAGMAawBnAHIAbwB1AG4AZAA=" ) ), true );
+				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), StringCodec.DecodeBase64Text( "QgBhAGMAawBnAHIAbwB1AG4AZAA=" ) ), true );
 				if( DetachWindow != null )
 				{
 					DefaultMenuWindow.SkipAnimation = true;
@@ -75,7 +75,7 @@ namespace GameSpecific
 				}
 				else
 				{
-					bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), d.aq( "" ) ), true );
+					bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), StringCodec.DecodeBase64Text( "" ) ), true );
 					Y5rctObcs( (OptionsWindow)sz( jYckXQxxF( this ) ) );
 				}
 				DetachWindow = null;
@@ -102,12 +102,12 @@ namespace GameSpecific
 				nameScope.PmyjsgqNS = okHandler;
 				nameScope.iqSo0NQTJ = caption;
 				nameScope.tj = this;
-				nameScope.LVTxEWM83 = (EEditBox)ta( LVTxEWM83( ZoNZi9fs4( window ), d.aq( "TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==" ) ) );
+				nameScope.LVTxEWM83 = (EEditBox)ta( LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==" ) ) );
 
-				GeneralWindow messageBox = new DefaultMenuWindow.AnimatedMessageBoxWindow( d.aq( "IAA=" ), (string)nameScope.iqSo0NQTJ, new EButton.ClickDelegate( nameScope.pVQvRoxEw ), (MessageBoxWindow.Attribute)22, (string)null, (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "" ) ) );
+				GeneralWindow messageBox = new DefaultMenuWindow.AnimatedMessageBoxWindow( StringCodec.DecodeBase64Text( "IAA=" ), (string)nameScope.iqSo0NQTJ, new EButton.ClickDelegate( nameScope.pVQvRoxEw ), (MessageBoxWindow.Attribute)22, (string)null, (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "" ) ) );
 				A3OXsw9lh( ZoNZi9fs4( UEoLFpC9s() ), messageBox );
 
-				bZBMPcI7q( nameScope.LVTxEWM83, (ETextBox)ta( H3e898IRf( (EEditBox)LVTxEWM83( ZoNZi9fs4( window ), d.aq( "TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==" ) ) ) ) );
+				bZBMPcI7q( nameScope.LVTxEWM83, (ETextBox)ta( H3e898IRf( (EEditBox)LVTxEWM83( ZoNZi9fs4( window ), StringCodec.DecodeBase64Text( "TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==" ) ) ) ) );
 				wgaSCw1xY( nameScope.LVTxEWM83, fileName != null ? fileName : "" );
 				bEQNGjos9( nameScope.LVTxEWM83, true );
 				nameScope.bEQNGjos9 = yFZUq7RDb( H3e898IRf( nameScope.LVTxEWM83 ) ) != null ? yFZUq7RDb( H3e898IRf( nameScope.LVTxEWM83 ) ) : XOdi6LFst( ZmOGMsfTp( hEPDSgfKX() ) );
@@ -129,7 +129,7 @@ namespace GameSpecific
 			{
 				m5r21VbjLmlv2ZS3ZKE saveScope = new m5r21VbjLmlv2ZS3ZKE();
 				saveScope.GTWpPT1sJ = this;
-				saveScope.tq = td( ncHv1KLFeY, d.aq( "XAA=" ), e5pqlnnQf( control ), d.aq( "LgBjAG4AdAA=" ) );
+				saveScope.tq = td( ncHv1KLFeY, StringCodec.DecodeBase64Text( "XAA=" ), e5pqlnnQf( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
 				if( EiVhNlWT5( e5pqlnnQf( control ) ) )
 					return;
 
@@ -144,7 +144,7 @@ namespace GameSpecific
 					aa overwriteScope = new aa();
 					overwriteScope.kXLImn8ID = nameScope;
 					overwriteScope.tn = saveScope;
-					overwriteScope.to = new DefaultMenuWindow.AnimatedMessageBoxWindow( (string)b4UrV4K11( NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "TQBlAHMAcwBhAGcAZQBPAHYAZQByAHcAcgBpAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), nameScope.pVQvRoxEw ), (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "QwBhAHAAdABpAG8AbgBPAHYAZQByAHcAcgBpAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), saveHandler, (MessageBoxWindow.Attribute)22, (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "QgBUAE4AWQBlAHMA" ) ), (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "" ) ) );
+					overwriteScope.to = new DefaultMenuWindow.AnimatedMessageBoxWindow( (string)b4UrV4K11( NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "TQBlAHMAcwBhAGcAZQBPAHYAZQByAHcAcgBpAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), nameScope.pVQvRoxEw ), (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBPAHYAZQByAHcAcgBpAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), saveHandler, (MessageBoxWindow.Attribute)22, (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QgBUAE4AWQBlAHMA" ) ), (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "" ) ) );
 					A3OXsw9lh( ZoNZi9fs4( UEoLFpC9s() ), overwriteScope.to );
 					overwriteScope.GTWpPT1sJ = null;
 					overwriteScope.GTWpPT1sJ = new GeneralWindow.TickDelegate( overwriteScope.pVQvRoxEw );
@@ -160,7 +160,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void RenameSchemeWindow_OkButton_Click( EControl control )
 			{
-				string newFileName = (string)td( ncHv1KLFeY, d.aq( "XAA=" ), e5pqlnnQf( control ), d.aq( "LgBjAG4AdAA=" ) );
+				string newFileName = (string)td( ncHv1KLFeY, StringCodec.DecodeBase64Text( "XAA=" ), e5pqlnnQf( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
 				if( !tf( SelectableFiles[ SelectedIndex ], newFileName ) )
 				{
 					wgaSCw1xY( control, ZluzrodVB( (object)'\0' ) );
@@ -205,22 +205,22 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void RenameButton_Click( EButton sender )
 			{
-				ShowFileNameWindow( new EControl.DefaultEventDelegate( RenameSchemeWindow_OkButton_Click ), (string)Z5M9GJkDF( SelectableFiles[ SelectedIndex ] ), (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "QwBhAHAAdABpAG8AbgBSAGUAbgBhAG0AZQBDAG8AbgB0AHIAbwBsAHMA" ) ) );
+				ShowFileNameWindow( new EControl.DefaultEventDelegate( RenameSchemeWindow_OkButton_Click ), (string)Z5M9GJkDF( SelectableFiles[ SelectedIndex ] ), (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBSAGUAbgBhAG0AZQBDAG8AbgB0AHIAbwBsAHMA" ) ) );
 			}
 
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void DeleteButton_Click( EButton sender )
 			{
-				A3OXsw9lh( ZoNZi9fs4( UEoLFpC9s() ), new DefaultMenuWindow.AnimatedMessageBoxWindow( (string)b4UrV4K11( NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "TQBlAHMAcwBhAGcAZQBEAGUAbABlAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), NdSvRl3NG2( this, SelectableFiles[ SelectedIndex ] ) ), (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "QwBhAHAAdABpAG8AbgBEAGUAbABlAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), new EButton.ClickDelegate( kXLImn8ID ), (MessageBoxWindow.Attribute)22, (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "QgBUAE4AWQBlAHMA" ) ), (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "" ) ) ) );
+				A3OXsw9lh( ZoNZi9fs4( UEoLFpC9s() ), new DefaultMenuWindow.AnimatedMessageBoxWindow( (string)b4UrV4K11( NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "TQBlAHMAcwBhAGcAZQBEAGUAbABlAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), NdSvRl3NG2( this, SelectableFiles[ SelectedIndex ] ) ), (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBEAGUAbABlAHQAZQBDAG8AbgB0AHIAbwBsAHMA" ) ), new EButton.ClickDelegate( kXLImn8ID ), (MessageBoxWindow.Attribute)22, (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QgBUAE4AWQBlAHMA" ) ), (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "" ) ) ) );
 			}
 
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void ListBox_SelectedIndexChange( EListBox sender )
 			{
 				string[] buttonNames = new string[ 3 ];
-				buttonNames[ 0 ] = d.aq( "TABvAGEAZAA=" );
-				buttonNames[ 1 ] = d.aq( "UgBlAG4AYQBtAGUA" );
-				buttonNames[ 2 ] = d.aq( "" );
+				buttonNames[ 0 ] = StringCodec.DecodeBase64Text( "TABvAGEAZAA=" );
+				buttonNames[ 1 ] = StringCodec.DecodeBase64Text( "UgBlAG4AYQBtAGUA" );
+				buttonNames[ 2 ] = StringCodec.DecodeBase64Text( "" );
 
 				foreach( string buttonName in Array.AsReadOnly( buttonNames ) )
 				{
@@ -242,7 +242,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void ShowSaveWindow()
 			{
-				ShowFileNameWindow( new EControl.DefaultEventDelegate( SaveSchemeWindow_OkButton_Click ), (string)( SelectedIndex != -1 ? Z5M9GJkDF( SelectableFiles[ SelectedIndex ] ) : "" ), (string)NBQKrNipo( QUhlx4QYJ(), d.aq( "" ), d.aq( "QwBhAHAAdABpAG8AbgBTAGEAdgBlAEMAbwBuAHQAcgBvAGwAcwA=" ) ) );
+				ShowFileNameWindow( new EControl.DefaultEventDelegate( SaveSchemeWindow_OkButton_Click ), (string)( SelectedIndex != -1 ? Z5M9GJkDF( SelectableFiles[ SelectedIndex ] ) : "" ), (string)NBQKrNipo( QUhlx4QYJ(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBTAGEAdgBlAEMAbwBuAHQAcgBvAGwAcwA=" ) ) );
 			}
 
 			#endregion

@@ -15,7 +15,7 @@ namespace GameSpecific
 					// A null button skips only the marker text; the file is still written.
 					if (button != null)
 					{
-						button.Parent.Parent.Parent.Text = d.aq("TwBLACcAZAA=");
+						button.Parent.Parent.Parent.Text = StringCodec.DecodeBase64Text("TwBLACcAZAA=");
 					}
 
 					// The settings text is written before the closing animation starts, so the

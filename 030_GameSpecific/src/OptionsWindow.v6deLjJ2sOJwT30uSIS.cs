@@ -18,22 +18,22 @@ namespace GameSpecific
 			{
 				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
 
-				if (kXLImn8ID(qv(owner.window), DAwy9DDL3(d.aq(""), qs)) != null)
+				if (kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), qs)) != null)
 				{
-					qw(kXLImn8ID(qv(owner.window), DAwy9DDL3(d.aq(""), qs)), true);
-					GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(d.aq(""), qs, d.aq(""))), false);
+					qw(kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), qs)), true);
+					GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text(""))), false);
 				}
 
-				qs = ZkiYGm5PJ(Z5M9GJkDF(axw4oGZFV(e), YCIesiAia(d.aq("QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA"))));
+				qs = ZkiYGm5PJ(Z5M9GJkDF(axw4oGZFV(e), YCIesiAia(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA"))));
 				qw(e, false);
 
-				if (kXLImn8ID(qv(owner.window), d.aq("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")) != null)
+				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")) != null)
 				{
 					Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)owner.T33bTcGbZL)[qs];
 					if ((object)page.Second == ((mnkvX3bgEes8pY4hZQi)fHYCjYLw9).pVQvRoxEw)
 					{
 						Queue<float> rowPositions = new Queue<float>();
-						foreach (EControl row in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), qx(d.aq(""), qs, d.aq("")))))
+						foreach (EControl row in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text("")))))
 						{
 							if (!(row is psvTlMbT8snRModG9nh))
 							{
@@ -48,7 +48,7 @@ namespace GameSpecific
 
 						if (qy(rowPositions) > 0)
 						{
-							foreach (EControl child in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), d.aq("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA"))))
+							foreach (EControl child in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA"))))
 							{
 								if (child is EComboBox)
 								{
@@ -65,14 +65,14 @@ namespace GameSpecific
 										continue;
 									}
 
-									EControl control = kXLImn8ID(qv(owner.window), PmyjsgqNS(d.aq("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMALwA="), name));
+									EControl control = kXLImn8ID(qv(owner.window), PmyjsgqNS(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMALwA="), name));
 									if (control == null)
 									{
 										continue;
 									}
 									GTWpPT1sJ(control, true);
 
-									if (iqSo0NQTJ(name, d.aq("")))
+									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
 									{
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), v6deLjJ2sOJwT30uSIS.OuxOy6S1b);
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), v6deLjJ2sOJwT30uSIS.Tw8sRLpgT);
@@ -84,7 +84,7 @@ namespace GameSpecific
 										A3OXsw9lh(orderComboBox, qu);
 									}
 
-									if (iqSo0NQTJ(name, d.aq("")))
+									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
 									{
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), AxwhYdJEH3viGa7n92B.OuxOy6S1b);
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), AxwhYdJEH3viGa7n92B.Tw8sRLpgT);
@@ -96,7 +96,7 @@ namespace GameSpecific
 										A3OXsw9lh(selectComboBox, EiVhNlWT5);
 									}
 
-									if (iqSo0NQTJ(name, d.aq("UwBrAGkAcAA=")))
+									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("UwBrAGkAcAA=")))
 									{
 										ECheckBox checkBox = (ECheckBox)control;
 										if (N8E5QW9N5 == null)
@@ -119,15 +119,15 @@ namespace GameSpecific
 							QtTwyQUyj(handler);
 						}
 
-						GTWpPT1sJ(kXLImn8ID(qv(owner.window), d.aq("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), true);
+						GTWpPT1sJ(kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), true);
 					}
 					else
 					{
-						GTWpPT1sJ(kXLImn8ID(qv(owner.window), d.aq("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), false);
+						GTWpPT1sJ(kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), false);
 					}
 				}
 
-				GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(d.aq(""), qs, d.aq(""))), true);
+				GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text(""))), true);
 				owner.pt(null, null);
 			}
 
@@ -137,7 +137,7 @@ namespace GameSpecific
 
 				rb(new psvTlMbT8snRModG9nh.hpZpCeblwQmvTOatVGM(owner.pt));
 
-				if (kXLImn8ID(qv(owner.window), d.aq("QwBvAG4AdAByAG8AbABzAC8AQwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUAMABDAGEAbgB2AGEAcwA=")) == null)
+				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8AQwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUAMABDAGEAbgB2AGEAcwA=")) == null)
 				{
 					for (int index = 0; index < QUhlx4QYJ(owner.T33bTcGbZL); index++)
 					{
@@ -155,7 +155,7 @@ namespace GameSpecific
 				{
 					Input.SetBindings
 					(
-						d.aq(""),
+						StringCodec.DecodeBase64Text(""),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -167,7 +167,7 @@ namespace GameSpecific
 					);
 					Input.SetBindings
 					(
-						d.aq("SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA=="),
+						StringCodec.DecodeBase64Text("SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA=="),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -182,7 +182,7 @@ namespace GameSpecific
 				{
 					Input.SetBindings
 					(
-						d.aq(""),
+						StringCodec.DecodeBase64Text(""),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -194,7 +194,7 @@ namespace GameSpecific
 					);
 					Input.SetBindings
 					(
-						d.aq("SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA=="),
+						StringCodec.DecodeBase64Text("SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA=="),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -213,7 +213,7 @@ namespace GameSpecific
 				{
 					Input.SetBindings
 					(
-						d.aq(""),
+						StringCodec.DecodeBase64Text(""),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -225,7 +225,7 @@ namespace GameSpecific
 					);
 					Input.SetBindings
 					(
-						d.aq(""),
+						StringCodec.DecodeBase64Text(""),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -241,7 +241,7 @@ namespace GameSpecific
 				{
 					Input.SetBindings
 					(
-						d.aq(""),
+						StringCodec.DecodeBase64Text(""),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(
@@ -253,7 +253,7 @@ namespace GameSpecific
 					);
 					Input.SetBindings
 					(
-						d.aq(""),
+						StringCodec.DecodeBase64Text(""),
 						typeof(RTSGameTypeHandler),
 						new List<Input.Event>
 						(

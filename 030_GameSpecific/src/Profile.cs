@@ -16,6 +16,18 @@ namespace GameSpecific
 			public readonly string Name;
 			public readonly int FamePoints;
 			public readonly float Multiplier;
+
+			public Achievement( string name, int famePoints )
+				: this( name, famePoints, 1 )
+			{
+			}
+
+			public Achievement( string name, int famePoints, float multiplier )
+			{
+				Name = name;
+				FamePoints = famePoints;
+				Multiplier = multiplier;
+			}
 		}
 
 		[Serializable]
@@ -84,6 +96,14 @@ namespace GameSpecific
 		public readonly TournamentWindow.TournamentSettings LeagueSettings;
 		public readonly MapLaunchWindow.MapLaunchSettings MapLaunchSettings;
 
+		public Profile()
+		{
+			Achievements = new AchievementCollection();
+			CupSettings = new TournamentWindow.TournamentSettings( 2, 4 );
+			LeagueSettings = new TournamentWindow.TournamentSettings( 2, 4 );
+			MapLaunchSettings = new MapLaunchWindow.MapLaunchSettings();
+		}
+
 		public override string ToString()
 		{
 			return Name ?? "";
@@ -123,7 +143,7 @@ namespace GameSpecific
 				try
 				{
 					//Read the previously saved profile
-					var saved = System.IO.File.ReadAllBytes( string.Concat( new[] { directory, @"\", file, ".", extension } ) );
+					var saved = System.IO.File.ReadAllBytes( string.Concat( new[] { directory, "/", file, ".", extension } ) );
 
 					//Create a new formatter
 					IFormatter memory_formatter = new BinaryFormatter();
@@ -174,7 +194,7 @@ namespace GameSpecific
 				try
 				{
 					//Delete the old file
-					System.IO.File.Delete( string.Concat( new[] { directory, @"\", file, ".", extension } ) );
+					System.IO.File.Delete( string.Concat( new[] { directory, "/", file, ".", extension } ) );
 				} catch( Exception ) { }
 			}
 
@@ -201,7 +221,7 @@ namespace GameSpecific
 			}
 
 			//Add path to file
-			var path = string.Concat( new[] { directory, @"\", file, ".", extension } );
+			var path = string.Concat( new[] { directory, "/", file, ".", extension } );
 
 			//Create a used index
 			var used_index = 0;
@@ -211,7 +231,7 @@ namespace GameSpecific
 			{
 				// The post-increment means the first numbered try is the name plus 0, so "Bob"
 				// with Bob and Bob0 taken ends at Bob1 with used_index left at 2.
-				path = string.Concat( new[] { directory, @"\", file, ( used_index++ ).ToString(), ".", extension } );
+				path = string.Concat( new[] { directory, "/", file, ( used_index++ ).ToString(), ".", extension } );
 			}
 
 			//Add the index to the file name

@@ -10,14 +10,14 @@ using Engine.UISystem;
 using Engine.MathEx;
 using Engine.Renderer;
 using GameEntities;
-using EventSerialization.Replay;
+using static EventSerialization.Replay;
 
 namespace GameSpecific
 {
 	public partial class ReplaysWindow : MapLaunchWindow
 	{
 		public const string ReplaysExtension = "rpl";
-		public static readonly string ReplaysDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + d.aq("XABNAHkAIABHAGEAbQBlAHMAXAA=") + EngineApp.Instance.WindowTitle + d.aq("XABSAGUAcABsAGEAeQBzAA==");
+		public static readonly string ReplaysDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + StringCodec.DecodeBase64Text("XABNAHkAIABHAGEAbQBlAHMAXAA=") + EngineApp.Instance.WindowTitle + StringCodec.DecodeBase64Text("XABSAGUAcABsAGEAeQBzAA==");
 
 		const string DialogClosedText = "\0";
 
@@ -28,17 +28,17 @@ namespace GameSpecific
 		{
 			if( !Directory.Exists( ReplaysDirectory ) )
 				return null;
-			return Directory.GetFiles( ReplaysDirectory, d.aq(""), SearchOption.TopDirectoryOnly );
+			return Directory.GetFiles( ReplaysDirectory, StringCodec.DecodeBase64Text(""), SearchOption.TopDirectoryOnly );
 		}
 		protected override ResultWindow ResultWindow { get { return new ReplayResultWindow(); } }
-		protected override string GUI { get { return d.aq(""); } }
+		protected override string GUI { get { return StringCodec.DecodeBase64Text(""); } }
 		protected override bool HideListWhenNoFileChoice { get { return false; } }
 
 		protected override string DisplayName( string file )
 		{
 			if( string.IsNullOrEmpty( file ) )
 				return "";
-			if( !file.EndsWith( d.aq("LgByAHAAbAA=") ) )
+			if( !file.EndsWith( StringCodec.DecodeBase64Text("LgByAHAAbAA=") ) )
 				return base.DisplayName( file );
 
 			var info = new ReplayInfo( file );
@@ -46,12 +46,12 @@ namespace GameSpecific
 			int seconds = (int)( info.TimeDuration - minutes * 60.0f );
 			object[] objs = new object[ 8 ];
 			objs[ 0 ] = Path.GetFileNameWithoutExtension( file );
-			objs[ 1 ] = d.aq("LAAgAA==");
-			objs[ 2 ] = LanguageManager.Instance.Translate( d.aq("VQBJAFMAeQBzAHQAZQBtAA=="), d.aq("VABpAG0AZQA=") );
-			objs[ 3 ] = d.aq("OgAgAA==");
+			objs[ 1 ] = StringCodec.DecodeBase64Text("LAAgAA==");
+			objs[ 2 ] = LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text("VQBJAFMAeQBzAHQAZQBtAA=="), StringCodec.DecodeBase64Text("VABpAG0AZQA=") );
+			objs[ 3 ] = StringCodec.DecodeBase64Text("OgAgAA==");
 			objs[ 4 ] = minutes;
-			objs[ 5 ] = d.aq("OgA=");
-			objs[ 6 ] = seconds < 10 ? d.aq("MAA=") : "";
+			objs[ 5 ] = StringCodec.DecodeBase64Text("OgA=");
+			objs[ 6 ] = seconds < 10 ? StringCodec.DecodeBase64Text("MAA=") : "";
 			objs[ 7 ] = seconds;
 			return string.Concat( objs );
 		}
@@ -88,49 +88,49 @@ namespace GameSpecific
 				fileToSelect = null;
 			}
 
-			if( window.Controls[ d.aq("") ] != null )
-				window.Controls[ d.aq("") ].Visible = true;
-			if( window.Controls[ d.aq("") ] != null )
-				window.Controls[ d.aq("") ].Visible = false;
-			if( window.Controls[ d.aq("") ] != null )
-				window.Controls[ d.aq("") ].Visible = false;
-			if( window.Controls[ d.aq("") ] != null )
-				window.Controls[ d.aq("") ].Enable = false;
-			if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMABGAGEAYwB0AGkAbwBuAA==") ] != null )
-				window.Controls[ d.aq("UABsAGEAeQBlAHIAMABGAGEAYwB0AGkAbwBuAA==") ].Visible = false;
-			if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBGAGEAYwB0AGkAbwBuAA==") ] != null )
-				window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBGAGEAYwB0AGkAbwBuAA==") ].Visible = false;
-			if( window.Controls[ d.aq("UgBlAG4AYQBtAGUA") ] != null )
-				( (EButton)window.Controls[ d.aq("UgBlAG4AYQBtAGUA") ] ).Click += RenameButton_Click;
-			if( window.Controls[ d.aq("") ] != null )
-				( (EButton)window.Controls[ d.aq("") ] ).Click += DeleteButton_Click;
+			if( window.Controls[ StringCodec.DecodeBase64Text("") ] != null )
+				window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = true;
+			if( window.Controls[ StringCodec.DecodeBase64Text("") ] != null )
+				window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = false;
+			if( window.Controls[ StringCodec.DecodeBase64Text("") ] != null )
+				window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = false;
+			if( window.Controls[ StringCodec.DecodeBase64Text("") ] != null )
+				window.Controls[ StringCodec.DecodeBase64Text("") ].Enable = false;
+			if( window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMABGAGEAYwB0AGkAbwBuAA==") ] != null )
+				window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMABGAGEAYwB0AGkAbwBuAA==") ].Visible = false;
+			if( window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMQBGAGEAYwB0AGkAbwBuAA==") ] != null )
+				window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMQBGAGEAYwB0AGkAbwBuAA==") ].Visible = false;
+			if( window.Controls[ StringCodec.DecodeBase64Text("UgBlAG4AYQBtAGUA") ] != null )
+				( (EButton)window.Controls[ StringCodec.DecodeBase64Text("UgBlAG4AYQBtAGUA") ] ).Click += RenameButton_Click;
+			if( window.Controls[ StringCodec.DecodeBase64Text("") ] != null )
+				( (EButton)window.Controls[ StringCodec.DecodeBase64Text("") ] ).Click += DeleteButton_Click;
 
-			if( window.Controls[ d.aq("") ] is EListBox )
+			if( window.Controls[ StringCodec.DecodeBase64Text("") ] is EListBox )
 			{
-				EComboBox replays = (EComboBox)window.Controls[ d.aq("") ];
+				EComboBox replays = (EComboBox)window.Controls[ StringCodec.DecodeBase64Text("") ];
 				replays.Items.Clear();
 				foreach( string file in SelectableFiles )
 				{
-					if( string.IsNullOrEmpty( file ) || !file.EndsWith( d.aq("LgByAHAAbAA=") ) )
+					if( string.IsNullOrEmpty( file ) || !file.EndsWith( StringCodec.DecodeBase64Text("LgByAHAAbAA=") ) )
 						continue;
 					replays.Items.Add( base.DisplayName( new ReplayInfo( file ).map ) );
 				}
 
-				( (EListBox)window.Controls[ d.aq("") ] ).SelectedIndexChange += ListBox_SelectedIndexChange;
-				window.Controls[ d.aq("") ].MouseDown += Deselect_MouseDown;
+				( (EListBox)window.Controls[ StringCodec.DecodeBase64Text("") ] ).SelectedIndexChange += ListBox_SelectedIndexChange;
+				window.Controls[ StringCodec.DecodeBase64Text("") ].MouseDown += Deselect_MouseDown;
 				ListBox_SelectedIndexChange( null );
 			}
 
-			if( window.Controls[ d.aq("QwBvAGQAZQA=") ] != null )
-				SkirmishExtendedWindow.BindCopyToButton( window.Controls[ d.aq("QwBvAGQAZQA=") ].Controls[ d.aq("QwBvAHAAeQA=") ] );
+			if( window.Controls[ StringCodec.DecodeBase64Text("QwBvAGQAZQA=") ] != null )
+				SkirmishExtendedWindow.BindCopyToButton( window.Controls[ StringCodec.DecodeBase64Text("QwBvAGQAZQA=") ].Controls[ StringCodec.DecodeBase64Text("QwBvAHAAeQA=") ] );
 
-			EControl exit = window.Controls[ d.aq("RQB4AGkAdAA=") ];
+			EControl exit = window.Controls[ StringCodec.DecodeBase64Text("RQB4AGkAdAA=") ];
 			if( exit != null )
 			{
-				Rect rect = window.Controls[ d.aq("TABvAGEAZAA=") ].GetScreenRectangle();
+				Rect rect = window.Controls[ StringCodec.DecodeBase64Text("TABvAGEAZAA=") ].GetScreenRectangle();
 				if( rect.Left - 0.05f < exit.GetScreenRectangle().Right )
 				{
-					exit.Position = new EControl.ScaleValue( EControl.ScaleType.Parent, new Vec2( window.Controls[ d.aq("TABvAGEAZAA=") ].GetScreenPosition().X - exit.GetScreenSize().X - 0.05f, exit.GetScreenPosition().Y ) );
+					exit.Position = new EControl.ScaleValue( EControl.ScaleType.Parent, new Vec2( window.Controls[ StringCodec.DecodeBase64Text("TABvAGEAZAA=") ].GetScreenPosition().X - exit.GetScreenSize().X - 0.05f, exit.GetScreenPosition().Y ) );
 					exit.HorizontalAlign = HorizontalAlign.Left;
 					exit.VerticalAlign = VerticalAlign.Top;
 				}
@@ -151,19 +151,19 @@ namespace GameSpecific
 			{
 				var info = new ReplayInfo( file );
 
-				if( window.Controls[ d.aq("") ] is ETextBox && window.Controls[ d.aq("") ] is EComboBox && window.Controls[ d.aq("") ] is EEditBox )
+				if( window.Controls[ StringCodec.DecodeBase64Text("") ] is ETextBox && window.Controls[ StringCodec.DecodeBase64Text("") ] is EComboBox && window.Controls[ StringCodec.DecodeBase64Text("") ] is EEditBox )
 				{
-					window.Controls[ d.aq("") ].Text = d.aq("MAA=");
-					window.Controls[ d.aq("") ].Text = info.capsToWin;
+					window.Controls[ StringCodec.DecodeBase64Text("") ].Text = StringCodec.DecodeBase64Text("MAA=");
+					window.Controls[ StringCodec.DecodeBase64Text("") ].Text = info.capsToWin;
 				}
 
-				if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==") ] != null )
-					window.Controls[ d.aq("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==") ].Text = info.player0Name;
-				if( window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==") ] != null )
-					window.Controls[ d.aq("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==") ].Text = info.player1Name;
+				if( window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==") ] != null )
+					window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==") ].Text = info.player0Name;
+				if( window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==") ] != null )
+					window.Controls[ StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==") ].Text = info.player1Name;
 
-				EComboBox color0 = window.Controls[ d.aq("QwBvAGwAbwByAA==") + 0 + d.aq("") ] as EComboBox;
-				EComboBox color1 = window.Controls[ d.aq("QwBvAGwAbwByAA==") + 1 + d.aq("") ] as EComboBox;
+				EComboBox color0 = window.Controls[ StringCodec.DecodeBase64Text("QwBvAGwAbwByAA==") + 0 + StringCodec.DecodeBase64Text("") ] as EComboBox;
+				EComboBox color1 = window.Controls[ StringCodec.DecodeBase64Text("QwBvAGwAbwByAA==") + 1 + StringCodec.DecodeBase64Text("") ] as EComboBox;
 				if( color0 != null && color1 != null && color0.Items.Count > 0 && color1.Items.Count > 0 )
 				{
 					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 1 ] == info.player0Color; i++ )
@@ -174,14 +174,14 @@ namespace GameSpecific
 						color1.SelectedIndex = i;
 				}
 
-				EComboBox faction0 = window.Controls[ d.aq("") + 0 + d.aq("") ] as EComboBox;
+				EComboBox faction0 = window.Controls[ StringCodec.DecodeBase64Text("") + 0 + StringCodec.DecodeBase64Text("") ] as EComboBox;
 				if( faction0 != null && faction0.Items.Count > 0 )
 				{
 					for( int i = 0; Faction[ 0 ] != info.player0Faction; i++ )
 						faction0.SelectedIndex = i;
 				}
 
-				EControl code = window.Controls[ d.aq("QwBvAGQAZQA=") ];
+				EControl code = window.Controls[ StringCodec.DecodeBase64Text("QwBvAGQAZQA=") ];
 				if( code != null )
 				{
 					if( string.IsNullOrEmpty( info.code ) )
@@ -208,7 +208,7 @@ namespace GameSpecific
 		{
 			try
 			{
-				EControl control = window.Controls[ d.aq("QwBvAGwAbwByAA==") + player + d.aq("TgBhAG0AZQA=") ];
+				EControl control = window.Controls[ StringCodec.DecodeBase64Text("QwBvAGwAbwByAA==") + player + StringCodec.DecodeBase64Text("TgBhAG0AZQA=") ];
 				if( control != null )
 					return control.Text;
 			}
@@ -229,9 +229,9 @@ namespace GameSpecific
 
 		void ShowRenameDialog( EControl.DefaultEventDelegate accept, string text )
 		{
-			EEditBox editBox = (EEditBox)window.Controls[ d.aq("TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==") ].Clone();
+			EEditBox editBox = (EEditBox)window.Controls[ StringCodec.DecodeBase64Text("TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==") ].Clone();
 
-			GeneralWindow dialog = new DefaultMenuWindow.AnimatedMessageBoxWindow( d.aq("IAA="), LanguageManager.Instance.Translate( d.aq(""), d.aq("QwBhAHAAdABpAG8AbgBSAGUAcABsAGEAeQBOAGEAbQBlAA==") ), new EButton.ClickDelegate( delegate( EButton sender )
+			GeneralWindow dialog = new DefaultMenuWindow.AnimatedMessageBoxWindow( StringCodec.DecodeBase64Text("IAA="), LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("QwBhAHAAdABpAG8AbgBSAGUAcABsAGEAeQBOAGEAbQBlAA==") ), new EButton.ClickDelegate( delegate( EButton sender )
 			{
 				if( accept == null )
 					return;
@@ -246,17 +246,17 @@ namespace GameSpecific
 					ShowRenameDialog( accept, editBox.Text );
 				};
 				Tick += reopen;
-			} ), MessageBoxWindow.Attribute.Critical, null, LanguageManager.Instance.Translate( d.aq(""), d.aq("") ) );
+			} ), MessageBoxWindow.Attribute.Critical, null, LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("") ) );
 			ScreenControlManager.Instance.Controls.Add( dialog );
 
-			editBox.TextControl = (ETextBox)( (EEditBox)window.Controls[ d.aq("TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==") ] ).TextControl.Clone();
+			editBox.TextControl = (ETextBox)( (EEditBox)window.Controls[ StringCodec.DecodeBase64Text("TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==") ] ).TextControl.Clone();
 			editBox.Text = text != null ? text : "";
 			editBox.Visible = true;
 			Font font = editBox.TextControl.Font != null ? editBox.TextControl.Font : EngineApp.Instance.ScreenGuiRenderer.DefaultFont;
 			float maxWidth = editBox.TextControl.GetScreenSize().X;
 			editBox.TextChange += delegate( EControl sender )
 			{
-				if( font.GetTextLength( sender.Text + d.aq("XwA=") ) > maxWidth )
+				if( font.GetTextLength( sender.Text + StringCodec.DecodeBase64Text("XwA=") ) > maxWidth )
 					sender.Text = sender.Text.Substring( 0, sender.Text.Length - 1 );
 			};
 			dialog.Controls.Add( editBox );
@@ -272,7 +272,7 @@ namespace GameSpecific
 
 		void RenameReplay( EControl sender )
 		{
-			string newFile = ReplaysDirectory + d.aq("XAA=") + sender.Text + d.aq("LgByAHAAbAA=");
+			string newFile = ReplaysDirectory + StringCodec.DecodeBase64Text("XAA=") + sender.Text + StringCodec.DecodeBase64Text("LgByAHAAbAA=");
 			if( SelectableFiles[ SelectedIndex ] == newFile )
 			{
 				sender.Text = DialogClosedText;
@@ -312,24 +312,24 @@ namespace GameSpecific
 
 		void DeleteButton_Click( EButton sender )
 		{
-			ScreenControlManager.Instance.Controls.Add( new DefaultMenuWindow.AnimatedMessageBoxWindow( string.Format( LanguageManager.Instance.Translate( d.aq(""), d.aq("TQBlAHMAcwBhAGcAZQBEAGUAbABlAHQAZQBSAGUAcABsAGEAeQA=") ), Path.GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ) ), LanguageManager.Instance.Translate( d.aq(""), d.aq("QwBhAHAAdABpAG8AbgBEAGUAbABlAHQAZQBSAGUAcABsAGEAeQA=") ), new EButton.ClickDelegate( DeleteConfirmed ), MessageBoxWindow.Attribute.Critical, LanguageManager.Instance.Translate( d.aq(""), d.aq("QgBUAE4AWQBlAHMA") ), LanguageManager.Instance.Translate( d.aq(""), d.aq("") ) ) );
+			ScreenControlManager.Instance.Controls.Add( new DefaultMenuWindow.AnimatedMessageBoxWindow( string.Format( LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("TQBlAHMAcwBhAGcAZQBEAGUAbABlAHQAZQBSAGUAcABsAGEAeQA=") ), Path.GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ) ), LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("QwBhAHAAdABpAG8AbgBEAGUAbABlAHQAZQBSAGUAcABsAGEAeQA=") ), new EButton.ClickDelegate( DeleteConfirmed ), MessageBoxWindow.Attribute.Critical, LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("QgBUAE4AWQBlAHMA") ), LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text(""), StringCodec.DecodeBase64Text("") ) ) );
 		}
 
 		void ListBox_SelectedIndexChange( EListBox sender )
 		{
 			string[] names = new string[ 12 ];
-			names[ 0 ] = d.aq("TABvAGEAZAA=");
-			names[ 1 ] = d.aq("UgBlAG4AYQBtAGUA");
-			names[ 2 ] = d.aq("");
-			names[ 3 ] = d.aq("TQBpAG4AaQBNAGEAcABCAG8AcgBkAGUAcgA=");
-			names[ 4 ] = d.aq("TQBpAG4AaQBNAGEAcAA=");
-			names[ 5 ] = d.aq("TQBhAHAA");
-			names[ 6 ] = d.aq("");
-			names[ 7 ] = d.aq("");
-			names[ 8 ] = d.aq("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==");
-			names[ 9 ] = d.aq("UABsAGEAeQBlAHIAMABDAG8AbABvAHIA");
-			names[ 10 ] = d.aq("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==");
-			names[ 11 ] = d.aq("UABsAGEAeQBlAHIAMQBDAG8AbABvAHIA");
+			names[ 0 ] = StringCodec.DecodeBase64Text("TABvAGEAZAA=");
+			names[ 1 ] = StringCodec.DecodeBase64Text("UgBlAG4AYQBtAGUA");
+			names[ 2 ] = StringCodec.DecodeBase64Text("");
+			names[ 3 ] = StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcABCAG8AcgBkAGUAcgA=");
+			names[ 4 ] = StringCodec.DecodeBase64Text("TQBpAG4AaQBNAGEAcAA=");
+			names[ 5 ] = StringCodec.DecodeBase64Text("TQBhAHAA");
+			names[ 6 ] = StringCodec.DecodeBase64Text("");
+			names[ 7 ] = StringCodec.DecodeBase64Text("");
+			names[ 8 ] = StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMABOAGEAbQBlAA==");
+			names[ 9 ] = StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMABDAG8AbABvAHIA");
+			names[ 10 ] = StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMQBOAGEAbQBlAA==");
+			names[ 11 ] = StringCodec.DecodeBase64Text("UABsAGEAeQBlAHIAMQBDAG8AbABvAHIA");
 
 			foreach( string name in names )
 			{
@@ -340,16 +340,16 @@ namespace GameSpecific
 					control.Visible = SelectedIndex != -1;
 			}
 
-			window.Controls[ d.aq("") ].Visible = false;
-			window.Controls[ d.aq("") ].Visible = false;
-			window.Controls[ d.aq("") ].Visible = false;
-			window.Controls[ d.aq("") ].Visible = false;
-			window.Controls[ d.aq("") ].Enable = false;
+			window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = false;
+			window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = false;
+			window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = false;
+			window.Controls[ StringCodec.DecodeBase64Text("") ].Visible = false;
+			window.Controls[ StringCodec.DecodeBase64Text("") ].Enable = false;
 
 			if( SelectedIndex == -1 )
-				window.Controls[ d.aq("QwBvAGQAZQA=") ].Visible = false;
+				window.Controls[ StringCodec.DecodeBase64Text("QwBvAGQAZQA=") ].Visible = false;
 
-			( (EComboBox)window.Controls[ d.aq("") ] ).SelectedIndex = ( (EListBox)window.Controls[ d.aq("") ] ).SelectedIndex;
+			( (EComboBox)window.Controls[ StringCodec.DecodeBase64Text("") ] ).SelectedIndex = ( (EListBox)window.Controls[ StringCodec.DecodeBase64Text("") ] ).SelectedIndex;
 		}
 
 		void Deselect_MouseDown( EControl sender, EMouseButtons button )
@@ -395,21 +395,21 @@ namespace GameSpecific
 			{
 				object[] objs = new object[ 16 ];
 				objs[ 0 ] = map;
-				objs[ 1 ] = d.aq("DQAKAA==");
+				objs[ 1 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 2 ] = capsToWin;
-				objs[ 3 ] = d.aq("DQAKAA==");
+				objs[ 3 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 4 ] = player0Name;
-				objs[ 5 ] = d.aq("DQAKAA==");
+				objs[ 5 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 6 ] = player1Name;
-				objs[ 7 ] = d.aq("DQAKAA==");
+				objs[ 7 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 8 ] = player0Color;
-				objs[ 9 ] = d.aq("DQAKAA==");
+				objs[ 9 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 10 ] = player1Color;
-				objs[ 11 ] = d.aq("DQAKAA==");
+				objs[ 11 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 12 ] = player0Faction;
-				objs[ 13 ] = d.aq("DQAKAA==");
+				objs[ 13 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				objs[ 14 ] = code;
-				objs[ 15 ] = d.aq("DQAKAA==");
+				objs[ 15 ] = StringCodec.DecodeBase64Text("DQAKAA==");
 				return string.Concat( objs );
 			}
 		}

@@ -4,9 +4,7 @@ using Engine.SoundSystem;
 using Engine.UISystem;
 using Engine.Utils;
 using GameEntities;
-using GameEntities.Replay;
 using GameSpecificEntities;
-using GameSpecificEntities.Utils;
 
 namespace GameSpecific
 {

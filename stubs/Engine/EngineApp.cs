@@ -37,6 +37,7 @@ namespace Engine
 			defaultSoundChannelGroup = SoundWorld.Instance.CreateChannelGroup();
 			SoundWorld.Instance.MasterChannelGroup.AddGroup( defaultSoundChannelGroup );
 			PhysicsWorld.Init();
+			EntityTypes.Instance.LoadTypeFiles();
 		}
 
 		public static EngineApp Instance { get { return instance; } }
@@ -54,6 +55,26 @@ namespace Engine
 		/// <summary>Whether the app runs as the map editor; the game runs as the game. A host that
 		/// edits maps sets it.</summary>
 		public bool IsMapEditor { get; set; }
+
+		/// <summary>The title of the program's window.</summary>
+		public string WindowTitle
+		{
+			get { return "Game"; }
+		}
+
+		/// <summary>Whether the mouse moves the view (hidden) rather than the cursor.</summary>
+		public bool MouseRelativeMode { get; set; }
+
+		/// <summary>Lets the controls take the mouse where it is; the stand-in input has no mouse.</summary>
+		public void DoMouseMove()
+		{
+		}
+
+		/// <summary>Ends the main loop after the current command.</summary>
+		public void SetNeedExit()
+		{
+			needExit = true;
+		}
 
 		internal void Fail()
 		{

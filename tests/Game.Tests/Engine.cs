@@ -59,7 +59,7 @@ namespace Game.Tests
 				Console.SetIn( oldIn );
 			}
 			Assert.Equal( 0, exitCode );
-			Assert.StartsWith( "(unnamed) [ScreenControlManager]", output );
+			Assert.StartsWith( "(unnamed) [ScreenControlManager]\n  MainMenuWindow [MainMenuWindow]", output );
 		}
 	}
 

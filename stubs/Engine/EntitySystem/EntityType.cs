@@ -1,7 +1,8 @@
 // Engine stand-in: Engine.EntitySystem.EntityType and EntityTypes. A type is read from a text
 // block ("type Name { class = EntityClass  field = value }"); its class is the entity class name
 // with "Type" appended, and its [FieldSerialize] fields take the block's values. A type whose
-// entity class the program lacks loads, but creates no entities.
+// entity class the program lacks loads, but creates no entities. The app loads the type files
+// (*.type, each holding type blocks) under the data folder at its start.
 using System;
 using System.Collections.Generic;
 using Engine.Utils;
@@ -52,6 +53,9 @@ namespace Engine.EntitySystem
 			}
 		}
 
+		/// <summary>The types loaded.</summary>
+		public ICollection<EntityType> Types { get { return types.Values; } }
+
 		public EntityType GetByName( string name )
 		{
 			EntityType type;
@@ -82,6 +86,50 @@ namespace Engine.EntitySystem
 			types[ type.name ] = type;
 			type.DoLoaded();
 			return type;
+		}
+
+		/// <summary>Loads the types of each type file (*.type) under the data folder.</summary>
+		public void LoadTypeFiles()
+		{
+			string folder = FileSystem.VirtualFileSystem.ResourceDirectory;
+			if( !System.IO.Directory.Exists( folder ) )
+				return;
+			string[] files = System.IO.Directory.GetFiles( folder, "*.type", System.IO.SearchOption.AllDirectories );
+			Array.Sort( files, StringComparer.Ordinal );
+			foreach( string file in files )
+			{
+				TextBlock root = TextBlockUtils.LoadFromVirtualFile( file.Substring( folder.Length + 1 ) );
+				if( root == null )
+					continue;
+				foreach( TextBlock block in root.Children )
+					if( block.Name == "type" )
+						LoadType( block );
+			}
+		}
+
+		/// <summary>An entity class, as types name it.</summary>
+		public class ClassInfo
+		{
+			internal Type entityClass;
+
+			public Type EntityClass { get { return entityClass; } }
+		}
+
+		/// <summary>The entity class of that name; null when the program has none.</summary>
+		public ClassInfo GetClassInfoByEntityClassName( string name )
+		{
+			Type entityClass = FindClass( name, typeof( Entity ) );
+			return entityClass != null ? new ClassInfo { entityClass = entityClass } : null;
+		}
+
+		/// <summary>The types whose entities are of the class or of a class derived from it.</summary>
+		public List<EntityType> GetTypesBasedOnClass( ClassInfo classInfo )
+		{
+			List<EntityType> result = new List<EntityType>();
+			foreach( EntityType type in types.Values )
+				if( classInfo != null && type.entityClass != null && classInfo.entityClass.IsAssignableFrom( type.entityClass ) )
+					result.Add( type );
+			return result;
 		}
 
 		/// <summary>The class of that name (or full name) that derives from the base class.</summary>

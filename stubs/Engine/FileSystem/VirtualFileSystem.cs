@@ -17,9 +17,10 @@ namespace Engine.FileSystem
 			get { return resourceDirectory; }
 		}
 
+		/// <summary>The file's path in the data folder; the data folder's own path ends in a separator.</summary>
 		public static string GetRealPathByVirtual( string path )
 		{
-			return Path.Combine( resourceDirectory, NormalizePath( path ) );
+			return resourceDirectory + Path.DirectorySeparatorChar + NormalizePath( path );
 		}
 
 		internal static string NormalizePath( string path )

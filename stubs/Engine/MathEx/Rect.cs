@@ -43,6 +43,17 @@ namespace Engine.MathEx
 		public Vec2 LeftTop { get { return new Vec2( Left, Top ); } }
 		public Vec2 RightBottom { get { return new Vec2( Right, Bottom ); } }
 
+		public Vec2 GetSize()
+		{
+			return new Vec2( Right - Left, Bottom - Top );
+		}
+
+		/// <summary>Whether the point is inside the rectangle or on its sides.</summary>
+		public bool IsContainsPoint( Vec2 point )
+		{
+			return point.X >= Left && point.X <= Right && point.Y >= Top && point.Y <= Bottom;
+		}
+
 		public override string ToString()
 		{
 			return string.Format( CultureInfo.InvariantCulture, "{0} {1} {2} {3}", Left, Top, Right, Bottom );

@@ -20,6 +20,9 @@ namespace Engine.MathEx
 		public static Vec2 operator *( Vec2 a, Vec2 b ) { return new Vec2( a.X * b.X, a.Y * b.Y ); }
 		public static Vec2 operator /( Vec2 a, Vec2 b ) { return new Vec2( a.X / b.X, a.Y / b.Y ); }
 		public static readonly Vec2 Zero = new Vec2( 0, 0 );
+		public static readonly Vec2 YAxis = new Vec2( 0, 1 );
+		public static Vec2 operator *( Vec2 v, float s ) { return new Vec2( v.X * s, v.Y * s ); }
+		public static Vec2 operator *( float s, Vec2 v ) { return new Vec2( v.X * s, v.Y * s ); }
 		public static Vec2 operator -( Vec2 v ) { return new Vec2( -v.X, -v.Y ); }
 		public static Vec2 operator /( Vec2 v, float s ) { return new Vec2( v.X / s, v.Y / s ); }
 		public static Vec2 operator /( float s, Vec2 v ) { return new Vec2( s / v.X, s / v.Y ); }

@@ -17,6 +17,11 @@ namespace Engine.MathEx
 			Y = y;
 		}
 
+		public Vec2 ToVec2()
+		{
+			return new Vec2( X, Y );
+		}
+
 		public static Vec2i Parse( string text )
 		{
 			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );

@@ -15,6 +15,18 @@ namespace Engine.Renderer
 		public HighLevelMaterial()
 		{
 			name = GetType().Name + "_" + ++createdCount;
+			HighLevelMaterialManager.Instance.materials.Add( this );
+		}
+
+		/// <summary>A copy of the settings under another name, without the base material.</summary>
+		internal HighLevelMaterial CloneAs( string newName )
+		{
+			HighLevelMaterial clone = (HighLevelMaterial)MemberwiseClone();
+			clone.name = newName;
+			clone.baseMaterial = null;
+			clone.initialized = false;
+			HighLevelMaterialManager.Instance.materials.Add( clone );
+			return clone;
 		}
 
 		public string Name { get { return name; } }
@@ -58,6 +70,7 @@ namespace Engine.Renderer
 		public virtual void Dispose()
 		{
 			ClearBaseMaterial();
+			HighLevelMaterialManager.Instance.materials.Remove( this );
 		}
 	}
 }

@@ -51,11 +51,12 @@ namespace Engine.Renderer
 	public class Material
 	{
 		string name;
-		List<Technique> techniques = new List<Technique>();
+		internal List<Technique> techniques = new List<Technique>();
 
 		public Material( string name )
 		{
 			this.name = name;
+			MaterialManager.Instance.materials.Add( this );
 		}
 
 		public string Name { get { return name; } }
@@ -81,6 +82,7 @@ namespace Engine.Renderer
 		public void Dispose()
 		{
 			RemoveAllTechniques();
+			MaterialManager.Instance.materials.Remove( this );
 		}
 	}
 

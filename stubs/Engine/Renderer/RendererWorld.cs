@@ -70,5 +70,8 @@ namespace Engine.Renderer
 		public Viewport DefaultViewport { get { return defaultViewport; } }
 
 		public Camera DefaultCamera { get { return defaultCamera; } }
+
+		/// <summary>The time between two frames: the stand-in renders a frame at each step of the world.</summary>
+		public float FrameRenderTimeStep { get { return Engine.EntitySystem.Entity.TickDelta; } }
 	}
 }

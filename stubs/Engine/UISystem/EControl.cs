@@ -130,9 +130,12 @@ namespace Engine.UISystem
 			return OnKeyPress( e );
 		}
 
-		/// <summary>A click of the left button on this control: mouse down, then mouse up.</summary>
+		/// <summary>A click of the left button on this control: mouse down, then mouse up; none on a disabled control.</summary>
 		internal void DoClick()
 		{
+			if( !IsEnabledInHierarchy() )
+				return;
+			RaiseMouseDown( EMouseButtons.Left );
 			OnMouseDown( EMouseButtons.Left );
 			OnMouseUp( EMouseButtons.Left );
 		}

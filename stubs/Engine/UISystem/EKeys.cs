@@ -8,6 +8,8 @@ namespace Engine.UISystem
 		Return = 13,
 		Escape = 27,
 		Space = 32,
+		Up = 38,
+		Down = 40,
 		D0 = 48, D1, D2, D3, D4, D5, D6, D7, D8, D9,
 		A = 65, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 	}

@@ -1,0 +1,34 @@
+// Engine stand-in: Engine.MapSystem.MapSystemWorld, which loads a map. A map file is a text block
+// whose "type" block names the map's type and entity class (type Arena { class = GameMap }); the
+// scene is not read, so the map starts empty. The map loaded before is destroyed first.
+using Engine.EntitySystem;
+using Engine.Utils;
+
+namespace Engine.MapSystem
+{
+	public static class MapSystemWorld
+	{
+		/// <summary>Loads the map of the file and creates it; false (logged) when it cannot.</summary>
+		public static bool MapLoad( string fileName )
+		{
+			TextBlock root = TextBlockUtils.LoadFromVirtualFile( fileName );
+			TextBlock typeBlock = root != null ? root.FindChild( "type" ) : null;
+			EntityType type = typeBlock != null ? EntityTypes.Instance.LoadType( typeBlock ) : null;
+			if( type == null || !( type is MapType ) )
+			{
+				Log.Error( "MapSystemWorld: \"{0}\" is not a map.", fileName );
+				return false;
+			}
+			if( Map.Instance != null )
+				Map.Instance.SetDeleted();
+			Entity map = Entities.Instance.Create( type, null );
+			if( map == null )
+			{
+				Log.Error( "MapSystemWorld: \"{0}\" names no map class.", fileName );
+				return false;
+			}
+			map.PostCreate();
+			return true;
+		}
+	}
+}
