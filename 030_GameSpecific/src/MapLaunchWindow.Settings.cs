@@ -64,15 +64,15 @@ namespace GameSpecific
 		static float jr;
 
 		/// <summary>The map launched last: its display name, '\0', its file.</summary>
-		public static string Map;
+		static string Map;
 		/// <summary>Each player's faction: an index in <see cref="Factions"/>.</summary>
 		public static readonly int[] Faction = { 0, 1 };
 		public static readonly ColorCollection Colors = new ColorCollection();
 		public static int CapsToWin = 3;
 		public static bool ComputerVsComputer;
 		/// <summary>The AI difficulties of the game launched last.</summary>
-		public static int[] cHubpie1xy;
-		public static readonly ReadOnlyCollection<string> PlayerName = ( (List<string>)jp ).AsReadOnly();
+		static int[] cHubpie1xy;
+		static readonly ReadOnlyCollection<string> PlayerName = ( (List<string>)jp ).AsReadOnly();
 
 		static string extensionAssemblyPath;
 
