@@ -36,12 +36,7 @@ namespace Engine.UISystem
 			get { return selectedIndex; }
 			set
 			{
-				if( value < -1 || value >= items.Count )
-					throw new ArgumentOutOfRangeException( "value" );
-				if( selectedIndex == value )
-					return;
-				selectedIndex = value;
-				if( SelectedIndexChange != null )
+				if( ItemIndex.Change( ref selectedIndex, value, items.Count ) && SelectedIndexChange != null )
 					SelectedIndexChange( this );
 			}
 		}
@@ -78,14 +73,23 @@ namespace Engine.UISystem
 			get { return selectedIndex; }
 			set
 			{
-				if( value < -1 || value >= items.Count )
-					throw new ArgumentOutOfRangeException( "value" );
-				if( selectedIndex == value )
-					return;
-				selectedIndex = value;
-				if( SelectedIndexChange != null )
+				if( ItemIndex.Change( ref selectedIndex, value, items.Count ) && SelectedIndexChange != null )
 					SelectedIndexChange( this );
 			}
+		}
+	}
+
+	static class ItemIndex
+	{
+		/// <summary>Selects the item of that index (-1: none); whether the selection changed.</summary>
+		public static bool Change( ref int selectedIndex, int value, int count )
+		{
+			if( value < -1 || value >= count )
+				throw new ArgumentOutOfRangeException( "value" );
+			if( selectedIndex == value )
+				return false;
+			selectedIndex = value;
+			return true;
 		}
 	}
 }
