@@ -26,7 +26,7 @@ namespace Game
 
 namespace GameEntities
 {
-	public static class Input
+	public static partial class Input
 	{
 		static List<EControl> listeners = new List<EControl>();
 

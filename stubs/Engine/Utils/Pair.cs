@@ -1,7 +1,7 @@
 // Engine stand-in: Engine.Utils.Pair, two values kept together.
 namespace Engine.Utils
 {
-	public class Pair<T1, T2>
+	public struct Pair<T1, T2>
 	{
 		public T1 First;
 		public T2 Second;
