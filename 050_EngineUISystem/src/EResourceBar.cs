@@ -13,7 +13,7 @@ namespace Engine.UISystem
     [BaseTemplate]
     public class EResourceBar : EControl
     {
-        Alignment align;
+        Alignment align = Alignment.Left;
         Texture barTexture;
         string resourceName = "";
         EControl bar;

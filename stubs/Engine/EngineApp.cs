@@ -1,7 +1,7 @@
 // Engine stand-in: Engine.EngineApp, the application and its main loop. The stand-in's input is
 // standard input, one command a line:
 //   click <control path>   a left click on the control ("A/B" path from the screen)
-//   key <key>              a key press (a name of EKeys)
+//   key <key>              a key press (a name of EKeys): down, its character, up
 //   text <chars>           typed characters
 //   tick <seconds>         time passes: the world steps
 //   screen                 prints the control tree (the stand-in's screen)
@@ -18,7 +18,7 @@ using Engine.UISystem;
 
 namespace Engine
 {
-	public class EngineApp
+	public partial class EngineApp
 	{
 		public delegate void TickDelegate( float delta );
 
@@ -123,7 +123,10 @@ namespace Engine
 			case "key":
 				EKeys key;
 				if( Enum.TryParse( argument, true, out key ) )
-					screenControlManager.DoKeyDown( new KeyEvent( key ) );
+				{
+					DoKeyDown( key );
+					DoKeyUp( key );
+				}
 				else
 					Log.Warning( "key: unknown key \"{0}\".", argument );
 				break;
@@ -139,7 +142,8 @@ namespace Engine
 					Log.Warning( "click: no control \"{0}\" on the screen.", argument );
 				break;
 			default:
-				Log.Warning( "Unknown command \"{0}\".", command );
+				if( !ExecuteInputCommand( command, argument ) )
+					Log.Warning( "Unknown command \"{0}\".", command );
 				break;
 			}
 		}

@@ -24,6 +24,22 @@ namespace Engine.MapSystem
 
 		public static Map Instance { get { return instance; } }
 
+		/// <summary>Where the map editor's camera stood and looked: the camera's place at the start.</summary>
+		public Vec3 EditorCameraPosition { get; set; }
+
+		public SphereDir EditorCameraDirection { get; set; }
+
+		/// <summary>The camera's field of view on the map.</summary>
+		public Degree Fov { get; set; } = new Degree( 90 );
+
+		Range nearFarClipDistance = new Range( 0.1f, 1000 );
+
+		/// <summary>The nearest and farthest distances that the map's cameras see.</summary>
+		public Range GetRealNearFarClipDistance()
+		{
+			return nearFarClipDistance;
+		}
+
 		protected override void OnDestroy()
 		{
 			if( instance == this )

@@ -18,6 +18,17 @@ namespace Engine.MathEx
 			return degree.value;
 		}
 
+		public static explicit operator Degree( float value )
+		{
+			return new Degree( value );
+		}
+
+		public static bool operator ==( Degree a, Degree b ) { return a.value == b.value; }
+		public static bool operator !=( Degree a, Degree b ) { return a.value != b.value; }
+
+		public override bool Equals( object obj ) { return obj is Degree && this == (Degree)obj; }
+		public override int GetHashCode() { return value.GetHashCode(); }
+
 		public Radian InRadians()
 		{
 			return new Radian( value * MathFunctions.PI / 180 );

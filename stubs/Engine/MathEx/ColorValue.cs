@@ -38,6 +38,14 @@ namespace Engine.MathEx
 
 		public static ColorValue operator *( ColorValue c, float s ) { return new ColorValue( c.Red * s, c.Green * s, c.Blue * s, c.Alpha ); }
 
+		public static readonly ColorValue Zero = new ColorValue( 0, 0, 0, 0 );
+
+		public static bool operator ==( ColorValue a, ColorValue b ) { return a.Red == b.Red && a.Green == b.Green && a.Blue == b.Blue && a.Alpha == b.Alpha; }
+		public static bool operator !=( ColorValue a, ColorValue b ) { return !( a == b ); }
+
+		public override bool Equals( object obj ) { return obj is ColorValue && this == (ColorValue)obj; }
+		public override int GetHashCode() { return Red.GetHashCode() ^ Green.GetHashCode() * 31 ^ Blue.GetHashCode() * 961 ^ Alpha.GetHashCode() * 29791; }
+
 		public Vec4 ToVec4()
 		{
 			return new Vec4( Red, Green, Blue, Alpha );

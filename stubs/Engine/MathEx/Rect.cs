@@ -42,6 +42,7 @@ namespace Engine.MathEx
 
 		public Vec2 LeftTop { get { return new Vec2( Left, Top ); } }
 		public Vec2 RightBottom { get { return new Vec2( Right, Bottom ); } }
+		public Vec2 RightTop { get { return new Vec2( Right, Top ); } }
 
 		public override string ToString()
 		{

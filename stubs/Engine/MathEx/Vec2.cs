@@ -25,6 +25,14 @@ namespace Engine.MathEx
 		public static Vec2 operator /( float s, Vec2 v ) { return new Vec2( s / v.X, s / v.Y ); }
 		public static bool operator ==( Vec2 a, Vec2 b ) { return a.X == b.X && a.Y == b.Y; }
 		public static bool operator !=( Vec2 a, Vec2 b ) { return !( a == b ); }
+		public static Vec2 operator *( Vec2 v, float s ) { return new Vec2( v.X * s, v.Y * s ); }
+
+		/// <summary>The vector made unit length (a zero vector stays zero).</summary>
+		public Vec2 GetNormalizeFast()
+		{
+			float length = (float)Math.Sqrt( X * X + Y * Y );
+			return length != 0 ? new Vec2( X / length, Y / length ) : this;
+		}
 
 		/// <summary>The component of this index: 0 is X, 1 is Y.</summary>
 		public float this[ int index ] { get { return index == 0 ? X : Y; } }

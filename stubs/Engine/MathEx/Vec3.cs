@@ -21,11 +21,20 @@ namespace Engine.MathEx
 			Z = z;
 		}
 
+		public Vec3( Vec3 source )
+		{
+			X = source.X;
+			Y = source.Y;
+			Z = source.Z;
+		}
+
 		public static Vec3 operator +( Vec3 a, Vec3 b ) { return new Vec3( a.X + b.X, a.Y + b.Y, a.Z + b.Z ); }
 		public static Vec3 operator -( Vec3 a, Vec3 b ) { return new Vec3( a.X - b.X, a.Y - b.Y, a.Z - b.Z ); }
 		public static Vec3 operator -( Vec3 v ) { return new Vec3( -v.X, -v.Y, -v.Z ); }
 		public static Vec3 operator *( Vec3 v, float s ) { return new Vec3( v.X * s, v.Y * s, v.Z * s ); }
 		public static Vec3 operator *( Vec3 a, Vec3 b ) { return new Vec3( a.X * b.X, a.Y * b.Y, a.Z * b.Z ); }
+		public static Vec3 operator *( float s, Vec3 v ) { return v * s; }
+		public static Vec3 operator /( Vec3 v, float s ) { return new Vec3( v.X / s, v.Y / s, v.Z / s ); }
 		public static bool operator ==( Vec3 a, Vec3 b ) { return a.X == b.X && a.Y == b.Y && a.Z == b.Z; }
 		public static bool operator !=( Vec3 a, Vec3 b ) { return !( a == b ); }
 

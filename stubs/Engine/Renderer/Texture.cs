@@ -1,7 +1,9 @@
 // Engine stand-in: Engine.Renderer textures as data. A texture is its file name and its size in
-// pixels, read from the image file under the data folder; a missing file gives no texture.
+// pixels, read from the image file under the data folder; a missing file gives no texture. Also the
+// property-grid editor of a texture property (an attribute only: the stand-in has no property grid).
 using System.Collections.Generic;
 using System.Drawing;
+using System.Drawing.Design;
 using System.IO;
 using Engine.FileSystem;
 using Engine.MathEx;
@@ -44,5 +46,9 @@ namespace Engine.Renderer
 			textures.Add( name, texture );
 			return texture;
 		}
+	}
+
+	public class EditorTextureUITypeEditor : UITypeEditor
+	{
 	}
 }

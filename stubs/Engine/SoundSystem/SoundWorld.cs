@@ -61,6 +61,11 @@ namespace Engine.SoundSystem
 				return null;
 			return new VirtualChannel( sound, pause );
 		}
+
+		public VirtualChannel SoundPlay( Sound sound, ChannelGroup group, float priority )
+		{
+			return SoundPlay( sound, group, priority, false );
+		}
 	}
 
 	[Flags]

@@ -134,6 +134,8 @@ namespace Engine.UISystem
 		internal void DoClick()
 		{
 			OnMouseDown( EMouseButtons.Left );
+			if( MouseDown != null )
+				MouseDown( this, EMouseButtons.Left );
 			OnMouseUp( EMouseButtons.Left );
 		}
 
