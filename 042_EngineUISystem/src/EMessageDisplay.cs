@@ -7,15 +7,18 @@ using EventSerialization;
 namespace Engine.UISystem
 {
 	/// <summary>
-	/// Shows the messages that the senders send, each in its colour, the newest at the bottom: as
-	/// many as fit in the control, one line each.
+	/// Shows the messages that the senders send, each in its colour for ten seconds, the newest at
+	/// the bottom: as many as fit in the control, one line each.
 	/// </summary>
 	[BaseTemplate]
 	public class EMessageDisplay : EControl
 	{
 		static List<EMessageDisplay> shown = new List<EMessageDisplay>();
 
+		const float messageLifeTime = 10;
+
 		List<KeyValuePair<string, ColorValue>> messages = new List<KeyValuePair<string, ColorValue>>();
+		List<float> messageTimes = new List<float>();
 
 		internal IList<KeyValuePair<string, ColorValue>> Messages { get { return messages.AsReadOnly(); } }
 
@@ -29,6 +32,20 @@ namespace Engine.UISystem
 		{
 			shown.Remove( this );
 			base.OnDetach();
+		}
+
+		protected override void OnTick( float delta )
+		{
+			base.OnTick( delta );
+			for( int n = messages.Count - 1; n >= 0; n-- )
+			{
+				messageTimes[ n ] -= delta;
+				if( messageTimes[ n ] <= 0 )
+				{
+					messages.RemoveAt( n );
+					messageTimes.RemoveAt( n );
+				}
+			}
 		}
 
 		protected override void OnRenderUI( GuiRenderer renderer )
@@ -57,7 +74,10 @@ namespace Engine.UISystem
 			public void SendMessage( string text, ColorValue color )
 			{
 				foreach( EMessageDisplay display in shown )
+				{
 					display.messages.Add( new KeyValuePair<string, ColorValue>( text, color ) );
+					display.messageTimes.Add( messageLifeTime );
+				}
 			}
 
 			/// <summary>Gives the messages shown in the one colour the other.</summary>

@@ -46,6 +46,7 @@ namespace Game.Tests
 			hud.Controls.Add( caps );
 			hud.EnemyFlagDropped.Sound = "Sounds/tone.wav";
 			hud.EnemyFlagCapped.Sound = "Sounds/tone.ogg";
+			ScreenControlManager.Instance.Controls.Add( new EMessageDisplay() );
 			ScreenControlManager.Instance.Controls.Add( hud );
 			Unit red = ctf.Runner( ctf.Red, ctf.BlueStand.Position );
 			Unit red2 = ctf.Runner( ctf.Red, new Vec3( 0, -60, 0 ) );

@@ -122,6 +122,8 @@ namespace Game.Tests
 		public void TheCameraOfALaunchedMapMovesZoomsKeepsInTheMapsRangesCentresAndResets()
 		{
 			new EngineApp();
+			AspectRatio.Normalize( EngineApp.Instance.ScreenGuiRenderer.AspectRatio );
+			new Simulation();
 			new CameraTypeHandler.MapLaunchHook();
 			EntityTypes.Instance.LoadType( Run.Block( "type CameraMap\n{\n\tclass = GameMap\n}\n" ).Children[ 0 ] );
 			GameMap map = (GameMap)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CameraMap" ), null );
