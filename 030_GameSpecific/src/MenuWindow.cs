@@ -1,4 +1,5 @@
 using Engine.UISystem;
+using GameEntities;
 
 namespace GameSpecific
 {

@@ -29,6 +29,13 @@ namespace Engine.MathEx
 		public static bool operator ==( Vec2 a, Vec2 b ) { return a.X == b.X && a.Y == b.Y; }
 		public static bool operator !=( Vec2 a, Vec2 b ) { return !( a == b ); }
 
+		/// <summary>The vector made unit length (a zero vector stays zero).</summary>
+		public Vec2 GetNormalizeFast()
+		{
+			float length = (float)Math.Sqrt( X * X + Y * Y );
+			return length != 0 ? new Vec2( X / length, Y / length ) : this;
+		}
+
 		/// <summary>The component of this index: 0 is X, 1 is Y.</summary>
 		public float this[ int index ] { get { return index == 0 ? X : Y; } }
 

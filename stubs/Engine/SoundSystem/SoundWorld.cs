@@ -66,6 +66,11 @@ namespace Engine.SoundSystem
 				group.channels.Add( channel );
 			return channel;
 		}
+
+		public VirtualChannel SoundPlay( Sound sound, ChannelGroup group, float priority )
+		{
+			return SoundPlay( sound, group, priority, false );
+		}
 	}
 
 	[Flags]

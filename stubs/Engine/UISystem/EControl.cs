@@ -135,8 +135,9 @@ namespace Engine.UISystem
 		{
 			if( !IsEnabledInHierarchy() )
 				return;
-			RaiseMouseDown( EMouseButtons.Left );
 			OnMouseDown( EMouseButtons.Left );
+			if( MouseDown != null )
+				MouseDown( this, EMouseButtons.Left );
 			OnMouseUp( EMouseButtons.Left );
 		}
 

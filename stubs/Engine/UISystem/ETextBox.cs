@@ -1,5 +1,5 @@
-// Engine stand-in: Engine.UISystem text controls: ETextBox (a text in a font and colour) and
-// EEditBox (an edited text, shown by its text control; a change raises TextChange).
+// Engine stand-in: Engine.UISystem.ETextBox, a control that shows its text in its font and colour,
+// aligned in its rectangle (the screen dump shows the text).
 using Engine.MathEx;
 using Engine.Renderer;
 
@@ -9,44 +9,36 @@ namespace Engine.UISystem
 	{
 		Font font;
 		ColorValue textColor = new ColorValue( 1, 1, 1 );
+		HorizontalAlign textHorizontalAlign;
+		VerticalAlign textVerticalAlign;
 
+		/// <summary>The font of the text; null: the renderer's default font.</summary>
+		[Serialize]
 		public Font Font
 		{
 			get { return font; }
 			set { font = value; }
 		}
 
+		[Serialize]
 		public ColorValue TextColor
 		{
 			get { return textColor; }
 			set { textColor = value; }
 		}
-	}
 
-	public class EEditBox : EControl
-	{
-		ETextBox textControl;
-
-		public event DefaultEventDelegate TextChange;
-
-		/// <summary>The control that shows the text.</summary>
-		public ETextBox TextControl
+		[Serialize]
+		public HorizontalAlign TextHorizontalAlign
 		{
-			get { return textControl; }
-			set { textControl = value; }
+			get { return textHorizontalAlign; }
+			set { textHorizontalAlign = value; }
 		}
 
-		public override string Text
+		[Serialize]
+		public VerticalAlign TextVerticalAlign
 		{
-			get { return base.Text; }
-			set
-			{
-				if( base.Text == ( value ?? "" ) )
-					return;
-				base.Text = value;
-				if( TextChange != null )
-					TextChange( this );
-			}
+			get { return textVerticalAlign; }
+			set { textVerticalAlign = value; }
 		}
 	}
 }

@@ -1,12 +1,12 @@
 using Engine.UISystem;
 
-namespace GameSpecific
+namespace GameEntities
 {
 	/// <summary>
 	/// A window of the game's own: it raises <see cref="Tick"/> at each step of the screen and
 	/// keeps the time it has been on the screen.
 	/// </summary>
-	public class GeneralWindow : EControl
+	public partial class GeneralWindow : EControl
 	{
 		public delegate void TickDelegate( EControl sender, float delta );
 
