@@ -1,8 +1,18 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Engine.EntitySystem;
+using GameSpecificEntities;
+
 namespace GameSpecific
 {
-	/// <summary>The challenges of the single player game, opened on one challenge (and mission).</summary>
+	/// <summary>The challenges of the single player game (the types of the Challenges class), opened
+	/// on one challenge (and mission): it becomes the current one, and Return goes on to its missions.</summary>
 	public partial class ChallengesWindow : DefaultMenuWindow
 	{
+		/// <summary>The challenge (an index in <see cref="Challenges"/>) and the mission played last.</summary>
+		public static int CurrentChallenge;
+		public static string CurrentMission;
+
 		readonly string challenge;
 		readonly string mission;
 
@@ -10,6 +20,17 @@ namespace GameSpecific
 		{
 			this.challenge = challenge;
 			this.mission = mission;
+		}
+
+		public static ReadOnlyCollection<ChallengesType> Challenges
+		{
+			get
+			{
+				List<ChallengesType> challenges = new List<ChallengesType>();
+				foreach( EntityType type in EntityTypes.Instance.GetTypesBasedOnClass( EntityTypes.Instance.GetClassInfoByEntityClassName( typeof( GameSpecificEntities.Challenges ).Name ) ) )
+					challenges.Add( (ChallengesType)type );
+				return challenges.AsReadOnly();
+			}
 		}
 
 		protected override string GUI
@@ -26,6 +47,23 @@ namespace GameSpecific
 		{
 			base.OnAttach();
 			OnDefaultAttach();
+			int index = Challenges.IndexOf( EntityTypes.Instance.GetByName( challenge ) as ChallengesType );
+			if( index != -1 )
+				CurrentChallenge = index;
+			if( mission != null )
+				CurrentMission = mission;
+		}
+
+		public override bool Continue( string value )
+		{
+			if( CurrentChallenge >= Challenges.Count )
+				return false;
+			ShowAnimation( delegate()
+			{
+				DetachWindow = new ChallengesMissionWindow();
+				SetShouldDetach();
+			} );
+			return true;
 		}
 	}
 }

@@ -26,6 +26,9 @@ namespace GameSpecific
 		/// <summary>Set, the next window attached shows at once instead of sliding in.</summary>
 		public static bool SkipAnimation;
 
+		/// <summary>The random numbers of the menus (maps and results drawn for tournaments).</summary>
+		public static readonly Random Random = new Random();
+
 		protected EControl window;
 		DefaultMenuWindow detachWindow;
 		bool detachWindowSet;
@@ -227,6 +230,18 @@ namespace GameSpecific
 					SetShouldDetach();
 				};
 				Controls.Add( button );
+			}
+		}
+
+		/// <summary>A message box of the menus with one button of the text given; the button calls
+		/// the handler and closes it.</summary>
+		public class InfoMessageBoxWindow : AnimatedMessageBoxWindow
+		{
+			public InfoMessageBoxWindow( string text, string buttonText, EButton.ClickDelegate clickHandler, MessageBoxWindow.Attribute attributes )
+				: base( text, "", clickHandler, attributes, null, null )
+			{
+				Name = "InfoMessageBoxWindow";
+				Controls[ "Yes" ].Text = buttonText;
 			}
 		}
 	}

@@ -9,7 +9,6 @@ using Engine.Utils;
 using Engine.MapSystem;
 using Engine.SoundSystem;
 using Engine.FileSystem;
-using Engine.Serialization;
 using GameEntities;
 namespace GameSpecific
 {

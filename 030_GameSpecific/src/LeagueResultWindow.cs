@@ -8,7 +8,6 @@ using Engine.UISystem;
 using Engine.Utils;
 using Engine.SoundSystem;
 using Engine.FileSystem;
-using Engine.Serialization;
 using Engine.MapSystem;
 using GameEntities;
 namespace GameSpecific

@@ -89,7 +89,7 @@ namespace GameSpecific
 		}
 
 		/// <summary>The AI difficulties, by name.</summary>
-		static object QdnboClHUS
+		internal static object QdnboClHUS
 		{
 			get { return TypesOf<AIDifficultyType>( CompareDifficulties ); }
 		}

@@ -99,7 +99,7 @@ namespace GameSpecific
 		public Profile()
 		{
 			Achievements = new AchievementCollection();
-			CupSettings = new TournamentWindow.TournamentSettings( 2, 4 );
+			CupSettings = new TournamentWindow.TournamentSettings( 1, 4 );
 			LeagueSettings = new TournamentWindow.TournamentSettings( 2, 4 );
 			MapLaunchSettings = new MapLaunchWindow.MapLaunchSettings();
 		}

@@ -63,6 +63,15 @@ namespace Engine.EntitySystem
 				return Enum.Parse( type, text );
 			if( typeof( EntityType ).IsAssignableFrom( type ) )
 				return text == "" ? null : EntityTypes.Instance.GetByName( text );
+			if( type.IsArray )
+			{
+				// An array's items stand one after another, apart by spaces ("10 20 30").
+				string[] items = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
+				Array array = Array.CreateInstance( type.GetElementType(), items.Length );
+				for( int n = 0; n < items.Length; n++ )
+					array.SetValue( ParseValue( type.GetElementType(), items[ n ] ), n );
+				return array;
+			}
 			MethodInfo parse = type.GetMethod( "Parse", BindingFlags.Public | BindingFlags.Static, null, new Type[] { typeof( string ) }, null );
 			if( parse != null && !type.IsPrimitive )
 				return parse.Invoke( null, new object[] { text } );

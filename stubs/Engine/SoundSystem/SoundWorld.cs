@@ -76,6 +76,7 @@ namespace Engine.SoundSystem
 	[Flags]
 	public enum SoundMode
 	{
+		None = 0,
 		Loop = 1,
 		Stream = 2,
 	}
