@@ -20,13 +20,6 @@ namespace GameSpecific
 			get { return CurrentMissionWon ? new ChallengeResultWinTrophyWindow() : (DefaultMenuWindow)new ChallengesMissionWindow(); }
 		}
 
-		/// <summary>Each game starts not won: the result window of a launch is made before its map loads.</summary>
-		internal static void ClearCurrentMission()
-		{
-			currentMissionWon = false;
-			currentMissionMedal = null;
-		}
-
 		protected override void OnResultsRetrieved()
 		{
 			if( !CurrentMissionWon )

@@ -42,7 +42,7 @@ namespace GameSpecific
 		/// <summary>Whether the script marked the current mission won.</summary>
 		public static bool CurrentMissionWon { get { return currentMissionWon; } }
 
-		/// <summary>The medal the current mission was won with; null when won without one.</summary>
+		/// <summary>The medal the current mission was won with; empty when won without one.</summary>
 		public static string CurrentMissionMedal { get { return currentMissionMedal; } }
 
 		public static void ShowStatistics( ShowStatisticsMode mode )
@@ -52,12 +52,14 @@ namespace GameSpecific
 
 		public static void SetCurrentMissionWon()
 		{
-			SetCurrentMissionWon( null );
+			SetCurrentMissionWon( "" );
 		}
 
+		/// <summary>Marks the current mission won with the medal; null clears the win (the scripts
+		/// call it so as their mission starts).</summary>
 		public static void SetCurrentMissionWon( string medal )
 		{
-			currentMissionWon = true;
+			currentMissionWon = medal != null;
 			currentMissionMedal = medal;
 		}
 	}

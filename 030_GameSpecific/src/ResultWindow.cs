@@ -24,7 +24,7 @@ namespace GameSpecific
 
 		protected ResultWindow()
 		{
-			ChallengeResultWindow.ClearCurrentMission();
+			ChallengeResultWindow.SetCurrentMissionWon( null );
 			Entities.Instance.CreateEntity += OnCreateEntity;
 		}
 
