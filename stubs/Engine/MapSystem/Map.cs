@@ -24,6 +24,22 @@ namespace Engine.MapSystem
 
 		public static Map Instance { get { return instance; } }
 
+		/// <summary>Where the map editor's camera stood and looked: the camera's place at the start.</summary>
+		public Vec3 EditorCameraPosition { get; set; }
+
+		public SphereDir EditorCameraDirection { get; set; }
+
+		/// <summary>The camera's field of view on the map.</summary>
+		public Degree Fov { get; set; } = new Degree( 90 );
+
+		Range nearFarClipDistance = new Range( 0.1f, 1000 );
+
+		/// <summary>The nearest and farthest distances that the map's cameras see.</summary>
+		public Range GetRealNearFarClipDistance()
+		{
+			return nearFarClipDistance;
+		}
+
 		public delegate void GetObjectsDelegate( MapObject obj );
 
 		/// <summary>Calls the delegate for each object of the map whose position lies in the sphere.</summary>
@@ -88,9 +104,7 @@ namespace Engine.MapSystem
 			set { SetTransform( position, rotation, value ); }
 		}
 
-		/// <summary>The position and rotation of the step before (the stand-in keeps what is set).</summary>
-		public Vec3 OldPosition { get; set; }
-
+		/// <summary>The rotation at the step before (the stand-in keeps what is set).</summary>
 		public Quat OldRotation { get; set; }
 
 		public bool Visible
@@ -98,6 +112,9 @@ namespace Engine.MapSystem
 			get { return visible; }
 			set { visible = value; }
 		}
+
+		/// <summary>The position at the step before, from which the object would be drawn moving.</summary>
+		public Vec3 OldPosition { get; set; }
 
 		/// <summary>The map editor's settings of the object: how it aligns when placed, and its layer.</summary>
 		public EditorAlignmentMethods EditorAlignmentMethod { get; set; }

@@ -37,6 +37,11 @@ namespace Engine.MathEx
 
 		public override int GetHashCode() { return X ^ ( Y * 397 ); }
 
+		public Vec2 ToVec2()
+		{
+			return new Vec2( X, Y );
+		}
+
 		public static Vec2i Parse( string text )
 		{
 			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );

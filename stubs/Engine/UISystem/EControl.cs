@@ -130,10 +130,14 @@ namespace Engine.UISystem
 			return OnKeyPress( e );
 		}
 
-		/// <summary>A click of the left button on this control: mouse down, then mouse up.</summary>
+		/// <summary>A click of the left button on this control: mouse down, then mouse up; none on a disabled control.</summary>
 		internal void DoClick()
 		{
+			if( !IsEnabledInHierarchy() )
+				return;
 			OnMouseDown( EMouseButtons.Left );
+			if( MouseDown != null )
+				MouseDown( this, EMouseButtons.Left );
 			OnMouseUp( EMouseButtons.Left );
 		}
 
