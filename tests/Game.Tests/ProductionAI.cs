@@ -255,7 +255,6 @@ type Normal
 		}
 	}
 
-
 	public class ProductionAITests : IDisposable
 	{
 		ProductionMap map = new ProductionMap();
@@ -280,8 +279,8 @@ type Normal
 				CtfMap.Step( 1.9f );
 				Assert.Empty( made );
 
-				// The capper first (1 wanted), then 3 fighters, each followed by a builder (ratio 1);
-				// a second apart at least, fighters 3 seconds apart.
+				// The capper first (1 wanted), then fighters up to 3 with builders in a ratio of 1 to
+				// them: a second apart at least, fighters 3 seconds apart.
 				CtfMap.Step( 9.6f );
 				Assert.Equal( new[] { "Blue Scout 2", "Blue Fighter 3", "Blue Builder 6", "Blue Fighter 7", "Blue Builder 10", "Blue Fighter 11" }, made );
 				Assert.Equal( 1, map.Ctf.BlueStand.Caps );
