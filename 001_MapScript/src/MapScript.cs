@@ -6,12 +6,9 @@ using Engine.EntitySystem;
 using Engine.MapSystem;
 using GameCommon;
 using GameEntities;
-using GameEntities.BackgroundConditions;
 using GameSpecific;
 using MapSciptFunctions;
-using GameEntities.ShopMenuStructure;
 using Engine.UISystem;
-using Engine.DataManagementSystem;
 using Modules.CaptureTheFlag;
 
 

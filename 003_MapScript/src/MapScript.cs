@@ -7,7 +7,6 @@ namespace MapScript
 	using Engine.UISystem;
 	using GameCommon;
 	using GameEntities;
-	using GameEntities.Utils;
 	using MapSciptFunctions;
 	using Modules.CaptureTheFlag;
 	using GameSpecific;

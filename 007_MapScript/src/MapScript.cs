@@ -92,7 +92,7 @@ namespace MapScript
 				{
 					if( entity1.Type.Name == "Disruptor" && entity1 is Unit )
 					{
-						entity1.PostCreated += delegate( Entity entity2 )
+						entity1.PostCreated += delegate( Entity entity2, bool loaded )
 						{
 						};
 					}

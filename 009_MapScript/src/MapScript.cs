@@ -7,11 +7,10 @@ namespace MapScript
 	using Engine.UISystem;
 	using GameCommon;
 	using GameEntities;
-	using GameEntities.Missions;
 	using GameSpecific;
 	using Modules.CaptureTheFlag;
 
-	[Initializable( true )]
+	[Initializable]
 	class MapScript : MapSciptFunctions.MapSciptFunctions
 	{
 		private enum States

@@ -11,7 +11,7 @@ namespace MapScript
 
 	[GameCommon.Initializable]
 	//Classname schould always be "MapScript"
-	class MapScript : MapSciptFunctions.MapSciptFunctions
+	class MapScript : global::MapSciptFunctions.MapSciptFunctions
 	{
 		States state;
 

@@ -11,13 +11,6 @@ using Engine.FileSystem;
 using Engine.Utils;
 using GameCommon;
 using GameEntities;
-using GameEntities.Decals;
-using GameEntities.Emitters;
-using GameEntities.Factions;
-using GameEntities.BinaryResources;
-using GameEntities.Utils;
-using GameEntities.Utils.Inventory;
-using GameEntities.BinaryResources.TerrainBrowser;
 using MapSciptFunctions;
 
 namespace MapScript

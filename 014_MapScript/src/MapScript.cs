@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using GameCommon;
 using GameEntities;
-using Engine.Collisions;
 using Engine.EntitySystem;
 using Engine.MathEx;
 using Game;
-using GameEntities.Definitions;
 
 
 using MapSciptFunctions;

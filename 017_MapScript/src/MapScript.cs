@@ -9,7 +9,6 @@ using Engine.UISystem;
 using Engine.Utils;
 using GameCommon;
 using GameEntities;
-using GameEntities.Utils;
 
 
 namespace MapScript

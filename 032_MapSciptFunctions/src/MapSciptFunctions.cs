@@ -45,6 +45,14 @@ namespace MapSciptFunctions
         #endregion
 
         #region Instance
+        /// <summary>
+        /// The script constructed last is the one that incoming packets act on.
+        /// </summary>
+        public MapSciptFunctions()
+        {
+            instance = this;
+        }
+
         static MapSciptFunctions Instance
         {
             [MethodImpl(MethodImplOptions.NoInlining)]
@@ -98,6 +106,16 @@ namespace MapSciptFunctions
             packet.Write(position);
             packet.Send();
             HideFlagLocal(flag, position);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void HideFlag(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity flag = null;
+            Vec3 position = Vec3.Zero;
+            incomingPacket.Read(ref flag);
+            incomingPacket.Read(ref position);
+            HideFlagLocal((Modules.CaptureTheFlag.Flag)flag, position);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -156,7 +174,7 @@ namespace MapSciptFunctions
             this.timerEndTime = Simulation.TickTime + time;
             Map.Instance.Tick -= UpdateTimer;
             Map.Instance.Tick += UpdateTimer;
-            this.GUIcontrol.Controls[TextHelpers.DecodeBase64Unicode("QwBhAHAAQQBuAGMAaABvAHIALwBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMA")].Visible = SkirmishExtendedWindow.TowerModeActive;
+            this.GUIcontrol.Controls[TextDecoder.DecodeBase64Unicode("QwBhAHAAQQBuAGMAaABvAHIALwBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMA")].Visible = SkirmishExtendedWindow.TowerModeActive;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -173,7 +191,7 @@ namespace MapSciptFunctions
             this.Timer = this.timerEndTime - Simulation.TickTime;
             int minutes = (int)(this.Timer / 60f);
             int seconds = (int)(this.Timer - minutes * 60f);
-            string text = minutes + TextHelpers.DecodeBase64Unicode("OgA=") + (seconds < 10 ? TextHelpers.DecodeBase64Unicode("MAA=") : "") + seconds;
+            string text = minutes + TextDecoder.DecodeBase64Unicode("OgA=") + (seconds < 10 ? TextDecoder.DecodeBase64Unicode("MAA=") : "") + seconds;
             if (this.timerControl.Text != text)
             {
                 this.timerControl.Text = text;
@@ -260,8 +278,8 @@ namespace MapSciptFunctions
             {
                 this.GUIcontrol = ControlDeclarationManager.Instance.CreateControl("");
             }
-            this.PlayerControl = (ETextBox)this.GUIcontrol.Controls[TextHelpers.DecodeBase64Unicode("QwBhAHAAQQBuAGMAaABvAHIALwBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMALwBQAGwAYQB5AGUAcgBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMA")];
-            this.AIControl = (ETextBox)this.GUIcontrol.Controls[TextHelpers.DecodeBase64Unicode("QwBhAHAAQQBuAGMAaABvAHIALwBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMALwBBAGkATgB1AG0AYgBlAHIATwBmAFQAbwB3AGUAcgBzAA==")];
+            this.PlayerControl = (ETextBox)this.GUIcontrol.Controls[TextDecoder.DecodeBase64Unicode("QwBhAHAAQQBuAGMAaABvAHIALwBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMALwBQAGwAYQB5AGUAcgBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMA")];
+            this.AIControl = (ETextBox)this.GUIcontrol.Controls[TextDecoder.DecodeBase64Unicode("QwBhAHAAQQBuAGMAaABvAHIALwBOAHUAbQBiAGUAcgBPAGYAVABvAHcAZQByAHMALwBBAGkATgB1AG0AYgBlAHIATwBmAFQAbwB3AGUAcgBzAA==")];
             this.PlayerControl.Parent.Visible = true;
 
             findDisplayManager = delegate(EControl control)
@@ -285,8 +303,8 @@ namespace MapSciptFunctions
             {
                 displayManager.Parent.Parent.Controls.Add(this.GUIcontrol);
             }
-            SetTextBoxText(this.PlayerControl, TextHelpers.DecodeBase64Unicode("MAA="));
-            SetTextBoxText(this.AIControl, TextHelpers.DecodeBase64Unicode("MAA="));
+            SetTextBoxText(this.PlayerControl, TextDecoder.DecodeBase64Unicode("MAA="));
+            SetTextBoxText(this.AIControl, TextDecoder.DecodeBase64Unicode("MAA="));
 
             foreach (EControl control in this.PlayerControl.Controls)
             {
@@ -321,6 +339,19 @@ namespace MapSciptFunctions
             SetTextBoxText(textBox, text);
         }
         #endregion
+
+        /// <summary>
+        /// shows the number of towers in the text box of the faction the packet names
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void SetNumberOfTowersDisplayText(EventSerializer.IncomingPacket incomingPacket)
+        {
+            EntityType faction = null;
+            string text = null;
+            incomingPacket.Read(ref faction);
+            incomingPacket.Read(ref text);
+            Instance.SetTextBoxText(faction == (EntityType)MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]] ? Instance.PlayerControl : Instance.AIControl, text);
+        }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SetTextBoxText(ETextBox textBox, string text)
@@ -364,6 +395,22 @@ namespace MapSciptFunctions
             packet.Write(obj);
             packet.Write(active);
             packet.Send();
+            SetPhysicsModelLocal(obj, active);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void SetPhysicsModel(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity obj = null;
+            bool active = false;
+            incomingPacket.Read(ref obj);
+            incomingPacket.Read(ref active);
+            SetPhysicsModelLocal((MapObject)obj, active);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void SetPhysicsModelLocal(MapObject obj, bool active)
+        {
             if (obj.PhysicsModel == null)
             {
                 return;
@@ -377,6 +424,44 @@ namespace MapSciptFunctions
             }
             obj.Position = obj.Position + (0.01f * Vec3.ZAxis);
             obj.Position = obj.Position - (0.01f * Vec3.ZAxis);
+        }
+        #endregion
+
+        #region SetParticlesVisibility
+        /// <summary>
+        /// shows or hides the particle systems attached to the object
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetParticlesVisibility(MapObject obj, bool visible)
+        {
+            EventSerializer.OutgoingPacket packet = new EventSerializer.OutgoingPacket(SetParticlesVisibility);
+
+            packet.Write(obj);
+            packet.Write(visible);
+            packet.Send();
+            SetParticlesVisibilityLocal(obj, visible);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void SetParticlesVisibilityLocal(MapObject obj, bool visible)
+        {
+            foreach (MapObjectAttachedObject attachedObject in obj.AttachedObjects)
+            {
+                if (attachedObject is MapObjectAttachedParticle)
+                {
+                    attachedObject.Visible = visible;
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void SetParticlesVisibility(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity obj = null;
+            bool visible = false;
+            incomingPacket.Read(ref obj);
+            incomingPacket.Read(ref visible);
+            SetParticlesVisibilityLocal((MapObject)obj, visible);
         }
         #endregion
 
@@ -395,6 +480,22 @@ namespace MapSciptFunctions
             packet.Write(obj);
             packet.Write(direction);
             packet.Send();
+            MoveLocal(obj, direction, finished);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Move(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity obj = null;
+            Vec3 direction = Vec3.Zero;
+            incomingPacket.Read(ref obj);
+            incomingPacket.Read(ref direction);
+            MoveLocal((MapObject)obj, direction, null);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void MoveLocal(MapObject obj, Vec3 direction, Map.GetObjectsDelegate finished)
+        {
             if (obj.PhysicsModel == null)
             {
                 return;
@@ -437,6 +538,15 @@ namespace MapSciptFunctions
             }
             return result;
         }
+
+        /// <summary>
+        /// the units left over from a task: those that take orders (the units spawned by either side)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public bool IsObjectToDelete(MapObject obj)
+        {
+            return obj is GameEntities.Unit && ((GameEntities.Unit)obj).Intellect is GameEntities.OrderableAI;
+        }
         #endregion
 
         #region MakeMessageBox
@@ -462,7 +572,7 @@ namespace MapSciptFunctions
             {
                 if (displayTime < Simulation.TickTime)
                 {
-                    PlaySound(TextHelpers.DecodeBase64Unicode("RwBVAEkAXABDAG8AbgB0AHIAbwBsAHMAXABOAGUAdwBCAG8AeAAuAG8AZwBnAA=="));
+                    PlaySound(TextDecoder.DecodeBase64Unicode("RwBVAEkAXABDAG8AbgB0AHIAbwBsAHMAXABOAGUAdwBCAG8AeAAuAG8AZwBnAA=="));
                     Map.Instance.Tick -= tickHandler;
                     messageBoxWindow.Visible = true;
                 }
@@ -496,7 +606,7 @@ namespace MapSciptFunctions
             {
                 if (displayTime < Simulation.TickTime)
                 {
-                    PlaySound(TextHelpers.DecodeBase64Unicode("RwBVAEkAXABDAG8AbgB0AHIAbwBsAHMAXABOAGUAdwBCAG8AeAAuAG8AZwBnAA=="));
+                    PlaySound(TextDecoder.DecodeBase64Unicode("RwBVAEkAXABDAG8AbgB0AHIAbwBsAHMAXABOAGUAdwBCAG8AeAAuAG8AZwBnAA=="));
                     Map.Instance.Tick -= tickHandler;
                     messageBoxWindow.Visible = true;
                 }
@@ -530,6 +640,25 @@ namespace MapSciptFunctions
             return MakeTextBoxLocal(description, text, minimizeTimeout);
         }
 
+        /// <summary>
+        /// shows the text box, or the text of a message box (which sends no minimize timeout)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void MakeTextBox(EventSerializer.IncomingPacket incomingPacket)
+        {
+            string description = null;
+            string text = null;
+            float minimizeTimeout = 0;
+            incomingPacket.Read(ref description);
+            incomingPacket.Read(ref text);
+            if (incomingPacket.buffer.Position < incomingPacket.buffer.LengthBits)
+            {
+                incomingPacket.Read(ref minimizeTimeout);
+            }
+            Instance.RemoveCurrentTextBoxWindowLocal();
+            Instance.MakeTextBoxLocal(description, text, minimizeTimeout);
+        }
+
         [MethodImpl(MethodImplOptions.NoInlining)]
         GameEntities.TextBoxWindow MakeTextBoxLocal(string description, string text, float minimizeTimeout)
         {
@@ -543,7 +672,7 @@ namespace MapSciptFunctions
             {
                 if (displayTime < Simulation.TickTime)
                 {
-                    PlaySound(TextHelpers.DecodeBase64Unicode("RwBVAEkAXABDAG8AbgB0AHIAbwBsAHMAXABOAGUAdwBCAG8AeAAuAG8AZwBnAA=="));
+                    PlaySound(TextDecoder.DecodeBase64Unicode("RwBVAEkAXABDAG8AbgB0AHIAbwBsAHMAXABOAGUAdwBCAG8AeAAuAG8AZwBnAA=="));
                     Map.Instance.Tick -= tickHandler;
                     if (this.textBoxWindow != null)
                     {
@@ -757,6 +886,36 @@ namespace MapSciptFunctions
         }
         #endregion
 
+        #region SetAI
+        /// <summary>
+        /// gives the AI's intellect the difficulty of that name (a difficulty may change the intellect)
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetAI(string difficultyName)
+        {
+            SetDifficulty(AI, difficultyName);
+        }
+
+        /// <summary>
+        /// gives the player's intellect, when it is an AI, the difficulty of that name
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void SetPlayerAI(string difficultyName)
+        {
+            SetDifficulty(Player, difficultyName);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void SetDifficulty(GameEntities.MagicianUnit building, string difficultyName)
+        {
+            GameEntities.AIDifficultyType difficulty = EntityTypes.Instance.GetByName(difficultyName) as GameEntities.AIDifficultyType;
+            if (difficulty != null && building.Intellect is GameEntities.AI)
+            {
+                ((GameEntities.AI)building.Intellect).Difficulty = difficulty;
+            }
+        }
+        #endregion
+
         #region CutMoney
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -766,8 +925,8 @@ namespace MapSciptFunctions
             {
                 return;
             }
-            ResourceRegenerator.Get(ressouceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextHelpers.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).ResourceMax = Money;
-            ResourceRegenerator.Get(ressouceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextHelpers.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).Resource = Money;
+            ResourceRegenerator.Get(ressouceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextDecoder.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).ResourceMax = Money;
+            ResourceRegenerator.Get(ressouceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextDecoder.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).Resource = Money;
         }
         #endregion
 
@@ -903,6 +1062,18 @@ namespace MapSciptFunctions
             packet.Write(exists);
             packet.Send();
             SetSpellExistsLocal(magicianUnit, spell, exists);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void SetSpellExists(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity magicianUnit = null;
+            long spell = 0;
+            bool exists = false;
+            incomingPacket.Read(ref magicianUnit);
+            incomingPacket.Read(ref spell);
+            incomingPacket.Read(ref exists);
+            Instance.SetSpellExistsLocal((GameEntities.MagicianUnit)magicianUnit, (int)spell, exists);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1048,6 +1219,14 @@ namespace MapSciptFunctions
             packet.Send();
             entity.SetShouldDelete();
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void SetShouldDelete(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity entity = null;
+            incomingPacket.Read(ref entity);
+            entity.SetShouldDelete();
+        }
         #endregion
 
         #region PlaySound
@@ -1079,6 +1258,22 @@ namespace MapSciptFunctions
             packet.Write(text);
             packet.Send();
         }
+
+        /// <summary>
+        /// the mission is won where the winner's faction plays
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void CurrentMissionWon(EventSerializer.IncomingPacket incomingPacket)
+        {
+            EntityType faction = null;
+            string text = null;
+            incomingPacket.Read(ref faction);
+            incomingPacket.Read(ref text);
+            if (faction == Instance.Player.Faction)
+            {
+                ChallengeResultWindow.SetCurrentMissionWon(text);
+            }
+        }
         #endregion
 
         #region VisibleChange
@@ -1100,6 +1295,16 @@ namespace MapSciptFunctions
             packet.Write(mapObject.Visible);
             packet.Send();
         }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void VisibleChange(EventSerializer.IncomingPacket incomingPacket)
+        {
+            Entity mapObject = null;
+            bool visible = false;
+            incomingPacket.Read(ref mapObject);
+            incomingPacket.Read(ref visible);
+            ((MapObject)mapObject).Visible = visible;
+        }
         #endregion
 
         #region BuildingScope
@@ -1110,6 +1315,36 @@ namespace MapSciptFunctions
             public Entity.DestroyingDelegate aiTowerDestroying;
             public SpellConstructBuilding.BuildingConstructedDelegate secondBuildingConstructed;
             public MapSciptFunctions owner;
+
+            /// <summary>
+            /// counts a tower built by the player's faction until it is destroyed
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void OnFirstBuildingConstructed(MapObject building, GameEntities.Unit builder)
+            {
+                if (!(building is GameEntities.IFactioned) || ((GameEntities.IFactioned)building).Faction != owner.Player.Faction)
+                {
+                    return;
+                }
+                owner.PlayerTowers++;
+                owner.SendNumberOfTowersDisplayText(owner.PlayerControl, owner.PlayerTowers.ToString());
+                building.Destroying += playerTowerDestroying;
+            }
+
+            /// <summary>
+            /// counts a tower built by the AI's faction until it is destroyed
+            /// </summary>
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            public void OnSecondBuildingConstructed(MapObject building, GameEntities.Unit builder)
+            {
+                if (!(building is GameEntities.IFactioned) || ((GameEntities.IFactioned)building).Faction != owner.AI.Faction)
+                {
+                    return;
+                }
+                owner.AiTowers++;
+                owner.SendNumberOfTowersDisplayText(owner.AIControl, owner.AiTowers.ToString());
+                building.Destroying += aiTowerDestroying;
+            }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
             public void RemoveFirstBuildingHandler(Entity entity)

@@ -22,6 +22,12 @@ namespace GameEntities
 			set { faction = value; }
 		}
 
+		/// <summary>The difficulty of an AI; null for another intellect.</summary>
+		public AIDifficultyType Difficulty
+		{
+			get { return this is AI ? ( (AI)this ).Difficulty : null; }
+		}
+
 		/// <summary>The unit controlled; the unit's Intellect setter keeps the two in step.</summary>
 		public Unit ControlledObject
 		{

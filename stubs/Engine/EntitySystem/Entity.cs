@@ -40,6 +40,9 @@ namespace Engine.EntitySystem
 
 		public Entity Parent { get { return parent; } }
 
+		/// <summary>The text that the map's author gave the object; null when none.</summary>
+		public string TextUserData { get; set; }
+
 		public bool IsPostCreated { get { return postCreated; } }
 
 		public bool IsSetDeleted { get { return shouldDelete || destroyed; } }

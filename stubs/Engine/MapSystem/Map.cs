@@ -15,6 +15,16 @@ namespace Engine.MapSystem
 
 	public class Map : Entity
 	{
+		public delegate void GetObjectsDelegate( MapObject obj );
+
+		/// <summary>The groups a map object's type puts it in, for the queries that filter by them.</summary>
+		[Flags]
+		public enum FilterGroups
+		{
+			None = 0,
+			Buildings = 1,
+		}
+
 		static Map instance;
 
 		public Map()
@@ -23,6 +33,43 @@ namespace Engine.MapSystem
 		}
 
 		public static Map Instance { get { return instance; } }
+
+		/// <summary>The file the map was loaded from; null for a map made in code.</summary>
+		public string VirtualFileName { get; set; }
+
+		/// <summary>The folder of the map's file, where the files that belong to the map lie.</summary>
+		public string GetVirtualFileDirectory()
+		{
+			return System.IO.Path.GetDirectoryName( VirtualFileName ?? "" );
+		}
+
+		/// <summary>Calls the callback for each object of the map that the default camera shows inside
+		/// the rectangle of the screen (0..1).</summary>
+		public void GetObjectsByScreenRectangle( Rect rectangle, GetObjectsDelegate callback )
+		{
+			GetObjectsOnScreen( rectangle, null, callback );
+		}
+
+		/// <summary>The same, only for the objects in one of the groups.</summary>
+		public void GetObjectsByScreenRectangle( Rect rectangle, FilterGroups groups, GetObjectsDelegate callback )
+		{
+			GetObjectsOnScreen( rectangle, groups, callback );
+		}
+
+		void GetObjectsOnScreen( Rect rectangle, FilterGroups? groups, GetObjectsDelegate callback )
+		{
+			Camera camera = RendererWorld.Instance.DefaultCamera;
+			foreach( Entity child in new List<Entity>( Children ) )
+			{
+				MapObject obj = child as MapObject;
+				if( obj == null || obj.IsSetDeleted )
+					continue;
+				if( groups != null && ( ( (MapObjectType)obj.Type ).FilterGroups & groups.Value ) == 0 )
+					continue;
+				if( rectangle.IsContainsPoint( camera.ProjectToScreenCoordinates( obj.Position ) ) )
+					callback( obj );
+			}
+		}
 
 		protected override void OnDestroy()
 		{
@@ -37,12 +84,19 @@ namespace Engine.MapSystem
 		[FieldSerialize( "physicsModel" )]
 		string physicsModel = "";
 
+		[FieldSerialize( "filterGroups" )]
+		Map.FilterGroups filterGroups;
+
 		/// <summary>The physics model file of the objects of this type.</summary>
 		public string PhysicsModel { get { return physicsModel; } }
+
+		/// <summary>The groups the objects of this type are in (e.g. Buildings).</summary>
+		public Map.FilterGroups FilterGroups { get { return filterGroups; } }
 	}
 
 	/// <summary>An object placed on the map. When its type names a physics model, the object gets a
-	/// copy of the model (loaded once through the model cache) in the physics world.</summary>
+	/// copy of the model (loaded once through the model cache) in the physics world, placed where the
+	/// object is and moved with it.</summary>
 	public class MapObject : Entity
 	{
 		PhysicsModel physicsModel;
@@ -94,6 +148,9 @@ namespace Engine.MapSystem
 			position = pos;
 			rotation = rot;
 			scale = scl;
+			if( physicsModel != null && move != Vec3.Zero )
+				foreach( Body body in physicsModel.Bodies )
+					body.Position = body.Position + move;
 			foreach( MapObjectAttachedObject attached in attachedObjects )
 			{
 				MapObjectAttachedMapObject attachedMapObject = attached as MapObjectAttachedMapObject;
@@ -147,7 +204,7 @@ namespace Engine.MapSystem
 			PhysicsModel declaration = ModelCache.ModelRegistry.GetInstance().LoadModel( type.PhysicsModel );
 			if( declaration == null )
 				return;
-			physicsModel = declaration.CreateCopy( Vec3.Zero, Quat.Identity );
+			physicsModel = declaration.CreateCopy( position, rotation );
 			physicsModel.PushedToWorld = true;
 		}
 

@@ -7,8 +7,15 @@ namespace Engine.MapSystem
 	public class MapObjectAttachedObject
 	{
 		internal MapObject owner;
+		bool visible = true;
 
 		public MapObject Owner { get { return owner; } }
+
+		public bool Visible
+		{
+			get { return visible; }
+			set { visible = value; }
+		}
 	}
 
 	public class MapObjectAttachedMapObject : MapObjectAttachedObject

@@ -17,6 +17,14 @@ namespace Engine.MathEx
 		public Vec3 GetCenter() { return ( Minimum + Maximum ) * .5f; }
 		public Vec3 GetSize() { return Maximum - Minimum; }
 
+		/// <summary>Whether the two boxes overlap (touching counts).</summary>
+		public bool IsIntersectsBounds( Bounds bounds )
+		{
+			return Minimum.X <= bounds.Maximum.X && bounds.Minimum.X <= Maximum.X &&
+				Minimum.Y <= bounds.Maximum.Y && bounds.Minimum.Y <= Maximum.Y &&
+				Minimum.Z <= bounds.Maximum.Z && bounds.Minimum.Z <= Maximum.Z;
+		}
+
 		/// <summary>Where the ray (origin + direction * scale, scale 0..1) enters the box: the scale
 		/// and the normal of the face it enters by (zero when the origin is inside).</summary>
 		public bool RayIntersection( Ray ray, out float scale, out Vec3 normal )

@@ -27,6 +27,12 @@ namespace Engine.MathEx
 			Bottom = bottom;
 		}
 
+		/// <summary>Whether the point lies inside the rectangle or on its border.</summary>
+		public bool IsContainsPoint( Vec2 point )
+		{
+			return point.X >= Left && point.X <= Right && point.Y >= Top && point.Y <= Bottom;
+		}
+
 		/// <summary>The side of this index: 0 Left, 1 Top, 2 Right, 3 Bottom.</summary>
 		public float this[ int index ]
 		{

@@ -24,6 +24,24 @@ namespace Engine.PhysicsSystem
 		public IList<Body> Bodies { get { return bodies.AsReadOnly(); } }
 		public IList<Motor> Motors { get { return motors.AsReadOnly(); } }
 
+		/// <summary>The box around all the shapes of the bodies, in world coordinates (an empty box,
+		/// minimum above maximum, when there is no shape).</summary>
+		public Bounds GetGlobalBounds()
+		{
+			Vec3 minimum = new Vec3( float.MaxValue, float.MaxValue, float.MaxValue );
+			Vec3 maximum = new Vec3( float.MinValue, float.MinValue, float.MinValue );
+			foreach( Body body in bodies )
+			{
+				foreach( Shape shape in body.Shapes )
+				{
+					Bounds bounds = shape.GetGlobalBounds();
+					minimum = new Vec3( Math.Min( minimum.X, bounds.Minimum.X ), Math.Min( minimum.Y, bounds.Minimum.Y ), Math.Min( minimum.Z, bounds.Minimum.Z ) );
+					maximum = new Vec3( Math.Max( maximum.X, bounds.Maximum.X ), Math.Max( maximum.Y, bounds.Maximum.Y ), Math.Max( maximum.Z, bounds.Maximum.Z ) );
+				}
+			}
+			return new Bounds( minimum, maximum );
+		}
+
 		public Body GetBody( string name )
 		{
 			return bodies.Find( b => b.Name == name );

@@ -229,6 +229,13 @@ namespace Engine.UISystem
 
 		public static ScreenControlManager Instance { get { return instance; } }
 
+		/// <summary>Plays a sound of the interface, a file of the data folder (none when it is missing).</summary>
+		public void PlaySound( string fileName )
+		{
+			SoundSystem.SoundWorld.Instance.SoundPlay( SoundSystem.SoundWorld.Instance.SoundCreate( fileName, 0 ),
+				EngineApp.Instance.DefaultSoundChannelGroup, 0.5f, false );
+		}
+
 		/// <summary>The control tree, one control a line.</summary>
 		public string DumpScreen()
 		{

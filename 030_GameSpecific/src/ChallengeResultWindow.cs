@@ -1,0 +1,64 @@
+namespace GameSpecific
+{
+	/// <summary>
+	/// The result of a challenge mission: a map script says which statistics the result shows and
+	/// marks the mission won, with the medal it earned.
+	/// </summary>
+	public partial class ChallengeResultWindow
+	{
+		/// <summary>Which statistics the result shows (the names the map scripts use).</summary>
+		public enum ShowStatisticsMode
+		{
+			Default,
+			All,
+			ShowAll,
+			ShowEverything,
+			Overall,
+			FactionBars,
+			ShowWithOpponent,
+			TimeScore,
+			Info,
+			AddNewStatistics,
+			OnlyBeforeVictoryOrDefeat,
+			Auto,
+			INFINITE,
+			ST,
+			AULIS_DEMO,
+			CloseWindow,
+			Stop,
+			DontShow,
+			ShowNone,
+			Never,
+			Off,
+			noStats,
+		}
+
+		static ShowStatisticsMode statisticsMode;
+		static bool currentMissionWon;
+		static string currentMissionMedal;
+
+		public static ShowStatisticsMode StatisticsMode { get { return statisticsMode; } }
+
+		/// <summary>Whether the script marked the current mission won.</summary>
+		public static bool CurrentMissionWon { get { return currentMissionWon; } }
+
+		/// <summary>The medal the current mission was won with; null when won without one.</summary>
+		public static string CurrentMissionMedal { get { return currentMissionMedal; } }
+
+		public static void ShowStatistics( ShowStatisticsMode mode )
+		{
+			statisticsMode = mode;
+		}
+
+		public static void SetCurrentMissionWon()
+		{
+			SetCurrentMissionWon( null );
+		}
+
+		public static void SetCurrentMissionWon( string medal )
+		{
+			currentMissionWon = true;
+			currentMissionMedal = medal;
+		}
+	}
+}
