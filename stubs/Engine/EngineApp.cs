@@ -1,7 +1,7 @@
 // Engine stand-in: Engine.EngineApp, the application and its main loop. The stand-in's input is
 // standard input, one command a line:
 //   click <control path>   a left click on the control ("A/B" path from the screen)
-//   key <key>              a key press (a name of EKeys)
+//   key <key>              a key press (a name of EKeys): down, its character, up
 //   text <chars>           typed characters
 //   tick <seconds>         time passes: the world steps
 //   screen                 prints the control tree (the stand-in's screen)
@@ -11,6 +11,7 @@
 using System;
 using System.IO;
 using Engine.EntitySystem;
+using Engine.MathEx;
 using Engine.PhysicsSystem;
 using Engine.Renderer;
 using Engine.SoundSystem;
@@ -18,7 +19,7 @@ using Engine.UISystem;
 
 namespace Engine
 {
-	public class EngineApp
+	public partial class EngineApp
 	{
 		public delegate void TickDelegate( float delta );
 
@@ -37,6 +38,7 @@ namespace Engine
 			defaultSoundChannelGroup = SoundWorld.Instance.CreateChannelGroup();
 			SoundWorld.Instance.MasterChannelGroup.AddGroup( defaultSoundChannelGroup );
 			PhysicsWorld.Init();
+			EntityTypes.Instance.LoadTypeFiles();
 		}
 
 		public static EngineApp Instance { get { return instance; } }
@@ -57,6 +59,24 @@ namespace Engine
 		/// <summary>Whether the app runs as the map editor; the game runs as the game. A host that
 		/// edits maps sets it.</summary>
 		public bool IsMapEditor { get; set; }
+
+		/// <summary>The title of the program's window.</summary>
+		public string WindowTitle
+		{
+			get { return "Game"; }
+		}
+
+		/// <summary>Lets the controls take the mouse where it is.</summary>
+		public void DoMouseMove()
+		{
+			screenControlManager.DoMouseMove( Vec2.Zero );
+		}
+
+		/// <summary>Ends the main loop after the current command.</summary>
+		public void SetNeedExit()
+		{
+			needExit = true;
+		}
 
 		internal void Fail()
 		{
@@ -126,7 +146,10 @@ namespace Engine
 			case "key":
 				EKeys key;
 				if( Enum.TryParse( argument, true, out key ) )
-					screenControlManager.DoKeyDown( new KeyEvent( key ) );
+				{
+					DoKeyDown( key );
+					DoKeyUp( key );
+				}
 				else
 					Log.Warning( "key: unknown key \"{0}\".", argument );
 				break;
@@ -142,7 +165,8 @@ namespace Engine
 					Log.Warning( "click: no control \"{0}\" on the screen.", argument );
 				break;
 			default:
-				Log.Warning( "Unknown command \"{0}\".", command );
+				if( !ExecuteInputCommand( command, argument ) )
+					Log.Warning( "Unknown command \"{0}\".", command );
 				break;
 			}
 		}

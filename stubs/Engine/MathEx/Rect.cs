@@ -27,12 +27,6 @@ namespace Engine.MathEx
 			Bottom = bottom;
 		}
 
-		/// <summary>Whether the point lies inside the rectangle or on its border.</summary>
-		public bool IsContainsPoint( Vec2 point )
-		{
-			return point.X >= Left && point.X <= Right && point.Y >= Top && point.Y <= Bottom;
-		}
-
 		/// <summary>The side of this index: 0 Left, 1 Top, 2 Right, 3 Bottom.</summary>
 		public float this[ int index ]
 		{
@@ -48,6 +42,18 @@ namespace Engine.MathEx
 
 		public Vec2 LeftTop { get { return new Vec2( Left, Top ); } }
 		public Vec2 RightBottom { get { return new Vec2( Right, Bottom ); } }
+		public Vec2 RightTop { get { return new Vec2( Right, Top ); } }
+
+		public Vec2 GetSize()
+		{
+			return new Vec2( Right - Left, Bottom - Top );
+		}
+
+		/// <summary>Whether the point is inside the rectangle or on its sides.</summary>
+		public bool IsContainsPoint( Vec2 point )
+		{
+			return point.X >= Left && point.X <= Right && point.Y >= Top && point.Y <= Bottom;
+		}
 
 		public override string ToString()
 		{
