@@ -27,8 +27,23 @@ namespace Engine.MapSystem
 				Log.Error( "MapSystemWorld: \"{0}\" names no map class.", fileName );
 				return false;
 			}
+			( (Map)map ).VirtualFileName = fileName;
 			map.PostCreate();
 			return true;
+		}
+
+		/// <summary>The object of the map whose physics model holds the body; null when none.</summary>
+		public static MapObject GetMapObjectByBody( PhysicsSystem.Body body )
+		{
+			if( Map.Instance == null )
+				return null;
+			foreach( Entity child in Map.Instance.Children )
+			{
+				MapObject obj = child as MapObject;
+				if( obj != null && obj.PhysicsModel != null && obj.PhysicsModel.Bodies.Contains( body ) )
+					return obj;
+			}
+			return null;
 		}
 	}
 }
