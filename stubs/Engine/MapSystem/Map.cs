@@ -87,8 +87,6 @@ namespace Engine.MapSystem
 			return nearFarClipDistance;
 		}
 
-		public delegate void GetObjectsDelegate( MapObject obj );
-
 		/// <summary>Calls the delegate for each object of the map whose position lies in the sphere.</summary>
 		public void GetObjects( Sphere sphere, GetObjectsDelegate callback )
 		{
