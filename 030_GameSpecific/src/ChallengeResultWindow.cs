@@ -22,7 +22,7 @@ namespace GameSpecific
 			OnlyBeforeVictoryOrDefeat,
 			Auto,
 			INFINITE,
-			ST,
+			ST01_One,
 			AULIS_DEMO,
 			CloseWindow,
 			Stop,

@@ -10,9 +10,6 @@ namespace MapScript
 	using Engine.MathEx;
 	using GameCommon;
 	using GameEntities;
-	using GameEntities.Decoration;
-	using GameEntities.Projectiles;
-	using GameEntities.AI;
 	using GameSpecific;
 	using MapSciptFunctions;
 	using Modules.CaptureTheFlag;
@@ -22,7 +19,7 @@ namespace MapScript
 	/// the States machine below.
 	/// </summary>
 	[Initializable]
-	class MapScript : MapSciptFunctions.MapSciptFunctions
+	class MapScript : global::MapSciptFunctions.MapSciptFunctions
 	{
 		/// <summary>
 		/// The order of these names does not set the order of play. Each block in OnTick names its

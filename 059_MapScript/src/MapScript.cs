@@ -165,7 +165,7 @@ namespace MapScript
                 {
                     if (entity is Unit)
                     {
-                        entity.PostCreated += delegate(Entity entity2)
+                        entity.PostCreated += delegate(Entity entity2, bool loaded)
                         {
                             if (entity2 is Unit)
                             {
@@ -182,12 +182,9 @@ namespace MapScript
                     Entities.Instance.CreateEntity -= SendSpawnedUnits;
                 };
 
-                // Returns the grabbed flag's own index unchanged and always shows the carried flag
-                // visual.
-                Flag.FlagGrabbedDelegate GoHunting = delegate(int team, int flagIndex, out bool showFlagVisual)
+                // Does nothing when a flag is grabbed.
+                Flag.FlagGrabbedDelegate GoHunting = delegate
                 {
-                    showFlagVisual = true;
-                    return flagIndex;
                 };
 
                 Flag.FlagGrabbed += GoHunting;

@@ -10,7 +10,6 @@ using Engine.Utils;
 using Game;
 using GameCommon;
 using GameEntities;
-using GameEntities.Utils;
 using GameSpecific;
 using MapSciptFunctions;
 using System.Collections.Generic;

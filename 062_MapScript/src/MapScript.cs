@@ -2,17 +2,13 @@ using System;
 using System.Collections.Generic;
 using GameCommon;
 using GameEntities;
-using GameEntities.WeaponSystem;
-using GameEntities.AbilitySystem;
 using Engine;
 using Engine.MapSystem;
 using Engine.EntitySystem;
-using Engine.ResourceSystem;
 using Engine.MathEx;
 using Engine.UISystem;
 using Engine.Utils;
 using Engine.Renderer;
-using Engine.Serialization;
 using Engine.FileSystem;
 using MapSciptFunctions;
 

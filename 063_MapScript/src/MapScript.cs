@@ -16,7 +16,7 @@ namespace MapScript
 	using System;
 	
 	[InitializableAttribute()]
-	class MapScript : MapSciptFunctions.MapSciptFunctions
+	class MapScript : global::MapSciptFunctions.MapSciptFunctions
 	{
 		enum States
 		{

@@ -9,8 +9,6 @@ namespace MapScript
   using Engine.UISystem;
   using GameCommon;
   using GameEntities;
-  using GameEntities.Inventory;
-  using GameEntities.Utils;
   using MapSciptFunctions;
 
   /// <summary>
