@@ -1,6 +1,7 @@
 namespace MapScript
 {
-	/// <summary>The player's spells, by their index in the magician's list.</summary>
+	/// <summary>The production building's spells, by their index in its list: four towers, then the
+	/// summons, the mage last (spell 6 summons the magician, as the next tutorial says).</summary>
 	enum Spells
 	{
 		TowerSpellSpeedUp,
@@ -8,7 +9,7 @@ namespace MapScript
 		TowerSpellProtection,
 		TowerSpellDamageEmanation,
 		Summon_Squire_1,
-		Summon_Mage_1,
 		Summon_Thief_1,
+		Summon_Mage_1,
 	}
 }
