@@ -114,7 +114,7 @@ namespace GameSpecific
 
 			RenderUI += delegate(EControl sender, GuiRenderer renderer)
 			{
-				Vec2 position = window.Controls["WindowPrototype"].GetScreenPosition();
+				Vec2 position = window.Controls["WindowPrototype"].Position.Value;
 				position = position - 0.1f * RendererWorld.Instance.FrameRenderTimeStep * Vec2.YAxis;
 				if (lastControl.GetScreenPosition().Y < -0.005f)
 				{
@@ -122,7 +122,7 @@ namespace GameSpecific
 				}
 				window.Controls["WindowPrototype"].HorizontalAlign = HorizontalAlign.Left;
 				window.Controls["WindowPrototype"].VerticalAlign = VerticalAlign.Top;
-				window.Controls["WindowPrototype"].Position = new EControl.ScaleValue(EControl.ScaleType.ScaleByResolution, position);
+				window.Controls["WindowPrototype"].Position = new EControl.ScaleValue(EControl.ScaleType.Screen, position);
 			};
 		}
 	}

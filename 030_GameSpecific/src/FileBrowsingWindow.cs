@@ -25,7 +25,7 @@ namespace GameSpecific {
 		{
 			var list = new List<string>();
 
-			foreach (var file in GetFiles())
+			foreach (var file in GetFiles() ?? new string[0])
 			{
 				list.Add(file);
 			}

@@ -74,12 +74,6 @@ namespace GameSpecific
 					blZv6jEgdp = (hpZpCeblwQmvTOatVGM)rw( blZv6jEgdp, value );
 				}
 			}
-
-			protected override void OnAttach()
-			{
-				DAwy9DDL3( this );
-				pVQvRoxEw();
-			}
 		}
 
 		private class lQVnekbU0B4PVoMRb0Q
@@ -218,7 +212,7 @@ namespace GameSpecific
 				{
 					psvTlMbT8snRModG9nh button = control as psvTlMbT8snRModG9nh;
 					if( button != null )
-						button.pVQvRoxEw();
+						button.UpdateControls();
 
 					foreach( EControl child in control.Controls )
 						refresh( child );

@@ -12,7 +12,6 @@ using Engine.SoundSystem;
 using Engine.UISystem;
 using Engine.Utils;
 using GameCommon;
-using GameCommon.PlayerDataSystem;
 using GameEntities;
 using Event = GameEntities.Input.Event;
 
@@ -20,7 +19,7 @@ namespace GameSpecific
 {
     public partial class OptionsWindow : DefaultMenuWindow
     {
-        partial class EButton : Engine.UISystem.EButton
+        partial class psvTlMbT8snRModG9nh : Engine.UISystem.EButton
         {
             public void UpdateControls()
             {
@@ -133,7 +132,7 @@ namespace GameSpecific
                     {
                         foreach (var control in Parent.Controls)
                         {
-                            var eButton = control as EButton;
+                            var eButton = control as psvTlMbT8snRModG9nh;
                             if (eButton == null || eButton == this)
                                 continue;
                             if ((string)eButton.Ua2vCXSYsI != (string)Ua2vCXSYsI)

@@ -10,7 +10,7 @@ namespace GameSpecific
 	{
         #region Nested taypes
 
-		private partial class ControlConfiguration : EButton
+		private partial class ControlConfiguration : psvTlMbT8snRModG9nh
 		{
 		}
 
@@ -74,18 +74,18 @@ namespace GameSpecific
 			}
 		}
 
-		private partial class ConfigFilesBrowser : FileBrowsingWindow
+		private partial class ControlsFilesBrowser : FileBrowsingWindow
 		{
 			private const string FileExtension = "cnt";
 
 			private static readonly string ConfigsDirectory;
 			private static object current;
 
-			public ConfigFilesBrowser()
+			public ControlsFilesBrowser()
 			{
 			}
 
-			static ConfigFilesBrowser()
+			static ControlsFilesBrowser()
 			{
 				ConfigsDirectory = Environment.GetFolderPath( Environment.SpecialFolder.Personal ) + StringCodec.DecodeBase64Text( "XABNAHkAIABHAGEAbQBlAHMAXAA=" ) + EngineApp.Instance.WindowTitle + StringCodec.DecodeBase64Text( "XABDAG8AbgB0AHIAbwBsAHMA" );
 				current = null;

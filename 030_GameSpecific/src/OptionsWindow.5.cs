@@ -21,18 +21,18 @@ namespace GameSpecific
 				ZkiYGm5PJ( this, false );
 				bEQNGjos9( LVTxEWM83( ZoNZi9fs4( jYckXQxxF( this ) ), StringCodec.DecodeBase64Text( "QgBhAGMAawBnAHIAbwB1AG4AZAA=" ) ), false );
 
-				if( st != null )
+				if( current != null )
 				{
 					for( int index = 0; index < sy( SelectableFiles ); index++ )
 					{
-						if( sx( SelectableFiles[ index ], st ) )
+						if( sx( SelectableFiles[ index ], current ) )
 						{
 							SelectedIndex = -1;
 							SelectedIndex = index;
 							break;
 						}
 					}
-					st = null;
+					current = null;
 				}
 				else
 				{
@@ -129,7 +129,7 @@ namespace GameSpecific
 			{
 				m5r21VbjLmlv2ZS3ZKE saveScope = new m5r21VbjLmlv2ZS3ZKE();
 				saveScope.GTWpPT1sJ = this;
-				saveScope.tq = td( ncHv1KLFeY, StringCodec.DecodeBase64Text( "XAA=" ), e5pqlnnQf( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
+				saveScope.tq = td( ConfigsDirectory, StringCodec.DecodeBase64Text( "XAA=" ), e5pqlnnQf( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
 				if( EiVhNlWT5( e5pqlnnQf( control ) ) )
 					return;
 
@@ -160,7 +160,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void RenameSchemeWindow_OkButton_Click( EControl control )
 			{
-				string newFileName = (string)td( ncHv1KLFeY, StringCodec.DecodeBase64Text( "XAA=" ), e5pqlnnQf( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
+				string newFileName = (string)td( ConfigsDirectory, StringCodec.DecodeBase64Text( "XAA=" ), e5pqlnnQf( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
 				if( !tf( SelectableFiles[ SelectedIndex ], newFileName ) )
 				{
 					wgaSCw1xY( control, ZluzrodVB( (object)'\0' ) );
@@ -182,7 +182,7 @@ namespace GameSpecific
 					return;
 
 				wgaSCw1xY( control, ZluzrodVB( (object)'\0' ) );
-				st = newFileName;
+				current = newFileName;
 				DetachWindow = new ControlsFilesBrowser();
 				tg( this );
 			}

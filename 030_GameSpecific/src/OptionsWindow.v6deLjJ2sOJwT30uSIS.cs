@@ -74,8 +74,8 @@ namespace GameSpecific
 
 									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
 									{
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), v6deLjJ2sOJwT30uSIS.OuxOy6S1b);
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), v6deLjJ2sOJwT30uSIS.Tw8sRLpgT);
+										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.FirstChoice);
+										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.SecondChoice);
 										EComboBox orderComboBox = (EComboBox)control;
 										if (qu == null)
 										{
@@ -86,8 +86,8 @@ namespace GameSpecific
 
 									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
 									{
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), AxwhYdJEH3viGa7n92B.OuxOy6S1b);
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), AxwhYdJEH3viGa7n92B.Tw8sRLpgT);
+										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.FirstChoice);
+										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.SecondChoice);
 										EComboBox selectComboBox = (EComboBox)control;
 										if (EiVhNlWT5 == null)
 										{
@@ -151,7 +151,7 @@ namespace GameSpecific
 
 			private static void OrderButtonComboBox_SelectedIndexChange(EComboBox e)
 			{
-				if (NBQKrNipo(e) == v6deLjJ2sOJwT30uSIS.OuxOy6S1b)
+				if (NBQKrNipo(e) == ChoiceItem.FirstChoice)
 				{
 					Input.SetBindings
 					(
@@ -178,7 +178,7 @@ namespace GameSpecific
 						).AsReadOnly()
 					);
 				}
-				if (NBQKrNipo(e) == v6deLjJ2sOJwT30uSIS.Tw8sRLpgT)
+				if (NBQKrNipo(e) == ChoiceItem.SecondChoice)
 				{
 					Input.SetBindings
 					(
@@ -209,7 +209,7 @@ namespace GameSpecific
 
 			private static void SelectButtonComboBox_SelectedIndexChange(EComboBox e)
 			{
-				if (NBQKrNipo(e) == AxwhYdJEH3viGa7n92B.OuxOy6S1b)
+				if (NBQKrNipo(e) == ChoiceItem.FirstChoice)
 				{
 					Input.SetBindings
 					(
@@ -232,12 +232,12 @@ namespace GameSpecific
 							new Input.Event[]
 							{
 								new Input.Event(typeof(Input.Event.CustomEventTypes), (int)Input.Event.CustomEventTypes.ButtonB),
-								new Input.Event(typeof(Engine.EKeys), (int)EKeys.Escape)
+								new Input.Event(typeof(EKeys), (int)EKeys.Escape)
 							}
 						).AsReadOnly()
 					);
 				}
-				if (NBQKrNipo(e) == AxwhYdJEH3viGa7n92B.Tw8sRLpgT)
+				if (NBQKrNipo(e) == ChoiceItem.SecondChoice)
 				{
 					Input.SetBindings
 					(
@@ -260,7 +260,7 @@ namespace GameSpecific
 							new Input.Event[]
 							{
 								new Input.Event(typeof(Input.Event.CustomEventTypes), (int)Input.Event.CustomEventTypes.ButtonA),
-								new Input.Event(typeof(Engine.EKeys), (int)EKeys.Escape)
+								new Input.Event(typeof(EKeys), (int)EKeys.Escape)
 							}
 						).AsReadOnly()
 					);

@@ -9,10 +9,18 @@ namespace GameSpecific
 {
 	public partial class ReplaysWindow : MapLaunchWindow
 	{
-		/// <summary>Called when a recorded map is left; the replay stays where the recording wrote
-		/// it (Replay.Recording.LastReplay).</summary>
+		/// <summary>Called when a recorded map is left: the replay (Replay.Recording.LastReplay, a
+		/// temporary file) moves into the replays' folder, named after its map and the time, with a
+		/// number from 2 on when that name is taken.</summary>
 		static void OnRecordingActivity()
 		{
+			string replay = Replay.Recording.LastReplay;
+			Directory.CreateDirectory( ReplaysDirectory );
+			string name = Path.Combine( ReplaysDirectory, Path.GetFileNameWithoutExtension( new ReplayInfo( replay ).map ) + DateTime.Now.ToString( " yyyy-MM-dd HH-mm-ss" ) );
+			string file = name + "." + ReplaysExtension;
+			for( int n = 2; File.Exists( file ); n++ )
+				file = name + " " + n + "." + ReplaysExtension;
+			File.Move( replay, file );
 		}
 
 		/// <summary>Called when the map played back is left.</summary>

@@ -14,16 +14,33 @@ namespace Game.Tests
 	public class MenuTests
 	{
 		/// <summary>The program's start without the loop: the app, the modules, the main screen.</summary>
-		static void Start()
+		internal static void Start()
 		{
 			new EngineApp();
 			Program.CreateModules();
 			Screens.ShowMainScreen();
 		}
 
-		static string Input( string commands )
+		internal static string Input( string commands )
 		{
 			return Run.Captured( () => EngineApp.Instance.Run( new StringReader( commands ) ) );
+		}
+
+		/// <summary>The arena map and its script in the data folder; the player plays the elves in blue.</summary>
+		internal static FactionType LaunchableArena()
+		{
+			string folder = VirtualFileSystem.GetRealPathByVirtual( "Maps/Arena" );
+			Directory.CreateDirectory( folder );
+			File.WriteAllText( Path.Combine( folder, "Arena.map" ), "type Arena\n{\n\tclass = GameMap\n}\n" );
+			File.Copy( Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "ArenaScript.dll" ), Path.Combine( folder, "Arena.dll" ), true );
+			foreach( string name in new string[] { "Elves", "Dwarves" } )
+				EntityTypes.Instance.LoadType( Run.Block( "type " + name + "\n{\n\tclass = Faction\n}\n" ).Children[ 0 ] );
+			FactionType elves = (FactionType)EntityTypes.Instance.GetByName( "Elves" );
+			// The choices, as the window's combos make them: the player plays the elves in blue.
+			MapLaunchWindow.Faction[ 0 ] = MapLaunchWindow.Factions.IndexOf( elves );
+			MapLaunchWindow.Faction[ 1 ] = MapLaunchWindow.Factions.IndexOf( (FactionType)EntityTypes.Instance.GetByName( "Dwarves" ) );
+			MapLaunchWindow.Settings.Color[ 0 ] = 1;
+			return elves;
 		}
 
 		[Fact]
@@ -45,17 +62,7 @@ namespace Game.Tests
 		public void SkirmishLaunchesTheMapWithItsScriptAndShowsTheResultOnceTheMapIsLeft()
 		{
 			Start();
-			string folder = VirtualFileSystem.GetRealPathByVirtual( "Maps/Arena" );
-			Directory.CreateDirectory( folder );
-			File.WriteAllText( Path.Combine( folder, "Arena.map" ), "type Arena\n{\n\tclass = GameMap\n}\n" );
-			File.Copy( Path.Combine( AppDomain.CurrentDomain.BaseDirectory, "ArenaScript.dll" ), Path.Combine( folder, "Arena.dll" ), true );
-			foreach( string name in new string[] { "Elves", "Dwarves" } )
-				EntityTypes.Instance.LoadType( Run.Block( "type " + name + "\n{\n\tclass = Faction\n}\n" ).Children[ 0 ] );
-			FactionType elves = (FactionType)EntityTypes.Instance.GetByName( "Elves" );
-			// The choices, as the window's combos make them: the player plays the elves in blue.
-			MapLaunchWindow.Faction[ 0 ] = MapLaunchWindow.Factions.IndexOf( elves );
-			MapLaunchWindow.Faction[ 1 ] = MapLaunchWindow.Factions.IndexOf( (FactionType)EntityTypes.Instance.GetByName( "Dwarves" ) );
-			MapLaunchWindow.Settings.Color[ 0 ] = 1;
+			FactionType elves = LaunchableArena();
 
 			// As the single player window's Skirmish button does.
 			ScreenControlManager.Instance.Controls.Add( new SkirmishWindow() );

@@ -40,6 +40,20 @@ namespace Engine.MapSystem
 			return nearFarClipDistance;
 		}
 
+		/// <summary>The sizes of the textures that shadows are drawn into (data only: nothing is drawn).</summary>
+		public enum ShadowTextureSizes
+		{
+			Size256,
+			Size512,
+			Size1024,
+			Size2048,
+		}
+
+		/// <summary>How the map's shadows are drawn.</summary>
+		public ShadowTechniques ShadowTechnique { get; set; }
+
+		public ShadowTextureSizes ShadowTextureSize { get; set; }
+
 		protected override void OnDestroy()
 		{
 			if( instance == this )

@@ -3,6 +3,24 @@ namespace Engine.UISystem
 {
 	public class ECheckBox : EControl
 	{
-		public bool Checked { get; set; }
+		public delegate void CheckedChangeDelegate( ECheckBox sender );
+
+		bool isChecked;
+
+		/// <summary>Raised when the box is checked or cleared.</summary>
+		public event CheckedChangeDelegate CheckedChange;
+
+		public bool Checked
+		{
+			get { return isChecked; }
+			set
+			{
+				if( isChecked == value )
+					return;
+				isChecked = value;
+				if( CheckedChange != null )
+					CheckedChange( this );
+			}
+		}
 	}
 }

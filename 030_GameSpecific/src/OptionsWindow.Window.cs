@@ -1,0 +1,494 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reflection;
+using System.Text;
+using Engine;
+using Engine.MapSystem;
+using Engine.MathEx;
+using Engine.Renderer;
+using Engine.SoundSystem;
+using Engine.UISystem;
+using Engine.Utils;
+using GameEntities;
+using Event = GameEntities.Input.Event;
+
+namespace GameSpecific
+{
+	/// <summary>
+	/// The options window's own part. Its controls are made here (no GUI file): the options (the
+	/// volume of each sound channel group, the shadows), the export of the control scheme, and the key
+	/// bindings: a page for each class of the program that has actions (<see cref="InputAttribute"/>),
+	/// a row of two key buttons for each action. The control scheme is a text, one binding a line:
+	/// "class|action|value|key" (a key of EKeys, or a mouse button of Input.Event.CustomEventTypes).
+	/// </summary>
+	public partial class OptionsWindow
+	{
+		public delegate void dH9SOVJbGniS91Z3v9R();
+
+		/// <summary>How shadows are drawn, set on each map at its launch.</summary>
+		[Config( "OptionsWindow", "shadowTechnique" )]
+		static ShadowTechniques aaf = ShadowTechniques.Simple;
+
+		[Config( "OptionsWindow", "shadowTextureSize" )]
+		static Map.ShadowTextureSizes gOqbdrh6DA = Map.ShadowTextureSizes.Size1024;
+
+		/// <summary>The volumes of the sound channel groups, "name:volume:name:volume...": set again
+		/// at each map's launch.</summary>
+		[Config( "OptionsWindow", "volumes" )]
+		static string cjsbaYukM1;
+
+		/// <summary>The control scheme (as the key buttons last left it, or as loaded).</summary>
+		[Config( "OptionsWindow", "controls" )]
+		static string aah;
+
+		/// <summary>The pages of the key bindings: their names and their classes' actions.</summary>
+		readonly object T33bTcGbZL;
+
+		/// <summary>Called once a control scheme is loaded.</summary>
+		dH9SOVJbGniS91Z3v9R Ws3bPw6UFA;
+
+		/// <summary>The options shown first (unnamed: the window's first unnamed control).</summary>
+		EControl options;
+
+		/// <summary>The buttons of the pages.</summary>
+		EControl tabs;
+
+		public OptionsWindow()
+		{
+			List<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>> pages = new List<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>();
+			foreach( Type type in typeof( OptionsWindow ).Assembly.GetTypes() )
+			{
+				List<string> actions = new List<string>();
+				foreach( MethodInfo method in type.GetMethods( BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly ) )
+				{
+					InputAttribute input = (InputAttribute)Attribute.GetCustomAttribute( method, typeof( InputAttribute ) );
+					if( input != null && ( input.Flags & InputAttribute.Flag.NoAddToSettings ) == 0 )
+						actions.Add( method.Name );
+				}
+				if( actions.Count != 0 )
+					pages.Add( new Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>( type.Name, Array.AsReadOnly( new lQVnekbU0B4PVoMRb0Q[] {
+						new lQVnekbU0B4PVoMRb0Q( uint.MaxValue, new List<uint>().AsReadOnly(), type, actions.AsReadOnly() ) } ) ) );
+			}
+			pages.Sort( delegate( Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> a, Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> b ) { return string.CompareOrdinal( a.First, b.First ); } );
+			T33bTcGbZL = pages.AsReadOnly();
+		}
+
+		protected override string GUI
+		{
+			get { return ""; }
+		}
+
+		protected override DefaultMenuWindow DefaultDetachWindow
+		{
+			get { return new MainMenuWindow(); }
+		}
+
+		/// <summary>The control scheme; set, it binds the keys it names.</summary>
+		internal static string tgibYUUWvM
+		{
+			get { return aah; }
+			set
+			{
+				aah = value;
+				List<string> actions = new List<string>();
+				Dictionary<string, List<Event>> bindings = new Dictionary<string, List<Event>>();
+				foreach( string line in ( value ?? "" ).Split( '\n' ) )
+				{
+					string[] parts = line.Trim().Split( '|' );
+					Type eventType = parts.Length == 4 && Enum.IsDefined( typeof( Event.CustomEventTypes ), parts[ 3 ] ) ? typeof( Event.CustomEventTypes ) : typeof( EKeys );
+					if( parts.Length != 4 || typeof( OptionsWindow ).Assembly.GetType( parts[ 0 ] ) == null || !Enum.IsDefined( eventType, parts[ 3 ] ) )
+						continue;
+					string action = parts[ 0 ] + "|" + parts[ 1 ];
+					if( !bindings.ContainsKey( action ) )
+					{
+						actions.Add( action );
+						bindings[ action ] = new List<Event>();
+					}
+					bindings[ action ].Add( new Event( eventType, (int)Enum.Parse( eventType, parts[ 3 ] ), parts[ 2 ] ) );
+				}
+				foreach( string action in actions )
+				{
+					string[] parts = action.Split( '|' );
+					Input.SetBindings( parts[ 1 ], typeof( OptionsWindow ).Assembly.GetType( parts[ 0 ] ), bindings[ action ].AsReadOnly() );
+				}
+			}
+		}
+
+		/// <summary>At a map's launch: its shadows, and (at the next step, once its sounds play) the volumes.</summary>
+		static void pVQvRoxEw( GameMap map )
+		{
+			map.ShadowTechnique = aaf;
+			map.ShadowTextureSize = gOqbdrh6DA;
+			if( cjsbaYukM1 == null )
+				return;
+			GwPWp7b1BnVwLTX2vEa volumes = new GwPWp7b1BnVwLTX2vEa();
+			volumes.GTWpPT1sJ = new EngineApp.TickDelegate( volumes.pVQvRoxEw );
+			EngineApp.Instance.Tick += (EngineApp.TickDelegate)volumes.GTWpPT1sJ;
+		}
+
+		protected override void OnAttach()
+		{
+			base.OnAttach();
+			OnDefaultAttach();
+			window.Name = "Options";
+			DAwy9DDL3( null, null, false );
+
+			options = new EControl();
+			window.Controls.Add( options );
+			int row = 0;
+			foreach( SoundWorldExtended.ChannelGroupDescription description in SoundWorldExtended.ChannelGroups )
+			{
+				ChannelGroup group = description.ChannelGroup;
+				AddOption( new OptionItem( "Volume" + row, description.Name, new string[] { "0%", "25%", "50%", "75%", "100%" }, (int)Math.Round( group.Volume * 4 ),
+					delegate( int choice ) { SetVolume( group, choice / 4f ); } ), row++ );
+			}
+			AddOption( new OptionItem( "Shadows", "Shadows", Enum.GetNames( typeof( ShadowTechniques ) ), (int)aaf,
+				delegate( int choice ) { aaf = (ShadowTechniques)choice; } ), row++ );
+			AddOption( new OptionItem( "ShadowTextureSize", "Shadow texture size", Enum.GetNames( typeof( Map.ShadowTextureSizes ) ), (int)gOqbdrh6DA,
+				delegate( int choice ) { gOqbdrh6DA = (Map.ShadowTextureSizes)choice; } ), row++ );
+
+			v pages = new v();
+			pages.e5pqlnnQf = this;
+			// This game has no page of mouse buttons.
+			pages.fHYCjYLw9 = new mnkvX3bgEes8pY4hZQi();
+			AddButton( options, "KeyBindings", "Key bindings", row++ ).Click += pages.irxb7XBkk;
+			AddButton( options, "Export", "Export controls", row++ ).Click += delegate( EButton sender ) { window.Controls.Add( new ExportFileWindow() ); };
+
+			tabs = new EControl();
+			tabs.Name = "Tabs";
+			tabs.Visible = false;
+			window.Controls.Add( tabs );
+			ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>> all = (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)T33bTcGbZL;
+			for( int index = 0; index < all.Count; index++ )
+			{
+				// v reads the page's number from the button's name.
+				EButton tab = AddButton( tabs, StringCodec.DecodeBase64Text( "QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA" ) + index, all[ index ].First, 0 );
+				tab.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 100 + 240 * index, 100 ) );
+				tab.Click += pages.pVQvRoxEw;
+			}
+			AddButton( window, "Back", "Back", 14 ).Click += delegate( EButton sender ) { Exit( "" ); };
+		}
+
+		protected override void OnDetach()
+		{
+			psvTlMbT8snRModG9nh.aaj -= pt;
+			base.OnDetach();
+		}
+
+		void AddOption( OptionItem item, int row )
+		{
+			item.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 100, 150 + 40 * row ) );
+			item.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 500, 32 ) );
+			options.Controls.Add( item );
+		}
+
+		static EButton AddButton( EControl parent, string name, string text, int row )
+		{
+			EButton button = new EButton();
+			button.Name = name;
+			button.Text = text;
+			button.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 100, 150 + 40 * row ) );
+			button.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 230, 32 ) );
+			parent.Controls.Add( button );
+			return button;
+		}
+
+		/// <summary>Sets the group's volume and keeps the volumes of all groups.</summary>
+		static void SetVolume( ChannelGroup group, float volume )
+		{
+			group.Volume = volume;
+			StringBuilder volumes = new StringBuilder();
+			foreach( SoundWorldExtended.ChannelGroupDescription description in SoundWorldExtended.ChannelGroups )
+				volumes.Append( volumes.Length == 0 ? "" : ":" ).Append( description.Name ).Append( ':' ).Append( description.ChannelGroup.Volume );
+			cjsbaYukM1 = volumes.ToString();
+		}
+
+		/// <summary>Brings the window back in place after <see cref="DefaultMenuWindow.ShowAnimation"/> took it out.</summary>
+		void ShowWindow()
+		{
+			window.Position = new ScaleValue( ScaleType.Parent, Vec2.Zero );
+		}
+
+		/// <summary>Makes the page of key buttons for the actions.</summary>
+		void aaVJSsRwQ( int index, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q> bindings )
+		{
+			EControl page = new EControl();
+			// v finds a page by its number between two blank hidden strings.
+			page.Name = index.ToString();
+			page.Visible = false;
+			int row = 0;
+			foreach( lQVnekbU0B4PVoMRb0Q binding in bindings )
+			{
+				foreach( string action in (ReadOnlyCollection<string>)binding.wdmfRae3m )
+				{
+					EControl label = new EControl();
+					label.Name = action;
+					label.Text = action;
+					label.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 100, 160 + 40 * row ) );
+					label.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 260, 32 ) );
+					page.Controls.Add( label );
+					for( int n = 0; n < 2; n++ )
+					{
+						psvTlMbT8snRModG9nh button = new psvTlMbT8snRModG9nh( action, binding.aaVJSsRwQ, "", n );
+						button.Name = action + n;
+						button.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 380 + 180 * n, 160 + 40 * row ) );
+						button.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 160, 32 ) );
+						page.Controls.Add( button );
+						( (List<psvTlMbT8snRModG9nh>)binding.OuxOy6S1b ).Add( button );
+					}
+					row++;
+				}
+			}
+			window.Controls.Add( page );
+		}
+
+		/// <summary>A key button's binding changed (none: any).</summary>
+		void pt( psvTlMbT8snRModG9nh sender, Event binding )
+		{
+			DAwy9DDL3( sender, binding, false );
+		}
+
+		/// <summary>Keeps the control scheme with the bindings of the pages' actions; applying, binds the
+		/// scheme's keys first.</summary>
+		void DAwy9DDL3( psvTlMbT8snRModG9nh sender, Event binding, bool apply )
+		{
+			if( apply )
+				tgibYUUWvM = aah;
+			StringBuilder scheme = new StringBuilder();
+			foreach( Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> page in (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)T33bTcGbZL )
+			{
+				foreach( lQVnekbU0B4PVoMRb0Q actions in page.Second )
+				{
+					foreach( string action in (ReadOnlyCollection<string>)actions.wdmfRae3m )
+					{
+						ReadOnlyCollection<Event> events;
+						Input.GetBindings( action, actions.aaVJSsRwQ, "", out events );
+						foreach( Event e in events )
+							scheme.Append( actions.aaVJSsRwQ.FullName ).Append( '|' ).Append( action ).Append( '|' ).Append( e.Value ).Append( '|' ).Append( Enum.GetName( e.Type, e.Code ) ).Append( '\n' );
+					}
+				}
+			}
+			aah = scheme.ToString();
+		}
+
+		/// <summary>Keeps the scheme, then goes on.</summary>
+		void wdmfRae3m( dH9SOVJbGniS91Z3v9R next )
+		{
+			DAwy9DDL3( null, null, false );
+			next();
+		}
+
+		/// <summary>An option: its name and a button that shows its choice; a click takes the next choice.</summary>
+		class OptionItem : EControl
+		{
+			readonly string[] choices;
+			readonly Action<int> changed;
+			readonly EButton button = new EButton();
+			int choice;
+
+			public OptionItem( string name, string text, string[] choices, int choice, Action<int> changed )
+			{
+				Name = name;
+				Text = text;
+				this.choices = choices;
+				this.choice = choice;
+				this.changed = changed;
+				button.Name = "Choice";
+				button.Text = choices[ choice ];
+				button.HorizontalAlign = HorizontalAlign.Right;
+				button.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 160, 32 ) );
+				button.Click += Button_Click;
+				Controls.Add( button );
+			}
+
+			public void ButtonClicked()
+			{
+				choice = ( choice + 1 ) % choices.Length;
+				button.Text = choices[ choice ];
+				changed( choice );
+			}
+		}
+
+		partial class psvTlMbT8snRModG9nh
+		{
+			public delegate void hpZpCeblwQmvTOatVGM( psvTlMbT8snRModG9nh sender, Event binding );
+
+			public psvTlMbT8snRModG9nh( string action, Type owner, string value, int index )
+			{
+				Ua2vCXSYsI = action;
+				dHCvPLmu7X = owner;
+				c0ivTVP7ei = value;
+				ggjvqg8lQO = index;
+			}
+
+			public psvTlMbT8snRModG9nh()
+			{
+			}
+
+			/// <summary>No button waits for its key any more.</summary>
+			public static void StopCapture()
+			{
+				if( rv != null )
+					p1k3hwVkj( rv, false );
+				rv = null;
+			}
+
+			static Delegate Tw8sRLpgT( object a, Delegate b ) { return Delegate.Combine( (Delegate)a, b ); }
+			static Delegate rw( object a, Delegate b ) { return Delegate.Remove( (Delegate)a, b ); }
+			static void ZkiYGm5PJ( object handler, psvTlMbT8snRModG9nh button, Event binding ) { ( (hpZpCeblwQmvTOatVGM)handler )( button, binding ); }
+			static Event TtsBwNF0E( psvTlMbT8snRModG9nh button ) { return button.d8DvM64L0s(); }
+			static bool klHtxXXSY( string a, string b ) { return a != b; }
+			static Event.CustomEventTypes rz( EMouseButtons button ) { return button == EMouseButtons.Left ? Event.CustomEventTypes.LeftButton : button == EMouseButtons.Right ? Event.CustomEventTypes.RightButton : Event.CustomEventTypes.MiddleButton; }
+			static Rect PmyjsgqNS( Rect rect, bool forward ) { return AspectRatio.Correct( rect, forward ); }
+			static Rect sa( EControl control ) { return control.GetScreenRectangle(); }
+			static EngineApp iqSo0NQTJ() { return EngineApp.Instance; }
+			static Vec2 ok5WoUJ9R( EngineApp app ) { return app.MousePosition; }
+			// A button waiting for its key has the focus.
+			static void A3OXsw9lh( Engine.UISystem.EButton button, bool capturing ) { if( capturing ) button.Focus(); else button.Unfocus(); }
+			static bool Sm6voV72kC( Engine.UISystem.EButton button ) { return button.Focused; }
+			static void p1k3hwVkj( object button, bool capturing ) { A3OXsw9lh( (Engine.UISystem.EButton)button, capturing ); }
+
+			// CopyFromTemplate: the template's settings, one a pair.
+			static void QUhlx4QYJ( EControl c, string v ) { c.Name = v; }
+			static string sc( EControl c ) { return c.Name; }
+			static void UEoLFpC9s( EControl c, ScaleValue v ) { c.Position = v; }
+			static ScaleValue NBQKrNipo( EControl c ) { return c.Position; }
+			static void bZBMPcI7q( EControl c, ScaleValue v ) { c.Size = v; }
+			static ScaleValue H3e898IRf( EControl c ) { return c.Size; }
+			static void yFZUq7RDb( EControl c, HorizontalAlign v ) { c.HorizontalAlign = v; }
+			static HorizontalAlign wgaSCw1xY( EControl c ) { return c.HorizontalAlign; }
+			static void XOdi6LFst( EControl c, VerticalAlign v ) { c.VerticalAlign = v; }
+			static VerticalAlign ZmOGMsfTp( EControl c ) { return c.VerticalAlign; }
+			static void MvhQ8M8YY( EControl c, Texture v ) { c.BackTexture = v; }
+			static Texture yFJn6E23I( EControl c ) { return c.BackTexture; }
+			static void fHYCjYLw9( EControl c, bool v ) { c.BackTextureTile = v; }
+			static bool HEw77lOQr( EControl c ) { return c.BackTextureTile; }
+			static void se( EControl c, Rect v ) { c.BackTextureCoord = v; }
+			static Rect sd( EControl c ) { return c.BackTextureCoord; }
+			static void sf( EControl c, bool v ) { c.SizeByBackTexture = v; }
+			static bool e5pqlnnQf( EControl c ) { return c.SizeByBackTexture; }
+			static void N8E5QW9N5( EControl c, bool v ) { c.TopMost = v; }
+			static bool EiVhNlWT5( EControl c ) { return c.TopMost; }
+			static void b4UrV4K11( EControl c, bool v ) { c.Visible = v; }
+			static bool sg( EControl c ) { return c.Visible; }
+			static void iZNAcgbuS( EControl c, bool v ) { c.Enable = v; }
+			static bool cidmGRICj( EControl c ) { return c.Enable; }
+			static void sh( EControl c, ColorValue v ) { c.BackColor = v; }
+			static ColorValue ZluzrodVB( EControl c ) { return c.BackColor; }
+			static void si( EControl c, ColorValue v ) { c.ColorMultiplier = v; }
+			static ColorValue TIEvvUC3yy( EControl c ) { return c.ColorMultiplier; }
+			static void bHqvfR7mvg( EControl c, bool v ) { c.MouseCover = v; }
+			static bool dmxvJH9rMS( EControl c ) { return c.MouseCover; }
+			static string sl( EControl c ) { return c.Text; }
+			static void qABvjsVQaV( ControlCollection controls, EControl control ) { controls.Add( control ); }
+			static object VBbvdTDt9y( EControl control ) { return control.Clone(); }
+			// The template's settings and state controls that the stand-in's controls do not have:
+			// there is nothing to copy (a template button has no state controls to match).
+			static object NdSvRl3NG2( EControl c ) { return null; }
+			static void yLJvOVleX2( EControl c, object v ) { }
+			static object bK4vsDCpt6( EControl c ) { return null; }
+			static void n75v2RQuTf( EControl c, object v ) { }
+			static object vvfvyVuYBi( EControl c ) { return null; }
+			static void sj( EControl c, object v ) { }
+			static object sk( EControl c ) { return null; }
+			static void ncHv1KLFeY( EControl c, object v ) { }
+			static object kmav4Y55DU( EControl c ) { return null; }
+			static void YCvve9ViM4( EControl c, object v ) { }
+			static object VrYv9q71B3( EControl c ) { return null; }
+			static void qSavYu9JSr( EControl c, object v ) { }
+			static object K76vk9yMpC( EControl c ) { return null; }
+			static void sm( EControl c, object v ) { }
+			static object bnyvxBSAAZ( EControl c ) { return null; }
+			static void sn( EControl c, object v ) { }
+			static object JDbvWtyFLE( Engine.UISystem.EButton b ) { return null; }
+			static void Z2ev3E3gDA( Engine.UISystem.EButton b, object v ) { }
+			static object so( Engine.UISystem.EButton b ) { return null; }
+			static void h3GvVLxYwN( Engine.UISystem.EButton b, object v ) { }
+			static EControl sp( Engine.UISystem.EButton b ) { return null; }
+			static void mQeva8iH2a( Engine.UISystem.EButton b, EControl v ) { }
+			static EControl s3rvHVSYEw( Engine.UISystem.EButton b ) { return null; }
+			static void S4PvwAITDq( Engine.UISystem.EButton b, EControl v ) { }
+			static EControl hamvtf9abC( Engine.UISystem.EButton b ) { return null; }
+			static void qGovB9lVxx( Engine.UISystem.EButton b, EControl v ) { }
+			static EControl X75vFp4NOi( Engine.UISystem.EButton b ) { return null; }
+			static void Urgvle8u60( Engine.UISystem.EButton b, EControl v ) { }
+			static EControl LFBvKKBx6Q( Engine.UISystem.EButton b ) { return null; }
+			static void QJnvLihTl7( Engine.UISystem.EButton b, EControl v ) { }
+		}
+
+		/// <summary>A scheme to load: the options window, its text, the window to close.</summary>
+		private sealed partial class C6vVbQbVMg3hsWh6psE
+		{
+			public object rh;
+			public object ri;
+			public object GTWpPT1sJ;
+		}
+
+		/// <summary>The handlers of the key bindings' buttons: the window, the page shown, the page of
+		/// mouse buttons.</summary>
+		private sealed partial class v
+		{
+			public object e5pqlnnQf;
+			public int qs;
+			public object fHYCjYLw9;
+			static EComboBox.SelectedIndexChangeDelegate qu;
+			static EComboBox.SelectedIndexChangeDelegate EiVhNlWT5;
+			static ECheckBox.CheckedChangeDelegate N8E5QW9N5;
+			/// <summary>Whether the mouse buttons' page's Skip box is checked.</summary>
+			static bool skip;
+
+			/// <summary>Once the window is out: the key bindings in place of the options, on the first page.</summary>
+			void Tw8sRLpgT()
+			{
+				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
+				owner.options.Visible = false;
+				owner.tabs.Visible = true;
+				pVQvRoxEw( (EButton)owner.tabs.Controls[ 0 ] );
+				owner.ShowWindow();
+			}
+
+			/// <summary>The mouse buttons' combo boxes show the scheme that the bindings hold.</summary>
+			void OuxOy6S1b()
+			{
+				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
+				bool first = Input.GetBindings( StringCodec.DecodeBase64Text( "SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA==" ), typeof( RTSGameTypeHandler ) )
+					.Contains( Event.CustomEventTypes.ButtonB.ToString() );
+				foreach( EControl control in qv( kXLImn8ID( qv( owner.window ), StringCodec.DecodeBase64Text( "QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA" ) ) ) )
+					if( control is EComboBox )
+						( (EComboBox)control ).SelectedIndex = first ? 0 : 1;
+			}
+
+			static EControl.ControlCollection qv( EControl control ) { return control.Controls; }
+			static EControl kXLImn8ID( EControl.ControlCollection controls, string name ) { return controls[ name ]; }
+			static string DAwy9DDL3( string prefix, int index ) { return prefix + index; }
+			static string qx( string prefix, int index, string suffix ) { return prefix + index + suffix; }
+			static string PmyjsgqNS( string a, string b ) { return a + b; }
+			static void qw( EControl control, bool enable ) { control.Enable = enable; }
+			static void GTWpPT1sJ( EControl control, bool visible ) { control.Visible = visible; }
+			static int ZkiYGm5PJ( string text ) { return int.Parse( text ); }
+			static string Z5M9GJkDF( string text, int start ) { return text.Substring( start ); }
+			static string axw4oGZFV( EControl control ) { return control.Name; }
+			static int YCIesiAia( string text ) { return text.Length; }
+			static Vec2 jYckXQxxF( EControl control ) { return control.Position.Value; }
+			static EControl.ScaleValue Y5rctObcs( EControl control ) { return control.Position; }
+			static void hEPDSgfKX( EControl control, EControl.ScaleValue position ) { control.Position = position; }
+			static void ZoNZi9fs4( EControl control ) { control.SetShouldDetach(); }
+			static int qy( Queue<float> queue ) { return queue.Count; }
+			static bool qz( string text ) { return string.IsNullOrEmpty( text ); }
+			static bool iqSo0NQTJ( string a, string b ) { return a == b; }
+			static IList<object> ok5WoUJ9R( EComboBox comboBox ) { return comboBox.Items; }
+			static void p1k3hwVkj( IList<object> items, object item ) { items.Add( item ); }
+			static void A3OXsw9lh( EComboBox comboBox, EComboBox.SelectedIndexChangeDelegate handler ) { comboBox.SelectedIndexChange += handler; }
+			static void ra( ECheckBox checkBox, ECheckBox.CheckedChangeDelegate handler ) { checkBox.CheckedChange += handler; }
+			static void gibaQsj49( object buttons ) { ( (List<psvTlMbT8snRModG9nh>)buttons ).Clear(); }
+			static Delegate K32HKWQAh( Delegate a, Delegate b ) { return Delegate.Combine( a, b ); }
+			static void QtTwyQUyj( dH9SOVJbGniS91Z3v9R handler ) { handler(); }
+			static int QUhlx4QYJ( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)pages ).Count; }
+			static void rb( psvTlMbT8snRModG9nh.hpZpCeblwQmvTOatVGM handler ) { psvTlMbT8snRModG9nh.aaj += handler; }
+			static object NBQKrNipo( EComboBox comboBox ) { return comboBox.SelectedIndex == -1 ? null : comboBox.Items[ comboBox.SelectedIndex ]; }
+			static void bZBMPcI7q( bool value ) { skip = value; }
+			static bool H3e898IRf( ECheckBox checkBox ) { return checkBox.Checked; }
+		}
+	}
+}
