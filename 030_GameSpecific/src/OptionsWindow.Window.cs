@@ -134,6 +134,11 @@ namespace GameSpecific
 			window.Name = "Options";
 			DAwy9DDL3( null, null, false );
 
+			// The background, which the scheme browser hides while it shows (it finds it by this hidden name).
+			EControl background = new EControl();
+			background.Name = StringCodec.DecodeBase64Text( "QgBhAGMAawBnAHIAbwB1AG4AZAA=" );
+			window.Controls.Add( background );
+
 			options = new EControl();
 			window.Controls.Add( options );
 			int row = 0;
