@@ -132,6 +132,17 @@ namespace Engine.EntitySystem
 			return result;
 		}
 
+		/// <summary>Creates a type of the class with its default settings, registered under the name.</summary>
+		public EntityType ManualCreateType( string name, ClassInfo classInfo )
+		{
+			EntityType type = (EntityType)Activator.CreateInstance( FindClass( classInfo.entityClass.Name + "Type", typeof( EntityType ) ), true );
+			type.name = name;
+			type.entityClass = classInfo.entityClass;
+			types[ name ] = type;
+			type.DoLoaded();
+			return type;
+		}
+
 		/// <summary>The class of that name (or full name) that derives from the base class.</summary>
 		static Type FindClass( string name, Type baseClass )
 		{

@@ -1,5 +1,6 @@
 // Engine stand-in: the attributes of Engine.EntitySystem that mark serialized fields and the field
-// that holds an entity's type, and the reading of such fields from a text block.
+// that holds an entity's type, and the reading of such fields from a text block (settings objects
+// and lists from its child blocks).
 using System;
 using System.Globalization;
 using System.Reflection;
@@ -38,8 +39,15 @@ namespace Engine.EntitySystem
 				foreach( FieldInfo field in type.GetFields( fieldFlags ) )
 				{
 					FieldSerializeAttribute attribute = (FieldSerializeAttribute)Attribute.GetCustomAttribute( field, typeof( FieldSerializeAttribute ) );
-					if( attribute == null || !block.IsAttributeExist( attribute.PropertyName ) )
+					if( attribute == null )
 						continue;
+					if( !block.IsAttributeExist( attribute.PropertyName ) )
+					{
+						TextBlock child = block.FindChild( attribute.PropertyName );
+						if( child != null && field.GetValue( owner ) != null && !LoadChild( field.GetValue( owner ), child, out error ) )
+							return false;
+						continue;
+					}
 					string text = block.GetAttribute( attribute.PropertyName );
 					try
 					{
@@ -55,6 +63,25 @@ namespace Engine.EntitySystem
 			return true;
 		}
 
+		/// <summary>Reads a settings object (the child block's values) or a list (one child block an
+		/// item: the item's values, or its text as the block's data).</summary>
+		static bool LoadChild( object value, TextBlock block, out string error )
+		{
+			System.Collections.IList list = value as System.Collections.IList;
+			if( list == null )
+				return Load( value, block, out error );
+			error = null;
+			Type itemType = value.GetType().GetGenericArguments()[ 0 ];
+			foreach( TextBlock itemBlock in block.Children )
+			{
+				object item = itemBlock.Data != "" ? ParseValue( itemType, itemBlock.Data ) : Activator.CreateInstance( itemType, true );
+				if( itemBlock.Data == "" && !Load( item, itemBlock, out error ) )
+					return false;
+				list.Add( item );
+			}
+			return true;
+		}
+
 		static object ParseValue( Type type, string text )
 		{
 			if( type == typeof( string ) )
@@ -63,6 +90,15 @@ namespace Engine.EntitySystem
 				return Enum.Parse( type, text );
 			if( typeof( EntityType ).IsAssignableFrom( type ) )
 				return text == "" ? null : EntityTypes.Instance.GetByName( text );
+			if( type.IsArray )
+			{
+				// An array's items stand one after another, apart by spaces ("10 20 30").
+				string[] items = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
+				Array array = Array.CreateInstance( type.GetElementType(), items.Length );
+				for( int n = 0; n < items.Length; n++ )
+					array.SetValue( ParseValue( type.GetElementType(), items[ n ] ), n );
+				return array;
+			}
 			MethodInfo parse = type.GetMethod( "Parse", BindingFlags.Public | BindingFlags.Static, null, new Type[] { typeof( string ) }, null );
 			if( parse != null && !type.IsPrimitive )
 				return parse.Invoke( null, new object[] { text } );

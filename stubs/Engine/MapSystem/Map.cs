@@ -87,6 +87,17 @@ namespace Engine.MapSystem
 			return nearFarClipDistance;
 		}
 
+		/// <summary>Calls the delegate for each object of the map whose position lies in the sphere.</summary>
+		public void GetObjects( Sphere sphere, GetObjectsDelegate callback )
+		{
+			foreach( Entity child in Children )
+			{
+				MapObject obj = child as MapObject;
+				if( obj != null && !obj.IsSetDeleted && ( obj.Position - sphere.Origin ).Length() <= sphere.Radius )
+					callback( obj );
+			}
+		}
+
 		protected override void OnDestroy()
 		{
 			if( instance == this )
@@ -125,6 +136,8 @@ namespace Engine.MapSystem
 
 		public PhysicsModel PhysicsModel { get { return physicsModel; } }
 
+		public new MapObjectType Type { get { return (MapObjectType)base.Type; } }
+
 		public Vec3 Position
 		{
 			get { return position; }
@@ -142,6 +155,9 @@ namespace Engine.MapSystem
 			get { return scale; }
 			set { SetTransform( position, rotation, value ); }
 		}
+
+		/// <summary>The rotation at the step before (the stand-in keeps what is set).</summary>
+		public Quat OldRotation { get; set; }
 
 		public bool Visible
 		{
