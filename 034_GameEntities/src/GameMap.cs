@@ -62,10 +62,10 @@ namespace GameEntities
 		/// <summary>The rules of the game played on the map; made when the map is launched.</summary>
 		public GameTypeHandler GameTypeHandler { get { return gameTypeHandler; } }
 
-		/// <summary>The control that shows the map.</summary>
+		/// <summary>The control that shows the map; the screen when no window was given.</summary>
 		public EControl GameWindow
 		{
-			get { return gameWindow; }
+			get { return gameWindow ?? ScreenControlManager.Instance; }
 			set { gameWindow = value; }
 		}
 

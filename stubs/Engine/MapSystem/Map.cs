@@ -264,11 +264,13 @@ namespace Engine.MapSystem
 		None,
 	}
 
-	public class MapGeneralObjectType : EntityType
+	public class MapGeneralObjectType : MapObjectType
 	{
 	}
 
-	public class MapGeneralObject : Entity
+	/// <summary>An object of the map that is not placed in its scene (such as the path-find grid); like
+	/// every child of the map, a map object.</summary>
+	public class MapGeneralObject : MapObject
 	{
 	}
 
