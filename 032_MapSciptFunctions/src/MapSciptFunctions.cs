@@ -655,7 +655,6 @@ namespace MapSciptFunctions
             {
                 incomingPacket.Read(ref minimizeTimeout);
             }
-            Instance.RemoveCurrentTextBoxWindowLocal();
             Instance.MakeTextBoxLocal(description, text, minimizeTimeout);
         }
 
