@@ -7,10 +7,14 @@
 //   cap player|ai     a runner of that side takes the other side's flag and brings it home
 //   cast <n>          the player's production building casts its spell n
 //   kill <type>       the units of that type die
-//   look <name>       the camera looks at the object of that name
+//   enemy <type>      a unit of that type comes for the computer's side beside its building
+//   count <type>      prints how many objects of that type the map has
+//   look <name>       the camera looks at the object of that name (click GameWindow clicks it)
+//   go <name>         the player's next spawned unit (each in turn) goes to that object (a region ...)
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Engine;
 using Engine.EntitySystem;
@@ -32,6 +36,7 @@ namespace MapHost
 		static FlagStand playerStand, aiStand;
 		static string shown = "";
 		static HashSet<EControl> windowsShown = new HashSet<EControl>();
+		static int moves;
 
 		static int Main( string[] args )
 		{
@@ -86,8 +91,17 @@ namespace MapHost
 						if( entity is Unit && entity.Type.Name == argument )
 							( (Unit)entity ).Die( null );
 					break;
+				case "enemy":
+					Create<Unit>( argument, aiBase.Faction, aiBase.Position - new Vec3( 5, 0, 0 ), null );
+					break;
+				case "count":
+					Console.WriteLine( "{0}: {1}", argument, Map.Instance.Children.Count( e => e.Type.Name == argument ) );
+					break;
 				case "look":
 					Look( (MapObject)Entities.Instance.GetByName( argument ) );
+					break;
+				case "go":
+					playerBase.SpawnedUnits[ moves++ % playerBase.SpawnedUnits.Count ].Position = ( (MapObject)Entities.Instance.GetByName( argument ) ).Position;
 					break;
 				default:
 					EngineApp.Instance.Run( new StringReader( line + "\n" ) );
@@ -118,24 +132,32 @@ namespace MapHost
 			aiStand = Create<FlagStand>( "PigStand", blue, new Vec3( 40, 0, 0 ), "PigStand_1" );
 			playerBase = Base( red, new Vec3( -50, 0, 0 ), "ProductionBuilding_0" );
 			aiBase = Base( blue, new Vec3( 50, 0, 0 ), "ProductionBuilding_1" );
-			Create<Unit>( "PowerPlant", red, new Vec3( -45, 10, 0 ), null );
-			Create<Unit>( "PowerPlant", blue, new Vec3( 45, 10, 0 ), null );
+			Create<Unit>( "PowerPlant", red, new Vec3( -45, 10, 0 ), "PowerPlant_0" );
+			Create<Unit>( "PowerPlant", blue, new Vec3( 45, 10, 0 ), "PowerPlant_1" );
+			Create<MapObject>( "ClickingBox", null, new Vec3( 0, -10, 0 ), "ClickingBox_0" );
 			Create<MagicianUnit>( "Builder", red, new Vec3( -30, 10, 0 ), null );
 			string[] towers = { "RessourceTower", "SpellTowerA_Speed", "SpellTowerC_Protection", "SpellTowerD_Damage" };
 			for( int n = 0; n < towers.Length; n++ )
-				Create<Unit>( towers[ n ], null, new Vec3( -20 + 10 * n, -20, 0 ), null );
+				Create<Unit>( towers[ n ], null, new Vec3( -20 + 10 * n, -20, 0 ), towers[ n ] );
+			for( int n = 0; n <= 33; n++ )
+				Create<Region>( "HostRegion", null, new Vec3( -66 + 4 * n, 40, 0 ), "Region_" + n );
 			// Tags of the map's author that the scripts look for.
-			string[] tags = { "Moving Fence", "staticFences", "arrow1", "arrow2", "arrow3", "sign1", "sign3" };
+			string[] tags = { "Moving Fence", "staticFences", "arrow1", "arrow2", "arrow3", "sign1", "sign3", "Fence 3a 3b 4a 4b 4c",
+				"Trigger 4xxx (dritt) (viert) (fuenft) (sechst)" };
 			for( int n = 0; n < tags.Length; n++ )
 			{
-				MapObject obj = Create<MapObject>( n < 2 ? "Fence" : "Sign", null, new Vec3( -10 + 5 * n, 20, 0 ), null );
+				MapObject obj = Create<MapObject>( tags[ n ].Contains( "Fence" ) ? "Fence" : "Sign", null, new Vec3( -10 + 5 * n, 20, 0 ), null );
 				obj.TextUserData = tags[ n ];
-				if( n < 2 )
+				if( tags[ n ].Contains( "Fence" ) )
 					obj.Attach( new MapObjectAttachedParticle() );
 			}
 			string[] slots = { null, "Silver", "Gold" };
 			for( int n = 0; n < slots.Length; n++ )
 				Create<SpawnPoint>( "HostSpawnPoint", blue, new Vec3( 45, -10 - 5 * n, 0 ), null ).TextUserData = slots[ n ];
+			// The control that shows the map: a click on it is a click into the map where the mouse is.
+			map.GameWindow = new EControl();
+			map.GameWindow.Name = "GameWindow";
+			ScreenControlManager.Instance.Controls.Add( map.GameWindow );
 			Look( playerBase );
 		}
 
