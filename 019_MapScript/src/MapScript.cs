@@ -8,14 +8,6 @@ using Engine.UISystem;
 using Engine.MapSystem;
 using GameCommon;
 using GameEntities;
-using GameEntities.Components;
-using GameEntities.Utils;
-using GameEntities.Decals.Crater;
-using GameEntities.Helper;
-using GameEntities.Part.EScripts;
-using GameEntities.Weapons;
-using GameEntities.Buildings.Core;
-using GameEntities.Buildings.SpawningPool;
 using GameSpecific;
 using Modules.CaptureTheFlag;
 

@@ -6,19 +6,15 @@ namespace MapScript
     using Engine;
     using Engine.EntitySystem;
     using Engine.FileSystem;
-    using Engine.PathSystem;
     using Engine.MathEx;
     using GameCommon;
     using GameEntities;
-    using GameEntities.Messages;
-    using GameEntities.UIControls;
-    using GameEntities.UIControls.MapControls;
     using GameSpecific;
     using Modules.CaptureTheFlag;
     using MapSciptFunctions;
 
     [Initializable]
-    class MapScript : MapSciptFunctions.MapSciptFunctions
+    class MapScript : global::MapSciptFunctions.MapSciptFunctions
     {
         private enum States : int { Start = 0, Init, Spell11_10, Spell11_20, Spell11_30, Spell11_40, Idle }
         private enum Towers : int { SpellTowerA_Speed = 0, SpellTowerB_Neutralize, SpellTowerC_Protection, SpellTowerD_Damage,}

@@ -89,7 +89,7 @@ namespace MapScript
       	// This handler is added only once, because Init is left in the same tick it is entered.
       	Map.Instance.Destroying += delegate(Entity map)
                 {
-                  ChallengeResultWindow.ShowStatistics();
+                  ChallengeResultWindow.ShowStatistics(ChallengeResultWindow.ShowStatisticsMode.Default);
                 };
       	timeForTowerBuildingPhase = 60;
 				minTowersToBeInGame = 3;

@@ -6,7 +6,6 @@ using Engine.MapSystem;
 using Engine.MathEx;
 using GameCommon;
 using GameEntities;
-using GameEntities.Messages;
 using GameSpecific;
 using Modules.CaptureTheFlag;
 using MapSciptFunctions;

@@ -11,13 +11,10 @@ using Engine.MapSystem;
 using Engine.Utils;
 using Game;
 using Modules.CaptureTheFlag;
-using Modules.Football;
 
 using MapSciptFunctions;
 using GameCommon;
-using FunctionEvent = MapSciptFunctions.MapSciptFunctions.FunctionEvent;
 using GameEntities;
-using GameEntities.Utils;
 using GameSpecific;
 
 namespace MapScript

@@ -6,9 +6,7 @@ using Engine.EntitySystem;
 using Engine.Renderer;
 using Engine.MathEx;
 using Engine.SoundSystem;
-using Engine.EntityComponents;
 using GameEntities;
-using GameEntities.MapObjects;
 
 
 namespace MapScript

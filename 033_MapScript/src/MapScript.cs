@@ -15,18 +15,13 @@ namespace MapScript
 	using Engine.EntitySystem;
 	using Engine.Renderer;
 	using Engine.UISystem;
-	using Engine.ResourceManagementSystem;
 	using Engine.FileSystem;
 	using Engine.MathEx;
-	using Engine.AudioSystem;
 	using Engine.MapSystem;
 	using Engine.SoundSystem;
-	using Engine.NetworkSystem;
 	using Engine.PhysicsSystem;
-	using Engine.Serialization;
 	using Engine.Utils;
 
-	using ModuleCaptureTheFlag;
 	using MapSciptFunctions;
 	using System.Net.Mime;
 
@@ -36,7 +31,7 @@ namespace MapScript
 	#endregion
 
 	[Initializable]
-	class MapScript : MapSciptFunctions.MapSciptFunctions
+	class MapScript : global::MapSciptFunctions.MapSciptFunctions
 	{
 
 		enum States
