@@ -13,7 +13,7 @@ namespace Game.Tests
 	public class MapScriptTests
 	{
 		/// <summary>Runs the map host example (its own process, as a user starts it) on the input.</summary>
-		static string RunHost( string arguments, string input )
+		internal static string RunHost( string arguments, string input )
 		{
 			// The host is built beside the tests: examples/MapHost/bin/<configuration>/<framework>.
 			DirectoryInfo framework = new DirectoryInfo( AppDomain.CurrentDomain.BaseDirectory );
