@@ -80,13 +80,6 @@ namespace GameEntities
 					spells.Add( Spell.Create( item.EntityType, this ) );
 		}
 
-		protected override void OnTick()
-		{
-			base.OnTick();
-			foreach( Spell spell in spells.ToArray() )
-				spell.DoTick( TickDelta );
-		}
-
 		/// <summary>Counts a unit that a spell of this magician spawned, as long as it lives.</summary>
 		internal void AddSpawnedUnit( Unit unit )
 		{

@@ -41,21 +41,23 @@ namespace GameEntities
 	/// <summary>
 	/// A spell of a magician, of the class its type names (SpellSpawnType: SpellSpawn ...). It is
 	/// possible while it exists, has recovered, the magician has the resource for it and no
-	/// listener of <see cref="DeliverSpellPossible"/> forbids it.
+	/// listener of <see cref="DeliverSpellPossible"/> forbids it. It is an entity, a child of its
+	/// magician, and goes with it.
 	/// </summary>
-	public class Spell
+	public class Spell : Entity
 	{
 		public delegate void DeliverSpellPossibleDelegate( Spell spell, MagicianUnit unit, ref bool possible );
 
 		public static event DeliverSpellPossibleDelegate DeliverSpellPossible;
 
-		SpellType type;
+		[TypeField]
+		SpellType type = null;
 		MagicianUnit owner;
 		bool exists = true;
 		float recoveryTimeRemaining;
 		Vec3 targetPosition = new Vec3( float.NaN, float.NaN, float.NaN );
 
-		public SpellType Type { get { return type; } }
+		public new SpellType Type { get { return type; } }
 
 		public MagicianUnit Owner { get { return owner; } }
 
@@ -128,19 +130,18 @@ namespace GameEntities
 		{
 		}
 
-		internal void DoTick( float delta )
+		protected override void OnTick()
 		{
+			base.OnTick();
 			if( recoveryTimeRemaining > 0 )
-				recoveryTimeRemaining = Math.Max( 0, recoveryTimeRemaining - delta );
+				recoveryTimeRemaining = Math.Max( 0, recoveryTimeRemaining - TickDelta );
 		}
 
 		internal static Spell Create( SpellType type, MagicianUnit owner )
 		{
-			string className = type.GetType().FullName;
-			Type spellClass = type.GetType().Assembly.GetType( className.Substring( 0, className.Length - "Type".Length ) );
-			Spell spell = spellClass != null && typeof( Spell ).IsAssignableFrom( spellClass ) ? (Spell)Activator.CreateInstance( spellClass ) : new Spell();
-			spell.type = type;
+			Spell spell = (Spell)Entities.Instance.Create( type, owner );
 			spell.owner = owner;
+			spell.PostCreate();
 			return spell;
 		}
 	}

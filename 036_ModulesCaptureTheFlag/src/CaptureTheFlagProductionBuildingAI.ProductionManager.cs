@@ -8,7 +8,8 @@ using GameEntities;
 namespace Modules.CaptureTheFlag
 {
 	// The rules of every player's production building that no other file starts: building limits,
-	// the power plant's loss, the builders' end, the no-magic influence and resource linking.
+	// the power plant's loss, the builders' end, the no-magic influence, resource linking and the
+	// sharing of the built magicians' spells.
 	public partial class CaptureTheFlagProductionBuildingAI
 	{
 		private partial class ProductionManager
@@ -75,6 +76,24 @@ namespace Modules.CaptureTheFlag
 				new PowerPlantFinder( ai );
 				new n( ai );
 				new NoMagicScope( ai );
+				new VI99TZbX0GFED9Jhmn8( ai );
+			}
+
+			private partial class VI99TZbX0GFED9Jhmn8
+			{
+				/// <summary>The spells of the magician buildings that the faction constructs join the
+				/// production building's while those buildings stand.</summary>
+				public VI99TZbX0GFED9Jhmn8( CaptureTheFlagProductionBuildingAI ai )
+				{
+					H0qGQuKGi = new Dictionary<Spell, int>();
+					p scope = new p();
+					scope.SRW00KxoX = this;
+					scope.XZ5W2OIki = ai.ControlledObject;
+					scope.ZQAQFvSoJ = ai.Faction;
+					scope.g6gtAWZr4 = new SpellConstructBuilding.BuildingConstructedDelegate( scope.YiowGRsGD );
+					SpellConstructBuilding.BuildingConstructed += (SpellConstructBuilding.BuildingConstructedDelegate)scope.g6gtAWZr4;
+					ai.ControlledObject.Destroying += scope.he;
+				}
 			}
 
 			private partial class TypeCounter

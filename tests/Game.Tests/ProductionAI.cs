@@ -387,6 +387,33 @@ type Normal
 		}
 
 		[Fact]
+		public void TheSpellsOfTheMagiciansAFactionBuildsJoinItsProductionBuildingWhileOneOfThemStands()
+		{
+			foreach( TextBlock block in Run.Block( "type Shrine\n{\n\tclass = MagicianUnit\n\tlifeMax = 50\n\tspells = Protection02_Heal Speed01_Boost\n}\n" +
+				"type BuildShrine\n{\n\tclass = SpellConstructBuilding\n\tbuildingType = Shrine\n}\n" +
+				"type Mason\n{\n\tclass = MagicianUnit\n\tspells = BuildShrine\n\tinitialAI = Walker\n}\n" ).Children )
+				EntityTypes.Instance.LoadType( block );
+			map.Ctf.Map.PostCreate();
+			List<Unit> shrines = new List<Unit>();
+			for( int n = 0; n < 2; n++ )
+			{
+				Spell build = map.Create<MagicianUnit>( "Mason", map.Ctf.Red, new Vec3( -30, 0, 0 ) ).Spells[ 0 ];
+				build.SetTarget( new Vec3( -30, 5 + 5 * n, 0 ) );
+				Assert.True( build.Perform() );
+				shrines.Add( (Unit)map.Ctf.Map.Children[ map.Ctf.Map.Children.Count - 1 ] );
+			}
+			// The first shrine's spells join, the second's of the same kinds wait behind them.
+			Assert.Equal( 6, map.RedBase.Spells.Count );
+			Assert.Equal( new[] { shrines[ 0 ], shrines[ 0 ] }, new[] { map.RedBase.Spells[ 4 ].Parent, map.RedBase.Spells[ 5 ].Parent } );
+			shrines[ 0 ].Die( null );
+			CtfMap.Step( 0.1f );
+			Assert.Equal( new[] { shrines[ 1 ], shrines[ 1 ] }, new[] { map.RedBase.Spells[ 4 ].Parent, map.RedBase.Spells[ 5 ].Parent } );
+			shrines[ 1 ].Die( null );
+			CtfMap.Step( 0.1f );
+			Assert.Equal( 4, map.RedBase.Spells.Count );
+		}
+
+		[Fact]
 		public void ANoMagicInfluenceOnAUnitTakesTheMagicOfItsProductionBuildingForATime()
 		{
 			map.Ctf.Map.PostCreate();
