@@ -47,6 +47,47 @@ namespace Game.Tests
 			Assert.EndsWith( "state Idle; caps player 3, ai 0; mission won, medal \"Silvermedal_Won\"\n", output.Replace( "\r\n", "\n" ) );
 		}
 
+		const string TimerStop = "The script stopped: NullReferenceException in MapSciptFunctions.ShowTimerGUILocal\n";
+
+		/// <summary>The other scripts through the host, each as far as it goes: 014 and 017 to their win and
+		/// loss; 001 (a plain skirmish's settings) to its watch of the conditions; the others through their
+		/// tasks to the timer or the tower counter, whose GUI file and control are blank hidden strings.
+		/// In the input, "okN" clicks the message box's OK N times.</summary>
+		[Theory]
+		[InlineData( "001_MapScript", "tick 1;tick 5", "state Advanced_Skirmish_TowerModeOvertime",
+			"text box \"WinningConditons_Headline\": \"Winning_Conditions_ctf_ingame\"\n" )]
+		[InlineData( "004_MapScript", "tick 1;ok8", "\"01_Basic_01_TaskOne_01\"", "state Basic01_023; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "005_MapScript", "tick 1;cast 6;tick 2;kill Builder;tick 2;cast 6;tick 2;kill Builder;tick 8;ok3", "\"01_Basic_02_TaskOne_04\"",
+			"state Basic02_080; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "006_MapScript", "tick 1;ok8", "\"01_Basic_03_TaskOne_05\"", "state Basic03_070; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "007_MapScript", "tick 1;ok8", "\"01_Basic_04_TaskOne_06\"", "state Basic04_080; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "008_MapScript", "tick 1;ok5;look PigStand_1;tick 1;ok3;look ProductionBuilding_1;tick 1;ok3;cap player;tick 1;ok3;cap player;tick 1;ok5",
+			"\"01_Basic_05_TaskThree_01\"", "state Basic05_085; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "009_MapScript", "tick 1", "", "The script stopped: NullReferenceException in MapSciptFunctions.InitNumberOfTowersGUILocal\n" )]
+		[InlineData( "010_MapScript", "tick 1;tick 1", "", "state Start; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "012_MapScript", "tick 1;tick 1", "", "state Start; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "013_MapScript", "tick 1;tick 1", "", "state Start; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "014_MapScript Gold", "tick 1;cap player;cap player;cap player;tick 1", "state Spell12_20",
+			"state Idle; caps player 3, ai 0; mission won, medal \"Goldmedal_Won\"\n" )]
+		[InlineData( "015_MapScript", "tick 1;tick 1", "", "state Start; caps player 0, ai 0\n" + TimerStop )]
+		[InlineData( "017_MapScript Gold", "tick 1;cap ai;cap ai;cap ai;tick 1", "state Spell06_20", "state Idle; caps player 0, ai 3; the map was left\n" )]
+		public void AScriptGoesThroughItsTasksAsFarAsItCan( string arguments, string commands, string shown, string end )
+		{
+			System.Text.StringBuilder input = new System.Text.StringBuilder();
+			foreach( string command in commands.Split( ';' ) )
+			{
+				if( !command.StartsWith( "ok" ) )
+					input.Append( command ).Append( '\n' );
+				else
+					for( int n = int.Parse( command.Substring( 2 ) ); n > 0; n-- )
+						input.Append( "click MessageBoxWindow/OK\ntick 1\n" );
+			}
+			string output = RunHost( arguments, input.ToString() ).Replace( "\r\n", "\n" );
+
+			Assert.Contains( shown, output );
+			Assert.EndsWith( end, output );
+		}
+
 		[Fact]
 		public void MoveMovesAnObjectEachStepUntilItClearsTheBoundsItHadThenReportsIt()
 		{
