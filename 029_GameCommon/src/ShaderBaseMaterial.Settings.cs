@@ -20,10 +20,6 @@ namespace GameCommon
 
 		public enum TexCoordIndexes
 		{
-			TexCoord0,
-			TexCoord1,
-			TexCoord2,
-			TexCoord3,
 		}
 
 		/// <summary>A texture layer of the material: its file, texture coordinates and transform.</summary>
@@ -38,7 +34,7 @@ namespace GameCommon
 
 			public MapItem()
 			{
-				transform = new TransformItem( this );
+				transform = new TransformItem();
 			}
 
 			/// <summary>Another texture rebuilds the owner's base material when it is built.</summary>
@@ -56,13 +52,11 @@ namespace GameCommon
 			public TexCoordIndexes TexCoord
 			{
 				get { return texCoord; }
-				set { texCoord = value; }
 			}
 
 			public bool Clamp
 			{
 				get { return clamp; }
-				set { clamp = value; }
 			}
 
 			public TransformItem Transform { get { return transform; } }
@@ -82,29 +76,25 @@ namespace GameCommon
 			public MapBlendingTypes Blending
 			{
 				get { return blending; }
-				set { blending = value; }
 			}
 		}
 
 		[TypeConverter( typeof( ExpandableObjectConverter ) )]
 		public class TransformItem
 		{
-			internal MapItem Owner;
 			Vec2 scroll;
 			Vec2 scale = new Vec2( 1, 1 );
 			float rotate;
 			AnimationItem animation;
 
-			internal TransformItem( MapItem owner )
+			internal TransformItem()
 			{
-				Owner = owner;
 				animation = new AnimationItem( this );
 			}
 
 			public Vec2 Scroll
 			{
 				get { return scroll; }
-				set { scroll = value; }
 			}
 
 			public Vec2 Scale
@@ -117,7 +107,6 @@ namespace GameCommon
 			public float Rotate
 			{
 				get { return rotate; }
-				set { rotate = value; }
 			}
 
 			public AnimationItem Animation { get { return animation; } }
@@ -128,13 +117,11 @@ namespace GameCommon
 			public Vec2 ScrollSpeed
 			{
 				get { return scrollSpeed; }
-				set { scrollSpeed = value; }
 			}
 
 			public float RotateSpeed
 			{
 				get { return rotateSpeed; }
-				set { rotateSpeed = value; }
 			}
 		}
 

@@ -21,25 +21,16 @@ namespace GameCommon
 		public ColorValue DeepColor
 		{
 			get { return deepColor; }
-			set { deepColor = value; UpdateMaterialParameters(); }
 		}
 
 		public ColorValue ShallowColor
 		{
 			get { return shallowColor; }
-			set { shallowColor = value; UpdateMaterialParameters(); }
 		}
 
 		public ColorValue ReflectionColor
 		{
 			get { return reflectionColor; }
-			set { reflectionColor = value; UpdateMaterialParameters(); }
-		}
-
-		void UpdateMaterialParameters()
-		{
-			if( material != null && material.IsBaseMaterialInitialized() )
-				material.UpdateParameters();
 		}
 
 		protected override void OnPostCreate( bool loaded )

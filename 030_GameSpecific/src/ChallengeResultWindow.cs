@@ -33,11 +33,8 @@ namespace GameSpecific
 			noStats,
 		}
 
-		static ShowStatisticsMode statisticsMode;
 		static bool currentMissionWon;
 		static string currentMissionMedal;
-
-		public static ShowStatisticsMode StatisticsMode { get { return statisticsMode; } }
 
 		/// <summary>Whether the script marked the current mission won.</summary>
 		public static bool CurrentMissionWon { get { return currentMissionWon; } }
@@ -45,9 +42,9 @@ namespace GameSpecific
 		/// <summary>The medal the current mission was won with; empty when won without one.</summary>
 		public static string CurrentMissionMedal { get { return currentMissionMedal; } }
 
+		/// <summary>The result window shows no statistics.</summary>
 		public static void ShowStatistics( ShowStatisticsMode mode )
 		{
-			statisticsMode = mode;
 		}
 
 		public static void SetCurrentMissionWon()

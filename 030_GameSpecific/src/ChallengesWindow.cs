@@ -6,7 +6,7 @@ using GameSpecificEntities;
 namespace GameSpecific
 {
 	/// <summary>The challenges of the single player game (the types of the Challenges class), opened
-	/// on one challenge (and mission): it becomes the current one, and Return goes on to its missions.</summary>
+	/// on one challenge: it becomes the current one, and Return goes on to its missions.</summary>
 	public partial class ChallengesWindow : DefaultMenuWindow
 	{
 		/// <summary>The challenge (an index in <see cref="Challenges"/>) and the mission played last.</summary>
@@ -14,12 +14,10 @@ namespace GameSpecific
 		public static string CurrentMission;
 
 		readonly string challenge;
-		readonly string mission;
 
 		public ChallengesWindow( string challenge, string mission )
 		{
 			this.challenge = challenge;
-			this.mission = mission;
 		}
 
 		public static ReadOnlyCollection<ChallengesType> Challenges
@@ -50,8 +48,6 @@ namespace GameSpecific
 			int index = Challenges.IndexOf( EntityTypes.Instance.GetByName( challenge ) as ChallengesType );
 			if( index != -1 )
 				CurrentChallenge = index;
-			if( mission != null )
-				CurrentMission = mission;
 		}
 
 		public override bool Continue( string value )

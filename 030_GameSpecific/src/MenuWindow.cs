@@ -11,24 +11,15 @@ namespace GameSpecific
 	public class MenuWindow : GeneralWindow
 	{
 		/// <summary>The map the menus show behind them. Scenes are not written, so there is none to
-		/// show: it only knows whether a window shows it.</summary>
+		/// show.</summary>
 		public class BackgroundMap
 		{
-			bool shown;
-
-			public bool Shown
-			{
-				get { return shown; }
-			}
-
 			public void Attached()
 			{
-				shown = true;
 			}
 
 			public void Detached()
 			{
-				shown = false;
 			}
 		}
 

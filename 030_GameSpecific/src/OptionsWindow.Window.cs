@@ -440,8 +440,6 @@ namespace GameSpecific
 			static EComboBox.SelectedIndexChangeDelegate qu;
 			static EComboBox.SelectedIndexChangeDelegate EiVhNlWT5;
 			static ECheckBox.CheckedChangeDelegate N8E5QW9N5;
-			/// <summary>Whether the mouse buttons' page's Skip box is checked.</summary>
-			static bool skip;
 
 			/// <summary>Once the window is out: the key bindings in place of the options, on the first page.</summary>
 			void Tw8sRLpgT()
@@ -492,7 +490,8 @@ namespace GameSpecific
 			static int QUhlx4QYJ( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)pages ).Count; }
 			static void rb( psvTlMbT8snRModG9nh.hpZpCeblwQmvTOatVGM handler ) { psvTlMbT8snRModG9nh.aaj += handler; }
 			static object NBQKrNipo( EComboBox comboBox ) { return comboBox.SelectedIndex == -1 ? null : comboBox.Items[ comboBox.SelectedIndex ]; }
-			static void bZBMPcI7q( bool value ) { skip = value; }
+			// The mouse buttons' page's Skip box: no page of mouse buttons reads it.
+			static void bZBMPcI7q( bool value ) { }
 			static bool H3e898IRf( ECheckBox checkBox ) { return checkBox.Checked; }
 		}
 	}

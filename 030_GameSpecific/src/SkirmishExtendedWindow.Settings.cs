@@ -16,16 +16,12 @@ namespace GameSpecific
 			NoFlags,
 			/// <summary>The first to the caps to win (MapLaunchWindow.CapsToWin) wins.</summary>
 			FlagLimit,
-			/// <summary>Flags without a cap limit: the caps count when the time is up.</summary>
-			NoLimit,
 		}
 
 		public enum TimeLimitTypes
 		{
 			/// <summary>The match stops when the time is up, and the counts decide.</summary>
 			StopMatch,
-			/// <summary>The match goes on when the time is up.</summary>
-			ContinueMatch,
 		}
 
 		public static bool TowerModeActive;

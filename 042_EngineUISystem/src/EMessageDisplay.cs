@@ -20,8 +20,6 @@ namespace Engine.UISystem
 		List<KeyValuePair<string, ColorValue>> messages = new List<KeyValuePair<string, ColorValue>>();
 		List<float> messageTimes = new List<float>();
 
-		internal IList<KeyValuePair<string, ColorValue>> Messages { get { return messages.AsReadOnly(); } }
-
 		protected override void OnAttach()
 		{
 			base.OnAttach();

@@ -302,7 +302,7 @@ namespace Modules.Matchmaking
 			/// <summary>
 			/// While looking for games: searches the ports again when the broadcast timer runs out;
 			/// connects to the games found as a LAN peer and asks for their info (an empty packet);
-			/// reads the LAN packets; keeps the games found and the users on the channel, in order.
+			/// reads the LAN packets; keeps the games found, in order.
 			/// </summary>
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			static void k46LBpRqL(float delta)
@@ -352,7 +352,6 @@ namespace Modules.Matchmaking
 					}
 					SortStrings(infos);
 					global::System.Collections.Generic.List<global::Matchmaking.Matchmaking.Game> games = new global::System.Collections.Generic.List<global::Matchmaking.Matchmaking.Game>();
-					global::System.Collections.Generic.List<string> users = new global::System.Collections.Generic.List<string>();
 					foreach (string info in infos)
 					{
 						string[] array = (string[])Split(info, new char[1]);
@@ -361,14 +360,8 @@ namespace Modules.Matchmaking
 						{
 							games.Add(game);
 						}
-						if (StringEquals(array[9], channel) && !StartsWith(array[4], ConcatObject('\u0001')))
-						{
-							users.Add(array[4]);
-						}
 					}
-					SortStrings(users);
 					Games = (global::Matchmaking.Matchmaking.Game[])GamesToArray(games);
-					ChannelUsers = (string[])StringsToArray(users);
 				}
 				catch (System.Exception)
 				{

@@ -60,8 +60,6 @@ namespace Matchmaking
 		/// <summary>The provider logged in through; none when logged out.</summary>
 		public static Provider CurrentProvider { get; private set; }
 
-		public static uint UserID { get; private set; }
-
 		/// <summary>Logs in through the first provider that accepts; returns whether one did.</summary>
 		public static bool LogIn( string userName, string password, string service, string server, uint port )
 		{
@@ -76,7 +74,6 @@ namespace Matchmaking
 				if( !result )
 					continue;
 				CurrentProvider = provider;
-				UserID = userID;
 				Provider.UserName = userName;
 				Status = StatusValue.LoggedIn;
 				return true;
@@ -125,11 +122,9 @@ namespace Matchmaking
 			EngineApp.Instance.Tick -= OnTick;
 		}
 
-		/// <summary>Tells the provider the outcome of the game played.</summary>
+		/// <summary>The outcome of the game played: no provider keeps scores.</summary>
 		public static void AnnounceWon( bool won )
 		{
-			if( CurrentProvider != null )
-				CurrentProvider.AnnounceWon( won );
 		}
 
 		/// <summary>A game that a provider announced or found.</summary>
@@ -141,12 +136,9 @@ namespace Matchmaking
 				Name = name;
 				Type = type;
 				Map = map;
-				HostName = hostName;
 				MaxPlayers = maxPlayers;
 				NumPlayers = numPlayers;
-				Version = version;
 				Password = password;
-				InProgress = inProgress;
 			}
 
 			/// <summary>0 for no game.</summary>
@@ -154,13 +146,9 @@ namespace Matchmaking
 			public string Name { get; private set; }
 			public uint Type { get; private set; }
 			public string Map { get; private set; }
-			public string HostName { get; private set; }
 			public int MaxPlayers { get; private set; }
 			public int NumPlayers { get; private set; }
-			/// <summary>The file version of the host's program.</summary>
-			public string Version { get; private set; }
 			public string Password { get; private set; }
-			public bool InProgress { get; private set; }
 		}
 
 		/// <summary>A way to find and meet other players (a module answering LoggingIn).</summary>
@@ -174,9 +162,6 @@ namespace Matchmaking
 
 			/// <summary>The games found, in order.</summary>
 			public static Game[] Games { get; protected set; } = new Game[ 0 ];
-
-			/// <summary>The other players on the player's chat channel, in order.</summary>
-			public static string[] ChannelUsers { get; protected set; } = new string[ 0 ];
 
 			public abstract void LookForGames();
 
@@ -194,11 +179,6 @@ namespace Matchmaking
 			public abstract void SendChatMessage( string message, uint rgba );
 
 			public abstract void SwitchChannel( string channel );
-
-			/// <summary>Records the outcome of the game played; the base keeps no scores.</summary>
-			public virtual void AnnounceWon( bool won )
-			{
-			}
 
 			/// <summary>Logs out of the provider.</summary>
 			public virtual void Shutdown()

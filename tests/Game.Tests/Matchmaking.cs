@@ -59,17 +59,17 @@ namespace Game.Tests
 
 		public uint Announce( string name, string password )
 		{
-			return MM.CurrentProvider.AnnounceGame( 0, name, password, 1, 0, "map", 2, 2, new ReadOnlyCollection<uint>( new uint[] { MM.UserID } ) );
+			return MM.CurrentProvider.AnnounceGame( 0, name, password, 1, 0, "map", 2, 2, new ReadOnlyCollection<uint>( new uint[] { 0 } ) );
 		}
 
-		/// <summary>The games found: "ID name host".</summary>
+		/// <summary>The games found: "ID name".</summary>
 		public string Games
 		{
 			get
 			{
 				List<string> games = new List<string>();
 				foreach( MM.Game game in MM.Provider.Games )
-					games.Add( game.ID + " " + game.Name + " " + game.HostName.TrimStart( '\u0001' ) );
+					games.Add( game.ID + " " + game.Name );
 				return string.Join( ", ", games );
 			}
 		}
@@ -185,7 +185,7 @@ namespace Game.Tests
 			uint first = host.Announce( "Duel", "" );
 			guest.LookForGames();
 			TickUntil( () => guest.Games != "", both );
-			Assert.Equal( first + " Duel host", guest.Games );
+			Assert.Equal( first + " Duel", guest.Games );
 
 			host.Say( "hello" );
 			guest.Say( "hi" );

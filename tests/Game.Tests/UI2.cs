@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Net;
 using Bitmap = System.Drawing.Bitmap;
 using Engine;
@@ -195,11 +196,13 @@ namespace Game.Tests
 			return ScreenControlManager.Instance.Controls[ "Chat" ].Controls[ 0 ].Text;
 		}
 
+		/// <summary>The texts that the message display drew in the next step.</summary>
 		public string Messages()
 		{
+			string screen = Run.Captured( () => EngineApp.Instance.Run( new StringReader( "tick 0.04\nscreen\n" ) ) );
 			List<string> shown = new List<string>();
-			foreach( KeyValuePair<string, ColorValue> message in ( (EMessageDisplay)ScreenControlManager.Instance.Controls[ "Messages" ] ).Messages )
-				shown.Add( message.Key + " " + message.Value );
+			foreach( Capture text in Regex.Match( screen, "\n  Messages \\[EMessageDisplay\\][^\n]*\n((    text \"[^\n]*\n)*)" ).Groups[ 2 ].Captures )
+				shown.Add( text.Value.Trim() );
 			return string.Join( ", ", shown );
 		}
 	}
@@ -234,8 +237,8 @@ namespace Game.Tests
 				Assert.Equal( "Ann_", games[ 0 ].Input( "key Return\n" ) );
 				for( int n = 0; n < 20 && games[ 1 ].Messages() == ""; n++ )
 					games[ 1 ].Input( "tick 0.04\n" );
-				Assert.Equal( "Ann_hi 0 1 0 1", games[ 0 ].Messages() );
-				Assert.Equal( "Ann_hi 0 1 0 1", games[ 1 ].Messages() );
+				Assert.Equal( "text \"Ann_hi\"", games[ 0 ].Messages() );
+				Assert.Equal( "text \"Ann_hi\"", games[ 1 ].Messages() );
 
 				// Up brings the last message back.
 				Assert.Equal( "Ann_hi", games[ 0 ].Input( "key Return\nkey Up\n" ) );

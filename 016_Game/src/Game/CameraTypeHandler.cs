@@ -25,10 +25,7 @@ namespace Game
 		public static Degree Fov
 		{
 			get { return fov; }
-			set { fov = value; }
 		}
-
-		public EControl Owner { get { return owner; } }
 
 		public void SetAttached( EControl owner )
 		{
