@@ -67,6 +67,12 @@ namespace Game.Tests
 			return Input( "click MessageBoxWindow/OK\ntick 4\nscreen\n" );
 		}
 
+		/// <summary>The caps of the position in its game of the first day of the tournament.</summary>
+		static int Caps( int tournament, int position )
+		{
+			return Settings.CapsForTournamentDayPositionInTournament[ tournament + ", 0, " + position ];
+		}
+
 		static FlagStand Stand( int faction )
 		{
 			FlagStand stand = (FlagStand)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CtfStand" ), GameMap.Instance );
@@ -85,7 +91,7 @@ namespace Game.Tests
 			int player = PlayerPosition;
 
 			Assert.Contains( "CupResultWindow [CupResultWindow]", Play( "ContinueCupWindow", 3, 1 ) );
-			Assert.Equal( 3, ContinueTournamentWindow.Caps( 0, 0, player ) );
+			Assert.Equal( 3, Caps( 0, player ) );
 			string trophy = Input( "key Return\ntick 1\nscreen\nclick InfoMessageBoxWindow/Yes\ntick 1\nscreen\n" );
 			Assert.Contains( "Text [EControl] \"TournamentWon0\"", trophy );
 			Assert.NotNull( ProfilesWindow.CurrentProfile.Achievements[ "Cup0" ] );
@@ -93,7 +99,7 @@ namespace Game.Tests
 
 			// The other semi final was played meanwhile; its winner meets the player in the final.
 			int other = player < 2 ? 2 : 0;
-			int winner = ContinueTournamentWindow.Caps( 0, 0, other ) == 3 ? other : other + 1;
+			int winner = Caps( 0, other ) == 3 ? other : other + 1;
 			Assert.Equal( new int[] { Math.Min( player, winner ), Math.Max( player, winner ) }, CupWindow.PositionInTournamentForDayGamePositionInGame[ 1 ][ 0 ] );
 			Assert.Equal( 1, ProfilesWindow.Load( ProfilesWindow.CurrentProfile.File ).CupSettings.Day );
 		}
@@ -166,29 +172,25 @@ namespace Game.Tests
 			Assert.Equal( 3, Settings.CapsWonForTournamentPositionInTournament[ 1 ][ winner ] );
 			Assert.Equal( 3, Settings.CapsLostForTournamentPositionInTournament[ 1 ][ loser ] );
 
-			// The player's game, launched and never finished, is lost 0:3 when the day is played;
-			// the other game ended 3:2.
-			ReadOnlyCollection<int> mine = null, other = null;
+			// The player's game, launched and never finished, is lost 0:3 when the hub shows again
+			// and plays the day; the other game ended 3:2.
 			foreach( ReadOnlyCollection<int> positions in TournamentWindow.PositionInTournamentForDayGamePositionInGame[ 0 ] )
 			{
 				if( positions.Contains( player ) )
 				{
-					mine = positions;
 					foreach( int position in positions )
 						Settings.CapsForTournamentDayPositionInTournament[ "0, 0, " + position ] = -2;
 				}
 				else
-				{
-					other = positions;
 					TournamentResultWindow.CompleteResults( new int[] { 2, 3 }, 0, positions );
-				}
 			}
-			ContinueTournamentWindow.PlayDay();
+			ScreenControlManager.Instance.Controls.Add( new ContinueLeagueWindow() );
+			string hub = Input( "tick 1\nscreen\n" );
 			Assert.Equal( 1, Settings.Day );
-			Assert.Equal( 0, ContinueTournamentWindow.Caps( 0, 0, player ) );
+			Assert.Equal( 0, Caps( 0, player ) );
 			Assert.Equal( new int[] { 1, 1, 1, 1 }, Settings.GamesPlayedForTournamentPositionInTournament[ 0 ] );
-			// Winners first, each pair by its cap difference.
-			Assert.Equal( new int[] { mine[ 0 ] + mine[ 1 ] - player, other[ 1 ], other[ 0 ], player }, ContinueTournamentWindow.Standings( 0 ) );
+			// Winners first, each pair by its cap difference: the player last.
+			Assert.Contains( "4. " + ProfilesWindow.CurrentProfile.DisplayName + " 0 won 0:3\n\"", hub );
 		}
 	}
 }
