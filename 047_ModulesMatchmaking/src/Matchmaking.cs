@@ -32,9 +32,7 @@ namespace Matchmaking
 
 		public enum ConnectionStatusValue
 		{
-			Disconnected,
 			Connecting,
-			Connected,
 		}
 
 		/// <summary>The chat channel that the player is on after logging in.</summary>
@@ -98,7 +96,6 @@ namespace Matchmaking
 			( (NetPeer)Network.Peer ).Connect( endPoint, null );
 			connecting.Add( endPoint );
 			Status = StatusValue.Connecting;
-			ConnectionStatus = ConnectionStatusValue.Connecting;
 			EngineApp.Instance.Tick -= OnTick;
 			EngineApp.Instance.Tick += OnTick;
 		}
@@ -117,7 +114,6 @@ namespace Matchmaking
 			if( pending && !connected )
 				return;
 			Status = connected ? StatusValue.Connected : CurrentProvider != null ? StatusValue.LoggedIn : StatusValue.LoggedOut;
-			ConnectionStatus = connected ? ConnectionStatusValue.Connected : ConnectionStatusValue.Disconnected;
 			connecting.Clear();
 			EngineApp.Instance.Tick -= OnTick;
 		}
@@ -158,7 +154,7 @@ namespace Matchmaking
 			public static string UserName { get; internal set; }
 
 			/// <summary>Whether the player has the chat open.</summary>
-			public static bool ChatActive { get; set; }
+			public static bool ChatActive { get; }
 
 			/// <summary>The games found, in order.</summary>
 			public static Game[] Games { get; protected set; } = new Game[ 0 ];
