@@ -13,7 +13,6 @@ namespace GameEntities
 		public float LifeMax
 		{
 			get { return lifeMax; }
-			set { lifeMax = value; }
 		}
 	}
 

@@ -6,7 +6,7 @@ using Engine.MathEx;
 namespace GameEntities
 {
 	/// <summary>The rules of the game played on a map: the object the player points at, and the
-	/// image shown for an object, which listeners of <see cref="DeliverConditionalImage"/> choose.</summary>
+	/// listeners of <see cref="DeliverConditionalImage"/>, which choose the image shown for an object.</summary>
 	public class GameTypeHandler
 	{
 		public delegate void DeliverConditionalImageDelegate( MapObject obj, ref string[] typeNames, ref ColorValue color );
@@ -20,28 +20,15 @@ namespace GameEntities
 			get { return emphasizedObject; }
 			set { emphasizedObject = value; }
 		}
-
-		/// <summary>The image usage type names and colour to show for the object.</summary>
-		public void GetConditionalImage( MapObject obj, ref string[] typeNames, ref ColorValue color )
-		{
-			if( DeliverConditionalImage != null )
-				DeliverConditionalImage( obj, ref typeNames, ref color );
-		}
 	}
 
-	/// <summary>The real-time strategy game: the player selects objects and casts the spells of
-	/// the magician he plays.</summary>
+	/// <summary>The real-time strategy game: the player casts the spells of the magician he plays;
+	/// <see cref="ObjectSelected"/> tells of each object he selects.</summary>
 	public class RTSGameTypeHandler : GameTypeHandler
 	{
 		public delegate void ObjectSelectedDelegate( MapObject obj );
 
 		public static event ObjectSelectedDelegate ObjectSelected;
-
-		public void SelectObject( MapObject obj )
-		{
-			if( ObjectSelected != null )
-				ObjectSelected( obj );
-		}
 
 		/// <summary>Casts the player's spell of that index: at once, or, when it needs a target or a
 		/// place, made the magician's active spell.</summary>

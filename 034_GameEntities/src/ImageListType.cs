@@ -24,7 +24,7 @@ namespace GameEntities.CollectionEditorType
 	{
 		List<ImageUsageCollectionItem> usages = new List<ImageUsageCollectionItem>();
 
-		public Texture Texture { get; set; }
+		public Texture Texture { get; }
 
 		public List<ImageUsageCollectionItem> Usages
 		{
@@ -35,6 +35,6 @@ namespace GameEntities.CollectionEditorType
 	/// <summary>A usage of an image, named after its ImageUsages class.</summary>
 	public class ImageUsageCollectionItem
 	{
-		public string Name { get; set; }
+		public string Name { get; }
 	}
 }

@@ -36,7 +36,6 @@ namespace GameEntities
 		public int MaxSpawnedUnits
 		{
 			get { return maxSpawnedUnits; }
-			set { maxSpawnedUnits = value; }
 		}
 	}
 

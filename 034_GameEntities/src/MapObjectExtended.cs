@@ -18,6 +18,7 @@ namespace GameEntities
 		[FieldSerialize( "data" )]
 		EntityType data;
 
+		[FieldSerialize( "sounds" )]
 		List<SoundUsageCollectionItem> sounds = new List<SoundUsageCollectionItem>();
 
 		public List<EntityTypeCollectionItem<PropertyIDType>> PropertyIDs
@@ -28,7 +29,6 @@ namespace GameEntities
 		public EntityType Data
 		{
 			get { return data; }
-			set { data = value; }
 		}
 
 		/// <summary>The sounds of the objects of this type, each for its usage.</summary>
@@ -77,7 +77,6 @@ namespace GameEntities.CollectionEditorType
 		public T EntityType
 		{
 			get { return entityType; }
-			set { entityType = value; }
 		}
 
 		public static EntityTypeCollectionItem<T> Parse( string text )
@@ -95,13 +94,11 @@ namespace GameEntities.CollectionEditorType
 		public PropertyIDType EntityType
 		{
 			get { return entityType; }
-			set { entityType = value; }
 		}
 
 		public float Multiplier
 		{
 			get { return multiplier; }
-			set { multiplier = value; }
 		}
 	}
 

@@ -16,7 +16,6 @@ namespace GameEntities
 			None = 0,
 			OkButton = 1,
 			Yes = 2,
-			No = 4,
 			Modal = 8,
 			Critical = 16,
 			Info = 32,

@@ -23,19 +23,16 @@ namespace GameEntities
 		public ResourceType Resource
 		{
 			get { return resource; }
-			set { resource = value; }
 		}
 
 		public float ResourceMax
 		{
 			get { return resourceMax; }
-			set { resourceMax = value; }
 		}
 
 		public float RegenerationPerSecond
 		{
 			get { return regenerationPerSecond; }
-			set { regenerationPerSecond = value; }
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using Engine.EntitySystem;
 
 namespace GameEntities.CollectionEditorType
 {
@@ -6,8 +7,14 @@ namespace GameEntities.CollectionEditorType
 	/// from GameCommon.SoundUsages).</summary>
 	public class SoundUsageCollectionItem
 	{
-		public string Sound { get; set; }
+		[FieldSerialize( "sound" )]
+		string sound;
 
-		public string Usage { get; set; }
+		[FieldSerialize( "usage" )]
+		string usage;
+
+		public string Sound { get { return sound; } }
+
+		public string Usage { get { return usage; } }
 	}
 }

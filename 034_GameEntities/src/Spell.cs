@@ -22,19 +22,16 @@ namespace GameEntities
 		public ResourceType Resource
 		{
 			get { return resource; }
-			set { resource = value; }
 		}
 
 		public float ResourceExpense
 		{
 			get { return resourceExpense; }
-			set { resourceExpense = value; }
 		}
 
 		public float RecoveryTime
 		{
 			get { return recoveryTime; }
-			set { recoveryTime = value; }
 		}
 	}
 
@@ -162,7 +159,6 @@ namespace GameEntities
 		public TargetFactionType TargetFaction
 		{
 			get { return targetFaction; }
-			set { targetFaction = value; }
 		}
 	}
 
@@ -203,14 +199,12 @@ namespace GameEntities
 		public InfluenceType InfluenceType
 		{
 			get { return influenceType; }
-			set { influenceType = value; }
 		}
 
 		/// <summary>How long the influence lasts, in seconds.</summary>
 		public float InfluenceTime
 		{
 			get { return influenceTime; }
-			set { influenceTime = value; }
 		}
 	}
 
@@ -240,7 +234,6 @@ namespace GameEntities
 		public UnitType UnitType
 		{
 			get { return unitType; }
-			set { unitType = value; }
 		}
 	}
 
@@ -314,7 +307,6 @@ namespace GameEntities
 		public UnitType BuildingType
 		{
 			get { return buildingType; }
-			set { buildingType = value; }
 		}
 	}
 

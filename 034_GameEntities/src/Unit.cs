@@ -35,7 +35,6 @@ namespace GameEntities
 		public AIType InitialAI
 		{
 			get { return initialAI; }
-			set { initialAI = value; }
 		}
 	}
 

@@ -24,12 +24,6 @@ namespace GameEntities
 				set { damage = value; }
 			}
 
-			/// <summary>Property IDs of targets on which the damage is multiplied.</summary>
-			public List<PropertyIDFilterCollectionItem> PropertyIDFilters
-			{
-				get { return propertyIDFilters; }
-			}
-
 			/// <summary>The product of the multipliers of the filters that the property IDs match.</summary>
 			public float GetPropertyIDFilteredMultiplier( List<EntityTypeCollectionItem<PropertyIDType>> propertyIDs )
 			{

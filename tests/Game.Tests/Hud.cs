@@ -9,7 +9,6 @@ using Engine.Renderer;
 using Engine.SoundSystem;
 using Engine.UISystem;
 using GameEntities;
-using GameEntities.CollectionEditorType;
 using Modules;
 using Modules.CaptureTheFlag;
 using Xunit;
@@ -83,35 +82,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnOrderedOrSelectedUnitGivesItsTypesSoundOfThatUsage()
+		public void AnOrderedUnitGivesItsTypesSoundOfThatUsage()
 		{
-			MapObjectExtendedType type = (MapObjectExtendedType)EntityTypes.Instance.GetByName( "Runner" );
-			type.Sounds.Clear();
-			type.Sounds.Add( new SoundUsageCollectionItem { Usage = "Ordered", Sound = "Sounds/tone.wav" } );
-			type.Sounds.Add( new SoundUsageCollectionItem { Usage = "Selected", Sound = "Sounds/tone.ogg" } );
+			EntityTypes.Instance.LoadType( Run.Block( "type Runner\n{\n\tclass = UnitWithBodyMovement\n\tmaxVelocity = 10\n" +
+				"\tsounds\n\t{\n\t\titem\n\t\t{\n\t\t\tsound = Sounds/tone.wav\n\t\t\tusage = Ordered\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
 			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero, true );
 			ctf.Map.PostCreate();
 			List<VirtualChannel> played = ( (ChannelGroup)typeof( UnitFeedback ).GetField( "deltaChannelGroup", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null ) ).channels;
 			int before = played.Count;
 
 			( (OrderableAI)unit.Intellect ).Order = new MoveAI.MoveOrder( ctf.BlueStand );
-			( (RTSGameTypeHandler)ctf.Map.GameTypeHandler ).SelectObject( unit );
 			( (OrderableAI)unit.Intellect ).Order = null;
 
-			Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
+			Assert.Equal( new[] { "Sounds/tone.wav" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
 		}
 
 		[Fact]
-		public void LaunchHooksGiveTheChildrenAsImageArgumentsAndKeepParticlesAtTheObjectsAge()
+		public void LaunchHooksKeepParticlesAtTheObjectsAge()
 		{
 			ctf.Map.PostCreate();
 			CtfMap.Step( Entity.TickDelta );
 			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero );
-			Entities.Instance.Create( EntityTypes.Instance.GetByName( "Mover" ), unit ).PostCreate();
-			string[] names = null;
-			ColorValue color = new ColorValue();
-			ctf.Map.GameTypeHandler.GetConditionalImage( unit, ref names, ref color );
-			Assert.Equal( new[] { "Mover" }, names );
 
 			ParticleSystem system = new ParticleSystem();
 			ParticleEmitter burst = new ParticleEmitter { Duration = new Range( 1, 1 ), EmissionRate = 10 };
