@@ -47,8 +47,9 @@ namespace GameEntities
 			}
 		}
 
-		/// <summary>Go to the target (or stay, without one), fighting the enemies met on the way.</summary>
-		public class AggressiveMoveOrder : MoveOrder
+		/// <summary>Go to the target, fighting the enemies met on the way; without a target the order
+		/// ends at once.</summary>
+		public class AggressiveMoveOrder : AttackOrder
 		{
 			public AggressiveMoveOrder( MapObject target )
 				: base( target )
