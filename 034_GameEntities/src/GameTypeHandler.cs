@@ -20,6 +20,14 @@ namespace GameEntities
 			get { return emphasizedObject; }
 			set { emphasizedObject = value; }
 		}
+
+		/// <summary>The image usage type names and colour to show for the object (what the game's
+		/// display of an object asks; the listeners choose).</summary>
+		public void GetConditionalImage( MapObject obj, ref string[] typeNames, ref ColorValue color )
+		{
+			if( DeliverConditionalImage != null )
+				DeliverConditionalImage( obj, ref typeNames, ref color );
+		}
 	}
 
 	/// <summary>The real-time strategy game: the player casts the spells of the magician he plays;
@@ -29,6 +37,13 @@ namespace GameEntities
 		public delegate void ObjectSelectedDelegate( MapObject obj );
 
 		public static event ObjectSelectedDelegate ObjectSelected;
+
+		/// <summary>The player selects the object.</summary>
+		public void SelectObject( MapObject obj )
+		{
+			if( ObjectSelected != null )
+				ObjectSelected( obj );
+		}
 
 		/// <summary>Casts the player's spell of that index: at once, or, when it needs a target or a
 		/// place, made the magician's active spell.</summary>

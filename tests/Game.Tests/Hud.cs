@@ -82,27 +82,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnOrderedUnitGivesItsTypesSoundOfThatUsage()
+		public void AnOrderedOrSelectedUnitGivesItsTypesSoundOfThatUsage()
 		{
 			EntityTypes.Instance.LoadType( Run.Block( "type Runner\n{\n\tclass = UnitWithBodyMovement\n\tmaxVelocity = 10\n" +
-				"\tsounds\n\t{\n\t\titem\n\t\t{\n\t\t\tsound = Sounds/tone.wav\n\t\t\tusage = Ordered\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
+				"\tsounds\n\t{\n\t\titem\n\t\t{\n\t\t\tsound = Sounds/tone.wav\n\t\t\tusage = Ordered\n\t\t}\n" +
+				"\t\titem\n\t\t{\n\t\t\tsound = Sounds/tone.ogg\n\t\t\tusage = Selected\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
 			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero, true );
 			ctf.Map.PostCreate();
 			List<VirtualChannel> played = ( (ChannelGroup)typeof( UnitFeedback ).GetField( "deltaChannelGroup", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null ) ).channels;
 			int before = played.Count;
 
 			( (OrderableAI)unit.Intellect ).Order = new MoveAI.MoveOrder( ctf.BlueStand );
+			( (RTSGameTypeHandler)ctf.Map.GameTypeHandler ).SelectObject( unit );
 			( (OrderableAI)unit.Intellect ).Order = null;
 
-			Assert.Equal( new[] { "Sounds/tone.wav" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
+			Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
 		}
 
 		[Fact]
-		public void LaunchHooksKeepParticlesAtTheObjectsAge()
+		public void LaunchHooksGiveTheChildrenAsImageArgumentsAndKeepParticlesAtTheObjectsAge()
 		{
 			ctf.Map.PostCreate();
 			CtfMap.Step( Entity.TickDelta );
 			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero );
+			Entities.Instance.Create( EntityTypes.Instance.GetByName( "Mover" ), unit ).PostCreate();
+			string[] names = null;
+			ColorValue color = new ColorValue();
+			ctf.Map.GameTypeHandler.GetConditionalImage( unit, ref names, ref color );
+			Assert.Equal( new[] { "Mover" }, names );
 
 			ParticleSystem system = new ParticleSystem();
 			ParticleEmitter burst = new ParticleEmitter { Duration = new Range( 1, 1 ), EmissionRate = 10 };
