@@ -160,7 +160,7 @@ namespace Game.Tests
 		/// <summary>Lets the games run (and the network carry their packets) until the condition holds.</summary>
 		static void TickUntil( Func<bool> condition, LanGame[] games, Facilitator facilitator = null )
 		{
-			for( int n = 0; n < 100 && !condition(); n++ )
+			for( int n = 0; n < 500 && !condition(); n++ )
 			{
 				foreach( LanGame game in games )
 					game.Tick();

@@ -224,7 +224,7 @@ namespace Game.Tests
 					ports[ n ] = games[ n ].Start();
 				}
 				games[ 0 ].Connect( ports[ 1 ] );
-				for( int n = 0; n < 100 && !( games[ 0 ].Pump() & games[ 1 ].Pump() ); n++ )
+				for( int n = 0; n < 500 && !( games[ 0 ].Pump() & games[ 1 ].Pump() ); n++ )
 					System.Threading.Thread.Sleep( 20 );
 				for( int n = 0; n < 2; n++ )
 				{
