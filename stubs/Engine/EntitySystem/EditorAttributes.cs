@@ -7,26 +7,16 @@ namespace Engine.EntitySystem
 	[AttributeUsage( AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Method )]
 	public class LogicSystemBrowsableAttribute : Attribute
 	{
-		bool browsable;
-
 		public LogicSystemBrowsableAttribute( bool browsable )
 		{
-			this.browsable = browsable;
 		}
-
-		public bool Browsable { get { return browsable; } }
 	}
 
 	[AttributeUsage( AttributeTargets.Class )]
 	public class ExtendedFunctionalityDescriptorAttribute : Attribute
 	{
-		string typeName;
-
 		public ExtendedFunctionalityDescriptorAttribute( string typeName )
 		{
-			this.typeName = typeName;
 		}
-
-		public string TypeName { get { return typeName; } }
 	}
 }

@@ -111,8 +111,6 @@ namespace Engine.EntitySystem
 		public class ClassInfo
 		{
 			internal Type entityClass;
-
-			public Type EntityClass { get { return entityClass; } }
 		}
 
 		/// <summary>The entity class of that name; null when the program has none.</summary>

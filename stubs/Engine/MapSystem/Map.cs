@@ -21,7 +21,6 @@ namespace Engine.MapSystem
 		[Flags]
 		public enum FilterGroups
 		{
-			None = 0,
 			Buildings = 1,
 		}
 
@@ -167,7 +166,6 @@ namespace Engine.MapSystem
 		public Vec3 Scale
 		{
 			get { return scale; }
-			set { SetTransform( position, rotation, value ); }
 		}
 
 		/// <summary>The rotation at the step before (the stand-in keeps what is set).</summary>
@@ -275,7 +273,6 @@ namespace Engine.MapSystem
 
 	public enum EditorAlignmentMethods
 	{
-		None,
 	}
 
 	public class MapGeneralObjectType : MapObjectType

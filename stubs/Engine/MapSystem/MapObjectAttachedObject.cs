@@ -9,8 +9,6 @@ namespace Engine.MapSystem
 		internal MapObject owner;
 		bool visible = true;
 
-		public MapObject Owner { get { return owner; } }
-
 		public bool Visible
 		{
 			get { return visible; }

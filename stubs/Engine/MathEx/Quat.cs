@@ -53,13 +53,13 @@ namespace Engine.MathEx
 			return q * v;
 		}
 
-		/// <summary>The rotation that turns the X axis along the direction, the Z axis kept upward.</summary>
 		/// <summary>The direction the rotation turns the X axis to (the way an object faces).</summary>
 		public Vec3 GetForward()
 		{
 			return this * Vec3.XAxis;
 		}
 
+		/// <summary>The rotation that turns the X axis along the direction, the Z axis kept upward.</summary>
 		public static Quat FromDirectionZAxisUp( Vec3 direction )
 		{
 			float yaw = (float)Math.Atan2( direction.Y, direction.X ) / 2;

@@ -10,9 +10,6 @@ namespace Engine.PhysicsSystem
 	{
 		List<Vec3> lines = new List<Vec3>();
 
-		/// <summary>The lines added, two points a line.</summary>
-		public IList<Vec3> Lines { get { return lines.AsReadOnly(); } }
-
 		public void AddLine( Vec3 start, Vec3 end )
 		{
 			lines.Add( start );

@@ -96,9 +96,8 @@ namespace Engine.SoundSystem
 
 		public string Name { get { return name; } }
 
-		/// <summary>The seconds the sound lasts; the stand-in reads no sound data, so 0 unless a sound
-		/// system that decodes it sets it.</summary>
-		public float Length { get; protected set; }
+		/// <summary>The seconds the sound lasts; the stand-in reads no sound data, so 0.</summary>
+		public float Length { get; }
 
 		public void Dispose()
 		{

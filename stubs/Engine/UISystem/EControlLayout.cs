@@ -14,12 +14,6 @@ using Engine.Renderer;
 
 namespace Engine.UISystem
 {
-	/// <summary>Marks a control class that GUI files may use as a template.</summary>
-	[AttributeUsage( AttributeTargets.Class )]
-	public class BaseTemplateAttribute : Attribute
-	{
-	}
-
 	public partial class EControl
 	{
 		public delegate void DefaultEventDelegate( EControl sender );

@@ -12,13 +12,8 @@ namespace Engine.Utils
 	[AttributeUsage( AttributeTargets.Property )]
 	public class EditorLimitsRangeAttribute : Attribute
 	{
-		float min;
-		float max;
-
 		public EditorLimitsRangeAttribute( float min, float max )
 		{
-			this.min = min;
-			this.max = max;
 		}
 	}
 }

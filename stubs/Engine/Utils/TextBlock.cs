@@ -16,7 +16,6 @@ namespace Engine.Utils
 
 		string name;
 		string data;
-		TextBlock parent;
 		List<TextBlock> children = new List<TextBlock>();
 		List<Attribute> attributes = new List<Attribute>();
 
@@ -28,7 +27,6 @@ namespace Engine.Utils
 
 		public string Name { get { return name; } set { name = value ?? ""; } }
 		public string Data { get { return data; } set { data = value ?? ""; } }
-		public TextBlock Parent { get { return parent; } }
 		public IList<TextBlock> Children { get { return children.AsReadOnly(); } }
 		public IList<Attribute> Attributes { get { return attributes.AsReadOnly(); } }
 
@@ -50,7 +48,6 @@ namespace Engine.Utils
 			TextBlock child = new TextBlock();
 			child.Name = name;
 			child.Data = data;
-			child.parent = this;
 			children.Add( child );
 			return child;
 		}
