@@ -32,6 +32,13 @@ namespace Game.Tests
 			return writer.ToString();
 		}
 
+		/// <summary>The object's field that the stand-in keeps to itself (a type: its static field).</summary>
+		public static T Field<T>( object owner, string name )
+		{
+			Type type = owner as Type ?? owner.GetType();
+			return (T)type.GetField( name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic ).GetValue( owner is Type ? null : owner );
+		}
+
 		public static TextBlock Block( string text )
 		{
 			string error;
@@ -155,7 +162,7 @@ namespace Game.Tests
 		{
 			new EngineApp();
 			ChannelGroup group = SoundWorldExtended.CreateChannelGroup( "Music" );
-			Assert.Same( SoundWorld.Instance.MasterChannelGroup, group.Parent );
+			Assert.Same( SoundWorld.Instance.MasterChannelGroup, Run.Field<ChannelGroup>( group, "parent" ) );
 			SoundWorldExtended.ChannelGroupDescription last = SoundWorldExtended.ChannelGroups[ SoundWorldExtended.ChannelGroups.Count - 1 ];
 			Assert.Equal( "Music", last.Name );
 			Assert.Same( group, last.ChannelGroup );

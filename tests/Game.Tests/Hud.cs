@@ -135,17 +135,25 @@ namespace Game.Tests
 			ctf.Map.PostCreate();
 			Unit placed = ctf.Runner( ctf.Red, Vec3.Zero );
 			Unit other = ctf.Runner( ctf.Blue, Vec3.Zero );
-			Assert.False( EMiniMap.IsConditionalIconDrawn( other ) );
+			Assert.False( IsConditionalIconDrawn( other ) );
 			SpellConstructBuilding.ChoosingBuildingPlace = new MapObject[] { placed };
 			try
 			{
-				Assert.True( EMiniMap.IsConditionalIconDrawn( other ) );
-				Assert.False( EMiniMap.IsConditionalIconDrawn( placed ) );
+				Assert.True( IsConditionalIconDrawn( other ) );
+				Assert.False( IsConditionalIconDrawn( placed ) );
 			}
 			finally
 			{
 				SpellConstructBuilding.ChoosingBuildingPlace = null;
 			}
+		}
+
+		/// <summary>What the listeners of the minimap's DrawConditionalIcon decide for the object.</summary>
+		static bool IsConditionalIconDrawn( MapObject mapObject )
+		{
+			bool draw = false;
+			Run.Field<EMiniMap.DrawConditionalIconDelegate>( typeof( EMiniMap ), "DrawConditionalIcon" )?.Invoke( mapObject, ref draw );
+			return draw;
 		}
 	}
 }

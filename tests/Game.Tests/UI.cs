@@ -148,13 +148,14 @@ namespace Game.Tests
 			Assert.Equal( new ColorValue( 0, 0, 0 ), pass.Diffuse );
 			Assert.Null( pass.VertexProgramParameters );
 
-			SceneManager.Instance.FogMode = SceneManager.Instance.FogMode == FogMode.Linear ? FogMode.Exp : FogMode.Linear;
+			Action<bool> fogChanged = fogModeChanged => Run.Field<SceneManager.FogChangedDelegate>( SceneManager.Instance, "FogChanged" )?.Invoke( fogModeChanged );
+			fogChanged( true );
 			Assert.NotSame( pass, Assert.Single( Assert.Single( material.BaseMaterial.Techniques ).Passes ) );
 
 			water.SetShouldDelete();
 			EngineApp.Instance.Run( new StringReader( "tick 0.04\n" ) );
 			Assert.False( material.IsBaseMaterialInitialized() );
-			SceneManager.Instance.FogMode = FogMode.None;
+			fogChanged( true );
 			Assert.False( material.IsBaseMaterialInitialized() );
 		}
 
@@ -169,7 +170,7 @@ namespace Game.Tests
 			Assert.Equal( new ColorValue( 1, 1, 1 ), pass.Diffuse );
 			Assert.Equal( material.SpecularShininess, pass.Shininess );
 			Assert.True( pass.DepthWrite );
-			Assert.Empty( pass.TextureUnitStates );
+			Assert.Empty( Run.Field<System.Collections.Generic.List<TextureUnitState>>( pass, "textureUnitStates" ) );
 
 			// A new texture rebuilds the material; the emission layer is added on top, and its
 			// scale is inverted (an axis of 0 stays 0) and centred by the scroll.
@@ -177,9 +178,9 @@ namespace Game.Tests
 			material.EmissionMap.Texture = "Glow.png";
 			pass = Assert.Single( Assert.Single( material.BaseMaterial.Techniques ).Passes );
 			Assert.Equal( new ColorValue( 0, 0, 0 ), pass.SelfIllumination );
-			TextureUnitState unit = Assert.Single( pass.TextureUnitStates );
-			Assert.Equal( "Glow.png", unit.TextureName );
-			Assert.Equal( LayerBlendOperation.Add, unit.ColorOperation );
+			TextureUnitState unit = Assert.Single( Run.Field<System.Collections.Generic.List<TextureUnitState>>( pass, "textureUnitStates" ) );
+			Assert.Equal( "Glow.png", Run.Field<string>( unit, "textureName" ) );
+			Assert.Equal( LayerBlendOperation.Add, Run.Field<LayerBlendOperation>( unit, "colorOperation" ) );
 			Assert.Equal( new Vec2( 2, 0 ), unit.TextureScale );
 			Assert.Equal( new Vec2( -0.25f, -0.5f ), unit.TextureScroll );
 		}

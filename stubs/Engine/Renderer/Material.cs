@@ -10,15 +10,11 @@ namespace Engine.Renderer
 	{
 		None,
 		Clockwise,
-		Anticlockwise,
 	}
 
 	public enum FogMode
 	{
 		None,
-		Exp,
-		Exp2,
-		Linear,
 	}
 
 	public enum SceneBlendFactor
@@ -144,8 +140,6 @@ namespace Engine.Renderer
 		public SceneBlendFactor SourceBlendFactor { get; set; }
 		public SceneBlendFactor DestBlendFactor { get; set; }
 
-		public IList<TextureUnitState> TextureUnitStates { get { return textureUnitStates.AsReadOnly(); } }
-
 		/// <summary>Naming a vertex program of the program manager gives the pass its parameters.</summary>
 		public string VertexProgramName
 		{
@@ -201,14 +195,10 @@ namespace Engine.Renderer
 			TextureScale = new Vec2( 1, 1 );
 		}
 
-		public string TextureName { get { return textureName; } }
-
 		public TextureAddressingMode TextureAddressingMode { get; set; }
 		public Vec2 TextureScroll { get; set; }
 		public Radian TextureRotate { get; set; }
 		public Vec2 TextureScale { get; set; }
-
-		public LayerBlendOperation ColorOperation { get { return colorOperation; } }
 
 		public void SetTextureName( string name )
 		{

@@ -1,5 +1,5 @@
 // Engine stand-in: the renderer's world as data: the render system (no device: not Direct3D, no
-// shader model, so materials build their fixed-function techniques), the scene manager's fog, and
+// shader model, so materials build their fixed-function techniques), the scene manager's fog event,
 // the default viewport with its compositors, and the default camera.
 using System;
 using System.Collections.Generic;
@@ -28,23 +28,11 @@ namespace Engine.Renderer
 		public delegate void FogChangedDelegate( bool fogModeChanged );
 
 		static SceneManager instance = new SceneManager();
-		FogMode fogMode;
 
 		public static SceneManager Instance { get { return instance; } }
 
+		/// <summary>Raised when the scene's fog changes (the stand-in's scene has no fog to change).</summary>
 		public event FogChangedDelegate FogChanged;
-
-		public FogMode FogMode
-		{
-			get { return fogMode; }
-			set
-			{
-				bool changed = fogMode != value;
-				fogMode = value;
-				if( FogChanged != null )
-					FogChanged( changed );
-			}
-		}
 	}
 
 	public class CompositorInstance

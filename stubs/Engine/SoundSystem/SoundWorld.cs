@@ -13,8 +13,6 @@ namespace Engine.SoundSystem
 
 		internal List<VirtualChannel> channels = new List<VirtualChannel>();
 
-		public ChannelGroup Parent { get { return parent; } }
-
 		public float Volume { get; set; } = 1;
 
 		public void AddGroup( ChannelGroup group )
