@@ -71,12 +71,12 @@ namespace Engine.MapSystem
 		}
 
 		/// <summary>Where the map editor's camera stood and looked: the camera's place at the start.</summary>
-		public Vec3 EditorCameraPosition { get; set; }
+		public Vec3 EditorCameraPosition { get; }
 
-		public SphereDir EditorCameraDirection { get; set; }
+		public SphereDir EditorCameraDirection { get; }
 
 		/// <summary>The camera's field of view on the map.</summary>
-		public Degree Fov { get; set; } = new Degree( 90 );
+		public Degree Fov { get; } = new Degree( 90 );
 
 		Range nearFarClipDistance = new Range( 0.1f, 1000 );
 

@@ -130,8 +130,8 @@ namespace Engine.SoundSystem
 
 		public bool Pause { get; set; }
 
-		/// <summary>The seconds played; the stand-in outputs no audio, so it stays where it is set.</summary>
-		public float Time { get; set; }
+		/// <summary>The seconds played; the stand-in outputs no audio, so 0.</summary>
+		public float Time { get; }
 
 		public bool IsStopped()
 		{

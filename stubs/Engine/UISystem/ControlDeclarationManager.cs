@@ -3,13 +3,12 @@
 // (Control, Button, ListBox, ComboBox, CheckBox, TextBox, EditBox: the E... classes), its data the
 // control's name, its children the child controls:
 //   Control SkirmishWindow { Button mainMenu { text = Play  position = ScaleByResolution 400 600 } }
-// Attributes: text, visible, enable, backColor ("r g b a"), position and size ("<ScaleType> x y"),
-// horizontalAlign, verticalAlign. A missing file is missing art: an empty control.
+// Attributes: text, backColor ("r g b a"), position and size ("<ScaleType> x y"). A missing file is
+// missing art: an empty control.
 using System;
 using System.Globalization;
 using Engine.FileSystem;
 using Engine.MathEx;
-using Engine.Renderer;
 using Engine.Utils;
 
 namespace Engine.UISystem
@@ -32,7 +31,7 @@ namespace Engine.UISystem
 
 		static EControl Create( TextBlock block )
 		{
-			Type type = FindClass( "E" + block.Name ) ?? FindClass( block.Name );
+			Type type = FindClass( "E" + block.Name );
 			if( type == null )
 			{
 				Log.Warning( "ControlDeclarationManager: Unknown control class \"{0}\".", block.Name );
@@ -41,16 +40,12 @@ namespace Engine.UISystem
 			EControl control = (EControl)Activator.CreateInstance( type );
 			control.Name = block.Data;
 			control.Text = block.GetAttribute( "text", "" );
-			control.Visible = bool.Parse( block.GetAttribute( "visible", "True" ) );
-			control.Enable = bool.Parse( block.GetAttribute( "enable", "True" ) );
 			if( block.IsAttributeExist( "backColor" ) )
 				control.BackColor = ColorValue.Parse( block.GetAttribute( "backColor" ) );
 			if( block.IsAttributeExist( "position" ) )
 				control.Position = ParseScaleValue( block.GetAttribute( "position" ) );
 			if( block.IsAttributeExist( "size" ) )
 				control.Size = ParseScaleValue( block.GetAttribute( "size" ) );
-			control.HorizontalAlign = (HorizontalAlign)Enum.Parse( typeof( HorizontalAlign ), block.GetAttribute( "horizontalAlign", "Left" ) );
-			control.VerticalAlign = (VerticalAlign)Enum.Parse( typeof( VerticalAlign ), block.GetAttribute( "verticalAlign", "Top" ) );
 			foreach( TextBlock child in block.Children )
 				control.Controls.Add( Create( child ) );
 			return control;
