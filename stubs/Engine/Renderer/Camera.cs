@@ -57,13 +57,12 @@ namespace Engine.Renderer
 			direction = point - position;
 		}
 
-		/// <summary>The camera's view direction and the screen's right and up, with the Z axis up.</summary>
+		/// <summary>The camera's view direction and the screen's right and up, the fixed up direction up.</summary>
 		void GetAxes( out Vec3 forward, out Vec3 right, out Vec3 up )
 		{
 			forward = direction;
 			forward.Normalize();
-			Vec3 zAxis = Vec3.ZAxis;
-			Vec3.Cross( ref forward, ref zAxis, out right );
+			Vec3.Cross( ref forward, ref fixedUp, out right );
 			right.Normalize();
 			Vec3.Cross( ref right, ref forward, out up );
 		}
@@ -81,8 +80,8 @@ namespace Engine.Renderer
 			return new Ray( position, way * farClipDistance );
 		}
 
-		/// <summary>The point's place on the screen (0..1 from the left top), seen from the camera
-		/// with the Z axis up; a point behind the camera lands outside the screen.</summary>
+		/// <summary>The point's place on the screen (0..1 from the left top), seen from the camera;
+		/// a point behind the camera lands outside the screen.</summary>
 		public Vec2 ProjectToScreenCoordinates( Vec3 point )
 		{
 			Vec3 forward, right, up;
