@@ -21,7 +21,6 @@ namespace Engine.MapSystem
 		[Flags]
 		public enum FilterGroups
 		{
-			None = 0,
 			Buildings = 1,
 		}
 
@@ -72,12 +71,12 @@ namespace Engine.MapSystem
 		}
 
 		/// <summary>Where the map editor's camera stood and looked: the camera's place at the start.</summary>
-		public Vec3 EditorCameraPosition { get; set; }
+		public Vec3 EditorCameraPosition { get; }
 
-		public SphereDir EditorCameraDirection { get; set; }
+		public SphereDir EditorCameraDirection { get; }
 
 		/// <summary>The camera's field of view on the map.</summary>
-		public Degree Fov { get; set; } = new Degree( 90 );
+		public Degree Fov { get; } = new Degree( 90 );
 
 		Range nearFarClipDistance = new Range( 0.1f, 1000 );
 
@@ -167,7 +166,6 @@ namespace Engine.MapSystem
 		public Vec3 Scale
 		{
 			get { return scale; }
-			set { SetTransform( position, rotation, value ); }
 		}
 
 		/// <summary>The rotation at the step before (the stand-in keeps what is set).</summary>
@@ -275,7 +273,6 @@ namespace Engine.MapSystem
 
 	public enum EditorAlignmentMethods
 	{
-		None,
 	}
 
 	public class MapGeneralObjectType : MapObjectType

@@ -13,8 +13,6 @@ namespace Engine.SoundSystem
 
 		internal List<VirtualChannel> channels = new List<VirtualChannel>();
 
-		public ChannelGroup Parent { get { return parent; } }
-
 		public float Volume { get; set; } = 1;
 
 		public void AddGroup( ChannelGroup group )
@@ -96,9 +94,8 @@ namespace Engine.SoundSystem
 
 		public string Name { get { return name; } }
 
-		/// <summary>The seconds the sound lasts; the stand-in reads no sound data, so 0 unless a sound
-		/// system that decodes it sets it.</summary>
-		public float Length { get; protected set; }
+		/// <summary>The seconds the sound lasts; the stand-in reads no sound data, so 0.</summary>
+		public float Length { get; }
 
 		public void Dispose()
 		{
@@ -133,8 +130,8 @@ namespace Engine.SoundSystem
 
 		public bool Pause { get; set; }
 
-		/// <summary>The seconds played; the stand-in outputs no audio, so it stays where it is set.</summary>
-		public float Time { get; set; }
+		/// <summary>The seconds played; the stand-in outputs no audio, so 0.</summary>
+		public float Time { get; }
 
 		public bool IsStopped()
 		{
