@@ -95,7 +95,7 @@ namespace Game.Tests
 	public class ClassesTests
 	{
 		[Fact]
-		public void InitStopsAtTheBlankModuleListName()
+		public void InitStopsAtItsBlankSearchPattern()
 		{
 			// The search patterns and the module-list names are blank hidden strings: Mono's
 			// Directory.GetFiles refuses the blank pattern (and String.Replace the blank name).
