@@ -83,7 +83,7 @@ namespace GameSpecific
 
             protected override bool OnKeyDown(KeyEvent e)
             {
-                var ret = base.OnKeyDown(e);
+                var ret = base.OnKeyDown(e) || rv == (object)this;
 
                 AddButtonValue(new Event(typeof(EKeys), (int)e.Key));
 

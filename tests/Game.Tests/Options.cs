@@ -149,6 +149,24 @@ namespace Game.Tests
 			Assert.Null( Screen( "OptionsWindow/Options/ExportFileWindow" ) );
 		}
 
+		/// <summary>The options' key bindings page of the free camera.</summary>
+		static void ShowCameraKeys()
+		{
+			MenuTests.Start();
+			MenuTests.Input( "tick 1\nclick MainMenuWindow/MainMenu/Options\ntick 1\nclick OptionsWindow/Options//KeyBindings\ntick 1\n" +
+				"click OptionsWindow/Options/Tabs/ControlConfigurationPage1\ntick 0.1\n" );
+		}
+
+		[Fact]
+		public void EscapeEndsAKeyCaptureAndGoesNoFurther()
+		{
+			ShowCameraKeys();
+			Bind( "OptionsWindow/Options/1/Forward0", "Escape" );
+			MenuTests.Input( "tick 1\n" );
+			Assert.Equal( "W", Screen( "OptionsWindow/Options/1/Forward0" ).Text );
+			Assert.Equal( new string[] { "W" }, Input.GetBindings( "Forward", typeof( FreeCameraTypeHandler ) ) );
+		}
+
 		static void Played( EventSerializer.IncomingPacket packet )
 		{
 			packet.Read( ref played );
