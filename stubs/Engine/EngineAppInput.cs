@@ -1,8 +1,9 @@
 // Engine stand-in: the app's input state and input events. It knows the keys and mouse buttons held
 // down and where the mouse is (screen coordinates, 0 to 1). A key or mouse button going down or up
 // is offered first to the handlers of the app's KeyDown, KeyUp, MouseDown and MouseUp events (the
-// game's key bindings); unless one of them takes it, a key goes on to the screen's controls. A key
-// going down then types its character (the letters in lower case). More stand-in input commands:
+// game's key bindings); unless one of them takes it, a key goes on to the screen's controls, a mouse
+// button to the controls under the mouse (as "click" does). A key going down then types its character
+// (the letters in lower case). More stand-in input commands:
 //   keydown <key> / keyup <key>          holds a key down, lets it go
 //   mousedown <button> / mouseup <button>  the same for a mouse button (Left, Right, Middle)
 //   mouse <x> <y>                        moves the mouse there; in relative mode the mouse stays
@@ -99,12 +100,14 @@ namespace Engine
 				else if( command == "mousedown" )
 				{
 					mouseButtonsPressed.Add( button );
-					Offer( MouseDown, button );
+					if( !Offer( MouseDown, button ) )
+						screenControlManager.DoMouseButton( mousePosition, button, true );
 				}
 				else
 				{
 					mouseButtonsPressed.Remove( button );
-					Offer( MouseUp, button );
+					if( !Offer( MouseUp, button ) )
+						screenControlManager.DoMouseButton( mousePosition, button, false );
 				}
 				return true;
 			case "mouse":

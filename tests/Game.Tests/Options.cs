@@ -84,12 +84,12 @@ namespace Game.Tests
 			return schemes;
 		}
 
-		/// <summary>Presses the key on the key button, as a player does: the mouse over it, a click, the key.</summary>
-		static void Bind( string button, string key )
+		/// <summary>Gives the key button the input (a key, a mouse button), as a player does: the mouse over it, a click, the input.</summary>
+		static void Bind( string button, string input )
 		{
 			Engine.MathEx.Rect rect = Screen( button ).GetScreenRectangle();
-			MenuTests.Input( string.Format( System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}\nclick {2}\nkey {3}\n",
-				( rect.Left + rect.Right ) / 2, ( rect.Top + rect.Bottom ) / 2, button, key ) );
+			MenuTests.Input( string.Format( System.Globalization.CultureInfo.InvariantCulture, "mouse {0} {1}\nclick {2}\n{3}\n",
+				( rect.Left + rect.Right ) / 2, ( rect.Top + rect.Bottom ) / 2, button, input ) );
 		}
 
 		[Fact]
@@ -99,7 +99,7 @@ namespace Game.Tests
 			MenuTests.Input( "tick 1\nclick MainMenuWindow/MainMenu/Options\ntick 1\nclick OptionsWindow/Options//Volume0/Choice\nclick OptionsWindow/Options//KeyBindings\ntick 1\n" );
 			Assert.Equal( 0, SoundWorldExtended.ChannelGroups[ 0 ].ChannelGroup.Volume );
 			MenuTests.Input( "click OptionsWindow/Options/Tabs/" + Screen( "OptionsWindow/Options/Tabs" ).Controls[ 1 ].Name + "\ntick 0.1\n" );
-			Bind( "OptionsWindow/Options/1/Forward0", "Up" );
+			Bind( "OptionsWindow/Options/1/Forward0", "key Up" );
 			Assert.Equal( "Up", Screen( "OptionsWindow/Options/1/Forward0" ).Text );
 			Assert.Equal( new string[] { "Up" }, Input.GetBindings( "Forward", typeof( FreeCameraTypeHandler ) ) );
 
@@ -118,7 +118,7 @@ namespace Game.Tests
 			Assert.Contains( "Game.FreeCameraTypeHandler|Forward||Up\n", File.ReadAllText( mine ) );
 
 			// Loaded as the browser's Load does (the scheme becomes the options' one).
-			Bind( "OptionsWindow/Options/1/Forward0", "W" );
+			Bind( "OptionsWindow/Options/1/Forward0", "key W" );
 			OptionsWindow.tgibYUUWvM = File.ReadAllText( mine );
 			Assert.Equal( new string[] { "Up" }, Input.GetBindings( "Forward", typeof( FreeCameraTypeHandler ) ) );
 
@@ -161,10 +161,19 @@ namespace Game.Tests
 		public void EscapeEndsAKeyCaptureAndGoesNoFurther()
 		{
 			ShowCameraKeys();
-			Bind( "OptionsWindow/Options/1/Forward0", "Escape" );
+			Bind( "OptionsWindow/Options/1/Forward0", "key Escape" );
 			MenuTests.Input( "tick 1\n" );
 			Assert.Equal( "W", Screen( "OptionsWindow/Options/1/Forward0" ).Text );
 			Assert.Equal( new string[] { "W" }, Input.GetBindings( "Forward", typeof( FreeCameraTypeHandler ) ) );
+		}
+
+		[Fact]
+		public void AKeyButtonTakesTheRightMouseButton()
+		{
+			ShowCameraKeys();
+			Bind( "OptionsWindow/Options/1/Forward0", "mousedown Right\nmouseup Right" );
+			Assert.Equal( "RightButton", Screen( "OptionsWindow/Options/1/Forward0" ).Text );
+			Assert.Equal( new string[] { "RightButton" }, Input.GetBindings( "Forward", typeof( FreeCameraTypeHandler ) ) );
 		}
 
 		static void Played( EventSerializer.IncomingPacket packet )

@@ -1,6 +1,6 @@
 // Engine stand-in: Engine.UISystem controls. A control holds its state and its children, which are
 // looked up by name or by an "A/B" path; the stand-in input (EngineApp) raises the key, text and
-// click events on them.
+// mouse button events on them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -130,15 +130,27 @@ namespace Engine.UISystem
 			return OnKeyPress( e );
 		}
 
-		/// <summary>A click of the left button on this control: mouse down, then mouse up; none on a disabled control.</summary>
+		/// <summary>A click of the left button on this control: mouse down, then mouse up.</summary>
 		internal void DoClick()
 		{
+			DoMouseDown( EMouseButtons.Left );
+			DoMouseUp( EMouseButtons.Left );
+		}
+
+		/// <summary>A mouse button goes down on this control (none on a disabled control); whether the control took it.</summary>
+		internal bool DoMouseDown( EMouseButtons button )
+		{
 			if( !IsEnabledInHierarchy() )
-				return;
-			OnMouseDown( EMouseButtons.Left );
+				return false;
+			bool taken = OnMouseDown( button );
 			if( MouseDown != null )
-				MouseDown( this, EMouseButtons.Left );
-			OnMouseUp( EMouseButtons.Left );
+				MouseDown( this, button );
+			return taken;
+		}
+
+		internal bool DoMouseUp( EMouseButtons button )
+		{
+			return IsEnabledInHierarchy() && OnMouseUp( button );
 		}
 
 		internal void DumpTree( StringBuilder builder, int indent )

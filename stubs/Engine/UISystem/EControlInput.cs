@@ -81,6 +81,17 @@ namespace Engine.UISystem
 		{
 		}
 
+		/// <summary>Offers a mouse button going down or up at the point to the visible controls there, topmost
+		/// first and children before their parent, until one takes it or covers the mouse.</summary>
+		internal bool DoMouseButton( Vec2 point, EMouseButtons button, bool down )
+		{
+			for( int n = controls.Count - 1; n >= 0; n-- )
+				if( n < controls.Count && controls[ n ].visible && controls[ n ].GetScreenRectangle().IsContainsPoint( point ) &&
+					controls[ n ].DoMouseButton( point, button, down ) )
+					return true;
+			return ( down ? DoMouseDown( button ) : DoMouseUp( button ) ) || mouseCover;
+		}
+
 		/// <summary>The mouse moved (by the movement, in relative mode): the control, then its visible children.</summary>
 		internal void DoMouseMove( Vec2 movement )
 		{
