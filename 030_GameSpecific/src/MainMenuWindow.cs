@@ -44,6 +44,7 @@ namespace GameSpecific
 			window.Controls.Add( profile );
 
 			AddButton( "SinglePlayer", "Single player", delegate() { return new SinglePlayerWindow(); } );
+			AddButton( "Multiplayer", "Multiplayer", delegate() { return new MultiplayerChatWindow(); } );
 			AddButton( "Options", "Options", delegate() { return new OptionsWindow(); } );
 			AddButton( "Credits", "Credits", delegate() { return new CreditsWindow(); } );
 			EButton exit = AddButton( "Exit", "Exit", null );

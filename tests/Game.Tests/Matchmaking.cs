@@ -1,10 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
 using System.Threading;
 using Engine;
+using Engine.UISystem;
+using GameSpecific;
 using Lidgren.Network;
 using Xunit;
 using MM = Matchmaking.Matchmaking;
@@ -12,19 +13,42 @@ using MM = Matchmaking.Matchmaking;
 namespace Game.Tests
 {
 	/// <summary>A game started through the program's entry point (on an input that ends at once) in
-	/// its own application domain, logged in to the LAN, then driven as its menus would.</summary>
+	/// its own application domain, then driven through the stand-in's input: its multiplayer lobby.</summary>
 	public class LanGame : MarshalByRefObject
 	{
-		readonly List<string> chat = new List<string>();
+		const string Lobby = "MultiplayerChatWindow/Multiplayer/";
 
-		public void Start( string userName )
+		public void Start()
 		{
 			Console.SetIn( new StringReader( "" ) );
 			Console.SetOut( TextWriter.Null );
 			RamArchive.RamArchive.Write( EngineConfig.FileName, "Environment\n{\n\tnatFacilitatorURI = 127.0.0.1\n}\n" );
 			AppDomain.CurrentDomain.ExecuteAssembly( typeof( Screens ).Assembly.Location );
-			MM.ChatMessageReceived += delegate( string channel, string message ) { chat.Add( message ); };
-			Assert.True( MM.LogIn( userName, "", "", "", 0 ) );
+		}
+
+		/// <summary>Opens the lobby from the main menu and logs in again under the name typed.</summary>
+		public void OpenLobby( string userName )
+		{
+			Input( "click MainMenuWindow/MainMenu/Multiplayer\ntick 1\n" );
+			Type( "UserName", userName );
+			Click( "LogIn" );
+		}
+
+		public void Input( string commands )
+		{
+			EngineApp.Instance.Run( new StringReader( commands ) );
+		}
+
+		public void Click( string name )
+		{
+			Input( "click " + Lobby + name + "\n" );
+		}
+
+		/// <summary>Clicks the box, empties it and types the text.</summary>
+		public void Type( string box, string text )
+		{
+			Click( box );
+			Input( new StringBuilder().Insert( 0, "key Back\n", Text( box ).Length ) + "text " + text + "\n" );
 		}
 
 		public void Tick()
@@ -32,49 +56,26 @@ namespace Game.Tests
 			EngineApp.Instance.Run( new StringReader( "tick 0.1\n" ) );
 		}
 
-		public void LookForGames()
+		public string Text( string name )
 		{
-			MM.CurrentProvider.LookForGames();
+			return ScreenControlManager.Instance.Controls[ Lobby + name ].Text;
 		}
 
-		public void Say( string message )
+		/// <summary>The texts of the lobby control's children: the chat's lines, the games' buttons.</summary>
+		public string Lines( string name )
 		{
-			MM.CurrentProvider.SendChatMessage( message, 0 );
+			List<string> texts = new List<string>();
+			foreach( EControl child in ScreenControlManager.Instance.Controls[ Lobby + name ].Controls )
+				texts.Add( child.Text );
+			return string.Join( "|", texts );
 		}
 
-		public void SwitchChannel( string channel )
+		public bool Shown( string path )
 		{
-			MM.CurrentProvider.SwitchChannel( channel );
+			return ScreenControlManager.Instance.Controls[ path ] != null;
 		}
 
-		public void CancelGame()
-		{
-			MM.CurrentProvider.CancelGame();
-		}
-
-		public bool JoinGame( uint id, string password )
-		{
-			return MM.CurrentProvider.JoinGame( id, password );
-		}
-
-		public uint Announce( string name, string password )
-		{
-			return MM.CurrentProvider.AnnounceGame( 0, name, password, 1, 0, "map", 2, 2, new ReadOnlyCollection<uint>( new uint[] { 0 } ) );
-		}
-
-		/// <summary>The games found: "ID name".</summary>
-		public string Games
-		{
-			get
-			{
-				List<string> games = new List<string>();
-				foreach( MM.Game game in MM.Provider.Games )
-					games.Add( game.ID + " " + game.Name );
-				return string.Join( ", ", games );
-			}
-		}
-
-		public string Chat { get { return string.Join( "|", chat ); } }
+		public string SavedUserName { get { return ProfilesWindow.Load( ProfilesWindow.CurrentProfile.File ).MultiplayerUserName; } }
 
 		public MM.StatusValue Status { get { return MM.Status; } }
 
@@ -150,10 +151,10 @@ namespace Game.Tests
 			return (T)domain.CreateInstanceAndUnwrap( typeof( T ).Assembly.FullName, typeof( T ).FullName );
 		}
 
-		LanGame Start( string userName )
+		LanGame Start()
 		{
 			LanGame game = Create<LanGame>();
-			game.Start( userName );
+			game.Start();
 			return game;
 		}
 
@@ -177,56 +178,66 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AGameAnnouncedIsFoundChattedAboutCancelledAndJoined()
+		public void TheLobbyChatsOnItsChannelAndListsAnnouncesCancelsAndJoinsGames()
 		{
-			LanGame host = Start( "host" );
-			LanGame guest = Start( "guest" );
+			LanGame host = Start();
+			LanGame guest = Start();
 			LanGame[] both = { host, guest };
-			uint first = host.Announce( "Duel", "" );
-			guest.LookForGames();
-			TickUntil( () => guest.Games != "", both );
-			Assert.Equal( first + " Duel", guest.Games );
+			host.OpenLobby( "host" );
+			guest.OpenLobby( "guest" );
+			Assert.Equal( "guest", guest.SavedUserName );
+			Assert.Equal( "LoggedIn", guest.Text( "Status" ) );
 
-			host.Say( "hello" );
-			guest.Say( "hi" );
-			TickUntil( () => guest.Chat.Contains( "[host]: hello" ) && host.Chat.Contains( "[guest]: hi" ), both );
-			Assert.Equal( "[guest]: hi|[host]: hello", guest.Chat );
-			Assert.Equal( "[host]: hello|[guest]: hi", host.Chat );
+			host.Type( "GameName", "Locked" );
+			host.Type( "Password", "secret" );
+			host.Click( "Announce" );
+			TickUntil( () => guest.Lines( "Games" ) != "", both );
+			Assert.Equal( "Locked () 1/2", guest.Lines( "Games" ) );
 
-			host.CancelGame();
-			TickUntil( () => guest.Games == "", both );
-			Assert.Equal( "", guest.Games );
+			host.Type( "Message", "hello" );
+			host.Click( "Send" );
+			guest.Type( "Message", "hi" );
+			guest.Click( "Send" );
+			TickUntil( () => guest.Lines( "Chat" ).Contains( "hello" ) && host.Lines( "Chat" ).Contains( "hi" ), both );
+			Assert.Equal( "[guest]: hi|(Lobby) [host]: hello", guest.Lines( "Chat" ) );
+			Assert.Equal( "[host]: hello|(Lobby) [guest]: hi", host.Lines( "Chat" ) );
 
-			uint second = host.Announce( "Rematch", "" );
-			TickUntil( () => guest.Games != "", both );
-			Assert.True( guest.JoinGame( second, "" ) );
-			Assert.Equal( MM.StatusValue.Connecting, guest.Status );
-			TickUntil( () => guest.Status != MM.StatusValue.Connecting, both );
-			Assert.Equal( MM.StatusValue.Connected, guest.Status );
-		}
+			// Another channel; a private message: a blank word, then the user it is for.
+			guest.Type( "Channel", "Other" );
+			guest.Click( "SwitchChannel" );
+			host.Type( "Message", "elsewhere" );
+			host.Click( "Send" );
+			host.Type( "Channel", "Other" );
+			host.Click( "SwitchChannel" );
+			foreach( string to in new string[] { "somebody", "guest" } )
+			{
+				host.Type( "Message", "" );
+				host.Input( "key Space\ntext " + to + " psst\n" );
+				host.Click( "Send" );
+			}
+			TickUntil( () => guest.Lines( "Chat" ).Contains( "psst" ), both );
+			Assert.Equal( "[guest]: hi|(Lobby) [host]: hello|(Other) -->[host]: psst", guest.Lines( "Chat" ) );
 
-		[Fact]
-		public void ChatKeepsToItsChannelAndAddresseeAndJoiningToThePassword()
-		{
-			LanGame host = Start( "host" );
-			LanGame guest = Start( "guest" );
-			LanGame[] both = { host, guest };
-			host.LookForGames();
-			guest.LookForGames();
-			uint id = host.Announce( "Locked", "secret" );
-			TickUntil( () => guest.Games != "", both );
+			guest.Type( "Password", "guess" );
+			guest.Click( "Games/Locked" );
+			Assert.True( guest.Shown( "InfoMessageBoxWindow" ) );
+			guest.Input( "click InfoMessageBoxWindow/Yes\n" );
 
-			guest.SwitchChannel( "Other" );
-			host.Say( "elsewhere" );
-			host.SwitchChannel( "Other" );
-			// A private message: a blank word, then the user it is for.
-			host.Say( " somebody psst" );
-			host.Say( " guest psst" );
-			TickUntil( () => guest.Chat != "", both );
-			Assert.Equal( "-->[host]: psst", guest.Chat );
+			host.Click( "Cancel" );
+			TickUntil( () => guest.Lines( "Games" ) == "", both );
+			Assert.Equal( "", guest.Lines( "Games" ) );
 
-			Assert.False( guest.JoinGame( id, "" ) );
-			Assert.True( guest.JoinGame( id, "secret" ) );
+			host.Click( "Announce" );
+			TickUntil( () => guest.Lines( "Games" ) != "", both );
+			guest.Type( "Password", "secret" );
+			guest.Click( "Games/Locked" );
+			Assert.False( guest.Shown( "InfoMessageBoxWindow" ) );
+			TickUntil( () => guest.Text( "Status" ) != "LoggedIn" && guest.Text( "Status" ) != "Connecting", both );
+			Assert.Equal( "Connected", guest.Text( "Status" ) );
+
+			guest.Input( "key Escape\ntick 1\n" );
+			Assert.True( guest.Shown( "MainMenuWindow" ) );
+			Assert.Equal( MM.StatusValue.LoggedOut, guest.Status );
 		}
 
 		[Fact]
@@ -234,8 +245,8 @@ namespace Game.Tests
 		{
 			Facilitator facilitator = Create<Facilitator>();
 			facilitator.Start();
-			LanGame host = Start( "host" );
-			LanGame guest = Start( "guest" );
+			LanGame host = Start();
+			LanGame guest = Start();
 			host.RequestNATTraversal( 1000 );
 			guest.RequestNATTraversal( 1001 );
 			Assert.Equal( MM.StatusValue.TryingToConnect, guest.Status );
