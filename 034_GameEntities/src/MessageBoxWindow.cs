@@ -1,4 +1,6 @@
 using System;
+using Engine.EntitySystem;
+using Engine.MapSystem;
 using Engine.Renderer;
 using Engine.UISystem;
 
@@ -6,7 +8,8 @@ namespace GameEntities
 {
 	/// <summary>
 	/// A message on the screen with a headline and an OK button; the button calls the handler
-	/// given and closes the box. There is no GUI file for it: its controls are made here.
+	/// given and closes the box; it goes with the map it was made on. There is no GUI file for it:
+	/// its controls are made here.
 	/// </summary>
 	public class MessageBoxWindow : EControl
 	{
@@ -31,6 +34,7 @@ namespace GameEntities
 			VerticalAlign = verticalAlign;
 			TextBoxWindow.AddText( this, "Description", description );
 			TextBoxWindow.AddText( this, "Text", text );
+			TextBoxWindow.LeaveWithMap( this );
 			EButton button = new EButton();
 			button.Name = "OK";
 			button.Text = "OK";
@@ -44,7 +48,8 @@ namespace GameEntities
 		}
 	}
 
-	/// <summary>A text with a headline on the screen; minimized, only the headline stays.</summary>
+	/// <summary>A text (Description) with a headline (Text) on the screen; minimized, only the
+	/// headline stays. It goes with the map it was made on.</summary>
 	public class TextBoxWindow : EControl
 	{
 		public TextBoxWindow( string description, string text, HorizontalAlign horizontalAlign, VerticalAlign verticalAlign )
@@ -54,11 +59,12 @@ namespace GameEntities
 			VerticalAlign = verticalAlign;
 			AddText( this, "Description", description );
 			AddText( this, "Text", text );
+			LeaveWithMap( this );
 		}
 
 		public void Minimize()
 		{
-			Controls[ "Text" ].Visible = false;
+			Controls[ "Description" ].Visible = false;
 		}
 
 		internal static void AddText( EControl window, string name, string text )
@@ -67,6 +73,13 @@ namespace GameEntities
 			control.Name = name;
 			control.Text = text;
 			window.Controls.Add( control );
+		}
+
+		/// <summary>The window leaves the screen when the running map is destroyed.</summary>
+		internal static void LeaveWithMap( EControl window )
+		{
+			if( Map.Instance != null )
+				Map.Instance.Destroying += delegate( Entity map ) { window.SetShouldDetach(); };
 		}
 	}
 

@@ -6,6 +6,8 @@ using Engine;
 using Engine.EntitySystem;
 using Engine.MapSystem;
 using Engine.MathEx;
+using Engine.UISystem;
+using GameSpecific;
 using Xunit;
 
 namespace Game.Tests
@@ -114,6 +116,26 @@ namespace Game.Tests
 				map.SetShouldDelete();
 				EngineApp.Instance.Run( new StringReader( "tick 0.1\n" ) );
 			}
+		}
+
+		[Fact]
+		public void TheBoxesOfAScriptLeaveWithItsMapAndAMinimizedTextBoxKeepsItsHeadline()
+		{
+			MenuTests.Start();
+			MenuTests.LaunchableArena();
+			ScreenControlManager.Instance.Controls.Add( new SkirmishWindow() );
+			MenuTests.Input( "tick 1\nkey Return\ntick 2\n" );
+			MapSciptFunctions.MapSciptFunctions script = new MapSciptFunctions.MapSciptFunctions();
+			script.MakeMessageBox( "Body", "Headline", null );
+			script.MakeTextBox( "Body", "Headline", 5 );
+
+			string minimized = MenuTests.Input( "tick 6\nscreen\n" );
+			Assert.Contains( "TextBoxWindow [TextBoxWindow]\n    Description [EControl] \"Body\" (hidden)\n    Text [EControl] \"Headline\"\n", minimized );
+			// The arena's own box, shown first, leaves the map.
+			string left = MenuTests.Input( "click MessageBoxWindow/OK\ntick 4\nscreen\n" );
+			Assert.Null( GameEntities.GameMap.Instance );
+			Assert.DoesNotContain( "MessageBoxWindow", left );
+			Assert.DoesNotContain( "TextBoxWindow", left );
 		}
 	}
 }
