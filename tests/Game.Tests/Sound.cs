@@ -49,17 +49,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ReadHeaderReadsTheFormatAndSamplesOfAWaveFile()
+		public void TheProgramsSoundWorldReadsAWaveThroughItsHeaderAndRefusesAnEightBitOrNonRiffOne()
 		{
-			int channels, frequency;
-			byte[] data;
-			string error;
-			using( Stream stream = VirtualFile.Open( "Sounds/tone.wav" ) )
-				Assert.True( Read( stream, out channels, out frequency, out data, out error ) );
-			Assert.Null( error );
-			Assert.Equal( 1, channels );
-			Assert.Equal( 8000, frequency );
-			Assert.Equal( 800, data.Length );
+			MenuTests.Start();
+			Assert.Equal( "Sounds/tone.wav", Assert.IsType<SoundCore.SoundObject>( SoundWorld.Instance.SoundCreate( "Sounds/tone.wav", 0 ) ).Name );
+			string refused = VirtualFileSystem.GetRealPathByVirtual( "Sounds/refused.wav" );
+			foreach( Stream wave in new Stream[] { Wave( "RIFF", "WAVE", 1, 8, 4, 4 ), Wave( "RIFX", "WAVE", 1, 16, 4, 4 ) } )
+			{
+				File.WriteAllBytes( refused, ( (MemoryStream)wave ).ToArray() );
+				string output = Run.Captured( () => Assert.Null( SoundWorld.Instance.SoundCreate( "Sounds/refused.wav", 0 ) ) );
+				Assert.StartsWith( "Warning: Sounds/refused.wav: ", output );
+			}
 		}
 
 		[Fact]
@@ -68,14 +68,10 @@ namespace Game.Tests
 			int channels, frequency;
 			byte[] data;
 			string error;
-			Assert.False( Read( Wave( "RIFX", "WAVE", 1, 16, 4, 4 ), out channels, out frequency, out data, out error ) );
-			Assert.NotNull( error );
 			Assert.False( Read( Wave( "RIFF", "AVI ", 1, 16, 4, 4 ), out channels, out frequency, out data, out error ) );
 			Assert.Equal( "Internal invalid format", error );
 			Assert.False( Read( Wave( "RIFF", "WAVE", 3, 16, 4, 4 ), out channels, out frequency, out data, out error ) );
 			Assert.Equal( "Compressed Wave File", error );
-			Assert.False( Read( Wave( "RIFF", "WAVE", 1, 8, 4, 4 ), out channels, out frequency, out data, out error ) );
-			Assert.Contains( "8", error );
 		}
 
 		[Fact]
@@ -89,41 +85,6 @@ namespace Game.Tests
 			Assert.False( Read( Wave( "RIFF", "WAVE", 1, 16, -1, 0 ), out channels, out frequency, out data, out error ) );
 			Assert.NotNull( error );
 			Assert.Equal( 0, channels );
-		}
-	}
-
-	public class StreamingSoundTests
-	{
-		static StreamingSound Open( VirtualFileStream stream, out string output )
-		{
-			StreamingSound sound = new StreamingSound();
-			sound.StreamHandle = new OggVorbisStream( stream, true );
-			output = Run.Captured( sound.CreateStream );
-			return sound;
-		}
-
-		[Fact]
-		public void CreateStreamOpensTheDecoderOnTheFileAndDisposeClosesIt()
-		{
-			VirtualFileStream stream = VirtualFile.Open( "Sounds/tone.ogg" );
-			string output;
-			StreamingSound sound = Open( stream, out output );
-			Assert.Equal( "", output );
-			Assert.NotEqual( 0, stream.Position );
-			Assert.Equal( "", Run.Captured( sound.CreateStream ) );
-			sound.Dispose();
-			Assert.Null( sound.Decoder );
-			Assert.False( stream.CanRead );
-		}
-
-		[Fact]
-		public void CreateStreamWarnsWhenTheStreamEndsBeforeTheVorbisHeaders()
-		{
-			byte[] bytes = File.ReadAllBytes( VirtualFileSystem.GetRealPathByVirtual( "Sounds/tone.ogg" ) );
-			File.WriteAllBytes( VirtualFileSystem.GetRealPathByVirtual( "Sounds/cut.ogg" ), bytes.Take( 1000 ).ToArray() );
-			string output;
-			Open( VirtualFile.Open( "Sounds/cut.ogg" ), out output ).Dispose();
-			Assert.StartsWith( "Warning: ", output );
 		}
 	}
 
@@ -143,17 +104,52 @@ namespace Game.Tests
 
 	public class GameMusicTests
 	{
+		static VirtualChannel Channel()
+		{
+			return (VirtualChannel)typeof( GameMusic ).GetField( "musicChannel", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null );
+		}
+
 		static float Volume()
 		{
-			return ( (VirtualChannel)typeof( GameMusic ).GetField( "musicChannel", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null ) ).Volume;
+			return Channel().Volume;
+		}
+
+		[Fact]
+		public void TheCreditsStreamTheirOggThroughItsDecoderAndGetNoMusicOfABrokenOne()
+		{
+			string credits = VirtualFileSystem.GetRealPathByVirtual( "Sounds/Music/Credits.ogg" );
+			Directory.CreateDirectory( Path.GetDirectoryName( credits ) );
+			File.Copy( VirtualFileSystem.GetRealPathByVirtual( "Sounds/tone.ogg" ), credits, true );
+			try
+			{
+				MenuTests.Start();
+				Assert.DoesNotContain( "Warning", MenuTests.Input( "click MainMenuWindow/MainMenu/Credits\ntick 1\n" ) );
+				StreamingSound sound = Assert.IsType<StreamingSound>( Channel().CurrentSound );
+				Stream stream = Run.Field<Stream>( sound.StreamHandle, "allocatedMemory" );
+				Assert.NotEqual( 0, stream.Position );
+				GameMusic.MusicStop();
+				MenuTests.Input( "tick 2\n" );
+				Assert.False( stream.CanRead );
+
+				File.WriteAllText( credits, "not music" );
+				MenuTests.Start();
+				Assert.Contains( "Warning: ", MenuTests.Input( "click MainMenuWindow/MainMenu/Credits\ntick 1\n" ) );
+				Assert.Null( Channel() );
+			}
+			finally
+			{
+				File.Delete( credits );
+			}
 		}
 
 		[Fact]
 		public void MusicPlaysSwitchesWithAFadeAndStops()
 		{
 			EngineApp app = new EngineApp();
-			RamArchive.RamArchive.Write( "Sounds/Music/First.ogg", "" );
-			RamArchive.RamArchive.Write( "Sounds/Music/Second.ogg", "" );
+			Program.CreateModules();
+			Directory.CreateDirectory( VirtualFileSystem.GetRealPathByVirtual( "Sounds/Music" ) );
+			foreach( string music in new string[] { "First", "Second" } )
+				File.Copy( VirtualFileSystem.GetRealPathByVirtual( "Sounds/tone.ogg" ), VirtualFileSystem.GetRealPathByVirtual( "Sounds/Music/" + music + ".ogg" ), true );
 			GameMusic.MusicPlay( "Sounds/Music/First.ogg", true );
 			Assert.Equal( "Sounds/Music/First.ogg", GameMusic.Music );
 			Assert.Equal( 1, Volume() );

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using Engine;
+using Engine.SoundSystem;
 
 namespace Game
 {
@@ -21,6 +22,10 @@ namespace Game
 
 		internal static void CreateModules()
 		{
+			// The sound world of the OpenAL plug-in (053), as the engine makes the plug-in its configuration
+			// names; the app's default channel group goes under its master group.
+			SoundWorld.Instance = new OpenALSoundSystem.OpenALSoundWorld();
+			SoundWorld.Instance.MasterChannelGroup.AddGroup( EngineApp.Instance.DefaultSoundChannelGroup );
 			foreach( Type type in typeof( Program ).Assembly.GetTypes() )
 			{
 				if( !type.IsDefined( typeof( GameCommon.InitializableAttribute ), false ) )

@@ -32,7 +32,7 @@ namespace StreamingSounds
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		public void CreateStream()
+		public bool CreateStream()
 		{
 			if(Decoder!=null)
 			{
@@ -44,7 +44,9 @@ namespace StreamingSounds
 			if(!TryAttachDecoder(StreamHandle,Decoder))
 			{
 				LogWarning(StringCodec.DecodeBase64Unicode("TwBwAGUAbgBBAEwAUwBvAHUAbgBkAFMAeQBzAHQAZQBtADoAIABDAHIAZQBhAHQAaQBuAGcAIABzAG8AdQBuAGQAIABmAGEAaQBsAGUAZAAgACIAewAwAH0AIgAuAA=="),GetSoundName(this));
+				return false;
 			}
+			return true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -1,5 +1,6 @@
 // Engine stand-in: Engine.SoundSystem, data only (no audio output): the sound world and its tree
 // of channel groups under the master group, sounds created from files and the channels that play them.
+// A sound plug-in's sound world derives from it (its own sounds from Sound) and is set as the instance.
 using System;
 using System.Collections.Generic;
 using Engine.FileSystem;
@@ -37,6 +38,7 @@ namespace Engine.SoundSystem
 					instance = new SoundWorld();
 				return instance;
 			}
+			set { instance = value; }
 		}
 
 		public ChannelGroup MasterChannelGroup { get { return masterChannelGroup; } }
@@ -47,7 +49,7 @@ namespace Engine.SoundSystem
 		}
 
 		/// <summary>Creates the sound of a file; null when the file does not exist.</summary>
-		public Sound SoundCreate( string fileName, SoundMode mode )
+		public virtual Sound SoundCreate( string fileName, SoundMode mode )
 		{
 			if( !VirtualFile.Exists( fileName ) )
 				return null;
@@ -92,7 +94,7 @@ namespace Engine.SoundSystem
 			this.name = name;
 		}
 
-		public string Name { get { return name; } }
+		public string Name { get { return name; } set { name = value; } }
 
 		/// <summary>The seconds the sound lasts; the stand-in reads no sound data, so 0.</summary>
 		public float Length { get; }
