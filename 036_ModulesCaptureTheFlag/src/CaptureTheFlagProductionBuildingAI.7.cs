@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Engine.MathEx;
 using GameEntities;
 
@@ -149,26 +150,13 @@ namespace Modules.CaptureTheFlag
 
 					static void ByDistance( Vec3 position, List<Unit> units, bool ETA_instead_of_Length )
 					{
-						var orderedUnits = new SortedDictionary<float, Unit>();
+						// A stable sort: units at equal distance (on one spot at 0, or unreachable at
+						// infinity) keep their input order.
+						var orderedUnits = units.OrderBy( unit => ETA_instead_of_Length ? Methods.ETA( unit, position ) : ( unit.Position - position ).LengthFast() ).ToList();
 
-						foreach( var unit in units )
-						{
-							var distance = ( unit.Position - position ).LengthFast();
-
-							if( ETA_instead_of_Length )
-								distance = Methods.ETA( unit, position );
-
-							// Equal keys would make SortedDictionary.Add throw, so a duplicate key
-							// is nudged up by 1% until it is free; units at equal distance keep
-							// their input order.
-							while( orderedUnits.ContainsKey( distance ) )
-								distance *= 1.01f;
-
-							orderedUnits.Add( distance, unit );
-						}
 						// The list is rewritten in place in ascending key order.
 						units.Clear();
-						foreach( var item in orderedUnits.Values )
+						foreach( var item in orderedUnits )
 							units.Add( item );
 					}
 				}

@@ -503,6 +503,14 @@ type Normal
 			Assert.Equal( new[] { fighter, gunner, scout }, units );
 			Probe.ByETA( new Vec3( 30, 0, 0 ), units );
 			Assert.Equal( new[] { scout, fighter, gunner }, units );
+
+			// Ties keep their order, at 0 (on the spot) as at infinity (a tower does not move).
+			Unit second = map.Create<Unit>( "Tower", map.Ctf.Red, tower.Position );
+			units = new List<Unit> { second, fighter, tower };
+			Probe.ByDistance( tower.Position, units );
+			Assert.Equal( new[] { second, tower, fighter }, units );
+			Probe.ByETA( tower.Position, units );
+			Assert.Equal( new[] { fighter, second, tower }, units );
 		}
 
 		/// <summary>The estimates of the artificial player, reached as an AI derived from its class reaches them.</summary>
