@@ -136,8 +136,11 @@ namespace Game.Tests
 			Assert.Equal( new Vec3( 0, 0, 50 ), camera.Position );
 			Assert.True( camera.Direction.Equals( new SphereDir( MathFunctions.PI / 2, MathFunctions.DegToRad( 55 ) ).GetVector(), 0.0001f ) );
 
-			// Forward goes away from the direction. At the top of the range a move that also lifts is cut whole.
+			// It looks down, against the direction, and Forward goes where it looks. At the top of the range a
+			// move that also lifts is cut whole.
 			ManaMap.Input( "keydown W\ntick 0.5\nkeydown Q\ntick 0.5\nkeyup W\nkeyup Q\n" );
+			Vec3 looks = RendererWorld.Instance.DefaultCamera.Direction;
+			Assert.True( looks.Z < 0 && looks.Y < 0 );
 			Assert.InRange( camera.Position.Y, -10.1f, -9.9f );
 			Assert.Equal( 50, camera.Position.Z );
 

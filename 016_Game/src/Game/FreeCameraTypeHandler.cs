@@ -93,7 +93,7 @@ namespace Game
 				camera.Fov = CameraTypeHandler.Fov == (Degree)0 ? Map.Instance.Fov : CameraTypeHandler.Fov;
 
 				camera.Position = position;
-				camera.LookAt( position + ( direction.GetVector() * 100 ) );
+				camera.LookAt( position - ( direction.GetVector() * 100 ) );
 			}
 		}
 
