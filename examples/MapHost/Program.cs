@@ -181,9 +181,6 @@ namespace MapHost
 		static MagicianUnit Base( FactionType faction, Vec3 position, string name )
 		{
 			MagicianUnit unit = Create<MagicianUnit>( "ProductionBuilding", faction, position, name );
-			MapObjectAttachedMapObject store = new MapObjectAttachedMapObject();
-			store.MapObject = Create<ResourceRegenerator>( "CreditStore", null, position, null );
-			unit.Attach( store );
 			AI ai = (AI)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CtfAI" ), World.Instance );
 			ai.Faction = faction;
 			ai.Difficulty = (AIDifficultyType)EntityTypes.Instance.GetByName( difficulty );

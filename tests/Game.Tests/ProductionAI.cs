@@ -61,6 +61,13 @@ type Tower
 {
 	class = Unit
 	lifeMax = 200
+	attachedObjects
+	{
+		mapObject
+		{
+			type = CreditStore
+		}
+	}
 }
 type BuildTower
 {
@@ -411,6 +418,32 @@ type Normal
 			shrines[ 1 ].Die( null );
 			CtfMap.Step( 0.1f );
 			Assert.Equal( 4, map.RedBase.Spells.Count );
+		}
+
+		[Fact]
+		public void TheRegeneratorOfABuildingAFactionConstructsPoolsIntoItsProductionBuildings()
+		{
+			map.Ctf.Map.PostCreate();
+			ResourceType creditType = (ResourceType)EntityTypes.Instance.GetByName( "Credits" );
+			ResourceRegenerator credits = ResourceRegenerator.Get( map.RedBase, creditType );
+			credits.Resource = 40;
+			Spell build = map.Create<MagicianUnit>( "Builder", map.Ctf.Red, new Vec3( -30, 0, 0 ) ).Spells[ 0 ];
+			build.SetTarget( new Vec3( -30, 5, 0 ) );
+			Assert.True( build.Perform() );
+			Unit tower = (Unit)new List<Entity>( map.Ctf.Map.Children ).FindLast( delegate( Entity entity ) { return entity.Type.Name == "Tower"; } );
+
+			// The tower's own regenerator (its type's) joins the building's, which fills up; the tower gets the pool's plug.
+			Assert.Equal( 100, credits.Resource );
+			ResourceRegenerator plug = ResourceRegenerator.Get( tower, creditType );
+			plug.Resource = 30;
+			Assert.Equal( 30, credits.Resource );
+			// It refills at the building's rate and the tower's: 5 and 5 a second.
+			CtfMap.Step( 1 );
+			Assert.InRange( credits.Resource, 39, 41 );
+
+			tower.Die( null );
+			CtfMap.Step( 0.1f );
+			Assert.Empty( credits.AttachedObjects );
 		}
 
 		[Fact]

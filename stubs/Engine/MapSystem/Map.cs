@@ -127,14 +127,26 @@ namespace Engine.MapSystem
 		[FieldSerialize( "filterGroups" )]
 		Map.FilterGroups filterGroups;
 
+		[FieldSerialize( "attachedObjects" )]
+		internal List<AttachedMapObjectItem> attachedObjects = new List<AttachedMapObjectItem>();
+
 		/// <summary>The physics model file of the objects of this type.</summary>
 		public string PhysicsModel { get { return physicsModel; } }
 
 		/// <summary>The groups the objects of this type are in (e.g. Buildings).</summary>
 		public Map.FilterGroups FilterGroups { get { return filterGroups; } }
+
+		/// <summary>A map object that each object of the type gets attached when it is made, of the
+		/// type its block names ("attachedObjects { mapObject { type = CreditStore } }").</summary>
+		internal class AttachedMapObjectItem
+		{
+			[FieldSerialize( "type" )]
+			internal MapObjectType type;
+		}
 	}
 
-	/// <summary>An object placed on the map. When its type names a physics model, the object gets a
+	/// <summary>An object placed on the map. When it is made, it gets the map objects its type declares
+	/// attached, where it is. When its type names a physics model, the object gets a
 	/// copy of the model (loaded once through the model cache) in the physics world, placed where the
 	/// object is and moved with it.</summary>
 	public class MapObject : Entity
@@ -243,7 +255,16 @@ namespace Engine.MapSystem
 		{
 			base.OnPostCreate( loaded );
 			MapObjectType type = Type as MapObjectType;
-			if( type == null || type.PhysicsModel == "" )
+			if( type == null )
+				return;
+			foreach( MapObjectType.AttachedMapObjectItem item in type.attachedObjects )
+			{
+				MapObject obj = (MapObject)Entities.Instance.Create( item.type, Map.Instance );
+				obj.Position = position;
+				obj.PostCreate();
+				Attach( new MapObjectAttachedMapObject { MapObject = obj } );
+			}
+			if( type.PhysicsModel == "" )
 				return;
 			PhysicsModel declaration = ModelCache.ModelRegistry.GetInstance().LoadModel( type.PhysicsModel );
 			if( declaration == null )
