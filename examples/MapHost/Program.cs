@@ -2,7 +2,7 @@
 // in code when the map launches (Data/Types/MapHost.type holds its types), launches the map with
 // the chosen script through the game's own launch (the skirmish window: the map Maps/MapHost with
 // its script assembly beside it), steps it on standard input and prints what the script shows.
-//   MapHost <script> [Bronze|Silver|Gold]      e.g. MapHost 003_MapScript Gold
+//   MapHost <script> [Bronze|Silver|Gold|Idle]      e.g. MapHost 003_MapScript Gold
 // Besides the engine's commands (click, tick, key, screen, quit ...) it takes:
 //   cap player|ai     a runner of that side takes the other side's flag and brings it home
 //   cast <n>          the player's production building casts its spell n
@@ -132,6 +132,7 @@ namespace MapHost
 			aiStand = Create<FlagStand>( "PigStand", blue, new Vec3( 40, 0, 0 ), "PigStand_1" );
 			playerBase = Base( red, new Vec3( -50, 0, 0 ), "ProductionBuilding_0" );
 			aiBase = Base( blue, new Vec3( 50, 0, 0 ), "ProductionBuilding_1" );
+			Console.WriteLine( "{0} is played by {1}", aiBase.Name, aiBase.Intellect.Type.Name );
 			Create<Unit>( "PowerPlant", red, new Vec3( -45, 10, 0 ), "PowerPlant_0" );
 			Create<Unit>( "PowerPlant", blue, new Vec3( 45, 10, 0 ), "PowerPlant_1" );
 			Create<MapObject>( "ClickingBox", null, new Vec3( 0, -10, 0 ), "ClickingBox_0" );
@@ -183,9 +184,13 @@ namespace MapHost
 			MagicianUnit unit = Create<MagicianUnit>( "ProductionBuilding", faction, position, name );
 			AI ai = (AI)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CtfAI" ), World.Instance );
 			ai.Faction = faction;
-			ai.Difficulty = (AIDifficultyType)EntityTypes.Instance.GetByName( difficulty );
 			unit.Intellect = ai;
-			ai.PostCreate();
+			// The computer's AI gets the difficulty once it controls its building (a difficulty may hand the
+			// building to another intellect), then the building's intellect starts. The player's AI hands
+			// the building to the player as it starts.
+			if( faction != PlayerAvatar.Faction )
+				ai.Difficulty = (AIDifficultyType)EntityTypes.Instance.GetByName( difficulty );
+			unit.Intellect.PostCreate();
 			return unit;
 		}
 
