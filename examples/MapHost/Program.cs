@@ -11,6 +11,7 @@
 //   count <type>      prints how many objects of that type the map has
 //   look <name>       the camera looks at the object of that name (click GameWindow clicks it)
 //   go <name>         the player's next spawned unit (each in turn) goes to that object (a region ...)
+//   camera            prints where the camera is and the way it looks
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,8 +59,8 @@ namespace MapHost
 			GameMap.Launched += BuildMap;
 			EngineApp.Instance.Tick += delegate( float delta ) { Report(); };
 
-			// As the player does: the skirmish window, the map chosen, Return.
-			Game.Screens.ShowMainScreen();
+			// As the player does: the skirmish window alone on the screen, as the single player window hands on
+			// to it, the map chosen, Return. The launch takes it away; leaving the map shows the main screen.
 			ScreenControlManager.Instance.Controls.Add( new SkirmishWindow() );
 			if( !Execute( "tick 1\nkey Return\ntick 2" ) )
 				return 1;
@@ -77,7 +78,7 @@ namespace MapHost
 			string argument = words.Length == 2 ? words[ 1 ] : null;
 			try
 			{
-				switch( argument != null ? words[ 0 ] : "" )
+				switch( argument != null || line == "camera" ? words[ 0 ] : "" )
 				{
 				case "cap":
 					bool ai = argument == "ai";
@@ -100,6 +101,10 @@ namespace MapHost
 				case "look":
 					Look( (MapObject)Entities.Instance.GetByName( argument ) );
 					break;
+				case "camera":
+					Camera camera = RendererWorld.Instance.DefaultCamera;
+					Console.WriteLine( "camera at {0}, looking toward {1}", camera.Position, camera.Direction );
+					break;
 				case "go":
 					playerBase.SpawnedUnits[ moves++ % playerBase.SpawnedUnits.Count ].Position = ( (MapObject)Entities.Instance.GetByName( argument ) ).Position;
 					break;
@@ -113,7 +118,7 @@ namespace MapHost
 				Exception cause = e.GetBaseException();
 				MethodBase site = null;
 				foreach( System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace( cause ).GetFrames() )
-					if( site == null && frame.GetMethod().DeclaringType.Namespace != "System" && !frame.GetMethod().DeclaringType.Namespace.StartsWith( "System." ) )
+					if( site == null && frame.GetMethod().DeclaringType.Namespace != "System" && !( frame.GetMethod().DeclaringType.Namespace ?? "" ).StartsWith( "System." ) )
 						site = frame.GetMethod();
 				Console.WriteLine( "The script stopped: {0} in {1}.{2}", cause.GetType().Name, site.DeclaringType.Name, site.Name );
 				return false;
