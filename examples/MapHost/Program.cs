@@ -2,7 +2,7 @@
 // in code when the map launches (Data/Types/MapHost.type holds its types), launches the map with
 // the chosen script through the game's own launch (the skirmish window: the map Maps/MapHost with
 // its script assembly beside it), steps it on standard input and prints what the script shows.
-//   MapHost <script> [Bronze|Silver|Gold]      e.g. MapHost 003_MapScript Gold
+//   MapHost <script> [Bronze|Silver|Gold|Idle]      e.g. MapHost 003_MapScript Gold
 // Besides the engine's commands (click, tick, key, screen, quit ...) it takes:
 //   cap player|ai     a runner of that side takes the other side's flag and brings it home
 //   cast <n>          the player's production building casts its spell n
@@ -11,6 +11,7 @@
 //   count <type>      prints how many objects of that type the map has
 //   look <name>       the camera looks at the object of that name (click GameWindow clicks it)
 //   go <name>         the player's next spawned unit (each in turn) goes to that object (a region ...)
+//   camera            prints where the camera is and the way it looks
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -58,8 +59,8 @@ namespace MapHost
 			GameMap.Launched += BuildMap;
 			EngineApp.Instance.Tick += delegate( float delta ) { Report(); };
 
-			// As the player does: the skirmish window, the map chosen, Return.
-			Game.Screens.ShowMainScreen();
+			// As the player does: the skirmish window alone on the screen, as the single player window hands on
+			// to it, the map chosen, Return. The launch takes it away; leaving the map shows the main screen.
 			ScreenControlManager.Instance.Controls.Add( new SkirmishWindow() );
 			if( !Execute( "tick 1\nkey Return\ntick 2" ) )
 				return 1;
@@ -77,7 +78,7 @@ namespace MapHost
 			string argument = words.Length == 2 ? words[ 1 ] : null;
 			try
 			{
-				switch( argument != null ? words[ 0 ] : "" )
+				switch( argument != null || line == "camera" ? words[ 0 ] : "" )
 				{
 				case "cap":
 					bool ai = argument == "ai";
@@ -100,6 +101,10 @@ namespace MapHost
 				case "look":
 					Look( (MapObject)Entities.Instance.GetByName( argument ) );
 					break;
+				case "camera":
+					Camera camera = RendererWorld.Instance.DefaultCamera;
+					Console.WriteLine( "camera at {0}, looking toward {1}", camera.Position, camera.Direction );
+					break;
 				case "go":
 					playerBase.SpawnedUnits[ moves++ % playerBase.SpawnedUnits.Count ].Position = ( (MapObject)Entities.Instance.GetByName( argument ) ).Position;
 					break;
@@ -113,7 +118,7 @@ namespace MapHost
 				Exception cause = e.GetBaseException();
 				MethodBase site = null;
 				foreach( System.Diagnostics.StackFrame frame in new System.Diagnostics.StackTrace( cause ).GetFrames() )
-					if( site == null && frame.GetMethod().DeclaringType.Namespace != "System" && !frame.GetMethod().DeclaringType.Namespace.StartsWith( "System." ) )
+					if( site == null && frame.GetMethod().DeclaringType.Namespace != "System" && !( frame.GetMethod().DeclaringType.Namespace ?? "" ).StartsWith( "System." ) )
 						site = frame.GetMethod();
 				Console.WriteLine( "The script stopped: {0} in {1}.{2}", cause.GetType().Name, site.DeclaringType.Name, site.Name );
 				return false;
@@ -132,6 +137,7 @@ namespace MapHost
 			aiStand = Create<FlagStand>( "PigStand", blue, new Vec3( 40, 0, 0 ), "PigStand_1" );
 			playerBase = Base( red, new Vec3( -50, 0, 0 ), "ProductionBuilding_0" );
 			aiBase = Base( blue, new Vec3( 50, 0, 0 ), "ProductionBuilding_1" );
+			Console.WriteLine( "{0} is played by {1}", aiBase.Name, aiBase.Intellect.Type.Name );
 			Create<Unit>( "PowerPlant", red, new Vec3( -45, 10, 0 ), "PowerPlant_0" );
 			Create<Unit>( "PowerPlant", blue, new Vec3( 45, 10, 0 ), "PowerPlant_1" );
 			Create<MapObject>( "ClickingBox", null, new Vec3( 0, -10, 0 ), "ClickingBox_0" );
@@ -181,14 +187,15 @@ namespace MapHost
 		static MagicianUnit Base( FactionType faction, Vec3 position, string name )
 		{
 			MagicianUnit unit = Create<MagicianUnit>( "ProductionBuilding", faction, position, name );
-			MapObjectAttachedMapObject store = new MapObjectAttachedMapObject();
-			store.MapObject = Create<ResourceRegenerator>( "CreditStore", null, position, null );
-			unit.Attach( store );
 			AI ai = (AI)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CtfAI" ), World.Instance );
 			ai.Faction = faction;
-			ai.Difficulty = (AIDifficultyType)EntityTypes.Instance.GetByName( difficulty );
 			unit.Intellect = ai;
-			ai.PostCreate();
+			// The computer's AI gets the difficulty once it controls its building (a difficulty may hand the
+			// building to another intellect), then the building's intellect starts. The player's AI hands
+			// the building to the player as it starts.
+			if( faction != PlayerAvatar.Faction )
+				ai.Difficulty = (AIDifficultyType)EntityTypes.Instance.GetByName( difficulty );
+			unit.Intellect.PostCreate();
 			return unit;
 		}
 

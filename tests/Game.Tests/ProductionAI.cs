@@ -61,6 +61,13 @@ type Tower
 {
 	class = Unit
 	lifeMax = 200
+	attachedObjects
+	{
+		mapObject
+		{
+			type = CreditStore
+		}
+	}
 }
 type BuildTower
 {
@@ -414,6 +421,32 @@ type Normal
 		}
 
 		[Fact]
+		public void TheRegeneratorOfABuildingAFactionConstructsPoolsIntoItsProductionBuildings()
+		{
+			map.Ctf.Map.PostCreate();
+			ResourceType creditType = (ResourceType)EntityTypes.Instance.GetByName( "Credits" );
+			ResourceRegenerator credits = ResourceRegenerator.Get( map.RedBase, creditType );
+			credits.Resource = 40;
+			Spell build = map.Create<MagicianUnit>( "Builder", map.Ctf.Red, new Vec3( -30, 0, 0 ) ).Spells[ 0 ];
+			build.SetTarget( new Vec3( -30, 5, 0 ) );
+			Assert.True( build.Perform() );
+			Unit tower = (Unit)new List<Entity>( map.Ctf.Map.Children ).FindLast( delegate( Entity entity ) { return entity.Type.Name == "Tower"; } );
+
+			// The tower's own regenerator (its type's) joins the building's, which fills up; the tower gets the pool's plug.
+			Assert.Equal( 100, credits.Resource );
+			ResourceRegenerator plug = ResourceRegenerator.Get( tower, creditType );
+			plug.Resource = 30;
+			Assert.Equal( 30, credits.Resource );
+			// It refills at the building's rate and the tower's: 5 and 5 a second.
+			CtfMap.Step( 1 );
+			Assert.InRange( credits.Resource, 39, 41 );
+
+			tower.Die( null );
+			CtfMap.Step( 0.1f );
+			Assert.Empty( credits.AttachedObjects );
+		}
+
+		[Fact]
 		public void ANoMagicInfluenceOnAUnitTakesTheMagicOfItsProductionBuildingForATime()
 		{
 			map.Ctf.Map.PostCreate();
@@ -503,6 +536,14 @@ type Normal
 			Assert.Equal( new[] { fighter, gunner, scout }, units );
 			Probe.ByETA( new Vec3( 30, 0, 0 ), units );
 			Assert.Equal( new[] { scout, fighter, gunner }, units );
+
+			// Ties keep their order, at 0 (on the spot) as at infinity (a tower does not move).
+			Unit second = map.Create<Unit>( "Tower", map.Ctf.Red, tower.Position );
+			units = new List<Unit> { second, fighter, tower };
+			Probe.ByDistance( tower.Position, units );
+			Assert.Equal( new[] { second, tower, fighter }, units );
+			Probe.ByETA( tower.Position, units );
+			Assert.Equal( new[] { fighter, second, tower }, units );
 		}
 
 		/// <summary>The estimates of the artificial player, reached as an AI derived from its class reaches them.</summary>
