@@ -12,6 +12,7 @@
 //   look <name>       the camera looks at the object of that name (click GameWindow clicks it)
 //   go <name>         the player's next spawned unit (each in turn) goes to that object (a region ...)
 //   camera            prints where the camera is and the way it looks
+//   leave             the player leaves the map (what the game's in-game menu, not in this code, would do)
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -78,7 +79,7 @@ namespace MapHost
 			string argument = words.Length == 2 ? words[ 1 ] : null;
 			try
 			{
-				switch( argument != null || line == "camera" ? words[ 0 ] : "" )
+				switch( argument != null || line == "camera" || line == "leave" ? words[ 0 ] : "" )
 				{
 				case "cap":
 					bool ai = argument == "ai";
@@ -104,6 +105,9 @@ namespace MapHost
 				case "camera":
 					Camera camera = RendererWorld.Instance.DefaultCamera;
 					Console.WriteLine( "camera at {0}, looking toward {1}", camera.Position, camera.Direction );
+					break;
+				case "leave":
+					GameWorld.Instance.ExitMap();
 					break;
 				case "go":
 					playerBase.SpawnedUnits[ moves++ % playerBase.SpawnedUnits.Count ].Position = ( (MapObject)Entities.Instance.GetByName( argument ) ).Position;
