@@ -142,7 +142,7 @@ namespace Engine.EntitySystem
 		}
 
 		/// <summary>The class of that name (or full name) that derives from the base class.</summary>
-		static Type FindClass( string name, Type baseClass )
+		internal static Type FindClass( string name, Type baseClass )
 		{
 			foreach( System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies() )
 			{

@@ -82,7 +82,7 @@ namespace Engine.EntitySystem
 			return true;
 		}
 
-		static object ParseValue( Type type, string text )
+		internal static object ParseValue( Type type, string text )
 		{
 			if( type == typeof( string ) )
 				return text;

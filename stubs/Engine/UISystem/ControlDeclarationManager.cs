@@ -1,12 +1,15 @@
 // Engine stand-in: Engine.UISystem.ControlDeclarationManager, which makes controls from GUI files
-// under the data folder. A GUI file is a text block: a block a control, named after its class
-// (Control, Button, ListBox, ComboBox, CheckBox, TextBox, EditBox: the E... classes), its data the
-// control's name, its children the child controls:
+// under the data folder. A GUI file is a text block: a block a control, named after its class (the
+// class "E" and that name, of any loaded assembly, derived from EControl: Control, Button, MiniMap,
+// CaptureTheFlagDisplayManager ...), its data the control's name, its attributes set through the
+// control's properties of those names (text, position ... ; values as types read them, a scale value
+// "<ScaleType> x y"), its children the child controls:
 //   Control SkirmishWindow { Button mainMenu { text = Play  position = ScaleByResolution 400 600 } }
-// Attributes: text, backColor ("r g b a"), position and size ("<ScaleType> x y"). A missing file is
-// missing art: an empty control.
+// A missing file is missing art: an empty control.
 using System;
 using System.Globalization;
+using System.Reflection;
+using Engine.EntitySystem;
 using Engine.FileSystem;
 using Engine.MathEx;
 using Engine.Utils;
@@ -31,7 +34,7 @@ namespace Engine.UISystem
 
 		static EControl Create( TextBlock block )
 		{
-			Type type = FindClass( "E" + block.Name );
+			Type type = EntityTypes.FindClass( "E" + block.Name, typeof( EControl ) );
 			if( type == null )
 			{
 				Log.Warning( "ControlDeclarationManager: Unknown control class \"{0}\".", block.Name );
@@ -39,13 +42,16 @@ namespace Engine.UISystem
 			}
 			EControl control = (EControl)Activator.CreateInstance( type );
 			control.Name = block.Data;
-			control.Text = block.GetAttribute( "text", "" );
-			if( block.IsAttributeExist( "backColor" ) )
-				control.BackColor = ColorValue.Parse( block.GetAttribute( "backColor" ) );
-			if( block.IsAttributeExist( "position" ) )
-				control.Position = ParseScaleValue( block.GetAttribute( "position" ) );
-			if( block.IsAttributeExist( "size" ) )
-				control.Size = ParseScaleValue( block.GetAttribute( "size" ) );
+			foreach( TextBlock.Attribute attribute in block.Attributes )
+			{
+				PropertyInfo property = Array.Find( type.GetProperties(), p => p.Name == attribute.Name ) ??
+					Array.Find( type.GetProperties(), p => string.Equals( p.Name, attribute.Name, StringComparison.OrdinalIgnoreCase ) );
+				if( property == null || !property.CanWrite )
+					Log.Warning( "ControlDeclarationManager: \"{0}\" has no property \"{1}\".", block.Name, attribute.Name );
+				else
+					property.SetValue( control, property.PropertyType == typeof( EControl.ScaleValue ) ? ParseScaleValue( attribute.Value ) :
+						FieldSerializer.ParseValue( property.PropertyType, attribute.Value ), null );
+			}
 			foreach( TextBlock child in block.Children )
 				control.Controls.Add( Create( child ) );
 			return control;
@@ -56,17 +62,6 @@ namespace Engine.UISystem
 			string[] parts = text.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
 			return new EControl.ScaleValue( (EControl.ScaleType)Enum.Parse( typeof( EControl.ScaleType ), parts[ 0 ] ),
 				new Vec2( float.Parse( parts[ 1 ], CultureInfo.InvariantCulture ), float.Parse( parts[ 2 ], CultureInfo.InvariantCulture ) ) );
-		}
-
-		static Type FindClass( string name )
-		{
-			foreach( System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies() )
-			{
-				Type type = assembly.GetType( "Engine.UISystem." + name, false );
-				if( type != null && typeof( EControl ).IsAssignableFrom( type ) )
-					return type;
-			}
-			return null;
 		}
 	}
 }
