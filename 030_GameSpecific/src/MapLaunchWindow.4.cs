@@ -18,6 +18,22 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             L9DcTPv1SJceRSAxYDl overlayHolder = new L9DcTPv1SJceRSAxYDl();
             GameMap.Launched -= (GameMap.LaunchedDelegate)LaunchedHandler;
 
+            // The map's game window, below the countdown and the script's boxes: the game's camera and
+            // rules take the player's mouse and keys in it; it goes with the map.
+            EControl gameWindow = ControlDeclarationManager.Instance.CreateControl("GUI/GameWindow.gui");
+            RTSGameTypeHandler rules = (RTSGameTypeHandler)e.GameTypeHandler;
+            e.GameWindow = gameWindow;
+            ScreenControlManager.Instance.Controls.Add(gameWindow);
+            Game.FreeCameraTypeHandler.Instance.SetAttached(gameWindow);
+            gameWindow.MouseDown += rules.GameWindow_MouseDown;
+            GameEntities.Input.AddListener(rules);
+            e.Destroying += delegate
+            {
+                rules.DropBuildingPlace("");
+                GameEntities.Input.RemoveListener(rules);
+                gameWindow.SetShouldDetach();
+            };
+
             EControl display = new EControl();
             display.Name = StringCodec.DecodeBase64Text("RABpAHMAcABsAGEAeQA=");
             display.HorizontalAlign = HorizontalAlign.Center;

@@ -1,7 +1,11 @@
 using System;
 using System.Globalization;
+using Engine;
 using Engine.MapSystem;
 using Engine.MathEx;
+using Engine.PhysicsSystem;
+using Engine.Renderer;
+using Engine.UISystem;
 
 namespace GameEntities
 {
@@ -30,8 +34,8 @@ namespace GameEntities
 		}
 	}
 
-	/// <summary>The real-time strategy game: the player casts the spells of the magician he plays;
-	/// <see cref="ObjectSelected"/> tells of each object he selects.</summary>
+	/// <summary>The real-time strategy game: the player casts the spells of the magician he plays and
+	/// points at the map in its game window: <see cref="ObjectSelected"/> tells of each object he selects.</summary>
 	public class RTSGameTypeHandler : GameTypeHandler
 	{
 		public delegate void ObjectSelectedDelegate( MapObject obj );
@@ -58,9 +62,49 @@ namespace GameEntities
 			if( !spell.Exists )
 				return;
 			if( spell is SpellOnTarget || spell is SpellConstructBuilding )
+			{
 				magician.ActiveSpell = spell;
+				// The player chooses a building's place; no object stands for the building meanwhile.
+				SpellConstructBuilding.ChoosingBuildingPlace = spell is SpellConstructBuilding ? new MapObject[ 1 ] : null;
+			}
 			else
 				spell.Perform();
+		}
+
+		/// <summary>The left mouse button goes down in the map's game window: the camera ray through the
+		/// mouse meets an object of the map. While the player chooses a building's place, the building is
+		/// cast there; else the object is selected and emphasized.</summary>
+		internal void GameWindow_MouseDown( EControl sender, EMouseButtons button )
+		{
+			Ray ray = RendererWorld.Instance.DefaultCamera.GetCameraToViewportRay( EngineApp.Instance.MousePosition );
+			RayCastResult result = PhysicsWorld.Instance.RayCast( ray, 6 );
+			MapObject obj = result.Shape != null ? MapSystemWorld.GetMapObjectByBody( result.Shape.Body ) : null;
+			if( button != EMouseButtons.Left || obj == null )
+				return;
+			MagicianUnit magician = (MagicianUnit)PlayerAvatar.AssociatedObject;
+			if( SpellConstructBuilding.ChoosingBuildingPlace != null )
+			{
+				magician.ActiveSpell.SetTarget( result.Position );
+				if( magician.ActiveSpell.Perform() )
+					DropBuildingPlace( "" );
+				return;
+			}
+			EmphasizedObject = obj;
+			SelectObject( obj );
+		}
+
+		/// <summary>The player no longer chooses a building's place (Escape, the right mouse button);
+		/// false when he chose none.</summary>
+		[Input( InputAttribute.Flag.None )]
+		public bool DropBuildingPlace( string value )
+		{
+			if( SpellConstructBuilding.ChoosingBuildingPlace == null )
+				return false;
+			SpellConstructBuilding.ChoosingBuildingPlace = null;
+			MagicianUnit magician = PlayerAvatar.AssociatedObject as MagicianUnit;
+			if( magician != null )
+				magician.ActiveSpell = null;
+			return true;
 		}
 	}
 }

@@ -118,6 +118,8 @@ namespace GameEntities
 				new Event( typeof( Event.CustomEventTypes ), (int)Event.CustomEventTypes.MiddleButton ) };
 			bindings[ Key( typeof( Game.FreeCameraTypeHandler ), "Move" ) ] = new List<Event> {
 				new Event( typeof( Event.CustomEventTypes ), (int)Event.CustomEventTypes.RightButton ) };
+			bindings[ Key( typeof( RTSGameTypeHandler ), "DropBuildingPlace" ) ] = new List<Event> {
+				new Event( typeof( EKeys ), (int)EKeys.Escape ), new Event( typeof( Event.CustomEventTypes ), (int)Event.CustomEventTypes.RightButton ) };
 		}
 
 		static void Bind( Type type, string action, EKeys key )

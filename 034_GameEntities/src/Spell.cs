@@ -325,9 +325,10 @@ namespace GameEntities
 
 		public new SpellConstructBuildingType Type { get { return (SpellConstructBuildingType)base.Type; } }
 
+		/// <summary>Possible before its place is chosen (the player chooses it in the game window).</summary>
 		protected override bool OnIsPossible()
 		{
-			return Type.BuildingType != null && !float.IsNaN( TargetPosition.X );
+			return Type.BuildingType != null;
 		}
 
 		protected override void OnPerform()

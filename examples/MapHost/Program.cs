@@ -59,6 +59,7 @@ namespace MapHost
 			// Subscribed before the launch subscribes the script's: the objects are there when it is made.
 			GameMap.Launched += BuildMap;
 			EngineApp.Instance.Tick += delegate( float delta ) { Report(); };
+			RTSGameTypeHandler.ObjectSelected += delegate( MapObject obj ) { Console.WriteLine( "selected {0}", obj.Name ); };
 
 			// As the player does: the skirmish window alone on the screen, as the single player window hands on
 			// to it, the map chosen, Return. The launch takes it away; leaving the map shows the main screen.
@@ -137,6 +138,7 @@ namespace MapHost
 			FactionType red = (FactionType)EntityTypes.Instance.GetByName( "Red" );
 			FactionType blue = (FactionType)EntityTypes.Instance.GetByName( "Blue" );
 			Entities.Instance.Create( EntityTypes.Instance.GetByName( "PathFind" ), map ).PostCreate();
+			Create<MapObject>( "Ground", null, Vec3.Zero, "Ground" );
 			playerStand = Create<FlagStand>( "PigStand", red, new Vec3( -40, 0, 0 ), "PigStand_0" );
 			aiStand = Create<FlagStand>( "PigStand", blue, new Vec3( 40, 0, 0 ), "PigStand_1" );
 			playerBase = Base( red, new Vec3( -50, 0, 0 ), "ProductionBuilding_0" );
@@ -145,7 +147,7 @@ namespace MapHost
 			Create<Unit>( "PowerPlant", red, new Vec3( -45, 10, 0 ), "PowerPlant_0" );
 			Create<Unit>( "PowerPlant", blue, new Vec3( 45, 10, 0 ), "PowerPlant_1" );
 			Create<MapObject>( "ClickingBox", null, new Vec3( 0, -10, 0 ), "ClickingBox_0" );
-			Create<MagicianUnit>( "Builder", red, new Vec3( -30, 10, 0 ), null );
+			Create<MagicianUnit>( "Builder", red, new Vec3( -30, 10, 0 ), "Builder_0" );
 			string[] towers = { "RessourceTower", "SpellTowerA_Speed", "SpellTowerC_Protection", "SpellTowerD_Damage" };
 			for( int n = 0; n < towers.Length; n++ )
 				Create<Unit>( towers[ n ], null, new Vec3( -20 + 10 * n, -20, 0 ), towers[ n ] );
@@ -164,10 +166,6 @@ namespace MapHost
 			string[] slots = { null, "Silver", "Gold" };
 			for( int n = 0; n < slots.Length; n++ )
 				Create<SpawnPoint>( "HostSpawnPoint", blue, new Vec3( 45, -10 - 5 * n, 0 ), null ).TextUserData = slots[ n ];
-			// The control that shows the map: a click on it is a click into the map where the mouse is.
-			map.GameWindow = new EControl();
-			map.GameWindow.Name = "GameWindow";
-			ScreenControlManager.Instance.Controls.Add( map.GameWindow );
 			Look( playerBase );
 		}
 

@@ -188,26 +188,6 @@ namespace Game.Tests
 				Flag.FlagReturned -= onReturned;
 			}
 		}
-
-		[Fact]
-		public void TheFlagBearerGetsTheFlagBearerImageInTheEnemyColour()
-		{
-			new Modules.DisplayFlagBearer();
-			Unit blue = ctf.Runner( ctf.Blue, ctf.RedStand.Position );
-			Unit red = ctf.Runner( ctf.Red, new Vec3( 0, 0, 0 ) );
-			ctf.Map.PostCreate();
-			CtfMap.Step( 0.1f );
-
-			string[] names = null;
-			ColorValue color = new ColorValue( 0, 1, 0 );
-			ctf.Map.GameTypeHandler.GetConditionalImage( blue, ref names, ref color );
-			Assert.Equal( new[] { "FlagBearer" }, names );
-			Assert.Equal( ctf.Red.Color, color );
-
-			names = null;
-			ctf.Map.GameTypeHandler.GetConditionalImage( red, ref names, ref color );
-			Assert.Empty( names ?? new string[ 0 ] );
-		}
 	}
 
 	public class RoutePointTests

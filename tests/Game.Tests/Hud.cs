@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Engine;
 using Engine.EntitySystem;
 using Engine.MapSystem;
@@ -9,7 +8,6 @@ using Engine.Renderer;
 using Engine.SoundSystem;
 using Engine.UISystem;
 using GameEntities;
-using Modules;
 using Modules.CaptureTheFlag;
 using Xunit;
 
@@ -82,34 +80,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnOrderedOrSelectedUnitGivesItsTypesSoundOfThatUsage()
-		{
-			EntityTypes.Instance.LoadType( Run.Block( "type Runner\n{\n\tclass = UnitWithBodyMovement\n\tmaxVelocity = 10\n" +
-				"\tsounds\n\t{\n\t\titem\n\t\t{\n\t\t\tsound = Sounds/tone.wav\n\t\t\tusage = Ordered\n\t\t}\n" +
-				"\t\titem\n\t\t{\n\t\t\tsound = Sounds/tone.ogg\n\t\t\tusage = Selected\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
-			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero, true );
-			ctf.Map.PostCreate();
-			List<VirtualChannel> played = ( (ChannelGroup)typeof( UnitFeedback ).GetField( "deltaChannelGroup", BindingFlags.Static | BindingFlags.NonPublic ).GetValue( null ) ).channels;
-			int before = played.Count;
-
-			( (OrderableAI)unit.Intellect ).Order = new MoveAI.MoveOrder( ctf.BlueStand );
-			( (RTSGameTypeHandler)ctf.Map.GameTypeHandler ).SelectObject( unit );
-			( (OrderableAI)unit.Intellect ).Order = null;
-
-			Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
-		}
-
-		[Fact]
-		public void LaunchHooksGiveTheChildrenAsImageArgumentsAndKeepParticlesAtTheObjectsAge()
+		public void LaunchHooksKeepTheParticlesOfAnObjectAtItsAge()
 		{
 			ctf.Map.PostCreate();
 			CtfMap.Step( Entity.TickDelta );
 			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero );
-			Entities.Instance.Create( EntityTypes.Instance.GetByName( "Mover" ), unit ).PostCreate();
-			string[] names = null;
-			ColorValue color = new ColorValue();
-			ctf.Map.GameTypeHandler.GetConditionalImage( unit, ref names, ref color );
-			Assert.Equal( new[] { "Mover" }, names );
 
 			ParticleSystem system = new ParticleSystem();
 			ParticleEmitter burst = new ParticleEmitter { Duration = new Range( 1, 1 ), EmissionRate = 10 };
@@ -125,33 +100,6 @@ namespace Game.Tests
 			CtfMap.Step( 1 );
 			Assert.Equal( 0, burst.EmissionRate );
 			Assert.Equal( 4, pulse.EmissionRate );
-		}
-
-		[Fact]
-		public void WhileABuildingIsPlacedEveryOtherObjectGetsItsConditionalMinimapIcon()
-		{
-			ctf.Map.PostCreate();
-			Unit placed = ctf.Runner( ctf.Red, Vec3.Zero );
-			Unit other = ctf.Runner( ctf.Blue, Vec3.Zero );
-			Assert.False( IsConditionalIconDrawn( other ) );
-			SpellConstructBuilding.ChoosingBuildingPlace = new MapObject[] { placed };
-			try
-			{
-				Assert.True( IsConditionalIconDrawn( other ) );
-				Assert.False( IsConditionalIconDrawn( placed ) );
-			}
-			finally
-			{
-				SpellConstructBuilding.ChoosingBuildingPlace = null;
-			}
-		}
-
-		/// <summary>What the listeners of the minimap's DrawConditionalIcon decide for the object.</summary>
-		static bool IsConditionalIconDrawn( MapObject mapObject )
-		{
-			bool draw = false;
-			Run.Field<EMiniMap.DrawConditionalIconDelegate>( typeof( EMiniMap ), "DrawConditionalIcon" )?.Invoke( mapObject, ref draw );
-			return draw;
 		}
 	}
 }

@@ -33,7 +33,7 @@ namespace Game.Tests
 				Click( "RessourceTower" ) );
 
 			// The power plant clicked during the first task is not its target: the task waits for the box.
-			Assert.Contains( "\"00_T_01_Camera_TaskOne_03\"\nClickingBox: 1\nstate Idle; caps player 0, ai 0\n" +
+			Assert.Contains( "\"00_T_01_Camera_TaskOne_03\"\nselected PowerPlant_0\nClickingBox: 1\nselected ClickingBox_0\nstate Idle; caps player 0, ai 0\n" +
 				"message box \"Task_Fullfilled_Headline\": \"00_T_01_Camera_TaskOne_04\"", output );
 			Assert.Contains( "text box \"Task_Headline\": \"00_T_01_Camera_TaskFour_02\"", output );
 			Assert.EndsWith( string.Format( Won, 0 ), output );

@@ -44,8 +44,6 @@ namespace Engine.UISystem
 				{
 					item = new EControl();
 					item.Name = "spell#" + n;
-					item.Position = new ScaleValue( ScaleType.Parent, new Vec2( (float)n / count, 0 ) );
-					item.Size = new ScaleValue( ScaleType.Parent, new Vec2( 1.0f / count, 1 ) );
 					EButton button = new EButton();
 					button.Name = "Button";
 					button.Text = spell.Type.Name;
@@ -53,9 +51,14 @@ namespace Engine.UISystem
 					Controls.Add( item );
 					OnClickAdd( button );
 				}
+				item.Position = new ScaleValue( ScaleType.Parent, new Vec2( (float)n / count, 0 ) );
+				item.Size = new ScaleValue( ScaleType.Parent, new Vec2( 1.0f / count, 1 ) );
 				item.Visible = spell.Exists;
 				item.Controls[ "Button" ].Enable = OnSpellIsPossible( spell );
 			}
+			// The buttons of spells the magician no longer has (a shared spell taken back) go out of sight.
+			for( int n = count; Controls[ "spell#" + n ] != null; n++ )
+				Controls[ "spell#" + n ].Visible = false;
 		}
 	}
 }
