@@ -27,12 +27,6 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             Game.FreeCameraTypeHandler.Instance.SetAttached(gameWindow);
             gameWindow.MouseDown += rules.GameWindow_MouseDown;
             GameEntities.Input.AddListener(rules);
-            e.Destroying += delegate
-            {
-                rules.DropBuildingPlace("");
-                GameEntities.Input.RemoveListener(rules);
-                gameWindow.SetShouldDetach();
-            };
 
             EControl display = new EControl();
             display.Name = StringCodec.DecodeBase64Text("RABpAHMAcABsAGEAeQA=");
@@ -73,6 +67,15 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             EControl.RenderUIDelegate render;
             fade.D1FTSTqnO = render = new EControl.RenderUIDelegate(fade.Pumvt19aD);
             ScreenControlManager.Instance.RenderUI += render;
+            // The map's window and its countdown go with it.
+            e.Destroying += delegate
+            {
+                rules.DropBuildingPlace("");
+                GameEntities.Input.RemoveListener(rules);
+                gameWindow.SetShouldDetach();
+                ScreenControlManager.Instance.RenderUI -= render;
+                textBox.SetShouldDetach();
+            };
         }
 
         public void OnShowAnimation()

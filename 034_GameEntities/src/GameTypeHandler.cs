@@ -73,7 +73,8 @@ namespace GameEntities
 
 		/// <summary>The left mouse button goes down in the map's game window: the camera ray through the
 		/// mouse meets an object of the map. While the player chooses a building's place, the building is
-		/// cast there; else the object is selected and emphasized.</summary>
+		/// cast there; a unit met while a spell on a target is active is its target, and the spell is cast;
+		/// else the object is selected and emphasized.</summary>
 		internal void GameWindow_MouseDown( EControl sender, EMouseButtons button )
 		{
 			Ray ray = RendererWorld.Instance.DefaultCamera.GetCameraToViewportRay( EngineApp.Instance.MousePosition );
@@ -87,6 +88,13 @@ namespace GameEntities
 				magician.ActiveSpell.SetTarget( result.Position );
 				if( magician.ActiveSpell.Perform() )
 					DropBuildingPlace( "" );
+				return;
+			}
+			SpellOnTarget spell = magician.ActiveSpell as SpellOnTarget;
+			if( spell != null && obj is Unit )
+			{
+				spell.SetTarget( (Unit)obj );
+				spell.Perform();
 				return;
 			}
 			EmphasizedObject = obj;

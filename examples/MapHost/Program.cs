@@ -108,10 +108,19 @@ namespace MapHost
 					Console.WriteLine( "camera at {0}, looking toward {1}", camera.Position, camera.Direction );
 					break;
 				case "leave":
-					GameWorld.Instance.ExitMap();
+					if( GameWorld.Instance == null )
+						Log.Warning( "leave: no map is running." );
+					else
+						GameWorld.Instance.ExitMap();
 					break;
 				case "go":
-					playerBase.SpawnedUnits[ moves++ % playerBase.SpawnedUnits.Count ].Position = ( (MapObject)Entities.Instance.GetByName( argument ) ).Position;
+					MapObject place = Entities.Instance.GetByName( argument ) as MapObject;
+					if( place == null )
+						Log.Warning( "go: no object \"{0}\" on the map.", argument );
+					else if( playerBase.SpawnedUnits.Count == 0 )
+						Log.Warning( "go: the player has no spawned unit." );
+					else
+						playerBase.SpawnedUnits[ moves++ % playerBase.SpawnedUnits.Count ].Position = place.Position;
 					break;
 				default:
 					EngineApp.Instance.Run( new StringReader( line + "\n" ) );

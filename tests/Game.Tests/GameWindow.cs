@@ -91,10 +91,18 @@ type Builder
 	initialAI = Walker
 	attachedObjects { mapObject { type = CreditStore } }
 }
+type Hasted { class = Influence }
+type Haste
+{
+	class = SpellAddInfluence
+	influenceType = Hasted
+	influenceTime = 5
+	resource = Credits
+}
 type Base
 {
 	class = MagicianUnit
-	spells = SpawnRunner
+	spells = SpawnRunner Haste
 	attachedObjects { mapObject { type = CreditStore } }
 }
 type CtfAI { class = CaptureTheFlagProductionBuildingAI }
@@ -179,7 +187,7 @@ type CtfAI { class = CaptureTheFlagProductionBuildingAI }
 		}
 
 		[Fact]
-		public void AClickedUnitIsSelectedAndABuildersSpellBuildsWhereTheMapIsClickedWhileTheMinimapMarksThePlaces()
+		public void AClickedUnitIsSelectedOrTakesTheActiveSpellAndABuildersSpellBuildsWhereTheMapIsClickedWhileTheMinimapMarksThePlaces()
 		{
 			MenuTests.Input( "tick 6\n" );
 			List<VirtualChannel> played = Run.Field<ChannelGroup>( typeof( Modules.UnitFeedback ), "deltaChannelGroup" ).channels;
@@ -190,16 +198,21 @@ type CtfAI { class = CaptureTheFlagProductionBuildingAI }
 			Assert.Same( runner, GameMap.Instance.GameTypeHandler.EmphasizedObject );
 			Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.GetRange( before, played.Count - before ).ConvertAll( c => c.CurrentSound.Name ) );
 
+			// A spell on a target from its button: the unit clicked takes it.
+			MenuTests.Input( "click GameWindow/Spells/spell#1/Button\ntick 0.1\n" );
+			ClickAt( runner.Position );
+			Assert.Contains( runner.Children, e => e.Type.Name == "Hasted" );
+
 			// The builder selected, its spell joins the base's; its button starts the choice of a place.
 			ClickAt( builder.Position );
-			MenuTests.Input( "tick 0.1\nclick GameWindow/Spells/spell#1/Button\ntick 0.04\n" );
+			MenuTests.Input( "tick 0.1\nclick GameWindow/Spells/spell#2/Button\ntick 0.04\n" );
 			Assert.Contains( "Runner: conditional icon", MiniMap() );
 			MenuTests.Input( "key Escape\n" );
 			Assert.DoesNotContain( "conditional icon", MiniMap() );
-			MenuTests.Input( "click GameWindow/Spells/spell#1/Button\ntick 0.04\nmousedown Right\n" );
+			MenuTests.Input( "click GameWindow/Spells/spell#2/Button\ntick 0.04\nmousedown Right\n" );
 			Assert.DoesNotContain( "conditional icon", MiniMap() );
 
-			MenuTests.Input( "click GameWindow/Spells/spell#1/Button\ntick 0.04\n" );
+			MenuTests.Input( "click GameWindow/Spells/spell#2/Button\ntick 0.04\n" );
 			ClickAt( new Vec3( -10, 10, 0 ) );
 			Unit tower = (Unit)new List<Entity>( Map.Instance.Children ).Find( e => e.Type.Name == "Tower" );
 			Assert.Equal( new Vec3( -10, 10, 0 ), tower.Position );
@@ -214,7 +227,7 @@ type CtfAI { class = CaptureTheFlagProductionBuildingAI }
 			Assert.DoesNotContain( "\"Runner:", MiniMap() );
 			runner.Position = dwarvesStand.Position;
 			Assert.Contains( "Runner: FlagBearer (1 0 0 1)", MiniMap() );
-			Assert.Contains( "Base: SpawnRunner (1 1 1 1)", MiniMap() );
+			Assert.Contains( "Base: SpawnRunner Haste (1 1 1 1)", MiniMap() );
 		}
 	}
 }

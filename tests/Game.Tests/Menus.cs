@@ -74,11 +74,14 @@ namespace Game.Tests
 			Assert.Equal( new ColorValue( 0, 0, 1 ), elves.Color );
 			Assert.False( GameEntities.Input.Enabled );
 
-			// As a script marks its mission won.
+			// As a script marks its mission won; the map left before its countdown ends takes the countdown
+			// with it, and the game's input stays off in the menus.
 			ChallengeResultWindow.SetCurrentMissionWon( "" );
-			string left = Input( "click MessageBoxWindow/OK\ntick 4\nscreen\n" );
+			string left = Input( "click MessageBoxWindow/OK\ntick 1\nscreen\n" );
 			Assert.Null( GameMap.Instance );
-			Assert.True( GameEntities.Input.Enabled );
+			Assert.DoesNotContain( "[ETextBox]", left );
+			Input( "tick 4\n" );
+			Assert.False( GameEntities.Input.Enabled );
 			Assert.Contains( "SkirmishResultWindow [SkirmishResultWindow]", left );
 			Assert.Contains( "Factions [EControl] \"Elves: 0\nDwarves: 0\"", left );
 			Assert.Contains( "Result [EControl] \"Won\"", left );

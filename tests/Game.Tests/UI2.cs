@@ -125,12 +125,14 @@ namespace Game.Tests
 			new EngineApp();
 			AspectRatio.Normalize( EngineApp.Instance.ScreenGuiRenderer.AspectRatio );
 			new Simulation();
-			new CameraTypeHandler.MapLaunchHook();
 			EntityTypes.Instance.LoadType( Run.Block( "type CameraMap\n{\n\tclass = GameMap\n}\n" ).Children[ 0 ] );
 			GameMap map = (GameMap)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CameraMap" ), null );
 			map.Camera_Free_DistanceRange = new Range( 10, 50 );
 			map.PostCreate();
+			// As the launch attaches it to the map's game window and turns the game's input on after its countdown.
 			FreeCameraTypeHandler camera = FreeCameraTypeHandler.Instance;
+			camera.SetAttached( ScreenControlManager.Instance );
+			GameEntities.Input.Enabled = true;
 
 			// Reset: at the top of the distance range, turned to 90 degrees, half way up the angle range (30 to 80).
 			Assert.Equal( new Vec3( 0, 0, 50 ), camera.Position );

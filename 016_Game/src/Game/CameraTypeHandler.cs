@@ -96,22 +96,5 @@ namespace Game
 		{
 			return false;
 		}
-
-		/// <summary>Gives each map launched the game's camera, the free camera, attached to the map's
-		/// game window (to the screen when the map has none).</summary>
-		[GameCommon.Initializable]
-		public class MapLaunchHook
-		{
-			public MapLaunchHook()
-			{
-				GameMap.Launched -= OnMapLaunched;
-				GameMap.Launched += OnMapLaunched;
-			}
-
-			static void OnMapLaunched( GameMap map )
-			{
-				FreeCameraTypeHandler.Instance.SetAttached( map.GameWindow ?? ScreenControlManager.Instance );
-			}
-		}
 	}
 }
