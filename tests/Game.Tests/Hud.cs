@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Engine;
 using Engine.EntitySystem;
 using Engine.MapSystem;
@@ -80,26 +81,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LaunchHooksKeepTheParticlesOfAnObjectAtItsAge()
+		public void LaunchHooksKeepTheParticlesThatAUnitMadeOnTheMapGetsFromItsTypeAtItsAge()
 		{
+			EntityTypes.Instance.LoadType( Run.Block( "type Sparkler\n{\n\tclass = Unit\n\tattachedObjects\n\t{\n\t\tparticle\n\t\t{\n" +
+				"\t\t\tparticleName = Particles/Sparks.particle\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
 			ctf.Map.PostCreate();
-			CtfMap.Step( Entity.TickDelta );
-			Unit unit = ctf.Runner( ctf.Red, Vec3.Zero );
+			Unit unit = (Unit)Entities.Instance.Create( EntityTypes.Instance.GetByName( "Sparkler" ), ctf.Map );
+			unit.PostCreate();
+			IList<ParticleEmitter> emitters = ( (MapObjectAttachedParticle)unit.AttachedObjects[ 0 ] ).ParticleSystem.Emitters;
 
-			ParticleSystem system = new ParticleSystem();
-			ParticleEmitter burst = new ParticleEmitter { Duration = new Range( 1, 1 ), EmissionRate = 10 };
-			ParticleEmitter pulse = new ParticleEmitter { Duration = new Range( .5f, .5f ), RepeatDelay = new Range( 1, 1 ), EmissionRate = 4 };
-			system.Emitters.Add( burst );
-			system.Emitters.Add( pulse );
-			MapObjectAttachedParticle particle = new MapObjectAttachedParticle { ParticleSystem = system, StartTime = .2f };
-			unit.Attach( particle );
-			CtfMap.Step( .5f );
-			Assert.Equal( 10, burst.EmissionRate );
-			Assert.Equal( 0, pulse.EmissionRate );
-			Assert.InRange( particle.StartTime, .65f, .75f );
+			// A burst for a second; a pulse of half a second, then one a second after each.
+			CtfMap.Step( .7f );
+			Assert.Equal( new float[] { 10, 0 }, emitters.Select( e => e.EmissionRate ) );
 			CtfMap.Step( 1 );
-			Assert.Equal( 0, burst.EmissionRate );
-			Assert.Equal( 4, pulse.EmissionRate );
+			Assert.Equal( new float[] { 0, 4 }, emitters.Select( e => e.EmissionRate ) );
 		}
 	}
 }

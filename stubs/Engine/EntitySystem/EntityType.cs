@@ -2,7 +2,8 @@
 // block ("type Name { class = EntityClass  field = value }"); its class is the entity class name
 // with "Type" appended, and its [FieldSerialize] fields take the block's values. A type whose
 // entity class the program lacks loads, but creates no entities. The app loads the type files
-// (*.type, each holding type blocks) under the data folder at its start.
+// (*.type, each holding type blocks) under the data folder at its start: all their types are made
+// before their settings are read, so the types may name each other in any order.
 using System;
 using System.Collections.Generic;
 using Engine.Utils;
@@ -66,6 +67,13 @@ namespace Engine.EntitySystem
 		/// <summary>Creates the type that a "type" block describes and registers it under its name.</summary>
 		public EntityType LoadType( TextBlock block )
 		{
+			EntityType type = CreateType( block );
+			return type != null && ReadType( type, block ) ? type : null;
+		}
+
+		/// <summary>Creates the type of the block's class, registered under its name; its settings unread.</summary>
+		EntityType CreateType( TextBlock block )
+		{
 			string className = block.GetAttribute( "class" );
 			Type typeClass = FindClass( className + "Type", typeof( EntityType ) );
 			Type entityClass = FindClass( className, typeof( Entity ) );
@@ -77,15 +85,22 @@ namespace Engine.EntitySystem
 			EntityType type = (EntityType)Activator.CreateInstance( typeClass, true );
 			type.name = block.Data;
 			type.entityClass = entityClass;
+			types[ type.name ] = type;
+			return type;
+		}
+
+		/// <summary>Reads the type's settings from its block; a type whose settings are wrong is dropped.</summary>
+		bool ReadType( EntityType type, TextBlock block )
+		{
 			string error;
 			if( !FieldSerializer.Load( type, block, out error ) )
 			{
 				Log.Error( "EntityTypes: Type \"{0}\": {1}", block.Data, error );
-				return null;
+				types.Remove( type.name );
+				return false;
 			}
-			types[ type.name ] = type;
 			type.DoLoaded();
-			return type;
+			return true;
 		}
 
 		/// <summary>Loads the types of each type file (*.type) under the data folder.</summary>
@@ -96,6 +111,7 @@ namespace Engine.EntitySystem
 				return;
 			string[] files = System.IO.Directory.GetFiles( folder, "*.type", System.IO.SearchOption.AllDirectories );
 			Array.Sort( files, StringComparer.Ordinal );
+			List<TextBlock> blocks = new List<TextBlock>();
 			foreach( string file in files )
 			{
 				TextBlock root = TextBlockUtils.LoadFromVirtualFile( file.Substring( folder.Length + 1 ) );
@@ -103,8 +119,12 @@ namespace Engine.EntitySystem
 					continue;
 				foreach( TextBlock block in root.Children )
 					if( block.Name == "type" )
-						LoadType( block );
+						blocks.Add( block );
 			}
+			List<EntityType> made = blocks.ConvertAll( CreateType );
+			for( int n = 0; n < blocks.Count; n++ )
+				if( made[ n ] != null )
+					ReadType( made[ n ], blocks[ n ] );
 		}
 
 		/// <summary>An entity class, as types name it.</summary>

@@ -136,17 +136,21 @@ namespace Engine.MapSystem
 		/// <summary>The groups the objects of this type are in (e.g. Buildings).</summary>
 		public Map.FilterGroups FilterGroups { get { return filterGroups; } }
 
-		/// <summary>A map object that each object of the type gets attached when it is made, of the
-		/// type its block names ("attachedObjects { mapObject { type = CreditStore } }").</summary>
+		/// <summary>What each object of the type gets attached when it is made: a map object of the type
+		/// its block names ("attachedObjects { mapObject { type = CreditStore } }"), or a particle system
+		/// read from the file it names ("particle { particleName = Particles/Dust.particle }").</summary>
 		internal class AttachedMapObjectItem
 		{
 			[FieldSerialize( "type" )]
 			internal MapObjectType type;
+
+			[FieldSerialize( "particleName" )]
+			internal string particleName = "";
 		}
 	}
 
-	/// <summary>An object placed on the map. When it is made, it gets the map objects its type declares
-	/// attached, where it is. When its type names a physics model, the object gets a
+	/// <summary>An object placed on the map. When it is made, it gets the map objects (where it is) and
+	/// the particle systems its type declares attached. When its type names a physics model, it gets a
 	/// copy of the model (loaded once through the model cache) in the physics world, placed where the
 	/// object is and moved with it.</summary>
 	public class MapObject : Entity
@@ -259,6 +263,11 @@ namespace Engine.MapSystem
 				return;
 			foreach( MapObjectType.AttachedMapObjectItem item in type.attachedObjects )
 			{
+				if( item.particleName != "" )
+				{
+					Attach( new MapObjectAttachedParticle { ParticleSystem = ParticleSystem.Load( item.particleName ) } );
+					continue;
+				}
 				MapObject obj = (MapObject)Entities.Instance.Create( item.type, Map.Instance );
 				obj.Position = position;
 				obj.PostCreate();
