@@ -74,7 +74,11 @@ namespace GameSpecific
 				// Announcing stopped the search for games: it goes on.
 				Matchmaking.CurrentProvider.LookForGames();
 			} );
-			AddButton( window, "Start", "Start", 650, 540, delegate( EButton sender ) { Matchmaking.CurrentProvider.StartGame(); } );
+			AddButton( window, "Start", "Start", 650, 540, delegate( EButton sender )
+			{
+				Matchmaking.CurrentProvider.StartGame();
+				Matchmaking.CurrentProvider.LookForGames();
+			} );
 
 			message.Focus();
 			Matchmaking.ChatMessageReceived += OnChatMessageReceived;

@@ -409,13 +409,13 @@ namespace Modules.Matchmaking
 					bool disconnected;
 					foreach (global::Lidgren.Network.NetConnection item in ((global::Lidgren.Network.NetServer)EventSerialization.Network.Peer).Connections)
 					{
-						if (GetStatus(item) == global::Lidgren.Network.NetConnectionStatus.Connected && item.Tag is string && StartsWith(item.Tag as string, Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName)))
+						if (GetStatus(item) == global::Lidgren.Network.NetConnectionStatus.Connected && item.Tag is string && StartsWith(item.Tag as string, Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName)) && StringNotEquals(item.Tag, Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName)))
 						{
 							array = (string[])Split(Substring(item.Tag as string, GetLength(Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName))), new char[1]);
 							if (StringEquals(gamePassword, array[8]))
 							{
-								currentGame = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(array[0]), array[1], ParseUInt32(array[2]), array[3], array[4], ParseInt32(array[5]), ParseInt32(array[6]), array[7], "", false);
-								if (currentGame.ID != 0 && currentGame.ID == id)
+								global::Matchmaking.Matchmaking.Game game = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(array[0]), array[1], ParseUInt32(array[2]), array[3], array[4], ParseInt32(array[5]), ParseInt32(array[6]), array[7], "", false);
+								if (game.ID != 0 && game.ID == id)
 								{
 									DisconnectConnection(item, "", 0f);
 									try

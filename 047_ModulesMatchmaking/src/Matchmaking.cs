@@ -176,11 +176,12 @@ namespace Matchmaking
 
 			public abstract void SwitchChannel( string channel );
 
-			/// <summary>Logs out of the provider.</summary>
+			/// <summary>Logs out of the provider: the game announced is cancelled.</summary>
 			public virtual void Shutdown()
 			{
 				if( CurrentProvider != this )
 					return;
+				CancelGame();
 				CurrentProvider = null;
 				Status = StatusValue.LoggedOut;
 			}

@@ -7,7 +7,7 @@
 //   screen                 prints the control tree (the stand-in's screen)
 //   resize <width> <height>  resizes the screen (in pixels)
 //   quit                   ends the loop, as does the end of input
-// Log lines go to standard output.
+// Log lines go to standard output. Shutdown, after the loop, ends the screen's windows.
 using System;
 using System.IO;
 using Engine.EntitySystem;
@@ -91,6 +91,13 @@ namespace Engine
 			while( !needExit && ( line = input.ReadLine() ) != null )
 				ExecuteCommand( line.Trim() );
 			return exitCode;
+		}
+
+		/// <summary>Shuts the engine down after its loop: the screen's windows end (each OnDetach runs).</summary>
+		public static void Shutdown()
+		{
+			foreach( EControl window in instance.screenControlManager.Controls.ToArray() )
+				instance.screenControlManager.Controls.Remove( window );
 		}
 
 		/// <summary>Lets the time pass in steps of Entity.TickDelta: the app, the controls, the world.</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -12,18 +13,40 @@ using MM = Matchmaking.Matchmaking;
 
 namespace Game.Tests
 {
-	/// <summary>A game started through the program's entry point (on an input that ends at once) in
-	/// its own application domain, then driven through the stand-in's input: its multiplayer lobby.</summary>
+	/// <summary>A game started through the program's entry point in its own application domain, on a
+	/// thread of its own, its standard input the commands that the test hands it: its multiplayer lobby.</summary>
 	public class LanGame : MarshalByRefObject
 	{
 		const string Lobby = "MultiplayerChatWindow/Multiplayer/";
+		static readonly BlockingCollection<string> commands = new BlockingCollection<string>();
+		static readonly SemaphoreSlim ran = new SemaphoreSlim( 0 );
+		Thread program;
+
+		/// <summary>The program's input: the commands handed, a line at a time; it tells when it has run them all.</summary>
+		class Commands : TextReader
+		{
+			TextReader lines = new StringReader( "" );
+
+			public override string ReadLine()
+			{
+				string line;
+				while( ( line = lines.ReadLine() ) == null )
+				{
+					ran.Release();
+					lines = new StringReader( commands.Take() );
+				}
+				return line;
+			}
+		}
 
 		public void Start()
 		{
-			Console.SetIn( new StringReader( "" ) );
+			Console.SetIn( new Commands() );
 			Console.SetOut( TextWriter.Null );
 			RamArchive.RamArchive.Write( EngineConfig.FileName, "Environment\n{\n\tnatFacilitatorURI = 127.0.0.1\n}\n" );
-			AppDomain.CurrentDomain.ExecuteAssembly( typeof( Screens ).Assembly.Location );
+			program = new Thread( () => AppDomain.CurrentDomain.ExecuteAssembly( typeof( Screens ).Assembly.Location ) );
+			program.Start();
+			ran.Wait();
 		}
 
 		/// <summary>Opens the lobby from the main menu and logs in again under the name typed.</summary>
@@ -34,9 +57,13 @@ namespace Game.Tests
 			Click( "LogIn" );
 		}
 
-		public void Input( string commands )
+		/// <summary>Hands the program the commands and waits until it has run them, or has ended.</summary>
+		public void Input( string text )
 		{
-			EngineApp.Instance.Run( new StringReader( commands ) );
+			commands.Add( text );
+			while( program.IsAlive && !ran.Wait( 10 ) )
+			{
+			}
 		}
 
 		public void Click( string name )
@@ -53,7 +80,7 @@ namespace Game.Tests
 
 		public void Tick()
 		{
-			EngineApp.Instance.Run( new StringReader( "tick 0.1\n" ) );
+			Input( "tick 0.1\n" );
 		}
 
 		public string Text( string name )
@@ -235,9 +262,38 @@ namespace Game.Tests
 			TickUntil( () => guest.Text( "Status" ) != "LoggedIn" && guest.Text( "Status" ) != "Connecting", both );
 			Assert.Equal( "Connected", guest.Text( "Status" ) );
 
+			// A third game lists the game joined once, as its host announces it, until the host cancels.
+			LanGame third = Start();
+			LanGame[] all = { host, guest, third };
+			third.OpenLobby( "third" );
+			TickUntil( () => third.Lines( "Games" ) != "", all );
+			Assert.Equal( "Locked () 1/2", third.Lines( "Games" ) );
+			host.Click( "Cancel" );
+			TickUntil( () => third.Lines( "Games" ) == "", all );
+			Assert.Equal( "", third.Lines( "Games" ) );
+
+			// After its Start the host looks for games: the third's. The guest joins it past the
+			// connection to the game it joined, which sends no game info.
+			host.Click( "Announce" );
+			host.Click( "Start" );
+			third.Type( "GameName", "Third" );
+			third.Type( "Password", "3" );
+			third.Click( "Announce" );
+			guest.Click( "Cancel" );
+			TickUntil( () => host.Lines( "Games" ) == "Third () 1/2" && guest.Lines( "Games" ) == "Third () 1/2", all );
+			Assert.Equal( "Third () 1/2", host.Lines( "Games" ) );
+			guest.Type( "Password", "3" );
+			guest.Click( "Games/Third" );
+			Assert.False( guest.Shown( "InfoMessageBoxWindow" ) );
+
 			guest.Input( "key Escape\ntick 1\n" );
 			Assert.True( guest.Shown( "MainMenuWindow" ) );
 			Assert.Equal( MM.StatusValue.LoggedOut, guest.Status );
+
+			// A game that quits logs out: its game leaves the lists.
+			third.Input( "quit\n" );
+			TickUntil( () => host.Lines( "Games" ) == "", both );
+			Assert.Equal( "", host.Lines( "Games" ) );
 		}
 
 		[Fact]

@@ -7,7 +7,7 @@ namespace Game
 {
 	/// <summary>
 	/// The start: creates the engine app, constructs the modules (each [Initializable] class of the
-	/// program), shows the main screen and runs the main loop on standard input.
+	/// program), shows the main screen, runs the main loop on standard input and shuts the engine down.
 	/// </summary>
 	static class Program
 	{
@@ -17,7 +17,9 @@ namespace Game
 			EngineApp app = new EngineApp();
 			CreateModules();
 			Screens.ShowMainScreen();
-			return app.Run( Console.In );
+			int exitCode = app.Run( Console.In );
+			EngineApp.Shutdown();
+			return exitCode;
 		}
 
 		internal static void CreateModules()
