@@ -5,7 +5,6 @@ using Engine.MapSystem;
 using Engine.MathEx;
 using Engine.Renderer;
 using Engine.UISystem;
-using GameEntities;
 
 namespace Game
 {
