@@ -311,9 +311,8 @@ namespace MapScript
                 }
 
                 // The capture check runs first, so if the target is reached on the same tick the
-                // timer runs out, Basic02_100 replaces the win state and the map is left without a
-                // medal.
-                if ( Timer <= 0 )
+                // timer runs out, the win state stays.
+                if ( Timer <= 0 && state != States.Basic02_110 )
                 {
                     HideTimerGUI();
                     state = States.Basic02_100;

@@ -329,8 +329,7 @@ namespace MapScript
             if ( state == States.Basic03_080 )
             {
                 // Both checks run on the same tick. If the third capture and the timeout coincide,
-                // the timeout check runs second and its state wins, so the map is exited instead
-                // of the mission being won.
+                // the capture wins the mission.
                 if ( PlayerFlag.FlagStand.Caps == 3 )
                 {
                     HideTimerGUI();
@@ -338,7 +337,7 @@ namespace MapScript
                 }
                 // Timer is read each tick. At zero or below the mission ends by leaving the map
                 // with no medal.
-                if ( Timer <= 0 )
+                else if ( Timer <= 0 )
                 {
                     HideTimerGUI();
                     state = States.Basic03_090;

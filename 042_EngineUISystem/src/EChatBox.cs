@@ -83,6 +83,10 @@ namespace Engine.UISystem
 			if (!EngineApp.Instance.IsMapEditor && !EngineApp.Instance.IsResourceEditor)
 			{
 				GameEntities.Input.RemoveListener( this );
+				initialized = false;
+
+				writeMsgControl.PreKeyPress -= WriteMessage_PreKeyPress;
+				writeMsgControl.TextChange -= WriteMessage_TextChange;
 			}
 
 			base.OnDetach();

@@ -43,11 +43,13 @@ namespace EventSerialization
 					{
 						int readByte;
 						// Read forward to the first zero byte or end of data; a read error stops
-						// playback before it begins.
+						// playback before it begins, and the file is closed.
 						do {
 							readByte = stream.ReadByte();
 						} while (readByte > 0);
 					} catch (Exception) {
+						stream.Close();
+						fileStream.Close();
 						return;
 					}
 					
@@ -59,8 +61,11 @@ namespace EventSerialization
 					eventBuffer.EnsureBufferSize(BitConverter.GetBytes(0f).Length * 8);
 					readLength = stream.Read(eventBuffer.Data, 0, BitConverter.GetBytes(0f).Length);
 					
-					if (readLength != BitConverter.GetBytes(0f).Length)
+					if (readLength != BitConverter.GetBytes(0f).Length) {
+						stream.Close();
+						fileStream.Close();
 						return;
+					}
 					
 					float nextTime = BitConverter.ToSingle(eventBuffer.Data, 0);
 					float elapsed = 0;

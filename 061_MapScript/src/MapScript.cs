@@ -48,6 +48,7 @@ namespace MapScript
         List<Engine.MapSystem.MapObject> SpawnPoints;
 
         int playerCaps;
+        bool fencesFourOpened;
         
      
         public MapScript()
@@ -315,11 +316,12 @@ namespace MapScript
                     }
 
 
+                    // The fences are opened on the first pass only.
                     foreach (MapObject fence in Fences)
                     {
                         // Contains is a substring test, so any fence whose tag holds the character
                         // "4" anywhere is opened.
-                        if ((fence.TextUserData != null) && fence.TextUserData.Contains("4"))
+                        if (!fencesFourOpened && (fence.TextUserData != null) && fence.TextUserData.Contains("4"))
                         {
                             SetParticlesVisibility(fence, true);
                             SetPhysicsModel(fence, false);
@@ -329,6 +331,7 @@ namespace MapScript
                             });
                         }
                     }
+                    fencesFourOpened = true;
 
                     //Trigger ausblenden
                     foreach (MapObject trigger in Triggers)

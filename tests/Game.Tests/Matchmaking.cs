@@ -43,7 +43,8 @@ namespace Game.Tests
 		{
 			Console.SetIn( new Commands() );
 			Console.SetOut( TextWriter.Null );
-			RamArchive.RamArchive.Write( EngineConfig.FileName, "Environment\n{\n\tnatFacilitatorURI = 127.0.0.1\n}\n" );
+			// The first facilitator named does not resolve: the NAT traversal asks the next.
+			RamArchive.RamArchive.Write( EngineConfig.FileName, "Environment\n{\n\tnatFacilitatorURI = nosuchhost.invalid,127.0.0.1\n}\n" );
 			program = new Thread( () => AppDomain.CurrentDomain.ExecuteAssembly( typeof( Screens ).Assembly.Location ) );
 			program.Start();
 			ran.Wait();

@@ -118,7 +118,17 @@ namespace Modules.Matchmaking
 						continue;
 					}
 
-					foreach( IPAddress i in Dns.GetHostAddresses( uri.Trim() ) )
+					IPAddress[] addresses;
+					try
+					{
+						addresses = Dns.GetHostAddresses( uri.Trim() );
+					}
+					catch( Exception )
+					{
+						continue;
+					}
+
+					foreach( IPAddress i in addresses )
 					{
 						try
 						{
