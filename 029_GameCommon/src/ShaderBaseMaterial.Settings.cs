@@ -128,7 +128,7 @@ namespace GameCommon
 		// The settings, as a plain opaque white material has them.
 		MaterialBlendingTypes blendingType = MaterialBlendingTypes.Opaque;
 		bool cubemapEnabled3 = true;
-		bool depthBiasEnabled = true;
+		bool culling = true;
 		bool lightingEnabled = true;
 		bool cubemapEnabled = true;
 		bool depthTestEnabled = true;

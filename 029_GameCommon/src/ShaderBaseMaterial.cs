@@ -57,8 +57,8 @@ namespace GameCommon
 
             pass.AlphaRejectFunction = alphaCompareFunction;
             pass.AlphaRejectValue = alphaRejectValue;
-            pass.Lighting = depthBiasEnabled;
-            if( !lightingEnabled )
+            pass.Lighting = lightingEnabled;
+            if( !culling )
                 pass.CullingMode = CullingMode.None;
             pass.DepthWrite = cubemapEnabled;
             pass.DepthCheck = depthTestEnabled;

@@ -38,8 +38,8 @@ namespace GameCommon
 
         static void CreateGpuProgramParameters( GpuProgramParameters parameters )
         {
-            parameters.SetNamedAutoConstant( "worldMatrix", GpuProgramParameters.AutoConstantType.WorldViewProjMatrix );
-            parameters.SetNamedAutoConstant( "viewInverseMatrix", GpuProgramParameters.AutoConstantType.WorldViewMatrix );
+            parameters.SetNamedAutoConstant( "worldMatrix", GpuProgramParameters.AutoConstantType.WorldMatrix );
+            parameters.SetNamedAutoConstant( "viewInverseMatrix", GpuProgramParameters.AutoConstantType.InverseViewMatrix );
             parameters.SetNamedAutoConstant(
                 StringCodec.DecodeBase64Unicode( "YwBhAG0AZQByAGEAUABvAHMAaQB0AGkAbwBuAE8AYgBqAGUAYwB0AFMAcABhAGMAZQA=" ),
                 GpuProgramParameters.AutoConstantType.CameraPositionObjectSpace );

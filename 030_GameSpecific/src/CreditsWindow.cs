@@ -62,7 +62,8 @@ namespace GameSpecific
 				Vec2 currentOffset = beginningPos;
 				bool isTitle = true;
 				int controlIndex = -1;
-				using (StringReader reader = new StringReader(new StreamReader(VirtualFile.Open("GUI/Credits.txt"), Encoding.UTF8).ReadToEnd()))
+				using (StreamReader file = new StreamReader(VirtualFile.Open("GUI/Credits.txt"), Encoding.UTF8))
+				using (StringReader reader = new StringReader(file.ReadToEnd()))
 				{
 					string line;
 					while ((line = reader.ReadLine()) != null)
@@ -108,15 +109,16 @@ namespace GameSpecific
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				Log.Warning("Credits: {0}", e.Message);
 			}
 
 			RenderUI += delegate(EControl sender, GuiRenderer renderer)
 			{
 				Vec2 position = window.Controls["WindowPrototype"].Position.Value;
 				position = position - 0.1f * RendererWorld.Instance.FrameRenderTimeStep * Vec2.YAxis;
-				if (lastControl.GetScreenPosition().Y < -0.005f)
+				if (lastControl != null && lastControl.GetScreenPosition().Y < -0.005f)
 				{
 					position.Y = 1.0f;
 				}

@@ -81,16 +81,16 @@ namespace GameSpecific
 								text3 = string.Concat(StringCodec.DecodeBase64Text("PABpAG0AYQBnAGUAIAA9ACAAIgA="), Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), text, "", text3);
 								break;
 							}
-							if (VirtualFile.Exists(Path.GetDirectoryName(GUI) + ""))
+						}
+						if (VirtualFile.Exists(Path.GetDirectoryName(GUI) + ""))
+						{
+							Sound sound = SoundWorld.Instance.SoundCreate(Path.GetDirectoryName(GUI) + "", SoundMode.None);
+							if (sound != null)
 							{
-								Sound sound = SoundWorld.Instance.SoundCreate(Path.GetDirectoryName(GUI) + "", SoundMode.None);
-								if (sound != null)
+								VirtualChannel virtualChannel = SoundWorld.Instance.SoundPlay(sound, null, 0.5f, true);
+								if (virtualChannel != null)
 								{
-									VirtualChannel virtualChannel = SoundWorld.Instance.SoundPlay(sound, null, 0.5f, true);
-									if (virtualChannel != null)
-									{
-										virtualChannel.Pause = false;
-									}
+									virtualChannel.Pause = false;
 								}
 							}
 						}

@@ -167,6 +167,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 			{
 				return ((List<AIDifficultyType>)QdnboClHUS)[((MapLaunchSettings)Settings).Difficulty[player]].Name;
 			}
+			return DifficultyPreset[player].Name;
 		}
 		catch (Exception)
 		{
@@ -251,7 +252,11 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 				{
 					text = string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), text);
 					byte[] array2 = new byte[stream.Length];
-					stream.Read(array2, 0, (int)stream.Length);
+					int read = 0, count;
+					while (read < array2.Length && (count = stream.Read(array2, read, array2.Length - read)) > 0)
+					{
+						read += count;
+					}
 					try
 					{
 						File.WriteAllBytes(text, array2);

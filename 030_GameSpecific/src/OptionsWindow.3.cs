@@ -26,7 +26,7 @@ namespace GameSpecific
                 ReadOnlyCollection<Event> bindings = Array.AsReadOnly(new Event[0]);
                 ReadOnlyCollection<string> strings = Input.GetBindings((string)Ua2vCXSYsI, dHCvPLmu7X, (string)c0ivTVP7ei, out bindings);
 
-                if (ggjvqg8lQO < strings.Count && strings[0] != "")
+                if (ggjvqg8lQO < strings.Count && strings[ggjvqg8lQO] != "")
                     Text = strings[ggjvqg8lQO];
                 else
                     Text = LanguageManager.Instance.Translate("OptionsWindow.Free", Event.CustomEventTypes.None.ToString());

@@ -88,6 +88,10 @@ namespace GameSpecific
 		}
 		public string Name;
 		public string MultiplayerUserName;
+		/// <summary>
+		/// Not serialized, so the password is never written to the profile's file.
+		/// </summary>
+		[NonSerialized]
 		public string MultiplayerPassword;
 		protected string file;
 		public string File { get { return file; } }
@@ -125,7 +129,7 @@ namespace GameSpecific
 		}
 		public override int GetHashCode()
 		{
-			return file.GetHashCode();
+			return file == null ? 0 : file.GetHashCode();
 		}
 
 		public bool Save( string directory, string extension )

@@ -28,15 +28,12 @@ namespace GameEntities
 			AIChangingDifficultyType changingType = newType as AIChangingDifficultyType;
 			if( changingType == null )
 				return;
-			if( ai != null )
-			{
-				if( changingType.ChangeToAI == null )
-					return;
-				// An AI already of the target type is left alone, so reapplying the difficulty
-				// creates no further controller.
-				if( ai.Type == changingType.ChangeToAI )
-					return;
-			}
+			if( ai == null || changingType.ChangeToAI == null )
+				return;
+			// An AI already of the target type is left alone, so reapplying the difficulty
+			// creates no further controller.
+			if( ai.Type == changingType.ChangeToAI )
+				return;
 
 			Intellect intellect = (Intellect)Entities.Instance.Create( changingType.ChangeToAI, World.Instance );
 			if( intellect == null )

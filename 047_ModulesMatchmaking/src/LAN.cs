@@ -94,7 +94,7 @@ namespace Modules.Matchmaking
 				WriteBoolean(netBuffer, false);
 				WriteString(netBuffer, "");
 
-				object encoding = GetAsciiEncoding();
+				object encoding = GetUtf8Encoding();
 				object[] parts = new object[21];
 				parts[0] = '\0';
 				parts[1] = currentGame.ID;
@@ -149,7 +149,7 @@ namespace Modules.Matchmaking
 			static void TagLanPeer(global::Lidgren.Network.NetConnection connection)
 			{
 				object prefix = Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName);
-				if (connection != null && connection.Tag == null && GetRemoteHailData(connection) != null && StringEquals(GetString(GetAsciiEncoding(), GetRemoteHailData(connection)), prefix))
+				if (connection != null && connection.Tag == null && GetRemoteHailData(connection) != null && StringEquals(GetString(GetUtf8Encoding(), GetRemoteHailData(connection)), prefix))
 				{
 					connection.Tag = prefix;
 				}
@@ -218,13 +218,13 @@ namespace Modules.Matchmaking
 					packetType = (PacketType)data[0];
 					if (packetType == PacketType.GameInfo)
 					{
-						connection.Tag = Concat3(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName, Substring(GetString(GetAsciiEncoding(), data), 1));
+						connection.Tag = Concat3(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName, Substring(GetString(GetUtf8Encoding(), data), 1));
 					}
 					if (packetType != PacketType.ChatMessage)
 					{
 						return;
 					}
-					parts = (string[])Split(Substring(GetString(GetAsciiEncoding(), data), 1), new char[1]);
+					parts = (string[])Split(Substring(GetString(GetUtf8Encoding(), data), 1), new char[1]);
 					if (!StringEquals(parts[0], channel))
 					{
 						return;
@@ -327,7 +327,7 @@ namespace Modules.Matchmaking
 					{
 						if (type == global::Lidgren.Network.NetMessageType.ServerDiscovered)
 						{
-							sender = (global::Lidgren.Network.NetConnection)ConnectPeer(EventSerialization.Network.Peer, ReadIPEndPoint(packetBuffer), GetBytes(GetAsciiEncoding(), prefix));
+							sender = (global::Lidgren.Network.NetConnection)ConnectPeer(EventSerialization.Network.Peer, ReadIPEndPoint(packetBuffer), GetBytes(GetUtf8Encoding(), prefix));
 							if (sender.Tag == null)
 							{
 								sender.Tag = prefix;
@@ -502,7 +502,7 @@ namespace Modules.Matchmaking
 				WriteBoolean(netBuffer, false);
 				WriteString(netBuffer, "");
 
-				object encoding = GetAsciiEncoding();
+				object encoding = GetUtf8Encoding();
 				object[] parts = new object[4];
 				parts[0] = '\u0001';
 				parts[1] = channel;
@@ -513,7 +513,7 @@ namespace Modules.Matchmaking
 				WriteBytes(netBuffer, array);
 				CallSendToLanPeers(netBuffer);
 
-				array2 = (string[])Split(Substring(GetString(GetAsciiEncoding(), array), 1), new char[1]);
+				array2 = (string[])Split(Substring(GetString(GetUtf8Encoding(), array), 1), new char[1]);
 				text = (string)Substring(array2[1], IndexOf(array2[1], TextUtilities.DecodeBase64Unicode("XQA6ACAA")) + GetLength(TextUtilities.DecodeBase64Unicode("XQA6ACAA")));
 				global::Matchmaking.Matchmaking.Provider.CheckForPrivateChatMessage(ref text);
 				if (IsNullOrEmpty(text))
@@ -587,12 +587,12 @@ namespace Modules.Matchmaking
 			}
 
 			/// <summary>
-			/// Возвращает кодировку ASCII.
+			/// Возвращает кодировку UTF-8.
 			/// </summary>
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			internal static object GetAsciiEncoding()
+			internal static object GetUtf8Encoding()
 			{
-				return global::System.Text.Encoding.ASCII;
+				return global::System.Text.Encoding.UTF8;
 			}
 
 			/// <summary>

@@ -223,11 +223,11 @@ namespace Game.Tests
 
 			host.Type( "Message", "hello" );
 			host.Click( "Send" );
-			guest.Type( "Message", "hi" );
+			guest.Type( "Message", "привет" );
 			guest.Click( "Send" );
-			TickUntil( () => guest.Lines( "Chat" ).Contains( "hello" ) && host.Lines( "Chat" ).Contains( "hi" ), both );
-			Assert.Equal( "[guest]: hi|(Lobby) [host]: hello", guest.Lines( "Chat" ) );
-			Assert.Equal( "[host]: hello|(Lobby) [guest]: hi", host.Lines( "Chat" ) );
+			TickUntil( () => guest.Lines( "Chat" ).Contains( "hello" ) && host.Lines( "Chat" ).Contains( "привет" ), both );
+			Assert.Equal( "[guest]: привет|(Lobby) [host]: hello", guest.Lines( "Chat" ) );
+			Assert.Equal( "[host]: hello|(Lobby) [guest]: привет", host.Lines( "Chat" ) );
 
 			// Another channel; a private message: a blank word, then the user it is for.
 			guest.Type( "Channel", "Other" );
@@ -243,7 +243,7 @@ namespace Game.Tests
 				host.Click( "Send" );
 			}
 			TickUntil( () => guest.Lines( "Chat" ).Contains( "psst" ), both );
-			Assert.Equal( "[guest]: hi|(Lobby) [host]: hello|(Other) -->[host]: psst", guest.Lines( "Chat" ) );
+			Assert.Equal( "[guest]: привет|(Lobby) [host]: hello|(Other) -->[host]: psst", guest.Lines( "Chat" ) );
 
 			guest.Type( "Password", "guess" );
 			guest.Click( "Games/Locked" );

@@ -127,7 +127,10 @@ namespace Game.Tests
 			profile.Name = "Ann";
 			profile.Achievements.Add( new Profile.Achievement( "Cup0", 10, 1.5f ) );
 			profile.MapLaunchSettings.Color[ 0 ] = 1;
+			profile.MultiplayerPassword = "s3cret";
 			Assert.True( ProfilesWindow.Save( profile ) );
+			// The multiplayer password is not written to the file.
+			Assert.DoesNotContain( "s3cret", File.ReadAllText( Path.Combine( ProfilesWindow.Directory, profile.File + "." + ProfilesWindow.Extension ) ) );
 
 			Profile loaded = ProfilesWindow.CurrentProfile;
 			Assert.Equal( profile, loaded );
@@ -158,6 +161,7 @@ namespace Game.Tests
 			Profile second = new Profile();
 			second.Name = "Bob";
 			Assert.True( first == second );
+			Assert.Single( new System.Collections.Generic.HashSet<Profile> { first, second } );
 			Assert.False( new Profile().Save( ProfilesWindow.Directory, ProfilesWindow.Extension ) );
 
 			ProfilesWindow.Save( first );

@@ -224,6 +224,21 @@ namespace Game.Tests
 			float top = names.GetScreenPosition().Y;
 			MenuTests.Input( "tick 2\n" );
 			Assert.True( names.GetScreenPosition().Y < top );
+
+			// A credits file of titles only: they scroll too.
+			RamArchive.RamArchive.Write( "GUI/Credits.txt", "Game\n\nThis port\n" );
+			try
+			{
+				Assert.Contains( "\"This port\"", MenuTests.Input( "key Escape\ntick 1\nclick MainMenuWindow/MainMenu/Credits\ntick 1\nscreen\n" ) );
+				names = Screen( "CreditsWindow/Credits/WindowPrototype" );
+				top = names.GetScreenPosition().Y;
+				MenuTests.Input( "tick 2\n" );
+				Assert.True( names.GetScreenPosition().Y < top );
+			}
+			finally
+			{
+				RamArchive.RamArchive.Write( "GUI/Credits.txt", null );
+			}
 		}
 	}
 }

@@ -73,6 +73,17 @@ namespace Game.Tests
 			return Settings.CapsForTournamentDayPositionInTournament[ tournament + ", 0, " + position ];
 		}
 
+		static string[] Replays
+		{
+			get { return Directory.Exists( ReplaysWindow.ReplaysDirectory ) ? Directory.GetFiles( ReplaysWindow.ReplaysDirectory ) : new string[ 0 ]; }
+		}
+
+		static string OpponentInReplay( string replay )
+		{
+			object header = Activator.CreateInstance( typeof( ReplaysWindow ).GetNestedType( "ReplayInfo", System.Reflection.BindingFlags.NonPublic ), replay );
+			return (string)header.GetType().GetField( "player1Name" ).GetValue( header );
+		}
+
 		static FlagStand Stand( int faction )
 		{
 			FlagStand stand = (FlagStand)Entities.Instance.Create( EntityTypes.Instance.GetByName( "CtfStand" ), GameMap.Instance );
@@ -111,11 +122,23 @@ namespace Game.Tests
 			ProfilesWindow.CurrentProfile.Reset( ProfilesWindow.CurrentProfile.LeagueSettings, 2, 0 );
 			ScreenControlManager.Instance.Controls.Add( new LeagueWindow() );
 			Input( "tick 1\nclick LeagueWindow/LeagueWindow/Update\ntick 1\n" );
+			List<string> opponents = new List<string>(), replays = new List<string>( Replays );
 			for( int day = 0; day < 3; day++ )
 			{
+				foreach( ReadOnlyCollection<int> game in LeagueWindow.PositionInTournamentForDayGamePositionInGame[ day ] )
+					if( game.Contains( PlayerPosition ) )
+						opponents.Add( TournamentWindow.AIPlayers[ Settings.AIPlayerIndexForTournamentPositionInTournament[ 0 ][ game[ game[ 0 ] == PlayerPosition ? 1 : 0 ] ] ].Name );
 				Assert.Contains( "LeagueResultWindow [LeagueResultWindow]", Play( "ContinueLeagueWindow", 3, day ) );
 				Input( "key Return\ntick 1\n" );
 			}
+			// Each game's replay names the opponent of its day.
+			List<string> named = new List<string>();
+			foreach( string replay in Replays )
+				if( !replays.Contains( replay ) )
+					named.Add( OpponentInReplay( replay ) );
+			opponents.Sort();
+			named.Sort();
+			Assert.Equal( opponents, named );
 			string trophy = Input( "screen\nclick InfoMessageBoxWindow/Yes\ntick 1\nscreen\n" );
 			Assert.Contains( "Text [EControl] \"LeagueAdvanced\nFame\"", trophy );
 			Assert.Equal( 30 * 2, ProfilesWindow.CurrentProfile.FamePoints );

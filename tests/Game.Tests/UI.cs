@@ -196,6 +196,10 @@ namespace Game.Tests
 
 			[Editor( typeof( FileBrowsingEditor ), typeof( UITypeEditor ) )]
 			public string Any { get; set; }
+
+			[Editor( typeof( FileBrowsingEditor ), typeof( UITypeEditor ) )]
+			[FileBrowsingEditor.Extension( "map" ), DisplayName( "Start map" )]
+			public string Map { get; set; }
 		}
 
 		class Context : ITypeDescriptorContext
@@ -242,6 +246,8 @@ namespace Game.Tests
 			// Cancelled: the value stays. Without an Extension attribute no file is offered.
 			Assert.Equal( "Sounds/Theme.ogg", Edit( "Music", "Sounds/Theme.ogg", files, found => null ) );
 			Assert.Equal( "x", Edit( "Any", "x", files, found => { Assert.Empty( found ); return null; } ) );
+			// A property shown under another name offers its own extensions.
+			Assert.Equal( "Maps/Arena.map", Edit( "Map", "", files, found => Assert.Single( found ) ) );
 		}
 	}
 }

@@ -78,8 +78,8 @@ namespace Engine.Renderer
 	{
 		public enum AutoConstantType
 		{
-			WorldViewProjMatrix,
-			WorldViewMatrix,
+			WorldMatrix,
+			InverseViewMatrix,
 			CameraPositionObjectSpace,
 			FogParams,
 			FogColor,

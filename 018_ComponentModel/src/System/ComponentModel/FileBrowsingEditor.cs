@@ -116,9 +116,8 @@ namespace System.ComponentModel
 		{
 			string fileName = string.Empty;
 			FileBrowsingEditor.ExtensionFilter extensionFilter = new FileBrowsingEditor.ExtensionFilter();
-			// The property is looked up by DisplayName, so a DisplayName that differs from the
-			// property name yields null here and the attribute lookup then throws.
-			extensionFilter.attributes = FileBrowsingEditor.GetCustomAttributes2(FileBrowsingEditor.GetComponentType(FileBrowsingEditor.GetPropertyDescriptor(context)).GetProperty((string)FileBrowsingEditor.GetDisplayName(FileBrowsingEditor.GetPropertyDescriptor(context))), FileBrowsingEditor.GetTypeFromHandle(typeof(FileBrowsingEditor.ExtensionAttribute).TypeHandle), false);
+			// The property is looked up by its name, which a display name may differ from.
+			extensionFilter.attributes = FileBrowsingEditor.GetCustomAttributes2(FileBrowsingEditor.GetComponentType(FileBrowsingEditor.GetPropertyDescriptor(context)).GetProperty((string)FileBrowsingEditor.GetName(FileBrowsingEditor.GetPropertyDescriptor(context))), FileBrowsingEditor.GetTypeFromHandle(typeof(FileBrowsingEditor.ExtensionAttribute).TypeHandle), false);
 			fileName = (string)value;
 			// When the browse delegate reports no change, the original value is returned instead
 			// of whatever it left in fileName.
@@ -146,9 +145,9 @@ namespace System.ComponentModel
 			return ((PropertyDescriptor)descriptor).ComponentType;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetDisplayName(object descriptor)
+		internal static object GetName(object descriptor)
 		{
-			return ((MemberDescriptor)descriptor).DisplayName;
+			return ((MemberDescriptor)descriptor).Name;
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static Type GetTypeFromHandle(RuntimeTypeHandle handle)
