@@ -44,7 +44,7 @@ namespace GameCommon
                 StringCodec.DecodeBase64Unicode( "YwBhAG0AZQByAGEAUABvAHMAaQB0AGkAbwBuAE8AYgBqAGUAYwB0AFMAcABhAGMAZQA=" ),
                 GpuProgramParameters.AutoConstantType.CameraPositionObjectSpace );
             parameters.SetNamedAutoConstant( "fogParams", GpuProgramParameters.AutoConstantType.FogParams );
-            parameters.SetNamedAutoConstant( "depthMapNearFarInvDist", GpuProgramParameters.AutoConstantType.FogColor );
+            parameters.SetNamedAutoConstant( "depthMapNearFarInvDist", GpuProgramParameters.AutoConstantType.SceneDepthRange );
 
             parameters.SetNamedAutoConstantFloat( "time", GpuProgramParameters.AutoConstantType.Time_0_X, 1000 );
         }

@@ -82,7 +82,7 @@ namespace Engine.Renderer
 			InverseViewMatrix,
 			CameraPositionObjectSpace,
 			FogParams,
-			FogColor,
+			SceneDepthRange,
 			Time_0_X,
 		}
 
