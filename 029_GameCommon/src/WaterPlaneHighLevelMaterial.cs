@@ -38,13 +38,13 @@ namespace GameCommon
 
         static void CreateGpuProgramParameters( GpuProgramParameters parameters )
         {
-            parameters.SetNamedAutoConstant( "worldMatrix", GpuProgramParameters.AutoConstantType.WorldViewProjMatrix );
-            parameters.SetNamedAutoConstant( "viewInverseMatrix", GpuProgramParameters.AutoConstantType.WorldViewMatrix );
+            parameters.SetNamedAutoConstant( "worldMatrix", GpuProgramParameters.AutoConstantType.WorldMatrix );
+            parameters.SetNamedAutoConstant( "viewInverseMatrix", GpuProgramParameters.AutoConstantType.InverseViewMatrix );
             parameters.SetNamedAutoConstant(
                 StringCodec.DecodeBase64Unicode( "YwBhAG0AZQByAGEAUABvAHMAaQB0AGkAbwBuAE8AYgBqAGUAYwB0AFMAcABhAGMAZQA=" ),
                 GpuProgramParameters.AutoConstantType.CameraPositionObjectSpace );
             parameters.SetNamedAutoConstant( "fogParams", GpuProgramParameters.AutoConstantType.FogParams );
-            parameters.SetNamedAutoConstant( "depthMapNearFarInvDist", GpuProgramParameters.AutoConstantType.FogColor );
+            parameters.SetNamedAutoConstant( "depthMapNearFarInvDist", GpuProgramParameters.AutoConstantType.SceneDepthRange );
 
             parameters.SetNamedAutoConstantFloat( "time", GpuProgramParameters.AutoConstantType.Time_0_X, 1000 );
         }

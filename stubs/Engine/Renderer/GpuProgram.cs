@@ -78,11 +78,11 @@ namespace Engine.Renderer
 	{
 		public enum AutoConstantType
 		{
-			WorldViewProjMatrix,
-			WorldViewMatrix,
+			WorldMatrix,
+			InverseViewMatrix,
 			CameraPositionObjectSpace,
 			FogParams,
-			FogColor,
+			SceneDepthRange,
 			Time_0_X,
 		}
 
