@@ -245,6 +245,18 @@ namespace Game.Tests
 			Assert.Equal( 90, (float)axis.Angle * 180 / MathFunctions.PI, 2 );
 		}
 
+		[Fact]
+		public void AMagnetOfExponentOneLeavesAHookThatReachedItsLoadThere()
+		{
+			new EngineApp();
+			PhysicsModel model = Crane.Create().PhysicsModel;
+			( (AttractorMotor)model.Motors[ 1 ] ).Exponent = 1;
+			model.GetBody( "hook" ).Position = model.GetBody( "load" ).Position;
+
+			Run.Captured( () => EngineApp.Instance.Run( new StringReader( "tick 0.034\n" ) ) );
+			Assert.Equal( new Vec3( 4, 0, 1 ), model.GetBody( "hook" ).Position );
+		}
+
 		static void AssertNear( Vec3 expected, Vec3 actual )
 		{
 			Assert.True( ( expected - actual ).Length() < 1e-4f, "expected " + expected + ", got " + actual );

@@ -212,9 +212,8 @@ namespace Engine.PhysicsSystem
 			}
 			else
 			{
-				// This branch divides by the unclamped length, so coincident bodies reach it with
-				// a zero divisor when Exponent is positive.
-				vec2 *= num2 / MathFunctions.Pow(vec.Length(), Exponent);
+				// d^Exponent taken from the clamped squared length, as the branch above divides by it.
+				vec2 *= num2 / MathFunctions.Pow(num3, Exponent * 0.5f);
 			}
 			// Equal and opposite forces: the offset points from Body2 to Body1, so negating it
 			// pulls Body1 toward Body2 and the plain offset pulls Body2 toward Body1.
