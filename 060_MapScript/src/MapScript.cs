@@ -96,7 +96,7 @@ namespace MapScript
         private int count;
         private float timer;
         /// <summary>
-        /// True while a 3b fence is rising back up. Region_11 and Region_22 are not checked again
+        /// True while a 3b fence sinks or rises back up. Region_11 and Region_22 are not checked again
         /// until its Move callback clears it, so raise and lower never overlap.
         /// </summary>
         private bool moving;
@@ -375,7 +375,7 @@ namespace MapScript
             
             if (state == States.Tutorial05_070)
             {
-                // Snapshot taken before the a2 spawners open, so 073 can tell when exactly 8 more
+                // Snapshot taken before the a2 spawners open, so 073 can tell when 8 more
                 // enemies exist.
                 count = AIFactionObjects.Count;
                 string tutorial05_070 = TextProvider.GetFromID("00_T_05_Fighting_TaskTwo_02");
@@ -390,8 +390,7 @@ namespace MapScript
             if (state == States.Tutorial05_073)
             {
                 // Runs every tick while waiting and keeps setting one slot per a2 spawn point. The
-                // check uses ==, so if the total skips past count + 8 (for example, a spawn and a
-                // kill in the same tick), the script stays here.
+                // check uses >=, so a total that skips past count + 8 in one tick still ends it.
                 foreach (MapObject spawn in GetObjects(obj => obj.TextUserData != null && obj.TextUserData.Contains("a2")))
                 {
                     if (spawn is SpawnPoint)
@@ -400,7 +399,7 @@ namespace MapScript
                     }
                 }
 
-                if (AIFactionObjects.Count == count + 8)
+                if (AIFactionObjects.Count >= count + 8)
                 {
                     count = 0;
                     state = States.Tutorial05_075;
@@ -431,7 +430,7 @@ namespace MapScript
                         });
                     }
                 }
-                // Spawning is closed again as soon as the eighth enemy appears, so exactly the
+                // Spawning is closed again as soon as the eighth enemy appears, so the
                 // wave that was counted is fought.
                 foreach (MapObject spawn in GetObjects(obj => obj.TextUserData != null && obj.TextUserData.Contains("a2")))
                 {
@@ -615,6 +614,8 @@ namespace MapScript
                                 state = States.Tutorial05_147;
                             }
                         }
+                        // One object in the region is enough: each 3a fence is lowered once.
+                        break;
                     }
                 }
 
@@ -661,13 +662,13 @@ namespace MapScript
                                 if (fence.TextUserData != null && fence.TextUserData.Contains("3b") && GetPhysicsModel(fence))
                                 {
                                     SetParticlesVisibility(fence, true);
-
+                                    moving = true;
                                     SetPhysicsModel(fence, false);
                                     Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject o)
                                     {
                                         SetParticlesVisibility(o, false);
-                                        // This lower callback clears moving too, even though
-                                        // moving was never set for the lowering move.
+                                        // moving is set for the lowering as for the raise, so
+                                        // the gate check pauses until the fence is down.
                                         moving = false;
                                     });
                                 }

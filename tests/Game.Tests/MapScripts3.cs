@@ -87,6 +87,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFightingTutorialsWaveEndsWhenMoreThanEightEnemiesCameInOneStep()
+		{
+			string output = Run( "060_MapScript", Ok, "cast 2\ngo Region_0\ntick 1\nenemy Scout\nenemy Scout", Ok, "kill Scout\ntick 1", Ok,
+				"cast 2\ntick 3\ncast 2", Repeat( "go Region_3", 2 ), "tick 1", Ok, Repeat( "enemy Scout", 9 ) );
+
+			Assert.Contains( "text box \"Task_Headline\": \"00_T_05_Fighting_TaskTwo_03\"", output );
+		}
+
+		[Fact]
 		public void TheCaptureTheFlagTutorialIsWonByThreeCaps()
 		{
 			string output = Run( "061_MapScript", Ok, Ok, Ok, "cap player\ncap player\ncap player" );
