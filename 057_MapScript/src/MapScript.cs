@@ -1613,8 +1613,8 @@ namespace MapScript
 					}
 					a = false;
 					b = false;
-					// Goes on to 345 and opens the "4c" fence.
-					state = States.Tutorial02_345;
+					// Goes on to 343, which shows the last task's text, then 345 opens the "4c" fence.
+					state = States.Tutorial02_343;
 				}
 			}
 

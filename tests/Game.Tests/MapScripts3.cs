@@ -51,7 +51,8 @@ namespace Game.Tests
 				"tick 1", Repeat( "go Region_9", 2 ), Repeat( "go Region_10", 2 ), "tick 1", Repeat( "go Region_13", 2 ), Repeat( "go Region_12", 2 ) );
 
 			Assert.Contains( "text box \"Task_Headline\": \"00_T_02_Movement_TaskFour_06\"", output );
-			Assert.EndsWith( string.Format( Won, 2 ), output );
+			// The last task's text box shows in the step that wins the map.
+			Assert.EndsWith( string.Format( Won, 2 ) + "text box \"Task_Headline\": \"00_T_02_Movement_TaskFour_07\"\n", output );
 		}
 
 		[Fact]
