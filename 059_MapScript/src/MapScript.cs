@@ -98,8 +98,8 @@ namespace MapScript
             }
 
             // Limits how many production buildings of each type can be built. The player may build
-            // only one Protection tower; every other type, and every type for the AI, is capped at
-            // 0.
+            // only one Speed tower (step 070 asks for it); every other type, and every type for the
+            // AI, is capped at 0.
             CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType =
                 delegate(int tower, bool player, ref int limit)
                 {
@@ -107,7 +107,7 @@ namespace MapScript
                     {
                         switch (tower)
                         {
-                            case (int)Towers.SpellTowerC_Protection:
+                            case (int)Towers.SpellTowerA_Speed:
                                 limit = 1;
                                 break;
                             default:
