@@ -449,7 +449,11 @@ namespace MapScript
 					return;
 				};
 
-				Engine.EntitySystem.Entities.Instance.CreateEntity += TeleportHunter;
+				// Only a pass that gives the AI its raid waits for a hunter; another would leave the
+				// handler subscribed with no hunter to catch.
+				if (AI.SpawnedUnits.Count == 0) {
+					Engine.EntitySystem.Entities.Instance.CreateEntity += TeleportHunter;
+				}
 
 				foreach (MapObject visible in visibles2) {
 					visible.Visible = true;
@@ -505,9 +509,8 @@ namespace MapScript
 					}
 				}
 				// When all spell towers are used, the hunter itself becomes the last target to
-				// click.
-				if (clickables.Count == 0) {
-					// If no Hunter has been created yet, hunter is null here.
+				// click, once it has been created; a capture in the same tick goes on to 230.
+				if (state == States.Basic01_210 && clickables.Count == 0 && hunter != null) {
 					clickables.Add(hunter);
 					state = States.Basic01_220;
 				}
@@ -522,7 +525,7 @@ namespace MapScript
 				}
 				// Success only after the hunter is clicked; the capture check above runs first, so
 				// a capture on the same tick wins.
-				if (clickables.Count == 0) {
+				if (state == States.Basic01_220 && clickables.Count == 0) {
 					GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
 					state = States.Basic01_260;
 				}
@@ -573,10 +576,12 @@ namespace MapScript
 				state = States.Basic01_250;
 			}
 			if (state == States.Basic01_250) {
-				// Puts the surviving hunter back at the stand before 190 re-arms the task; this
-				// needs hunter to have been set by an earlier pass.
-				hunter.Position = playerPigStand;
-				hunter.OldPosition = playerPigStand;
+				// Puts the surviving hunter back at the stand before 190 re-arms the task; a capture
+				// before any hunter was created leaves none to put back.
+				if (hunter != null) {
+					hunter.Position = playerPigStand;
+					hunter.OldPosition = playerPigStand;
+				}
 				state = States.Basic01_190;
 			}
 			if (state == States.Basic01_260) {
