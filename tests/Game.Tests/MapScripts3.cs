@@ -51,7 +51,8 @@ namespace Game.Tests
 				"tick 1", Repeat( "go Region_9", 2 ), Repeat( "go Region_10", 2 ), "tick 1", Repeat( "go Region_13", 2 ), Repeat( "go Region_12", 2 ) );
 
 			Assert.Contains( "text box \"Task_Headline\": \"00_T_02_Movement_TaskFour_06\"", output );
-			Assert.EndsWith( string.Format( Won, 2 ), output );
+			// The last task's text box shows in the step that wins the map.
+			Assert.EndsWith( string.Format( Won, 2 ) + "text box \"Task_Headline\": \"00_T_02_Movement_TaskFour_07\"\n", output );
 		}
 
 		[Fact]
@@ -84,6 +85,15 @@ namespace Game.Tests
 
 			Assert.Contains( "message box \"Task_Headline\": \"00_T_05_Fighting_TaskThree_02\"", output );
 			Assert.EndsWith( string.Format( Won, 0 ), output );
+		}
+
+		[Fact]
+		public void TheFightingTutorialsWaveEndsWhenMoreThanEightEnemiesCameInOneStep()
+		{
+			string output = Run( "060_MapScript", Ok, "cast 2\ngo Region_0\ntick 1\nenemy Scout\nenemy Scout", Ok, "kill Scout\ntick 1", Ok,
+				"cast 2\ntick 3\ncast 2", Repeat( "go Region_3", 2 ), "tick 1", Ok, Repeat( "enemy Scout", 9 ) );
+
+			Assert.Contains( "text box \"Task_Headline\": \"00_T_05_Fighting_TaskTwo_03\"", output );
 		}
 
 		[Fact]
