@@ -64,7 +64,8 @@ namespace Modules.CaptureTheFlag {
 									var unitGroupCandidate = scheduledGroup;
 									var countCandidate = scheduledCount;
 									scheduledGroup = productionOption.Group;
-									scheduledCount = productionOption.Count;
+									// An always wanted group (count zero) has no count limit.
+									scheduledCount = productionOption.Count == 0 ? int.MaxValue : productionOption.Count;
 									foreach( var groupRatio in productionOption.SuspendUntilProduced ) {
 										// The produced-count table is read in both orders: [ratio
 										// group, option group] and [option group, ratio group]

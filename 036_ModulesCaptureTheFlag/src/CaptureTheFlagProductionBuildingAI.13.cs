@@ -73,7 +73,7 @@ namespace Modules.CaptureTheFlag
                                 FlagStand oldFlagStand = null;
                                 foreach (Flag flag in Flag.Flags)
                                 {
-                                    if (flag.FlagStand.Faction == bearer.Faction) { oldFlagStand = flag.FlagStand; break; }
+                                    if (flag.FlagStand != null && flag.FlagStand.Faction == bearer.Faction) { oldFlagStand = flag.FlagStand; break; }
                                 }
                                 if (!Flag.IsBearer(returner) && returner.Intellect is AttackAI)
                                 {

@@ -122,9 +122,10 @@ public void UpdateSharedSpells(Entity sender)
     }
 
     // Shares only between magician units of the same faction; a unit without an intellect is
-    // skipped.
+    // skipped, and so is the player's own unit, which would get its own spells.
     if( spellSharing.emphasizedObject != null &&
         spellSharing.emphasizedObject is GameEntities.MagicianUnit &&
+        spellSharing.emphasizedObject != GameEntities.PlayerAvatar.AssociatedObject &&
         ((GameEntities.Unit)spellSharing.emphasizedObject).Intellect != null &&
         ((GameEntities.Unit)spellSharing.emphasizedObject).Intellect.Faction == ((GameEntities.Unit)playerUnit).Intellect.Faction &&
         playerUnit is GameEntities.MagicianUnit )
@@ -172,8 +173,9 @@ public void UpdateSharedSpells(Entity sender)
 {
 }public void DeleteUnitOfFaction(MapObject cloud, GameEntities.Unit unit)
 {
-    // Marks the unit for deletion rather than deleting it right away.
-    if( unit.Intellect.Faction == this.faction )
+    // Marks the unit for deletion rather than deleting it right away; a unit without an
+    // intellect belongs to no faction.
+    if( unit.Intellect != null && unit.Intellect.Faction == this.faction )
     	unit.SetShouldDelete();
 }
 

@@ -31,7 +31,7 @@ namespace Modules.CaptureTheFlag
 
 					public void OnBuildingConstructed( MapObject building, Unit builder )
 					{
-						if( builder.Intellect.Faction != Faction )
+						if( builder.Intellect == null || builder.Intellect.Faction != Faction )
 							return;
 
 						var regenerators = new Dictionary<MapObjectAttachedMapObject, ResourceRegenerator>();

@@ -93,9 +93,9 @@ namespace Modules.CaptureTheFlag
 								total += pair.Value;
 								// The unit's own pending site of this type raises the allowance by
 								// one. For example, with a limit of 2 and one pending site, 3
-								// finished buildings of this type block the spell. The test is
-								// equality, so a count already past the limit does not block it.
-								if( pair.Key == buildingType && pair.Value == limitPerType + pendingOfType )
+								// finished buildings of this type block the spell, and so does a
+								// count already past the limit.
+								if( pair.Key == buildingType && pair.Value >= limitPerType + pendingOfType )
 								{
 									possible = false;
 									return;
@@ -105,7 +105,7 @@ namespace Modules.CaptureTheFlag
 							// Only types in the limited list are counted here, since the map only
 							// ever gets entries for them. A pending site of any limited type
 							// raises the total allowance by one.
-							if( total == limit.LimitBuildingsTotal + pendingLimited )
+							if( total >= limit.LimitBuildingsTotal + pendingLimited )
 								possible = false;
 							return;
 						}
@@ -152,7 +152,7 @@ namespace Modules.CaptureTheFlag
 
 						// The handler is built before this check, but it is only subscribed for
 						// this AI's faction.
-						if( unit.Intellect.Faction != Zhsm7RoPt )
+						if( unit.Intellect == null || unit.Intellect.Faction != Zhsm7RoPt )
 							return;
 
 						( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)fy )( handler.site, buildingType, handler.unit );
@@ -169,7 +169,7 @@ namespace Modules.CaptureTheFlag
 
 					public void RaiseConstructionSiteConstructed( MapObject mapObject, Unit unit )
 					{
-						if( unit.Intellect.Faction == Zhsm7RoPt )
+						if( unit.Intellect != null && unit.Intellect.Faction == Zhsm7RoPt )
 							( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)fy )( mapObject, mapObject.Type, unit );
 					}
 

@@ -60,7 +60,7 @@ namespace Modules.CaptureTheFlag
                             {
                                 flagScope.y1xgRRwCX = flag;
 
-                                if (flag.FlagStand.Faction != ((IFactioned)owner.entity).Faction)
+                                if (flag.FlagStand == null || flag.FlagStand.Faction != ((IFactioned)owner.entity).Faction)
                                     continue;
 
                                 // Explosion effect and radius both come from the
@@ -139,8 +139,8 @@ namespace Modules.CaptureTheFlag
                             if (invulnerableInfluenceType == null)
                                 invulnerableInfluenceType = (InfluenceType)NZc967QbJ(StringCodec.DecodeBase64Text("UABvAHcAZQByAFAAbABhAG4AdABSAGUAYwByAGUAYQB0AGkAbwBuAEkAbgB2AHUAbABuAGUAcgBhAGIAaQBsAGkAdAB5AA=="));
 
-                            // The influence can only be attached to a Dynamic object, and the code
-                            // casts it to Unit as well.
+                            // The influence can only be attached to a Dynamic object; a unit is
+                            // its owner as well, any other object gets none.
                             if (recreated is Dynamic)
                             {
                                 // As with the building, empty names are allowed only while the
@@ -149,7 +149,7 @@ namespace Modules.CaptureTheFlag
                                 invulnerableInfluenceType.AllowEmptyName = true;
 
                                 Influence influence = (Influence)SgRCdsQQN(invulnerableInfluenceType, (Dynamic)recreated,
-                                    FdypNEUm0(management) + CEj4CPtwY(management), (Unit)recreated);
+                                    FdypNEUm0(management) + CEj4CPtwY(management), recreated as Unit);
 
                                 invulnerableInfluenceType.AllowEmptyName = influenceAllowEmptyName;
 

@@ -416,8 +416,8 @@ namespace Modules.CaptureTheFlag
 						Engine.EntitySystem.Entity.DestroyingDelegate destroyingHandler = null;
 
 						// Only units whose intellect belongs to the expected faction share spells;
-						// any other faction is ignored.
-						if (s0ySZAuGt (H0qGQuKGi (unit)) != this.ZQAQFvSoJ)
+						// any other faction, or a unit without an intellect, is ignored.
+						if (H0qGQuKGi (unit) == null || s0ySZAuGt (H0qGQuKGi (unit)) != this.ZQAQFvSoJ)
 						{
 							return;
 						}

@@ -146,8 +146,10 @@ namespace Modules.CaptureTheFlag
 						List<Flag> enemyFlags = new List<Flag>();
 						foreach (Flag flag in Flag.Flags)
 						{
-							// Unlike the filter loop, this assumes every flag has a stand. With
+							// As in the filter loop, a flag without a stand is skipped. With
 							// several own flags, the last one wins.
+							if (flag.FlagStand == null)
+								continue;
 							if (flag.FlagStand.Faction != context.Owner.Faction)
 								enemyFlags.Add(flag);
 							else

@@ -104,6 +104,7 @@ namespace Modules.CaptureTheFlag
 							else
 							{
 								//first capper: escort our carrier or attack the enemy carrier
+								bool ordered = false;
 								foreach( var carrier in carriers )
 								{
 									if( carrier.Intellect == null )
@@ -121,12 +122,13 @@ namespace Modules.CaptureTheFlag
 										( ( GameEntities.OrderableAI )unit.Intellect ).Order = new GameEntities.AttackAI.AttackOrder( carrier );
 										UserDataBlock.Set( unit, new DeliverOrderRemainingTimeDelegate( () => Methods.ETA( unit, carrier.Position ) ) );
 									}
+									ordered = true;
 									break;
 								}
 
-								if( carriers.Count == 0 )
+								if( !ordered )
 								{
-									//nobody carries a flag: goto the enemy flag
+									//no carrier to follow: goto the enemy flag
 									var targetFlag = plan.EnemyFlag;
 									bool keepOrder = false;
 									// Keeps an order towards the flag only while the flag still

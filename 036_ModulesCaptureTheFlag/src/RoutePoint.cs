@@ -407,13 +407,13 @@ namespace Modules.CaptureTheFlag
 			{
 				RoutePointCollectionItem.Invalidate = true;
 
-				// Removing the links changes the collection while it is being looped over. The
-				// exception that causes ends the loop and is ignored.
+				// Removing the links can change the collection being looped over (a point linked
+				// to its own mirror), so the loops go over a copy of it.
 				if( mirrorInternal != null && mirrorInternal.IsPostCreated && !mirrorInternal.IsSetDeleted && !IsSetDeleted )
 				{
 					try
 					{
-						foreach( var item in Successors )
+						foreach( var item in new List<RoutePointCollectionItem>( Successors ) )
 						{
 							( (RoutePoint)item.Successor ).RemoveSuccessor( this );
 						}
@@ -424,7 +424,7 @@ namespace Modules.CaptureTheFlag
 
 					try
 					{
-						foreach( var item in mirrorInternal.Successors )
+						foreach( var item in new List<RoutePointCollectionItem>( mirrorInternal.Successors ) )
 						{
 							( (RoutePoint)item.Successor ).RemoveSuccessor( mirrorInternal );
 						}

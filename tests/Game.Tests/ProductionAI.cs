@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Engine.EntitySystem;
 using Engine.MapSystem;
 using Engine.MathEx;
+using Engine.UISystem;
 using Engine.Utils;
 using GameEntities;
 using Modules.CaptureTheFlag;
@@ -308,6 +309,17 @@ type Normal
 		}
 
 		[Fact]
+		public void AGroupWantedAtACountOfZeroIsAlwaysProduced()
+		{
+			EntityTypes.Instance.LoadType( Run.Block( "type Eager\n{\n\tclass = CaptureTheFlagProductionBuildingAIDifficulty\n\tunitProduction\n\t{\n" +
+				"\t\tpauseSecondsBetweenUnitProductions = 1\n\t\tdesiredUnitGroupCounts\n\t\t{\n\t\t\titem\n\t\t\t{\n\t\t\t\tgroup = Capper\n\t\t\t\tcount = 0\n\t\t\t}\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
+			( (AI)map.BlueBase.Intellect ).Difficulty = (AIDifficultyType)EntityTypes.Instance.GetByName( "Eager" );
+			map.Ctf.Map.PostCreate();
+			CtfMap.Step( 3.5f );
+			Assert.Equal( 3, map.Spawned( "Scout" ).Count );
+		}
+
+		[Fact]
 		public void ReturnersChaseTheBearerOfTheOwnFlagAndGoForItOnceDropped()
 		{
 			List<Unit> tries = new List<Unit>();
@@ -391,6 +403,53 @@ type Normal
 			map.Ctf.Map.SetShouldDelete();
 			CtfMap.Step( 0.1f );
 			Assert.Null( CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType );
+		}
+
+		[Fact]
+		public void BuildingsOfATypePastItsLimitStillBlockItsConstruction()
+		{
+			map.Ctf.Map.PostCreate();
+			CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = delegate( int index, bool isPlayerFaction, ref int limit ) { limit = 2; };
+			for( int n = 0; n < 2; n++ )
+			{
+				Spell build = map.Create<MagicianUnit>( "Builder", map.Ctf.Red, new Vec3( -30, 0, 0 ) ).Spells[ 0 ];
+				build.SetTarget( new Vec3( -30, 5 + 5 * n, 0 ) );
+				Assert.True( build.Perform() );
+			}
+			// Without the hook the type's limit of 1 holds, which the two towers pass.
+			CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = null;
+			Assert.False( map.Create<MagicianUnit>( "Builder", map.Ctf.Red, new Vec3( -30, 0, 0 ) ).Spells[ 0 ].IsPossible );
+		}
+
+		[Fact]
+		public void ANeutralBuilderBuildsOutsideTheFactionsLimits()
+		{
+			EntityTypes.Instance.LoadType( Run.Block( "type Hermit\n{\n\tclass = MagicianUnit\n\tspells = BuildTower\n}\n" ).Children[ 0 ] );
+			map.Ctf.Map.PostCreate();
+			MagicianUnit hermit = map.Create<MagicianUnit>( "Hermit", null, new Vec3( 0, 30, 0 ) );
+			hermit.Spells[ 0 ].SetTarget( new Vec3( 0, 35, 0 ) );
+			Assert.True( hermit.Spells[ 0 ].Perform() );
+			CtfMap.Step( 0.1f );
+			Assert.False( hermit.IsSetDeleted );
+			Assert.True( map.Create<MagicianUnit>( "Builder", map.Ctf.Red, new Vec3( -30, 0, 0 ) ).Spells[ 0 ].IsPossible );
+		}
+
+		[Fact]
+		public void ThePlayerEmphasizingHisOwnBuildingSharesNothingWithIt()
+		{
+			foreach( TextBlock block in Run.Block( "type Lodge\n{\n\tclass = MagicianUnit\n\tlifeMax = 50\n\tspells = BuildTower\n}\n" +
+				"type BuildLodge\n{\n\tclass = SpellConstructBuilding\n\tbuildingType = Lodge\n}\n" +
+				"type Carpenter\n{\n\tclass = MagicianUnit\n\tspells = BuildLodge\n\tinitialAI = Walker\n}\n" ).Children )
+				EntityTypes.Instance.LoadType( block );
+			map.Ctf.Map.PostCreate();
+			MagicianUnit carpenter = map.Create<MagicianUnit>( "Carpenter", map.Ctf.Red, new Vec3( -30, 0, 0 ) );
+			carpenter.Spells[ 0 ].SetTarget( new Vec3( -30, 5, 0 ) );
+			Assert.True( carpenter.Spells[ 0 ].Perform() );
+			// The lodge's construct spell joins the building, which the player then emphasizes.
+			Assert.Equal( 5, map.RedBase.Spells.Count );
+			map.Ctf.Map.GameTypeHandler.EmphasizedObject = map.RedBase;
+			CtfMap.Step( 0.1f );
+			Assert.Equal( 5, map.RedBase.Spells.Count );
 		}
 
 		[Fact]
@@ -499,6 +558,34 @@ type Normal
 				CaptureTheFlagProductionBuildingAI.PowerPlantDestroyed -= onDestroyed;
 				CaptureTheFlagProductionBuildingAI.PowerPlantRebuilt -= onRebuilt;
 				CaptureTheFlagProductionBuildingAI.PowerPlantNoMoreInvulnerable -= onVulnerable;
+			}
+		}
+
+		[Fact]
+		public void ALostPowerPlantThatIsNoUnitComesBackInvulnerableWhileTheHudIsShown()
+		{
+			EntityTypes.Instance.LoadType( Run.Block( "type Pump\n{\n\tclass = Dynamic\n\tlifeMax = 100\n\tpropertyIDs\n\t{\n\t\titem PowerPlantID\n\t\t{\n\t\t}\n\t}\n}\n" ).Children[ 0 ] );
+			Dynamic pump = (Dynamic)Entities.Instance.Create( EntityTypes.Instance.GetByName( "Pump" ), map.Ctf.Map );
+			pump.Position = new Vec3( -30, 10, 0 );
+			pump.PostCreate();
+			ECaptureTheFlagDisplayManager hud = new ECaptureTheFlagDisplayManager();
+			ScreenControlManager.Instance.Controls.Add( hud );
+			Modules.WinConditions.FactionNames = new[] { new[] { "Red" } };
+			try
+			{
+				map.Ctf.Map.PostCreate();
+				CtfMap.Step( 1 );
+				pump.Die( null );
+				CtfMap.Step( 0.2f );
+				Dynamic rebuilt = (Dynamic)new List<Entity>( map.Ctf.Map.Children ).Find( delegate( Entity entity ) { return entity.Type.Name == "Pump"; } );
+				Assert.NotSame( pump, rebuilt );
+				rebuilt.DoDamage( null, 50 );
+				Assert.Equal( 100, rebuilt.Life );
+			}
+			finally
+			{
+				Modules.WinConditions.FactionNames = null;
+				ScreenControlManager.Instance.Controls.Remove( hud );
 			}
 		}
 

@@ -110,7 +110,8 @@ namespace Modules.CaptureTheFlag
 				List<FlagStand> stands = new List<FlagStand>();
 
 				for( int i = 0; i < Flag.Flags.Count; i++ )
-					stands.Add( Flag.Flags[ i ].FlagStand );
+					if( Flag.Flags[ i ].FlagStand != null )
+						stands.Add( Flag.Flags[ i ].FlagStand );
 
 				if( WinConditions.FactionNames != null )
 				{

@@ -115,13 +115,13 @@ namespace Modules.CaptureTheFlag
 				ECaptureTheFlagDisplayManager owner = outerContext.Owner;
 
 				// This is the same faction rule as in MapObjectTickHandler, applied to any map
-				// object.
+				// object; one that is not factioned has no faction.
 				bool isLocalPlayerUnit = owner.PlayerUnit != null && mapObject is Unit && ((Unit)mapObject).Faction == owner.PlayerUnit.Faction;
 				if (!isLocalPlayerUnit)
 				{
 					if (Modules.WinConditions.FactionNames == null)
 						return;
-					FactionType faction = ((Unit)mapObject).Faction;
+					FactionType faction = outerContext.FactionConverter(mapObject);
 					if (faction == null)
 						return;
 					if (faction.Name != Modules.WinConditions.FactionNames[0][0])
