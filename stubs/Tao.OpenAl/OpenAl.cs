@@ -1,4 +1,4 @@
-// Stand-in for the OpenAL binding: only the calls that the sound plug-in (053) makes, bound by
+// Stand-in for the OpenAL binding: only the calls that the sound plug-in (Game/src/OpenALSoundSystem) makes, bound by
 // DllImport to the system's OpenAL library (Debian's libopenal1).
 using System;
 using System.Runtime.InteropServices;

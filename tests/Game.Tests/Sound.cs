@@ -8,7 +8,6 @@ using Engine.FileSystem;
 using Engine.SoundSystem;
 using GameCommon;
 using OpenALSoundSystem;
-using StreamingSounds;
 using Xunit;
 
 namespace Game.Tests
@@ -52,7 +51,7 @@ namespace Game.Tests
 		public void TheProgramsSoundWorldReadsAWaveThroughItsHeaderAndRefusesAnEightBitOrNonRiffOne()
 		{
 			MenuTests.Start();
-			Assert.Equal( "Sounds/tone.wav", Assert.IsType<SoundCore.SoundObject>( SoundWorld.Instance.SoundCreate( "Sounds/tone.wav", 0 ) ).Name );
+			Assert.Equal( "Sounds/tone.wav", Assert.IsType<SoundObject>( SoundWorld.Instance.SoundCreate( "Sounds/tone.wav", 0 ) ).Name );
 			string refused = VirtualFileSystem.GetRealPathByVirtual( "Sounds/refused.wav" );
 			foreach( Stream wave in new Stream[] { Wave( "RIFF", "WAVE", 1, 8, 4, 4 ), Wave( "RIFX", "WAVE", 1, 16, 4, 4 ) } )
 			{
@@ -94,11 +93,11 @@ namespace Game.Tests
 		public void LoaderResolvesTheNamedProceduresOfOpenAl()
 		{
 			// The other 14 names are blank hidden strings: those loads stay null.
-			FieldInfo[] loads = typeof( OpenAlNative.OpenAlLoader ).GetFields( BindingFlags.Static | BindingFlags.NonPublic );
+			FieldInfo[] loads = typeof( OpenAlLoader ).GetFields( BindingFlags.Static | BindingFlags.NonPublic );
 			Assert.Equal( 35, loads.Length );
 			Assert.Equal( 21, loads.Count( field => field.GetValue( null ) != null ) );
-			Assert.Null( OpenAlNative.OpenAlLoader.LoadedProc01 );
-			Assert.IsAssignableFrom<Delegate>( OpenAlNative.OpenAlLoader.LoadedProc03 );
+			Assert.Null( OpenAlLoader.LoadedProc01 );
+			Assert.IsAssignableFrom<Delegate>( OpenAlLoader.LoadedProc03 );
 		}
 	}
 

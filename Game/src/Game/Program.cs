@@ -24,7 +24,7 @@ namespace Game
 
 		internal static void CreateModules()
 		{
-			// The sound world of the OpenAL plug-in (053), as the engine makes the plug-in its configuration
+			// The sound world of the OpenAL plug-in (OpenALSoundSystem), as the engine makes the plug-in its configuration
 			// names; the app's default channel group goes under its master group.
 			SoundWorld.Instance = new OpenALSoundSystem.OpenALSoundWorld();
 			SoundWorld.Instance.MasterChannelGroup.AddGroup( EngineApp.Instance.DefaultSoundChannelGroup );

@@ -1,4 +1,4 @@
-namespace OpenAlNative
+namespace OpenALSoundSystem
 {
 	using System;
 	using System.Runtime.CompilerServices;

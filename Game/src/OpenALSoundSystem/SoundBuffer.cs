@@ -16,14 +16,14 @@ namespace OpenALSoundSystem
       protected override void OnDispose()
       {
          // release the buffer
-         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Enter();
+         ((CriticalSection)LockRegistry.Se5WFN7bI).Enter();
          if (BufferId != 0)
          {
             Al.alDeleteBuffers(1, ref BufferId);
-            GlobalState.LockRegistry.EPItEdEqA();
+            LockRegistry.EPItEdEqA();
             BufferId = 0;
          }
-         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Leave();
+         ((CriticalSection)LockRegistry.Se5WFN7bI).Leave();
 
          base.OnDispose();
       }

@@ -1,4 +1,4 @@
-namespace SoundCore
+namespace OpenALSoundSystem
 {
 	using System.Runtime.CompilerServices;
 	using Tao.OpenAl;
@@ -14,7 +14,7 @@ namespace SoundCore
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool IsSoundLocked()
 		{
-			return GlobalState.LockRegistry.EPItEdEqA();
+			return LockRegistry.EPItEdEqA();
 		}
 
 		internal static bool IsAvailable()

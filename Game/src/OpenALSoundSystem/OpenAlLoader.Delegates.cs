@@ -1,4 +1,4 @@
-namespace OpenAlNative
+namespace OpenALSoundSystem
 {
 	/// <summary>
 	/// The delegate types of the OpenAL procedures that OpenAlLoader loads. Nothing calls a loaded procedure,

@@ -1,4 +1,4 @@
-namespace StreamingSounds
+namespace OpenALSoundSystem
 {
 	using System.Runtime.CompilerServices;
 	using System.Text;
@@ -7,7 +7,7 @@ namespace StreamingSounds
 	using Engine.Utils;
 	using Engine.SoundSystem;
 
-	internal sealed class StreamingSound:SoundCore.SoundObject
+	internal sealed class StreamingSound:SoundObject
 	{
 		internal object Decoder;
 		internal object StreamHandle;
@@ -16,7 +16,7 @@ namespace StreamingSounds
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		override protected void OnDispose()
 		{
-			EnterLock(GlobalState.LockRegistry.Se5WFN7bI);
+			EnterLock(LockRegistry.Se5WFN7bI);
 			if(Decoder!=null)
 			{
 				DisposeDecoder(Decoder);
@@ -27,7 +27,7 @@ namespace StreamingSounds
 				DisposeHandle(StreamHandle);
 				StreamHandle=null;
 			}
-			EnterCriticalSection(GlobalState.LockRegistry.Se5WFN7bI);
+			EnterCriticalSection(LockRegistry.Se5WFN7bI);
 			base.OnDispose();
 		}
 
@@ -64,7 +64,7 @@ namespace StreamingSounds
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void DisposeHandle(object stream)
 		{
-			((OpenALSoundSystem.OggVorbisStream)stream).Dispose();
+			((OggVorbisStream)stream).Dispose();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -86,13 +86,13 @@ namespace StreamingSounds
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static void CloseHandle(object stream)
 		{
-			((OpenALSoundSystem.OggVorbisStream)stream).Rewind();
+			((OggVorbisStream)stream).Rewind();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		internal static bool TryAttachDecoder(object stream,object decoder)
 		{
-			return ((OpenALSoundSystem.OggVorbisStream)stream).Open((OggVorbisTheora.VorbisFile.File)decoder);
+			return ((OggVorbisStream)stream).Open((OggVorbisTheora.VorbisFile.File)decoder);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]

@@ -5,7 +5,6 @@ namespace OpenALSoundSystem
    using Engine;
    using Engine.FileSystem;
    using Engine.SoundSystem;
-   using StreamingSounds;
 
    /// <summary>
    /// The OpenAL sound plug-in's sound world: loads the OpenAL extensions and makes the plug-in's sounds
@@ -17,7 +16,7 @@ namespace OpenALSoundSystem
       public OpenALSoundWorld()
       {
          // OpenAlLoader loads the extensions' procedures as it starts.
-         RuntimeHelpers.RunClassConstructor(typeof(OpenAlNative.OpenAlLoader).TypeHandle);
+         RuntimeHelpers.RunClassConstructor(typeof(OpenAlLoader).TypeHandle);
       }
 
       /// <summary>Creates the sound of a file: an Ogg Vorbis file streamed through its decoder, any other
@@ -49,7 +48,7 @@ namespace OpenALSoundSystem
             }
          }
          // The samples would go to the engine's output.
-         return new SoundCore.SoundObject { Name = fileName };
+         return new SoundObject { Name = fileName };
       }
    }
 }

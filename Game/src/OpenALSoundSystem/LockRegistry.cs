@@ -1,4 +1,4 @@
-namespace GlobalState
+namespace OpenALSoundSystem
 {
 	using Engine.Utils;
 	using Tao.OpenAl;

@@ -1,11 +1,11 @@
-namespace SoundVariants
+namespace OpenALSoundSystem
 {
 	using Tao.OpenAl;
 
 	using Engine;
 	using Engine.SoundSystem;
 
-	internal sealed class SoundSourceStub:SoundCore.SoundObject
+	internal sealed class SoundSourceStub:SoundObject
 	{
 		internal object SoundRef;
 		internal int StateCode;

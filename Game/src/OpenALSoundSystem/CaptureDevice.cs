@@ -1,4 +1,4 @@
-namespace App.Audio.Capture
+namespace OpenALSoundSystem
 {
    using System;
    using Engine.Utils;
@@ -13,7 +13,7 @@ namespace App.Audio.Capture
 
       protected override void OnDispose()
       {
-         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Enter();
+         ((CriticalSection)LockRegistry.Se5WFN7bI).Enter();
 
          // release the capture device
          if (DeviceHandle != IntPtr.Zero)
@@ -22,7 +22,7 @@ namespace App.Audio.Capture
             DeviceHandle = IntPtr.Zero;
          }
 
-         ((CriticalSection)GlobalState.LockRegistry.Se5WFN7bI).Leave();
+         ((CriticalSection)LockRegistry.Se5WFN7bI).Leave();
 
          base.OnDispose();
       }
