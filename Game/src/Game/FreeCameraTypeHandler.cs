@@ -367,10 +367,8 @@ namespace Game
 			// camera by the gap between that point and the target. The view direction is kept, so
 			// the target lands in the middle of the screen. A level ray (Direction.Z of 0) gives a
 			// division by zero here.
-			Vec3 delta = new Vec3( RendererWorld.Instance.DefaultCamera.Position + ( position - ray.GetPointOnRay( ( position.Z - ray.Origin.Z ) / ray.Direction.Z ) ) );
-
 			// 해당 포지션까지 이동하도록 한다.
-			Instance.Position = delta;
+			Instance.Position = RendererWorld.Instance.DefaultCamera.Position + ( position - ray.GetPointOnRay( ( position.Z - ray.Origin.Z ) / ray.Direction.Z ) );
 		}
 	}
 }
