@@ -40,30 +40,30 @@ namespace System.ComponentModel
 			}
 
 			[MethodImpl(MethodImplOptions.NoInlining)]
-			public bool MatchesExtension(string q)
+			public bool MatchesExtension(string fileName)
 			{
 				// Expects an object array of ExtensionAttribute; a null value here throws when
 				// Length is read.
-				object[] array = (object[])this.attributes;
-				for (int i = 0; i < array.Length; i++)
+				object[] extensionAttributes = (object[])this.attributes;
+				for (int i = 0; i < extensionAttributes.Length; i++)
 				{
-					FileBrowsingEditor.ExtensionAttribute extensionAttribute = (FileBrowsingEditor.ExtensionAttribute)array[i];
-					string[] array2 = (string[])GetExtensions(extensionAttribute);
-					for (int j = 0; j < array2.Length; j++)
+					FileBrowsingEditor.ExtensionAttribute extensionAttribute = (FileBrowsingEditor.ExtensionAttribute)extensionAttributes[i];
+					string[] extensions = (string[])GetExtensions(extensionAttribute);
+					for (int j = 0; j < extensions.Length; j++)
 					{
-						string text = array2[j];
+						string extension = extensions[j];
 						// A non-empty name matches when it ends with a dot followed by any listed
 						// extension.
-						if (NotEqual(q, ""))
+						if (NotEqual(fileName, ""))
 						{
 							// The suffix comparison uses EndsWith with the current culture, so its
 							// case rules follow that culture.
-							if (EndsWithText(q, ConcatStrings(TextCodec.DecodeBase64Text("LgA="), text)))
+							if (EndsWithText(fileName, ConcatStrings(TextCodec.DecodeBase64Text("LgA="), extension)))
 							{
 								return true;
 							}
 						}
-						else if (AreEqual(text, ""))
+						else if (AreEqual(extension, ""))
 						{
 							return true;
 						}
@@ -117,13 +117,13 @@ namespace System.ComponentModel
 			string fileName = string.Empty;
 			FileBrowsingEditor.ExtensionFilter extensionFilter = new FileBrowsingEditor.ExtensionFilter();
 			// The property is looked up by its name, which a display name may differ from.
-			extensionFilter.attributes = FileBrowsingEditor.GetCustomAttributes2(FileBrowsingEditor.GetComponentType(FileBrowsingEditor.GetPropertyDescriptor(context)).GetProperty((string)FileBrowsingEditor.GetName(FileBrowsingEditor.GetPropertyDescriptor(context))), FileBrowsingEditor.GetTypeFromHandle(typeof(FileBrowsingEditor.ExtensionAttribute).TypeHandle), false);
+			extensionFilter.attributes = FileBrowsingEditor.GetCustomAttributes(FileBrowsingEditor.GetComponentType(FileBrowsingEditor.GetPropertyDescriptor(context)).GetProperty((string)FileBrowsingEditor.GetName(FileBrowsingEditor.GetPropertyDescriptor(context))), FileBrowsingEditor.GetTypeFromHandle(typeof(FileBrowsingEditor.ExtensionAttribute).TypeHandle), false);
 			fileName = (string)value;
 			// When the browse delegate reports no change, the original value is returned instead
 			// of whatever it left in fileName.
 			if (!ResourceUtils.DoUITypeEditorEditValueDelegate("", ref fileName, new Predicate<string>(extensionFilter.MatchesExtension)))
 			{
-				return (string)value;
+				return value;
 			}
 			return fileName;
 		}
@@ -155,7 +155,7 @@ namespace System.ComponentModel
 			return Type.GetTypeFromHandle(handle);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static object GetCustomAttributes2(object member, Type attributeType, bool inherit)
+		internal static object GetCustomAttributes(object member, Type attributeType, bool inherit)
 		{
 			return ((MemberInfo)member).GetCustomAttributes(attributeType, inherit);
 		}
