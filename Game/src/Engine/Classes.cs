@@ -213,21 +213,21 @@ namespace Engine
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static object GetResolveName(object p)
+		internal static object GetResolveName(object args)
 		{
-			return ((ResolveEventArgs)p).Name;
+			return ((ResolveEventArgs)args).Name;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static object LoadAssemblyByName(object p)
+		internal static object LoadAssemblyByName(object name)
 		{
-			return Assembly.ReflectionOnlyLoad((string)p);
+			return Assembly.ReflectionOnlyLoad((string)name);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		internal static int CompareNames(object p, object q)
+		internal static int CompareNames(object first, object second)
 		{
-			return ((string)p).CompareTo((string)q);
+			return ((string)first).CompareTo((string)second);
 		}
 	}
 }
