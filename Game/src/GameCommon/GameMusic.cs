@@ -106,7 +106,7 @@ namespace GameCommon
             if( request == null )
                 return;
 
-            if( ( musicChannel = SoundWorld.Instance.SoundPlay( SoundWorld.Instance.SoundCreate( request.FileName, SoundMode.Stream | ( request.Loop ? SoundMode.Loop : 0 ) ), channelGroup, request.Priority, true ) ) != null )
+            if( ( musicChannel = SoundWorld.Instance.SoundPlay( SoundWorld.Instance.SoundCreate( request.FileName, SoundMode.Stream | ( request.Loop ? SoundMode.Loop : SoundMode.None ) ), channelGroup, request.Priority, true ) ) != null )
             {
                 musicSound = musicChannel.CurrentSound;
                 musicChannel.Pitch = request.Pitch;
