@@ -51,8 +51,8 @@ namespace GameCommon
 
         void CreateFixedPipelineTechnique()
         {
-            Technique technique = (Technique)BaseMaterial.CreateTechnique();
-            Pass pass = (Pass)technique.CreatePass();
+            Technique technique = BaseMaterial.CreateTechnique();
+            Pass pass = technique.CreatePass();
             pass.Ambient = new ColorValue( 0.2f, 0.5f, 0.8f );
             pass.Diffuse = new ColorValue( 0, 0, 0 );
             pass.Specular = new ColorValue( 0, 0, 0 );
@@ -139,9 +139,9 @@ namespace GameCommon
 
         void SetParameter( string name, Vec4 value )
         {
-            foreach( Technique t in BaseMaterial.Techniques )
+            foreach( Technique technique in BaseMaterial.Techniques )
             {
-                foreach( Pass pass in t.Passes )
+                foreach( Pass pass in technique.Passes )
                 {
                     GpuProgramParameters parameters = pass.VertexProgramParameters;
                     if( parameters != null )
