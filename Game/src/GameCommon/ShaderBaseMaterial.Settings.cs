@@ -127,12 +127,12 @@ namespace GameCommon
 
 		// The settings, as a plain opaque white material has them.
 		MaterialBlendingTypes blendingType = MaterialBlendingTypes.Opaque;
-		bool cubemapEnabled3 = true;
+		bool receiveShadows = true;
 		bool culling = true;
 		bool lightingEnabled = true;
-		bool cubemapEnabled = true;
+		bool depthWrite = true;
 		bool depthTestEnabled = true;
-		bool normalMapEnabled = true;
+		bool fogEnabled = true;
 		bool alphaReject;
 		float alphaRejectThreshold = 0.5f;
 		ColorValue diffuseColor = new ColorValue( 1, 1, 1 );
@@ -149,8 +149,8 @@ namespace GameCommon
 		DiffuseMapItem diffuse1Item = new DiffuseMapItem();
 		DiffuseMapItem diffuse2Item = new DiffuseMapItem();
 		DiffuseMapItem diffuse3Item = new DiffuseMapItem();
-		DiffuseMapItem cubemapTexture = new DiffuseMapItem();
-		MapItem ambientTextureState = new MapItem();
+		DiffuseMapItem diffuse4Item = new DiffuseMapItem();
+		MapItem emissionItem = new MapItem();
 		MapItem normalTexture = new MapItem();
 		MapItem detailMap = new MapItem();
 		MapItem dirtMap = new MapItem();
@@ -165,15 +165,15 @@ namespace GameCommon
 		CompareFunction alphaCompareFunction;
 		byte alphaRejectValue;
 
-		string defaultTechniqueName;
+		string programError;
 		List<Pass> renderPasses;
-		// The light position last set on each pass, valid while the light colour is cachedState.
+		// The light position last set on each pass, valid while the light colour is cachedLightColor.
 		Dictionary<Pass, Vec4> lightPassCache;
-		ColorValue? cachedState;
+		ColorValue? cachedLightColor;
 
 		public ShaderBaseMaterial()
 		{
-			ReleaseMapItems();
+			UpdateScalesAndRegisterMapItems();
 		}
 
 		public ColorValue DiffuseScale { get { return diffuseScale; } }
@@ -185,7 +185,7 @@ namespace GameCommon
 		public float SpecularShininess { get { return specularShininess; } }
 
 		/// <summary>The fifth layer, added over the diffuse layers.</summary>
-		public MapItem EmissionMap { get { return ambientTextureState; } }
+		public MapItem EmissionMap { get { return emissionItem; } }
 
 		public MapItem SpecularMap { get { return glossMap; } }
 
@@ -229,7 +229,7 @@ namespace GameCommon
 		}
 
 		/// <summary>Builds the shader technique; a render system without shader model 3 asks for the
-		/// fixed-function one instead. A program that fails to build leaves its error in defaultTechniqueName.</summary>
+		/// fixed-function one instead. A program that fails to build leaves its error in programError.</summary>
 		bool TryCreateShaderTechnique( out bool useFixedFunction )
 		{
 			useFixedFunction = !RenderSystem.Instance.HasShaderModel3();
@@ -237,9 +237,9 @@ namespace GameCommon
 				return false;
 
 			const string source = "Materials/Common/ShaderBase.cg_hlsl";
-			GpuProgram vertexProgram = GpuProgramCacheManager.Instance.AddProgram( Name + "_Vertex", GpuProgramType.Vertex, source, "main_vp", out defaultTechniqueName );
+			GpuProgram vertexProgram = GpuProgramCacheManager.Instance.AddProgram( Name + "_Vertex", GpuProgramType.Vertex, source, "main_vp", out programError );
 			GpuProgram fragmentProgram = vertexProgram == null ? null :
-				GpuProgramCacheManager.Instance.AddProgram( Name + "_Fragment", GpuProgramType.Fragment, source, "main_fp", out defaultTechniqueName );
+				GpuProgramCacheManager.Instance.AddProgram( Name + "_Fragment", GpuProgramType.Fragment, source, "main_fp", out programError );
 			if( fragmentProgram == null )
 				return false;
 
@@ -252,7 +252,7 @@ namespace GameCommon
 			parameters.SetNamedConstant( "reflectionScale", reflectionScale.ToVec4() );
 			parameters.SetNamedConstant( "specularScale", new Vec4( specularScale.Red, specularScale.Green, specularScale.Blue, specularShininess ) );
 			parameters.SetNamedConstant( "fadingByDistance", new Vec4( fadingByDistanceParams.X, fadingByDistanceParams.Y, 0, 0 ) );
-			foreach( MapItem item in new MapItem[] { diffuse1Item, diffuse2Item, diffuse3Item, cubemapTexture, ambientTextureState,
+			foreach( MapItem item in new MapItem[] { diffuse1Item, diffuse2Item, diffuse3Item, diffuse4Item, emissionItem,
 				normalTexture, detailMap, dirtMap, glossMap } )
 			{
 				if( !string.IsNullOrEmpty( item.Texture ) )
@@ -264,14 +264,14 @@ namespace GameCommon
 
 		/// <summary>Sets the light on a pass that renders an object; a pass keeps its light constants
 		/// while the same light renders it.</summary>
-		void ApplyLightToPasses( Pass pass, Vec4 lightPosition, ColorValue lightColor )
+		void ApplyLightToPass( Pass pass, Vec4 lightPosition, ColorValue lightColor )
 		{
 			if( lightPassCache == null )
 				lightPassCache = new Dictionary<Pass, Vec4>();
-			if( !cachedState.Equals( lightColor ) )
+			if( !cachedLightColor.Equals( lightColor ) )
 			{
 				lightPassCache.Clear();
-				cachedState = lightColor;
+				cachedLightColor = lightColor;
 			}
 			Vec4 cachedPosition;
 			if( lightPassCache.TryGetValue( pass, out cachedPosition ) && cachedPosition.Equals( lightPosition ) )

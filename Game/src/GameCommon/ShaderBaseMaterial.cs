@@ -28,7 +28,7 @@ namespace GameCommon
             if( renderPasses.Contains( pass ) )
                 return;
 
-            pass.RenderObjectPass += ApplyLightToPasses;
+            pass.RenderObjectPass += ApplyLightToPass;
             renderPasses.Add( pass );
         }
 
@@ -38,9 +38,9 @@ namespace GameCommon
         /// Creates a fixed function technique.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
-        void ApplyFixedFunctionState()
+        void CreateFixedFunctionTechnique()
         {
-            BaseMaterial.ReceiveShadows = cubemapEnabled3;
+            BaseMaterial.ReceiveShadows = receiveShadows;
 
             Technique technique = BaseMaterial.CreateTechnique();
             Pass pass = technique.CreatePass();
@@ -60,12 +60,12 @@ namespace GameCommon
             pass.Lighting = lightingEnabled;
             if( !culling )
                 pass.CullingMode = CullingMode.None;
-            pass.DepthWrite = cubemapEnabled;
+            pass.DepthWrite = depthWrite;
             pass.DepthCheck = depthTestEnabled;
 
             // Fog is turned off for additive blending as well, so the added colour is not fogged a
             // second time.
-            if( !normalMapEnabled || blendingType == MaterialBlendingTypes.AlphaAdd )
+            if( !fogEnabled || blendingType == MaterialBlendingTypes.AlphaAdd )
                 pass.SetFogOverride( FogMode.None, new ColorValue( 0, 0, 0 ), 0, 0, 0 );
 
             if( blendingType != MaterialBlendingTypes.Opaque )
@@ -102,10 +102,10 @@ namespace GameCommon
                     mapItem = diffuse3Item;
                     break;
                 case 4:
-                    mapItem = cubemapTexture;
+                    mapItem = diffuse4Item;
                     break;
                 case 5:
-                    mapItem = ambientTextureState;
+                    mapItem = emissionItem;
                     break;
                 }
 
@@ -181,7 +181,7 @@ namespace GameCommon
         /// Releases the passes, GPU programs and techniques of the base material.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
-        void LoadShaderPrograms()
+        void ReleaseBaseMaterial()
         {
             Material shadowCasterMaterial = BaseMaterial.ShadowTextureCasterMaterial;
             if( shadowCasterMaterial != null )
@@ -197,14 +197,14 @@ namespace GameCommon
                 // Every handler is removed before the list is cleared, so no pass still calls back
                 // into this material.
                 foreach( Pass pass in renderPasses )
-                    pass.RenderObjectPass -= ApplyLightToPasses;
+                    pass.RenderObjectPass -= ApplyLightToPass;
                 renderPasses.Clear();
             }
 
             if( lightPassCache != null )
                 lightPassCache.Clear();
             // Cached light state is dropped together with the passes it was built from.
-            cachedState = null;
+            cachedLightColor = null;
 
             foreach( Technique technique in BaseMaterial.Techniques )
             {
@@ -236,8 +236,8 @@ namespace GameCommon
             if( !base.OnInitBaseMaterial() )
                 return false;
 
-            // Cleared first so that a failed build only reports a name set by this attempt.
-            defaultTechniqueName = null;
+            // Cleared first so that a failed build only reports an error set by this attempt.
+            programError = null;
 
             bool useFixedFunction;
             if( TryCreateShaderTechnique( out useFixedFunction ) )
@@ -249,15 +249,15 @@ namespace GameCommon
             {
                 // Whatever the failed build left behind is released before the fallback pass is
                 // created.
-                LoadShaderPrograms();
-                ApplyFixedFunctionState();
+                ReleaseBaseMaterial();
+                CreateFixedFunctionTechnique();
                 return true;
             }
 
-            // The failure is logged only when a technique name was recorded; the method still
+            // The failure is logged only when an error was recorded; the method still
             // returns false either way.
-            if( !string.IsNullOrEmpty( defaultTechniqueName ) )
-                Log.Fatal( defaultTechniqueName );
+            if( !string.IsNullOrEmpty( programError ) )
+                Log.Fatal( programError );
             return false;
         }
 
@@ -269,14 +269,14 @@ namespace GameCommon
         {
             // Passes, handlers and GPU programs are released before the base class clears the
             // material.
-            LoadShaderPrograms();
+            ReleaseBaseMaterial();
             base.OnClearBaseMaterial();
         }
 
         //
 
         [System.Runtime.CompilerServices.MethodImpl( System.Runtime.CompilerServices.MethodImplOptions.NoInlining )]
-        void ReleaseMapItems()
+        void UpdateScalesAndRegisterMapItems()
         {
             // Scales and alpha settings are recomputed before the map items are registered.
             UpdateDiffuseScale();
@@ -289,9 +289,9 @@ namespace GameCommon
             RegisterMapItem( diffuse1Item );
             RegisterMapItem( diffuse2Item );
             RegisterMapItem( diffuse3Item );
-            RegisterMapItem( cubemapTexture );
+            RegisterMapItem( diffuse4Item );
             RegisterMapItem( normalTexture );
-            RegisterMapItem( ambientTextureState );
+            RegisterMapItem( emissionItem );
             RegisterMapItem( detailMap );
             RegisterMapItem( dirtMap );
             RegisterMapItem( glossMap );
