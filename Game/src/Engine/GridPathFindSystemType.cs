@@ -20,9 +20,9 @@ namespace Engine
 		/// The DefaultValue attributes must match the initializers, or the designer and serializer
 		/// treat a default value as changed.
 		/// </summary>
-		[System.ComponentModel.DefaultValue(1.0f)]
+		[System.ComponentModel.DefaultValue(fieldSizeDefault)]
 		[FieldSerialize( "fieldSize" )]
-		float fieldSize = 1;
+		float fieldSize = fieldSizeDefault;
 
 		/// <summary>
 		/// Not serialized or shown in the property grid, so it starts at zero on every load until
@@ -30,23 +30,23 @@ namespace Engine
 		/// </summary>
 		float fieldSizeCached;
 
-		[System.ComponentModel.DefaultValue( true )]
+		[System.ComponentModel.DefaultValue( smoothDefault )]
 		[FieldSerialize( "smooth" )]
-		bool smooth = 1 != 0;
+		bool smooth = smoothDefault;
 
-		[System.ComponentModel.DefaultValue( 1000 )]
+		[System.ComponentModel.DefaultValue( maxFieldsDistanceDefault )]
 		[FieldSerialize( "maxFieldsDistance" )]
-		int maxFieldsDistance = 1000;
+		int maxFieldsDistance = maxFieldsDistanceDefault;
 
-		[System.ComponentModel.DefaultValue( 3.5f )]
+		[System.ComponentModel.DefaultValue( maxMotionHeightDefault )]
 		[FieldSerialize( "maxMotionHeight" )]
-		float maxMotionHeight = 3.5f;
+		float maxMotionHeight = maxMotionHeightDefault;
 
 		[System.ComponentModel.DefaultValue( typeof( Degree ), "30.0f" )]
 		[FieldSerialize( "maxMotionSlope" )]
-		Degree maxMotionSlope = new Degree( 30 );
+		Degree maxMotionSlope = new Degree( maxMotionSlopeDefault );
 
-		[System.ComponentModel.DefaultValue( 1.0f )]
+		[System.ComponentModel.DefaultValue( fieldSizeDefault )]
 		public float FieldSize
 		{
 			get { return fieldSize; }
@@ -60,28 +60,28 @@ namespace Engine
 			set { fieldSizeCached = value; }
 		}
 
-		[System.ComponentModel.DefaultValue( true )]
+		[System.ComponentModel.DefaultValue( smoothDefault )]
 		public bool Smooth
 		{
 			get { return smooth; }
 			set { smooth = value; }
 		}
 
-		[System.ComponentModel.DefaultValue( 1000 )]
+		[System.ComponentModel.DefaultValue( maxFieldsDistanceDefault )]
 		public int MaxFieldsDistance
 		{
 			get { return maxFieldsDistance; }
 			set { maxFieldsDistance = value; }
 		}
 
-		[System.ComponentModel.DefaultValue( 3.5f )]
+		[System.ComponentModel.DefaultValue( maxMotionHeightDefault )]
 		public float MaxMotionHeight
 		{
 			get { return maxMotionHeight; }
 			set { maxMotionHeight = value; }
 		}
 
-		[System.ComponentModel.DefaultValue( 30.0f )]
+		[System.ComponentModel.DefaultValue( maxMotionSlopeDefault )]
 		public Degree MaxMotionSlope
 		{
 			get { return maxMotionSlope; }
