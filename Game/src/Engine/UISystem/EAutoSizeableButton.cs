@@ -42,15 +42,15 @@ namespace Engine.UISystem
 			set { font = value; }
 		}
 
-		NullableBool translateTextOnRelease;
+		NullableBool supportLocalization;
 
 		[Category( "Auto Sizeable Button" )]
 		[SerializeAttribute]
 		[DefaultValue( NullableBool.True )]
 		public NullableBool SupportLocalization
 		{
-			get { return translateTextOnRelease; }
-			set { translateTextOnRelease = value; }
+			get { return supportLocalization; }
+			set { supportLocalization = value; }
 		}
 		#endregion
 
