@@ -31,7 +31,7 @@ namespace Engine.UISystem {
                 return;
 
             if (!string.IsNullOrEmpty(SoundClick) && VirtualFile.Exists(SoundClick)) {
-                Sound sound = SoundWorld.Instance.SoundCreate(SoundClick, 0);
+                Sound sound = SoundWorld.Instance.SoundCreate(SoundClick, SoundMode.None);
                 if (sound != null)
                     SoundWorld.Instance.SoundPlay(sound, null, 0.5f);
             }
