@@ -19,7 +19,7 @@ namespace Engine.UISystem
 			float resource = 0;
 
 			ResourceRegenerator resourceRegenerator = ResourceRegenerator.Get(
-				(MapObject)PlayerAvatar.AssociatedObject, spell.Type.Resource );
+				PlayerAvatar.AssociatedObject, spell.Type.Resource );
 
 			if( resourceRegenerator != null )
 				resource = resourceRegenerator.Resource;
@@ -29,7 +29,7 @@ namespace Engine.UISystem
 				if( PlayerAvatar.AssociatedObject == null )
 					continue;
 
-				if( ( (Entity)PlayerAvatar.AssociatedObject ).IsSetDeleted )
+				if( PlayerAvatar.AssociatedObject.IsSetDeleted )
 					continue;
 
 				MagicianUnit avatar = PlayerAvatar.AssociatedObject as MagicianUnit;
@@ -62,7 +62,7 @@ namespace Engine.UISystem
 		{
 			if( Simulation.Running && queue.Count > 0 )
 			{
-				Dictionary<ResourceType, float[]> dictionary = new Dictionary<ResourceType, float[]>();
+				Dictionary<ResourceType, float[]> remainingResources = new Dictionary<ResourceType, float[]>();
 				List<string> listToRemove = new List<string>();
 
 				for( int i = 0; i < queue.Count; i++ )
@@ -70,7 +70,7 @@ namespace Engine.UISystem
 					if( PlayerAvatar.AssociatedObject == null )
 						continue;
 
-					if( ( (Entity)PlayerAvatar.AssociatedObject ).IsSetDeleted )
+					if( PlayerAvatar.AssociatedObject.IsSetDeleted )
 						continue;
 
 					MagicianUnit avatar = PlayerAvatar.AssociatedObject as MagicianUnit;
@@ -86,7 +86,7 @@ namespace Engine.UISystem
 					Spell spell = avatar.Spells[ index ];
 
 					float[] resourceArray;
-					if( !dictionary.TryGetValue( spell.Type.Resource, out resourceArray ) )
+					if( !remainingResources.TryGetValue( spell.Type.Resource, out resourceArray ) )
 					{
 						resourceArray = new float[ 1 ];
 						ResourceRegenerator resourceRegenerator = ResourceRegenerator.Get( avatar,
@@ -95,7 +95,7 @@ namespace Engine.UISystem
 						{
 							resourceArray[ 0 ] = resourceRegenerator.Resource;
 						}
-						dictionary.Add( spell.Type.Resource, resourceArray );
+						remainingResources.Add( spell.Type.Resource, resourceArray );
 					}
 
 					resourceArray[ 0 ] -= spell.Type.ResourceExpense;
