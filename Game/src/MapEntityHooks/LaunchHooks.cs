@@ -33,11 +33,11 @@ namespace MapEntityHooks
 					// later ticks.
 					entity.Tick -= tick;
 
-					( ( (GameMap)entity ).GameTypeHandler as RTSGameTypeHandler ).DeliverConditionalImage += delegate( MapObject obj, ref string[] args, ref ColorValue color )
+					( ( (GameMap)entity ).GameTypeHandler as RTSGameTypeHandler ).DeliverConditionalImage += delegate( MapObject mapObject, ref string[] args, ref ColorValue color )
 					{
 						List<string> childTypes = new List<string>();
 						// Collect the type name of each child object
-						foreach( Entity child in obj.Children )
+						foreach( Entity child in mapObject.Children )
 							childTypes.Add( child.Type.Name );
 
 						// Replaces any arguments set earlier; an object with no children gets an
