@@ -157,29 +157,29 @@ namespace Engine.UISystem
 		protected static void ChangeColorRemote(EventSerialization.EventSerializer.IncomingPacket changeColorRemoteIncomingPacket)
 		{
 			float red = 0; changeColorRemoteIncomingPacket.Read(ref red);
-			float grenn = 0; changeColorRemoteIncomingPacket.Read(ref grenn);
+			float green = 0; changeColorRemoteIncomingPacket.Read(ref green);
 			float blue = 0; changeColorRemoteIncomingPacket.Read(ref blue);
 			float alpha = 0; changeColorRemoteIncomingPacket.Read(ref alpha);
 
 
-			ColorValue messageSender = ColorValue.Zero;
-			messageSender.Red = red;
-			messageSender.Green = grenn;
-			messageSender.Blue = blue;
-			messageSender.Alpha = alpha;
+			ColorValue senderColor = ColorValue.Zero;
+			senderColor.Red = red;
+			senderColor.Green = green;
+			senderColor.Blue = blue;
+			senderColor.Alpha = alpha;
 
 			changeColorRemoteIncomingPacket.Read(ref red);
-			changeColorRemoteIncomingPacket.Read(ref grenn);
+			changeColorRemoteIncomingPacket.Read(ref green);
 			changeColorRemoteIncomingPacket.Read(ref blue);
 			changeColorRemoteIncomingPacket.Read(ref alpha);
 
-			ColorValue messageText = ColorValue.Zero;
-			messageText.Red = red;
-			messageText.Green = grenn;
-			messageText.Blue = blue;
-			messageText.Alpha = alpha;
+			ColorValue textColor = ColorValue.Zero;
+			textColor.Red = red;
+			textColor.Green = green;
+			textColor.Blue = blue;
+			textColor.Alpha = alpha;
 
-			instance.ChangeColor(messageSender, messageText);
+			instance.ChangeColor(senderColor, textColor);
 		}
 
 		//
@@ -241,7 +241,7 @@ namespace Engine.UISystem
 				{
 					string message = writeMsgControl.Text;
 
-					ColorValue currentMessageTextColor = ((EEditBox)writeMsgControl).TextControl.TextColor;
+					ColorValue currentMessageTextColor = writeMsgControl.TextControl.TextColor;
 
 					writeMsgControl.Text = "";
 					SendMessage(message, currentMessageTextColor);
@@ -320,16 +320,16 @@ namespace Engine.UISystem
 
 		void LoadUserData()
 		{
-			ReadOnlyCollection<List<object[]>> deck;
-			if (!UserDataBlock.Get<List<object[]>>(out deck))
+			ReadOnlyCollection<List<object[]>> userData;
+			if (!UserDataBlock.Get<List<object[]>>(out userData))
 				return;
 
-			foreach (List<object[]> line in deck)
+			foreach (List<object[]> entries in userData)
 			{
-				if (line == null)
+				if (entries == null)
 					continue;
 
-				foreach (object[] item in line)
+				foreach (object[] item in entries)
 				{
 					string data = item[0] as string;
 					if (string.IsNullOrEmpty(data))
@@ -338,20 +338,20 @@ namespace Engine.UISystem
 						continue;
 
 					data = data.Substring(1);
-					string[] v = data.Split('*');
-					if (v[0] != "")
+					string[] parts = data.Split('*');
+					if (parts[0] != "")
 						continue;
 
-					FactionType faction = EntityTypes.Instance.GetByName(v[1]) as FactionType;
+					FactionType faction = EntityTypes.Instance.GetByName(parts[1]) as FactionType;
 					if (faction != null)
 						writeMsgControl.TextControl.TextColor = faction.Color;
 
-					senderName = v[2];
+					senderName = parts[2];
 
-					if (v.Length <= 3)
+					if (parts.Length <= 3)
 						break;
 
-					writeMsgControl.TextControl.TextColor = ColorValue.Parse(v[3]);
+					writeMsgControl.TextControl.TextColor = ColorValue.Parse(parts[3]);
 					textColorLoaded = true;
 					break;
 				}
