@@ -12,7 +12,7 @@ namespace GameHooks
     [Initializable]
     partial class GameMapLauncher
     {
-        static GameMap.LaunchedDelegate Launched;
+        static GameMap.LaunchedDelegate launchedHandler;
         static Entities.CreateDeleteEntityDelegate createEntityHandler;
 
         private sealed partial class ParticleEmitterContext
@@ -28,66 +28,66 @@ namespace GameHooks
             /// InvalidCastException instead of silently doing nothing.
             /// </summary>
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static object GetAttachedObjects( object x )
+            internal static object GetAttachedObjects( object mapObject )
             {
-                return ( (MapObject)x ).AttachedObjects;
+                return ( (MapObject)mapObject ).AttachedObjects;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static float GetStartTime( object x )
+            internal static float GetStartTime( object particle )
             {
-                return ( (MapObjectAttachedParticle)x ).StartTime;
+                return ( (MapObjectAttachedParticle)particle ).StartTime;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static void SetStartTime( object x, float y )
+            internal static void SetStartTime( object particle, float startTime )
             {
-                ( (MapObjectAttachedParticle)x ).StartTime = y;
+                ( (MapObjectAttachedParticle)particle ).StartTime = startTime;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static object GetParticleSystem( object x )
+            internal static object GetParticleSystem( object particle )
             {
-                return ( (MapObjectAttachedParticle)x ).ParticleSystem;
+                return ( (MapObjectAttachedParticle)particle ).ParticleSystem;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static object GetEmitters( object x )
+            internal static object GetEmitters( object particleSystem )
             {
-                return ( (ParticleSystem)x ).Emitters;
+                return ( (ParticleSystem)particleSystem ).Emitters;
             }
 
             /// <summary>
             /// Returns a Range, not a single value. Callers get both its bounds.
             /// </summary>
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static Range GetDuration( object x )
+            internal static Range GetDuration( object emitter )
             {
-                return ( (ParticleEmitter)x ).Duration;
+                return ( (ParticleEmitter)emitter ).Duration;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static float GetLifeTime( object x )
+            internal static float GetLifeTime( object dynamicObject )
             {
-                return ( (Dynamic)x ).LifeTime;
+                return ( (Dynamic)dynamicObject ).LifeTime;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static Range GetRepeatDelay( object x )
+            internal static Range GetRepeatDelay( object emitter )
             {
-                return ( (ParticleEmitter)x ).RepeatDelay;
+                return ( (ParticleEmitter)emitter ).RepeatDelay;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static float GetEmissionRate( object x )
+            internal static float GetEmissionRate( object emitter )
             {
-                return ( (ParticleEmitter)x ).EmissionRate;
+                return ( (ParticleEmitter)emitter ).EmissionRate;
             }
 
             [MethodImpl( MethodImplOptions.NoInlining )]
-            internal static void SetEmissionRate( object x, float y )
+            internal static void SetEmissionRate( object emitter, float emissionRate )
             {
-                ( (ParticleEmitter)x ).EmissionRate = y;
+                ( (ParticleEmitter)emitter ).EmissionRate = emissionRate;
             }
         }
 
@@ -135,9 +135,9 @@ namespace GameHooks
         {
             // The cached delegate lets later code refer to the same instance that was added to
             // GameMap.Launched.
-            if( Launched == null )
-                Launched = new GameMap.LaunchedDelegate( OnMapLaunched );
-            GameMap.Launched += Launched;
+            if( launchedHandler == null )
+                launchedHandler = new GameMap.LaunchedDelegate( OnMapLaunched );
+            GameMap.Launched += launchedHandler;
         }
 
         [MethodImpl( MethodImplOptions.NoInlining )]
