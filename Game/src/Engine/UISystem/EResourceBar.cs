@@ -105,18 +105,18 @@ namespace Engine.UISystem
                 bar.BackTexture = BarTexture;
             if ( BackTexture == null && SizeByBackTexture && BarTexture != null )
             {
-                Vec2i tSize = BarTexture.Size;
+                Vec2i textureSize = BarTexture.Size;
                 // Size is assigned only when it differs from the texture's pixel size, so a
                 // matching size is left untouched on later frames.
-                if ( Size.Type != ScaleType.Pixel || Size.Value.X != tSize.X || Size.Value.Y != tSize.Y )
-                    Size = new ScaleValue( ScaleType.Pixel, new Vec2( (float)tSize.X, (float)tSize.Y ) );
+                if ( Size.Type != ScaleType.Pixel || Size.Value.X != textureSize.X || Size.Value.Y != textureSize.Y )
+                    Size = new ScaleValue( ScaleType.Pixel, new Vec2( textureSize.X, textureSize.Y ) );
             }
             // With no associated avatar object, the method returns before any layout, so the bar
             // keeps whatever layout it had last.
             if ( PlayerAvatar.AssociatedObject == null )
                 return;
             float ratio = 0;
-            ResourceRegenerator regenerator = (ResourceRegenerator)ResourceRegenerator.Get( PlayerAvatar.AssociatedObject, Resource );
+            ResourceRegenerator regenerator = ResourceRegenerator.Get( PlayerAvatar.AssociatedObject, Resource );
             // A missing regenerator or a zero maximum leaves the ratio at 0, which gives an empty
             // bar and avoids dividing by zero.
             if ( regenerator != null && regenerator.ResourceMax != 0 )
@@ -126,8 +126,7 @@ namespace Engine.UISystem
             float xSize = 1;
             float ySize = 1;
             float offset = 0;
-            ScaleValue sizeValue = Size;
-            Vec2 realSize = sizeValue.Value;
+            Vec2 realSize = Size.Value;
             GeneralWindow.OpaqueRegion opaque;
             // The opaque region is built once per bar and cached in UserDataBlock. Later frames
             // reuse it.
@@ -136,14 +135,14 @@ namespace Engine.UISystem
                 opaque = new GeneralWindow.OpaqueRegion( bar );
                 UserDataBlock.Set( bar, opaque );
             }
-            Rect r = (Rect)opaque;
+            Rect opaqueRect = (Rect)opaque;
             if ( align == Alignment.Top )
             {
                 // Only fractions strictly between 0 and 1 are remapped into the opaque span, so
                 // empty stays 0 and full stays 1. For example, with Top 0.1 and Bottom 0.9, a
                 // ratio of 0.25 becomes 0.1 + 0.8 * 0.25 = 0.3.
                 if ( ratio > 0 && ratio < 1.0f )
-                    ratio = r.Top + ( r.Bottom - r.Top ) * ratio;
+                    ratio = opaqueRect.Top + ( opaqueRect.Bottom - opaqueRect.Top ) * ratio;
                 float yPixels = ratio * realSize.Y;
                 bar.Size = new ScaleValue( ScaleType.Parent, new Vec2( xSize, ratio ) );
                 // yPixels / realSize.Y equals the ratio again, so the texture is cropped to the
@@ -154,7 +153,7 @@ namespace Engine.UISystem
             if ( align == Alignment.Bottom )
             {
                 if ( ratio > 0 && ratio < 1.0f )
-                    ratio = 1.0f - r.Bottom + ( r.Bottom - r.Top ) * ratio;
+                    ratio = 1.0f - opaqueRect.Bottom + ( opaqueRect.Bottom - opaqueRect.Top ) * ratio;
                 float yPixels = ratio * realSize.Y;
                 bar.Size = new ScaleValue( ScaleType.Parent, new Vec2( xSize, ratio ) );
                 // The fill is anchored to the bottom edge, so both the texture window and the
@@ -165,7 +164,7 @@ namespace Engine.UISystem
             if ( align == Alignment.Left )
             {
                 if ( ratio > 0 && ratio < 1.0f )
-                    ratio = r.Left + ( r.Right - r.Left ) * ratio;
+                    ratio = opaqueRect.Left + ( opaqueRect.Right - opaqueRect.Left ) * ratio;
                 float xPixels = ratio * realSize.X;
                 bar.Size = new ScaleValue( ScaleType.Parent, new Vec2( ratio, ySize ) );
                 bar.BackTextureCoord = new Rect( 0, offset, xPixels / realSize.X, offset + ySize );
@@ -174,7 +173,7 @@ namespace Engine.UISystem
             if ( align == Alignment.Right )
             {
                 if ( ratio > 0 && ratio < 1.0f )
-                    ratio = 1.0f - r.Right + ( r.Right - r.Left ) * ratio;
+                    ratio = 1.0f - opaqueRect.Right + ( opaqueRect.Right - opaqueRect.Left ) * ratio;
                 float xPixels = ratio * realSize.X;
                 bar.Size = new ScaleValue( ScaleType.Parent, new Vec2( ratio, ySize ) );
                 // The fill is anchored to the right edge, with the same 1 minus fraction offset
