@@ -190,7 +190,7 @@ type CtfAI { class = CaptureTheFlagProductionBuildingAI }
 		public void AClickedUnitIsSelectedOrTakesTheActiveSpellAndABuildersSpellBuildsWhereTheMapIsClickedWhileTheMinimapMarksThePlaces()
 		{
 			MenuTests.Input( "tick 6\n" );
-			List<VirtualChannel> played = Run.Field<ChannelGroup>( typeof( Modules.UnitFeedback ), "deltaChannelGroup" ).channels;
+			List<VirtualChannel> played = Run.Field<ChannelGroup>( typeof( Modules.UnitFeedback ), "channelGroup" ).channels;
 			int before = played.Count;
 			Unit runner = Create<Unit>( "Runner", elves, new Vec3( 0, -10, 0 ) );
 			( (OrderableAI)runner.Intellect ).Order = new MoveAI.MoveOrder( dwarvesStand );

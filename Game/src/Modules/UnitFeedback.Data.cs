@@ -10,7 +10,7 @@ namespace Modules
 {
 	partial class UnitFeedback
 	{
-		static ChannelGroup deltaChannelGroup = null;
+		static ChannelGroup channelGroup = null;
 		static MapObject target = null;
 		static SelectionDispatcher dispatcher = null;
 

@@ -26,7 +26,7 @@ namespace Modules
 				if( sound == null )
 					return;
 				target = obj;
-				SoundWorld.Instance.SoundPlay( sound, deltaChannelGroup, .5f, false );
+				SoundWorld.Instance.SoundPlay( sound, channelGroup, .5f, false );
 				return;
 			}
 		}

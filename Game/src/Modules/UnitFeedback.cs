@@ -19,7 +19,7 @@ namespace Modules
 		static UnitFeedback()
 		{
 			// The group name is decoded from Base64 as UTF-16 text.
-			deltaChannelGroup = SoundWorldExtended.CreateChannelGroup(Encoding.Unicode.GetString(Convert.FromBase64String("VQBuAGkAdAAgAFYAbwBsAHUAbQBlAA==")));
+			channelGroup = SoundWorldExtended.CreateChannelGroup(Encoding.Unicode.GetString(Convert.FromBase64String("VQBuAGkAdAAgAFYAbwBsAHUAbQBlAA==")));
 			target = null;
 			// The dispatcher is assigned before the handlers below subscribe, because both
 			// handlers call it.
@@ -38,9 +38,9 @@ namespace Modules
 					}
 				}
 			});
-			RTSGameTypeHandler.ObjectSelected += (delegate(MapObject obj)
+			RTSGameTypeHandler.ObjectSelected += (delegate(MapObject mapObject)
 			{
-				dispatcher(obj, typeof(Selected));
+				dispatcher(mapObject, typeof(Selected));
 			});
 		}
 	}
