@@ -332,7 +332,7 @@ namespace MapSciptFunctions
         void SendNumberOfTowersDisplayText(ETextBox textBox, string text)
         {
             EventSerializer.OutgoingPacket packet = new EventSerializer.OutgoingPacket(SetNumberOfTowersDisplayText);
-            packet.Write((EntityType)(textBox.Name.StartsWith("") ? MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]] : MapLaunchWindow.Factions[MapLaunchWindow.Faction[1]]));
+            packet.Write(textBox.Name.StartsWith("") ? MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]] : MapLaunchWindow.Factions[MapLaunchWindow.Faction[1]]);
 
             packet.Write(text);
             packet.Send();
@@ -350,7 +350,7 @@ namespace MapSciptFunctions
             string text = null;
             incomingPacket.Read(ref faction);
             incomingPacket.Read(ref text);
-            Instance.SetTextBoxText(faction == (EntityType)MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]] ? Instance.PlayerControl : Instance.AIControl, text);
+            Instance.SetTextBoxText(faction == MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]] ? Instance.PlayerControl : Instance.AIControl, text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -469,7 +469,7 @@ namespace MapSciptFunctions
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Move(MapObject obj, Vec3 direction)
         {
-            this.Move(obj, direction, (Map.GetObjectsDelegate)null);
+            this.Move(obj, direction, null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -941,7 +941,7 @@ namespace MapSciptFunctions
                     aiFactionObjects = new List<GameEntities.Unit>();
                     foreach (Entity entity in Map.Instance.Children)
                     {
-                        if (entity is GameEntities.Unit && ((GameEntities.Unit)entity).Intellect != null && ((GameEntities.Unit)entity).Intellect.Faction != ((GameEntities.Unit)Player).Faction)
+                        if (entity is GameEntities.Unit && ((GameEntities.Unit)entity).Intellect != null && ((GameEntities.Unit)entity).Intellect.Faction != Player.Faction)
                         {
                             aiFactionObjects.Add((GameEntities.Unit)entity);
                             entity.Destroying += delegate(Entity sender)
