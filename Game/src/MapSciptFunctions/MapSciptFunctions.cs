@@ -375,7 +375,7 @@ namespace MapSciptFunctions
             {
                 foreach (Shape shape in body.Shapes)
                 {
-                    if (shape.ContactGroup != 3)
+                    if (shape.ContactGroup != (int)ContactGroup.NoContact)
                     {
                         return true;
                     }
@@ -419,7 +419,7 @@ namespace MapSciptFunctions
             {
                 foreach (Shape shape in body.Shapes)
                 {
-                    shape.ContactGroup = (active ? 2 : 3);
+                    shape.ContactGroup = (active ? (int)ContactGroup.Dynamic : (int)ContactGroup.NoContact);
                 }
             }
             obj.Position = obj.Position + (0.01f * Vec3.ZAxis);
