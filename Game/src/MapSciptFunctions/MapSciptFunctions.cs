@@ -799,16 +799,16 @@ namespace MapSciptFunctions
             {
                 return Player.SpawnedUnits.Count;
             }
-            int n = 0;
+            int count = 0;
 
-            foreach (GameEntities.Unit u in Player.SpawnedUnits)
+            foreach (GameEntities.Unit unit in Player.SpawnedUnits)
             {
-                if (u.Type.Name == typeName)
+                if (unit.Type.Name == typeName)
                 {
-                    n++;
+                    count++;
                 }
             }
-            return n;
+            return count;
         }
         #endregion
 
@@ -918,14 +918,14 @@ namespace MapSciptFunctions
         #region CutMoney
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void CutMoney(GameEntities.MagicianUnit ressouceBuilding, int Money)
+        public void CutMoney(GameEntities.MagicianUnit resourceBuilding, int money)
         {
-            if (ressouceBuilding == null)
+            if (resourceBuilding == null)
             {
                 return;
             }
-            ResourceRegenerator.Get(ressouceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextDecoder.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).ResourceMax = Money;
-            ResourceRegenerator.Get(ressouceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextDecoder.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).Resource = Money;
+            ResourceRegenerator.Get(resourceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextDecoder.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).ResourceMax = money;
+            ResourceRegenerator.Get(resourceBuilding, ((GameEntities.ResourceType)(EntityTypes.Instance.GetByName(TextDecoder.DecodeBase64Unicode("QwByAGUAZABpAHQAcwA="))))).Resource = money;
         }
         #endregion
 
