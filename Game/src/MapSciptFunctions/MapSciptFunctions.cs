@@ -234,13 +234,13 @@ namespace MapSciptFunctions
             scope.owner = this;
             InitNumberOfTowersGUI();
             scope.playerTowerDestroying = new Entity.DestroyingDelegate(OnPlayerTowerDestroying);
-            scope.firstBuildingConstructed = new SpellConstructBuilding.BuildingConstructedDelegate(scope.OnFirstBuildingConstructed);
-            SpellConstructBuilding.BuildingConstructed += scope.firstBuildingConstructed;
-            GameMap.Instance.Destroying += new Entity.DestroyingDelegate(scope.RemoveFirstBuildingHandler);
+            scope.playerBuildingConstructed = new SpellConstructBuilding.BuildingConstructedDelegate(scope.OnPlayerBuildingConstructed);
+            SpellConstructBuilding.BuildingConstructed += scope.playerBuildingConstructed;
+            GameMap.Instance.Destroying += new Entity.DestroyingDelegate(scope.RemovePlayerBuildingHandler);
             scope.aiTowerDestroying = new Entity.DestroyingDelegate(OnAiTowerDestroying);
-            scope.secondBuildingConstructed = new SpellConstructBuilding.BuildingConstructedDelegate(scope.OnSecondBuildingConstructed);
-            SpellConstructBuilding.BuildingConstructed += scope.secondBuildingConstructed;
-            GameMap.Instance.Destroying += new Entity.DestroyingDelegate(scope.RemoveSecondBuildingHandler);
+            scope.aiBuildingConstructed = new SpellConstructBuilding.BuildingConstructedDelegate(scope.OnAiBuildingConstructed);
+            SpellConstructBuilding.BuildingConstructed += scope.aiBuildingConstructed;
+            GameMap.Instance.Destroying += new Entity.DestroyingDelegate(scope.RemoveAiBuildingHandler);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -1310,16 +1310,16 @@ namespace MapSciptFunctions
         private sealed partial class BuildingScope
         {
             public Entity.DestroyingDelegate playerTowerDestroying;
-            public SpellConstructBuilding.BuildingConstructedDelegate firstBuildingConstructed;
+            public SpellConstructBuilding.BuildingConstructedDelegate playerBuildingConstructed;
             public Entity.DestroyingDelegate aiTowerDestroying;
-            public SpellConstructBuilding.BuildingConstructedDelegate secondBuildingConstructed;
+            public SpellConstructBuilding.BuildingConstructedDelegate aiBuildingConstructed;
             public MapSciptFunctions owner;
 
             /// <summary>
             /// counts a tower built by the player's faction until it is destroyed
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void OnFirstBuildingConstructed(MapObject building, GameEntities.Unit builder)
+            public void OnPlayerBuildingConstructed(MapObject building, GameEntities.Unit builder)
             {
                 if (!(building is GameEntities.IFactioned) || ((GameEntities.IFactioned)building).Faction != owner.Player.Faction)
                 {
@@ -1334,7 +1334,7 @@ namespace MapSciptFunctions
             /// counts a tower built by the AI's faction until it is destroyed
             /// </summary>
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void OnSecondBuildingConstructed(MapObject building, GameEntities.Unit builder)
+            public void OnAiBuildingConstructed(MapObject building, GameEntities.Unit builder)
             {
                 if (!(building is GameEntities.IFactioned) || ((GameEntities.IFactioned)building).Faction != owner.AI.Faction)
                 {
@@ -1346,15 +1346,15 @@ namespace MapSciptFunctions
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void RemoveFirstBuildingHandler(Entity entity)
+            public void RemovePlayerBuildingHandler(Entity entity)
             {
-                SpellConstructBuilding.BuildingConstructed -= firstBuildingConstructed;
+                SpellConstructBuilding.BuildingConstructed -= playerBuildingConstructed;
             }
 
             [MethodImpl(MethodImplOptions.NoInlining)]
-            public void RemoveSecondBuildingHandler(Entity entity)
+            public void RemoveAiBuildingHandler(Entity entity)
             {
-                SpellConstructBuilding.BuildingConstructed -= secondBuildingConstructed;
+                SpellConstructBuilding.BuildingConstructed -= aiBuildingConstructed;
             }
         }
         #endregion
