@@ -12,10 +12,10 @@ namespace EventSerialization
     {
         public partial class Recording : EventSerializer
         {
+			private static FileStream fileStream = null;
 			/// <summary>
 			/// Wraps fileStream; OnShuttingDown writes the trailer through this before closing it.
 			/// </summary>
-			private static FileStream fileStream = null;
 			private static Stream stream = null;
 			private static string lastReplay = null;
 			private static float lastTime = 0;
@@ -38,8 +38,8 @@ namespace EventSerialization
 				fileStream = new FileStream(lastReplay, FileMode.Create, FileAccess.Write);
 				fileStream.Write(BitConverter.GetBytes(0f), 0, sizeof(float));
 				stream = new GZipOutputStream(fileStream);
-				byte[] text = Encoding.UTF8.GetBytes(header);
-				stream.Write(text, 0, text.Length);
+				byte[] headerBytes = Encoding.UTF8.GetBytes(header);
+				stream.Write(headerBytes, 0, headerBytes.Length);
 				stream.WriteByte(0);
 			}
 			
