@@ -130,12 +130,12 @@ namespace Modules.Matchmaking
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 			static void OnIncomingPacket(EventSerialization.EventSerializer.IncomingPacket packet)
 			{
-				byte[] array = default(byte[]);
+				byte[] data = default(byte[]);
 				try
 				{
-					ReadPacket(packet, ref array);
+					ReadPacket(packet, ref data);
 					TagLanPeer((global::Lidgren.Network.NetConnection)GetSender(packet));
-					CallHandleMessage(array, GetSender(packet));
+					CallHandleMessage(data, GetSender(packet));
 				}
 				catch (System.Exception)
 				{
@@ -276,8 +276,8 @@ namespace Modules.Matchmaking
 				{
 					if (GetEngineApp() != null)
 					{
-						RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(k46LBpRqL));
-						AddTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(k46LBpRqL));
+						RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(OnLookingForGamesTick));
+						AddTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(OnLookingForGamesTick));
 					}
 					RemoveListenHandler(new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket));
 					DiscoverLocalPeers(EventSerialization.Network.Peer, GetPort(GetConfiguration(EventSerialization.Network.Peer)));
@@ -305,7 +305,7 @@ namespace Modules.Matchmaking
 			/// reads the LAN packets; keeps the games found, in order.
 			/// </summary>
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			static void k46LBpRqL(float delta)
+			static void OnLookingForGamesTick(float delta)
 			{
 				try
 				{
@@ -354,8 +354,8 @@ namespace Modules.Matchmaking
 					global::System.Collections.Generic.List<global::Matchmaking.Matchmaking.Game> games = new global::System.Collections.Generic.List<global::Matchmaking.Matchmaking.Game>();
 					foreach (string info in infos)
 					{
-						string[] array = (string[])Split(info, new char[1]);
-						global::Matchmaking.Matchmaking.Game game = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(array[0]), array[1], ParseUInt32(array[2]), array[3], array[4], ParseInt32(array[5]), ParseInt32(array[6]), array[7], "", false);
+						string[] fields = (string[])Split(info, new char[1]);
+						global::Matchmaking.Matchmaking.Game game = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(fields[0]), fields[1], ParseUInt32(fields[2]), fields[3], fields[4], ParseInt32(fields[5]), ParseInt32(fields[6]), fields[7], "", false);
 						if (game.ID != 0)
 						{
 							games.Add(game);
@@ -376,7 +376,7 @@ namespace Modules.Matchmaking
 			{
 				try
 				{
-					Engine.EngineApp.Instance.Tick -= new Engine.EngineApp.TickDelegate(k46LBpRqL);
+					Engine.EngineApp.Instance.Tick -= new Engine.EngineApp.TickDelegate(OnLookingForGamesTick);
 					EventSerialization.EventSerializer.Listen -= new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket);
 					EventSerialization.EventSerializer.Listen += new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket);
 					if (gameID == 0)
@@ -402,19 +402,19 @@ namespace Modules.Matchmaking
 				try
 				{
 					CallSendToLanPeers(GetGameInfoPacket());
-					RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(k46LBpRqL));
+					RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(OnLookingForGamesTick));
 					RemoveListenHandler(new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket));
 					AddListenHandler(new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket));
-					string[] array;
+					string[] fields;
 					bool disconnected;
 					foreach (global::Lidgren.Network.NetConnection item in ((global::Lidgren.Network.NetServer)EventSerialization.Network.Peer).Connections)
 					{
 						if (GetStatus(item) == global::Lidgren.Network.NetConnectionStatus.Connected && item.Tag is string && StartsWith(item.Tag as string, Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName)) && StringNotEquals(item.Tag, Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName)))
 						{
-							array = (string[])Split(Substring(item.Tag as string, GetLength(Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName))), new char[1]);
-							if (StringEquals(gamePassword, array[8]))
+							fields = (string[])Split(Substring(item.Tag as string, GetLength(Concat2(GetApplicationIdentifier(GetConfiguration(EventSerialization.Network.Peer)), GetTypeFromHandle(typeof(LAN.Provider).TypeHandle).FullName))), new char[1]);
+							if (StringEquals(gamePassword, fields[8]))
 							{
-								global::Matchmaking.Matchmaking.Game game = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(array[0]), array[1], ParseUInt32(array[2]), array[3], array[4], ParseInt32(array[5]), ParseInt32(array[6]), array[7], "", false);
+								global::Matchmaking.Matchmaking.Game game = (global::Matchmaking.Matchmaking.Game)NewGame(ParseUInt32(fields[0]), fields[1], ParseUInt32(fields[2]), fields[3], fields[4], ParseInt32(fields[5]), ParseInt32(fields[6]), fields[7], "", false);
 								if (game.ID != 0 && game.ID == id)
 								{
 									DisconnectConnection(item, "", 0f);
@@ -426,7 +426,7 @@ namespace Modules.Matchmaking
 											disconnected = true;
 											foreach (global::Lidgren.Network.NetConnection current in ((global::Lidgren.Network.NetServer)EventSerialization.Network.Peer).Connections)
 											{
-												if ((object)current == (object)item)
+												if (current == item)
 												{
 													disconnected = false;
 													Sleep(100);
@@ -489,8 +489,8 @@ namespace Modules.Matchmaking
 			public override void SendChatMessage(string message, uint rgba)
 			{
 				global::Lidgren.Network.NetBuffer netBuffer = default(global::Lidgren.Network.NetBuffer);
-				byte[] array = default(byte[]);
-				string[] array2 = default(string[]);
+				byte[] data = default(byte[]);
+				string[] fields = default(string[]);
 				string text = default(string);
 
 				message = (string)Concat4(TextUtilities.DecodeBase64Unicode("WwA="), GetUserName(), TextUtilities.DecodeBase64Unicode("XQA6ACAA"), message);
@@ -508,13 +508,13 @@ namespace Modules.Matchmaking
 				parts[1] = channel;
 				parts[2] = TextUtilities.DecodeBase64Unicode("AAA=");
 				parts[3] = message;
-				array = GetBytes(encoding, ConcatObjects(parts));
-				WriteInt32(netBuffer, array.Length);
-				WriteBytes(netBuffer, array);
+				data = GetBytes(encoding, ConcatObjects(parts));
+				WriteInt32(netBuffer, data.Length);
+				WriteBytes(netBuffer, data);
 				CallSendToLanPeers(netBuffer);
 
-				array2 = (string[])Split(Substring(GetString(GetUtf8Encoding(), array), 1), new char[1]);
-				text = (string)Substring(array2[1], IndexOf(array2[1], TextUtilities.DecodeBase64Unicode("XQA6ACAA")) + GetLength(TextUtilities.DecodeBase64Unicode("XQA6ACAA")));
+				fields = (string[])Split(Substring(GetString(GetUtf8Encoding(), data), 1), new char[1]);
+				text = (string)Substring(fields[1], IndexOf(fields[1], TextUtilities.DecodeBase64Unicode("XQA6ACAA")) + GetLength(TextUtilities.DecodeBase64Unicode("XQA6ACAA")));
 				global::Matchmaking.Matchmaking.Provider.CheckForPrivateChatMessage(ref text);
 				if (IsNullOrEmpty(text))
 				{
@@ -541,7 +541,7 @@ namespace Modules.Matchmaking
 			{
 				if (GetEngineApp() != null)
 				{
-					RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(k46LBpRqL));
+					RemoveTickHandler(GetEngineApp(), new Engine.EngineApp.TickDelegate(OnLookingForGamesTick));
 				}
 				RemoveListenHandler(new EventSerialization.EventSerializer.IncomingDelegate(OnIncomingPacket));
 				base.Shutdown();
@@ -551,7 +551,7 @@ namespace Modules.Matchmaking
 			/// Обрабатывает вход в аккаунт.
 			/// </summary>
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			static void OnLoggingIn(string arg0, string arg1, string arg2, string arg3, uint arg4, out global::Matchmaking.Matchmaking.Provider provider, out uint userID, out bool result)
+			static void OnLoggingIn(string userName, string password, string service, string server, uint port, out global::Matchmaking.Matchmaking.Provider provider, out uint userID, out bool result)
 			{
 				provider = new LAN.Provider();
 				userID = 0u;
@@ -896,9 +896,9 @@ namespace Modules.Matchmaking
 			/// Создаёт игру.
 			/// </summary>
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-			internal static object NewGame(uint id, object name, uint type, object map, object hostName, int maxPlayers, int numPlayers, object version, object password, bool flag)
+			internal static object NewGame(uint id, object name, uint type, object map, object hostName, int maxPlayers, int numPlayers, object version, object password, bool inProgress)
 			{
-				return global::Matchmaking.Matchmaking.Provider.GamePrivateInterface.CreateGame(id, (string)name, type, (string)map, (string)hostName, maxPlayers, numPlayers, (string)version, (string)password, flag);
+				return global::Matchmaking.Matchmaking.Provider.GamePrivateInterface.CreateGame(id, (string)name, type, (string)map, (string)hostName, maxPlayers, numPlayers, (string)version, (string)password, inProgress);
 			}
 
 			/// <summary>
