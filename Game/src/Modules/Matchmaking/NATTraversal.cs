@@ -50,23 +50,23 @@ namespace Modules.Matchmaking
 							string datastr = Encoding.ASCII.GetString( msg );
 
 							//read sent addresses
-							string[] bits = datastr.Split( new char[] { '\0' } );
+							string[] parts = datastr.Split( new char[] { '\0' } );
 
 							string host = null;
 
-							for( int n = 1; n < bits.Length; n++ )
+							for( int n = 1; n < parts.Length; n++ )
 							{
-								if( bits[ n ].Replace( TextUtilities.DecodeBase64Unicode( "OgA6AA==" ), "" ) == bits[ n ] )
+								if( parts[ n ].Replace( TextUtilities.DecodeBase64Unicode( "OgA6AA==" ), "" ) == parts[ n ] )
 								{
-									host = bits[ n ];
+									host = parts[ n ];
 									break;
 								}
-								Matchmaking.Connect( bits[ n ] );
+								Matchmaking.Connect( parts[ n ] );
 							}
 
 							if( string.IsNullOrEmpty( host ) )
 							{
-								host = bits[ 1 ];
+								host = parts[ 1 ];
 							}
 
 							Matchmaking.Connect( host );
@@ -88,20 +88,20 @@ namespace Modules.Matchmaking
 			EventSerializer.Listen -= new EventSerializer.IncomingDelegate( OnIncomingPacket );
 			EventSerializer.Listen += new EventSerializer.IncomingDelegate( OnIncomingPacket );
 
-			object[] o = new object[] { EventSerialization.Network.Peer.Configuration.ApplicationIdentifier, typeof( NATTraversal ).FullName, TextUtilities.DecodeBase64Unicode( "AAA=" ), timestamp >> 1, TextUtilities.DecodeBase64Unicode( "AAA=" ), timestamp & 1 };
-			string s = string.Concat( o );
+			object[] parts = new object[] { EventSerialization.Network.Peer.Configuration.ApplicationIdentifier, typeof( NATTraversal ).FullName, TextUtilities.DecodeBase64Unicode( "AAA=" ), timestamp >> 1, TextUtilities.DecodeBase64Unicode( "AAA=" ), timestamp & 1 };
+			string message = string.Concat( parts );
 
-			foreach( IPAddress i in Dns.GetHostAddresses( "" ) )
+			foreach( IPAddress address in Dns.GetHostAddresses( "" ) )
 			{
-				s = s + TextUtilities.DecodeBase64Unicode( "AAA=" ) + new IPEndPoint( i, EventSerialization.Network.Peer.Configuration.Port ).ToString();
+				message = message + TextUtilities.DecodeBase64Unicode( "AAA=" ) + new IPEndPoint( address, EventSerialization.Network.Peer.Configuration.Port ).ToString();
 			}
 
 			bool anySuccessful = false;
 			NetBuffer outBuffer = new NetBuffer();
-			outBuffer.Write( s );
+			outBuffer.Write( message );
 			foreach( NetConnection connection in ((NetServer)EventSerialization.Network.Peer).Connections )
 			{
-				if( connection.Status == NetConnectionStatus.Connected && connection.Tag as string == s.Substring( 0, s.IndexOf( TextUtilities.DecodeBase64Unicode( "AAA=" ), StringComparison.Ordinal ) ) )
+				if( connection.Status == NetConnectionStatus.Connected && connection.Tag as string == message.Substring( 0, message.IndexOf( TextUtilities.DecodeBase64Unicode( "AAA=" ), StringComparison.Ordinal ) ) )
 				{
 					anySuccessful = true;
 					((NetServer)EventSerialization.Network.Peer).SendMessage( outBuffer, connection, NetChannel.ReliableInOrder1 );
@@ -128,12 +128,12 @@ namespace Modules.Matchmaking
 						continue;
 					}
 
-					foreach( IPAddress i in addresses )
+					foreach( IPAddress address in addresses )
 					{
 						try
 						{
-							IPEndPoint endPoint = new IPEndPoint( i, 56565 );
-							((NetPeer)EventSerialization.Network.Peer).Connect( endPoint, Encoding.ASCII.GetBytes( s ) );
+							IPEndPoint endPoint = new IPEndPoint( address, 56565 );
+							((NetPeer)EventSerialization.Network.Peer).Connect( endPoint, Encoding.ASCII.GetBytes( message ) );
 							foreach( NetConnection connection in ((NetServer)EventSerialization.Network.Peer).Connections )
 							{
 								if( connection.Tag == null && connection.RemoteEndpoint.Equals( endPoint ) )
