@@ -13,7 +13,7 @@ namespace OpenALSoundSystem
 
       protected override void OnDispose()
       {
-         ((CriticalSection)LockRegistry.Se5WFN7bI).Enter();
+         ((CriticalSection)LockRegistry.Lock).Enter();
 
          // release the capture device
          if (DeviceHandle != IntPtr.Zero)
@@ -22,7 +22,7 @@ namespace OpenALSoundSystem
             DeviceHandle = IntPtr.Zero;
          }
 
-         ((CriticalSection)LockRegistry.Se5WFN7bI).Leave();
+         ((CriticalSection)LockRegistry.Lock).Leave();
 
          base.OnDispose();
       }

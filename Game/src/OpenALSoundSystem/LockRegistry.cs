@@ -8,12 +8,12 @@ namespace OpenALSoundSystem
 	/// </summary>
 	internal static class LockRegistry
 	{
-		internal static object Se5WFN7bI = new CriticalSection();
+		internal static object Lock = new CriticalSection();
 
 		/// <summary>
 		/// Takes the OpenAL error state; returns true when an error was set.
 		/// </summary>
-		internal static bool EPItEdEqA()
+		internal static bool CheckError()
 		{
 			return Al.alGetError() != Al.AL_NO_ERROR;
 		}

@@ -16,14 +16,14 @@ namespace OpenALSoundSystem
       protected override void OnDispose()
       {
          // release the buffer
-         ((CriticalSection)LockRegistry.Se5WFN7bI).Enter();
+         ((CriticalSection)LockRegistry.Lock).Enter();
          if (BufferId != 0)
          {
             Al.alDeleteBuffers(1, ref BufferId);
-            LockRegistry.EPItEdEqA();
+            LockRegistry.CheckError();
             BufferId = 0;
          }
-         ((CriticalSection)LockRegistry.Se5WFN7bI).Leave();
+         ((CriticalSection)LockRegistry.Lock).Leave();
 
          base.OnDispose();
       }

@@ -12,9 +12,9 @@ namespace OpenALSoundSystem
 		internal int[]BufferIds;
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static bool IsSoundLocked()
+		internal static bool CheckError()
 		{
-			return LockRegistry.EPItEdEqA();
+			return LockRegistry.CheckError();
 		}
 
 		internal static bool IsAvailable()

@@ -16,7 +16,7 @@ namespace OpenALSoundSystem
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		override protected void OnDispose()
 		{
-			EnterLock(LockRegistry.Se5WFN7bI);
+			EnterLock(LockRegistry.Lock);
 			if(Decoder!=null)
 			{
 				DisposeDecoder(Decoder);
@@ -27,7 +27,7 @@ namespace OpenALSoundSystem
 				DisposeHandle(StreamHandle);
 				StreamHandle=null;
 			}
-			EnterCriticalSection(LockRegistry.Se5WFN7bI);
+			LeaveLock(LockRegistry.Lock);
 			base.OnDispose();
 		}
 
@@ -39,7 +39,7 @@ namespace OpenALSoundSystem
 				DisposeDecoder(Decoder);
 				Decoder=null;
 			}
-			CloseHandle(StreamHandle);
+			RewindStream(StreamHandle);
 			Decoder=new OggVorbisTheora.VorbisFile.File();
 			if(!TryAttachDecoder(StreamHandle,Decoder))
 			{
@@ -68,7 +68,7 @@ namespace OpenALSoundSystem
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void EnterCriticalSection(object criticalSection)
+		internal static void LeaveLock(object criticalSection)
 		{
 			((CriticalSection)criticalSection).Leave();
 		}
@@ -84,7 +84,7 @@ namespace OpenALSoundSystem
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		internal static void CloseHandle(object stream)
+		internal static void RewindStream(object stream)
 		{
 			((OggVorbisStream)stream).Rewind();
 		}
