@@ -124,7 +124,7 @@ namespace Game.Tests
 				MenuTests.Start();
 				Assert.DoesNotContain( "Warning", MenuTests.Input( "click MainMenuWindow/MainMenu/Credits\ntick 1\n" ) );
 				StreamingSound sound = Assert.IsType<StreamingSound>( Channel().CurrentSound );
-				Stream stream = Run.Field<Stream>( sound.StreamHandle, "allocatedMemory" );
+				Stream stream = Run.Field<Stream>( sound.StreamHandle, "fileStream" );
 				Assert.NotEqual( 0, stream.Position );
 				GameMusic.MusicStop();
 				MenuTests.Input( "tick 2\n" );

@@ -8,7 +8,7 @@ namespace OpenALSoundSystem
 
    class OggVorbisStream : IDisposable
    {
-      object allocatedMemory;
+      object fileStream;
       bool closeStream;
 
       GCHandle handle;
@@ -16,7 +16,7 @@ namespace OpenALSoundSystem
 
       public OggVorbisStream(VirtualFileStream stream, bool closeStream)
       {
-         allocatedMemory = stream;
+         fileStream = stream;
          this.closeStream = closeStream;
          handle = GCHandle.Alloc(stream, GCHandleType.Normal);
          callbacks = new ov_callbacks();
@@ -37,18 +37,18 @@ namespace OpenALSoundSystem
       {
          handle.Free();
 
-         if (closeStream && allocatedMemory != null)
+         if (closeStream && fileStream != null)
          {
-            ((Stream)allocatedMemory).Close();
+            ((Stream)fileStream).Close();
             closeStream = false;
          }
 
-         allocatedMemory = null;
+         fileStream = null;
       }
 
       public void Rewind()
       {
-         ((Stream)allocatedMemory).Seek(0, SeekOrigin.Begin);
+         ((Stream)fileStream).Seek(0, SeekOrigin.Begin);
       }
 
       /// <summary>

@@ -24,16 +24,16 @@ namespace OpenALSoundSystem
       /// Return the next four bytes of the specified input stream as a UInt.
       /// </summary>
       /// <param name="stream">Input stream</param>
-      /// <param name="val">Out the four bytes.</param>
+      /// <param name="value">Out the four bytes.</param>
       /// <returns>True or false</returns>
-      static bool AsUInt32(Stream stream, out uint val)
+      static bool AsUInt32(Stream stream, out uint value)
       {
          int v1 = stream.ReadByte();
          int v2 = stream.ReadByte();
          int v3 = stream.ReadByte();
          int v4 = stream.ReadByte();
 
-         val = (uint)(v4 * 0x01000000 + v3 * 0x00010000 + v2 * 0x00000100 + v1);
+         value = (uint)(v4 * 0x01000000 + v3 * 0x00010000 + v2 * 0x00000100 + v1);
          if (v4 == -1)
             return false;
          return true;
@@ -43,14 +43,14 @@ namespace OpenALSoundSystem
       /// Return the next two bytes of the specified input stream as an UInt.
       /// </summary>
       /// <param name="stream">Input stream</param>
-      /// <param name="val">Out value.</param>
+      /// <param name="value">Out value.</param>
       /// <returns>True or false</returns>
-      static bool AsUInt16(Stream stream, out ushort val)
+      static bool AsUInt16(Stream stream, out ushort value)
       {
          int v1 = stream.ReadByte();
          int v2 = stream.ReadByte();
 
-         val = (ushort)(v2 * 0x00000100 + v1);
+         value = (ushort)(v2 * 0x00000100 + v1);
          if (v2 == -1)
             return false;
          return true;
@@ -68,7 +68,7 @@ namespace OpenALSoundSystem
       /// <returns>True or false</returns>
       public static bool ReadHeader(Stream stream, out int channels, out int frequency, out byte[] data, out int size, out string error)
       {
-         uint uintResult;
+         uint chunkId;
          uint chunkSize;
 
          channels = 0;
@@ -78,17 +78,17 @@ namespace OpenALSoundSystem
          error = null;
 
          // initial check
-         AsUInt32(stream, out uintResult);
+         AsUInt32(stream, out chunkId);
          AsUInt32(stream, out chunkSize);
-         if (uintResult != (uint)SignatureKind.FirstSignature)
+         if (chunkId != (uint)SignatureKind.FirstSignature)
          {
             error = StringCodec.DecodeBase64Unicode("SQBuAHYAYQBsAGkAZAAgAGYAbwByAG0AYQB0AA==");
             return false;
          }
 
          // check format
-         AsUInt32(stream, out uintResult);
-         if (uintResult != (uint)SignatureKind.SecondSignature)
+         AsUInt32(stream, out chunkId);
+         if (chunkId != (uint)SignatureKind.SecondSignature)
          {
             error = "Internal invalid format";
             return false;
@@ -103,12 +103,12 @@ namespace OpenALSoundSystem
 
          while (true)
          {
-            if (!AsUInt32(stream, out uintResult))
+            if (!AsUInt32(stream, out chunkId))
                break;
             if (!AsUInt32(stream, out chunkSize))
                break;
 
-            switch (uintResult)
+            switch (chunkId)
             {
                case (uint)SignatureKind.ThirdSignature:
                   AsUInt16(stream, out format);
@@ -133,7 +133,7 @@ namespace OpenALSoundSystem
                   // skip potential extra fields
                   if (chunkSize > 16)
                   {
-                     stream.Seek((long)(chunkSize - 16), SeekOrigin.Current);
+                     stream.Seek(chunkSize - 16, SeekOrigin.Current);
                   }
 
                   break;
@@ -154,7 +154,7 @@ namespace OpenALSoundSystem
                   break;
 
                default:
-                  stream.Seek((long)chunkSize, SeekOrigin.Current);
+                  stream.Seek(chunkSize, SeekOrigin.Current);
                   break;
             }
          }
