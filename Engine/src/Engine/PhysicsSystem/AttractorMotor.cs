@@ -159,34 +159,34 @@ namespace Engine.PhysicsSystem
 			base.OnUpdate();
 			// Force scales with the sum of both masses, not each body's own mass, so both bodies
 			// receive the same magnitude.
-			float num = Body1.Mass + Body2.Mass;
-			float num2 = num * Strength;
-			Vec3 vec = Body1.Position - Body2.Position;
+			float combinedMass = Body1.Mass + Body2.Mass;
+			float forceScale = combinedMass * Strength;
+			Vec3 offset = Body1.Position - Body2.Position;
 			// Coincident bodies would give a zero squared distance and divide by zero below; 0.001
 			// keeps the force finite, though the force direction is then the zero vector anyway.
-			float num3 = vec.LengthSqr();
-			if (num3 == 0f)
+			float distanceSqr = offset.LengthSqr();
+			if (distanceSqr == 0f)
 			{
-				num3 = 0.001f;
+				distanceSqr = 0.001f;
 			}
-			Vec3 vec2 = vec;
+			Vec3 force = offset;
 			// With exponent 2 the squared length is already at hand, so the Pow and square root
 			// are skipped. The result is the offset times combinedMass*Strength/d^Exponent, so the
 			// magnitude falls off as d^(1-Exponent); e.g. masses 3 and 1, strength 1, bodies 2
 			// apart, exponent 2: 4/4 = 1 per unit of offset, magnitude 2.
 			if (Exponent == 2f)
 			{
-				vec2 *= num2 / num3;
+				force *= forceScale / distanceSqr;
 			}
 			else
 			{
 				// d^Exponent taken from the clamped squared length, as the branch above divides by it.
-				vec2 *= num2 / MathFunctions.Pow(num3, Exponent * 0.5f);
+				force *= forceScale / MathFunctions.Pow(distanceSqr, Exponent * 0.5f);
 			}
 			// Equal and opposite forces: the offset points from Body2 to Body1, so negating it
 			// pulls Body1 toward Body2 and the plain offset pulls Body2 toward Body1.
-			Body1.AddForce(ForceType.Global, 0f, -vec2, Vec3.Zero);
-			Body2.AddForce(ForceType.Global, 0f, vec2, Vec3.Zero);
+			Body1.AddForce(ForceType.Global, 0f, -force, Vec3.Zero);
+			Body2.AddForce(ForceType.Global, 0f, force, Vec3.Zero);
 		}
 	}
 }

@@ -107,18 +107,18 @@ namespace Engine.PhysicsSystem
 			{
 				Anchor = Vec3.Parse(block.GetAttribute("anchor"));
 			}
-			TextBlock textBlock = block.FindChild("axis1");
-			if (textBlock != null && !Axis1._LoadInternal(textBlock, modelFileName))
+			TextBlock axis1Block = block.FindChild("axis1");
+			if (axis1Block != null && !Axis1._LoadInternal(axis1Block, modelFileName))
 			{
 				return false;
 			}
-			TextBlock textBlock2 = block.FindChild("axis2");
-			if (textBlock2 != null && !Axis2._LoadInternal(textBlock2, modelFileName))
+			TextBlock axis2Block = block.FindChild("axis2");
+			if (axis2Block != null && !Axis2._LoadInternal(axis2Block, modelFileName))
 			{
 				return false;
 			}
-			TextBlock textBlock3 = block.FindChild("axis3");
-			if (textBlock3 != null && !Axis3._LoadInternal(textBlock3, modelFileName))
+			TextBlock axis3Block = block.FindChild("axis3");
+			if (axis3Block != null && !Axis3._LoadInternal(axis3Block, modelFileName))
 			{
 				return false;
 			}
@@ -129,12 +129,12 @@ namespace Engine.PhysicsSystem
 		{
 			base.OnSave(block);
 			block.SetAttribute("anchor", Anchor.ToString());
-			TextBlock textBlock = block.AddChild("axis1");
-			Axis1._SaveInternal(textBlock);
-			TextBlock textBlock2 = block.AddChild("axis2");
-			Axis2._SaveInternal(textBlock2);
-			TextBlock textBlock3 = block.AddChild("axis3");
-			Axis3._SaveInternal(textBlock3);
+			TextBlock axis1Block = block.AddChild("axis1");
+			Axis1._SaveInternal(axis1Block);
+			TextBlock axis2Block = block.AddChild("axis2");
+			Axis2._SaveInternal(axis2Block);
+			TextBlock axis3Block = block.AddChild("axis3");
+			Axis3._SaveInternal(axis3Block);
 		}
 
 		protected override void OnDebugRender(DebugGeometry debugGeometry, float timeInterpolate, float alpha, bool simpleGeometry)
@@ -144,10 +144,10 @@ namespace Engine.PhysicsSystem
 			{
 				Vec3 anchor = Anchor;
 				// Draws half-unit segments each side of the anchor for the first two axes only.
-				Vec3 vec = Axis1.Direction * 0.5f;
-				debugGeometry.AddLine(anchor - vec, anchor + vec);
-				vec = Axis2.Direction * 0.5f;
-				debugGeometry.AddLine(anchor - vec, anchor + vec);
+				Vec3 halfAxis = Axis1.Direction * 0.5f;
+				debugGeometry.AddLine(anchor - halfAxis, anchor + halfAxis);
+				halfAxis = Axis2.Direction * 0.5f;
+				debugGeometry.AddLine(anchor - halfAxis, anchor + halfAxis);
 			}
 		}
 
@@ -174,15 +174,15 @@ namespace Engine.PhysicsSystem
 
 		public override int GetAxisIndex(Joint.BaseAxis axis)
 		{
-			if ((object)axis == (object)Axis1)
+			if (axis == Axis1)
 			{
 				return 1;
 			}
-			if ((object)axis == (object)Axis2)
+			if (axis == Axis2)
 			{
 				return 2;
 			}
-			if ((object)axis == (object)Axis3)
+			if (axis == Axis3)
 			{
 				return 3;
 			}

@@ -163,7 +163,7 @@ namespace Engine.PhysicsSystem
 
 						// Height is normalized to 0..1 and then scaled; a height of 32768 with Z
 						// scale 10 gives about 5.0.
-						float height = (float)(int)sample.Height * samplesScale.Z * ( 1.0f / ushort.MaxValue );
+						float height = sample.Height * samplesScale.Z * ( 1.0f / ushort.MaxValue );
 
 						Vec2 pos = new Vec2( x, y ) * samplesScale.ToVec2();
 						vertices[ verticesIndex ] = new Vec3( pos.X, pos.Y, height );
