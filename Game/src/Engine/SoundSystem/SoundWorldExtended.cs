@@ -59,7 +59,7 @@ namespace Engine.SoundSystem
 
         #region Fields
 
-        private static readonly System.Collections.Generic.List<ChannelGroupDescription> channelGroups = new System.Collections.Generic.List<ChannelGroupDescription>();
+        private static readonly List<ChannelGroupDescription> channelGroups = new List<ChannelGroupDescription>();
 
         #endregion
 
