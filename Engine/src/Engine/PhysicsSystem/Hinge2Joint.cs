@@ -128,11 +128,11 @@ namespace Engine.PhysicsSystem
 
 			block.SetAttribute( "anchor", Anchor.ToString() );
 
-			TextBlock axis1 = block.AddChild( "axis1" );
-			Axis1._SaveInternal( axis1 );
+			TextBlock axis1Block = block.AddChild( "axis1" );
+			Axis1._SaveInternal( axis1Block );
 
-			TextBlock axis2 = block.AddChild( "axis2" );
-			Axis2._SaveInternal( axis2 );
+			TextBlock axis2Block = block.AddChild( "axis2" );
+			Axis2._SaveInternal( axis2Block );
 		}
 
 		protected override void OnDebugRender( DebugGeometry debugGeometry, float timeInterpolate, float alpha,
