@@ -67,7 +67,7 @@ namespace MapScript
 
         List<MapObject> clickables;
         List<MapObject> visibles;
-        List<MapObject> visibles2;
+        List<MapObject> spellTowers;
         List<MapObject> ArrowsResTower;
         List<MapObject> ArrowsSpellTower;
 
@@ -76,7 +76,7 @@ namespace MapScript
             clickables = new List<MapObject>();
             visibles = new List<MapObject>();
 
-            visibles2 = new List<MapObject>();
+            spellTowers = new List<MapObject>();
 
             
 
@@ -108,12 +108,12 @@ namespace MapScript
 
             // Speed spell towers are hidden and collected, but nothing below ever shows them
             // again.
-            visibles2.Clear();
+            spellTowers.Clear();
             foreach (Entity child in Map.Instance.Children)
             {
                 if (child.Type.Name == "SpellTowerA_Speed")
                 {
-                    visibles2.Add((MapObject)child);
+                    spellTowers.Add((MapObject)child);
                     ((MapObject)child).Visible = false;
                 }
             }
@@ -158,7 +158,7 @@ namespace MapScript
             // ignored.
             if (!float.IsNaN(ray.Direction.X))
             {
-                RayCastResult result = PhysicsWorld.Instance.RayCast(ray, 6);
+                RayCastResult result = PhysicsWorld.Instance.RayCast(ray, (int)ContactGroup.CastOnlyContact);
                 if (result.Shape != null)
                 {
                     if (clickables.Contains(MapSystemWorld.GetMapObjectByBody(result.Shape.Body)))
@@ -452,15 +452,15 @@ namespace MapScript
                 // TextUserData. For example, with towers tagged A and B, clicking A hides arrow A
                 // on the next tick while arrow B stays visible. Two null tags also count as a
                 // match.
-                string key2 = null, key3 = null;
+                string clickableKey = null, arrowKey = null;
                 foreach (MapObject ArrowResTower in ArrowsResTower)
                 {
-                    key3 = ArrowResTower.TextUserData;
+                    arrowKey = ArrowResTower.TextUserData;
                     bool found = false;
                     foreach (MapObject clickable in clickables)
                     {
-                        key2 = clickable.TextUserData;
-                        if (key3 == key2)
+                        clickableKey = clickable.TextUserData;
+                        if (arrowKey == clickableKey)
                         {
                             found = true;
                             break;
