@@ -147,8 +147,8 @@ namespace MapScript
 		/// exactly two units, so particles are toggled only when that changes. Both are reset to
 		/// false whenever a pair is completed, so the next pair starts unlatched.
 		/// </summary>
-		bool a = false;
-		bool b = false;
+		bool firstRegionHasPair = false;
+		bool secondRegionHasPair = false;
 
 		/// <summary>
 		/// Sets up the starting economy, hides all tutorial markers and hooks OnTick. The named
@@ -336,7 +336,7 @@ namespace MapScript
 						SetPhysicsModel(fence, false);
 						// Lowers the fence by 0.05 along Z. The callback hides its particles when
 						// the movement completes.
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -396,9 +396,9 @@ namespace MapScript
 			{
 				// The first Unit found in Region_2 lights the "1a" trigger and advances. Further
 				// Units in the same pass repeat the same work.
-				foreach (MapObject part in ((Region)Entities.Instance.GetByName("Region_2")).ObjectsInRegion)
+				foreach (MapObject unit in ((Region)Entities.Instance.GetByName("Region_2")).ObjectsInRegion)
 				{
-					if (part is Unit)
+					if (unit is Unit)
 					{
 						foreach (MapObject trigger in Triggers)
 						{
@@ -415,9 +415,9 @@ namespace MapScript
 
 			if (state == States.Tutorial02_070)
 			{
-				string allDestroyed = TextProvider.GetFromID("00_T_02_Movement_TaskOne_06");
+				string message = TextProvider.GetFromID("00_T_02_Movement_TaskOne_06");
 				string headline = TextProvider.GetFromID("Task_Headline");
-				MakeMessageBox(allDestroyed, headline, delegate(EButton sender) { state = States.Tutorial02_080; });
+				MakeMessageBox(message, headline, delegate(EButton sender) { state = States.Tutorial02_080; });
 				state = States.Idle;
 
 			}
@@ -430,7 +430,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -441,9 +441,9 @@ namespace MapScript
 			if (state == States.Tutorial02_085)
 			{
 				// Any Unit in Region_18 advances the step.
-				foreach (MapObject part in ((Region)Entities.Instance.GetByName("Region_18")).ObjectsInRegion)
+				foreach (MapObject unit in ((Region)Entities.Instance.GetByName("Region_18")).ObjectsInRegion)
 				{
-					if (part is Unit)
+					if (unit is Unit)
 					{
 						state = States.Tutorial02_090;
 					}
@@ -487,9 +487,9 @@ namespace MapScript
 
 			if (state == States.Tutorial02_100)
 			{
-				string allDestroyed = TextProvider.GetFromID("00_T_02_Movement_TaskOne_09");
+				string message = TextProvider.GetFromID("00_T_02_Movement_TaskOne_09");
 				string headline = TextProvider.GetFromID("Task_Headline");
-				MakeMessageBox(allDestroyed, headline, delegate(EButton sender) { state = States.Tutorial02_110; });
+				MakeMessageBox(message, headline, delegate(EButton sender) { state = States.Tutorial02_110; });
 				state = States.Idle;
 			}
 
@@ -514,7 +514,7 @@ namespace MapScript
 						SetPhysicsModel(fence, true);
 						// Raises the fence by the same 0.05 it was lowered, with physics back on
 						// so it blocks again.
-						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -582,13 +582,13 @@ namespace MapScript
 			{
 				// Advances only when Region_11 and Region_22 each hold at least one Unit in the
 				// same tick.
-				foreach (MapObject part1 in ((Region)Entities.Instance.GetByName("Region_11")).ObjectsInRegion)
+				foreach (MapObject firstUnit in ((Region)Entities.Instance.GetByName("Region_11")).ObjectsInRegion)
 				{
-					if (part1 is Unit)
+					if (firstUnit is Unit)
 					{
-						foreach (MapObject part2 in ((Region)Entities.Instance.GetByName("Region_22")).ObjectsInRegion)
+						foreach (MapObject secondUnit in ((Region)Entities.Instance.GetByName("Region_22")).ObjectsInRegion)
 						{
-							if (part2 is Unit)
+							if (secondUnit is Unit)
 							{
 								state = States.Tutorial02_140;
 							}
@@ -618,14 +618,14 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
-				string allDestroyed = TextProvider.GetFromID("00_T_02_Movement_TaskTwo_02");
+				string message = TextProvider.GetFromID("00_T_02_Movement_TaskTwo_02");
 				string headline = TextProvider.GetFromID("Task_Headline");
 				// Non-pausing, so the units can keep moving while the message is up.
-				MakeMessageBoxNoPause(allDestroyed, headline, delegate(EButton sender) { state = States.Tutorial02_145; });
+				MakeMessageBoxNoPause(message, headline, delegate(EButton sender) { state = States.Tutorial02_145; });
 				state = States.Idle;
 			}
 
@@ -649,7 +649,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -723,7 +723,7 @@ namespace MapScript
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, true);
 						// Raises the "0b" fence again to close off the earlier route.
-						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -761,7 +761,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, true);
-						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -919,7 +919,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -1029,7 +1029,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -1111,7 +1111,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 					}
 				}
 
@@ -1162,7 +1162,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, true);
-						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 
 						// This is set inside the loop, so the step advances only if at least one
 						// "3b" fence exists.
@@ -1281,9 +1281,9 @@ namespace MapScript
 				{
 					// Particles change only when the latch flips, so they are not reset on every
 					// tick.
-					if (!a)
+					if (!firstRegionHasPair)
 					{
-						a = true;
+						firstRegionHasPair = true;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r7)"))
@@ -1295,9 +1295,9 @@ namespace MapScript
 				}
 				else
 				{
-					if (a)
+					if (firstRegionHasPair)
 					{
-						a = false;
+						firstRegionHasPair = false;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r7)"))
@@ -1318,9 +1318,9 @@ namespace MapScript
 				}
 				if (counter == 2)
 				{
-					if (!b)
+					if (!secondRegionHasPair)
 					{
-						b = true;
+						secondRegionHasPair = true;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r8)"))
@@ -1332,9 +1332,9 @@ namespace MapScript
 				}
 				else
 				{
-					if (b)
+					if (secondRegionHasPair)
 					{
-						b = false;
+						secondRegionHasPair = false;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r8)"))
@@ -1347,10 +1347,10 @@ namespace MapScript
 
 				// Both regions must hold exactly two Units in the same tick. The latches are
 				// cleared so the next paired step starts from false.
-				if (a && b)
+				if (firstRegionHasPair && secondRegionHasPair)
 				{
-					a = false;
-					b = false;
+					firstRegionHasPair = false;
+					secondRegionHasPair = false;
 					foreach (MapObject trigger in Triggers)
 					{
 						if (trigger.TextUserData.Contains("4") && trigger.TextUserData.Contains("yyy"))
@@ -1387,7 +1387,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 
 						// Set inside the loop, so this step advances only if at least one "4a"
 						// fence exists.
@@ -1409,9 +1409,9 @@ namespace MapScript
 				// Same exact-two latch as 323, here for Region_9 and Region_10.
 				if (counter == 2)
 				{
-					if (!a)
+					if (!firstRegionHasPair)
 					{
-						a = true;
+						firstRegionHasPair = true;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r9)"))
@@ -1423,9 +1423,9 @@ namespace MapScript
 				}
 				else
 				{
-					if (a)
+					if (firstRegionHasPair)
 					{
-						a = false;
+						firstRegionHasPair = false;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r9)"))
@@ -1446,9 +1446,9 @@ namespace MapScript
 				}
 				if (counter == 2)
 				{
-					if (!b)
+					if (!secondRegionHasPair)
 					{
-						b = true;
+						secondRegionHasPair = true;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r10)"))
@@ -1460,9 +1460,9 @@ namespace MapScript
 				}
 				else
 				{
-					if (b)
+					if (secondRegionHasPair)
 					{
-						b = false;
+						secondRegionHasPair = false;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r10)"))
@@ -1473,7 +1473,7 @@ namespace MapScript
 					}
 				}
 
-				if (a && b)
+				if (firstRegionHasPair && secondRegionHasPair)
 				{
 					foreach (MapObject trigger in Triggers)
 					{
@@ -1500,8 +1500,8 @@ namespace MapScript
 						}
 					}
 					// Cleared after use so the Region_13 and Region_12 step starts unlatched.
-					a = false;
-					b = false;
+					firstRegionHasPair = false;
+					secondRegionHasPair = false;
 					state = States.Tutorial02_335;
 				}
 			}
@@ -1514,7 +1514,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 
 						state = States.Tutorial02_340;
 					}
@@ -1534,9 +1534,9 @@ namespace MapScript
 				}
 				if (counter == 2)
 				{
-					if (!a)
+					if (!firstRegionHasPair)
 					{
-						a = true;
+						firstRegionHasPair = true;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r13)"))
@@ -1548,9 +1548,9 @@ namespace MapScript
 				}
 				else
 				{
-					if (a)
+					if (firstRegionHasPair)
 					{
-						a = false;
+						firstRegionHasPair = false;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r13)"))
@@ -1571,9 +1571,9 @@ namespace MapScript
 				}
 				if (counter == 2)
 				{
-					if (!b)
+					if (!secondRegionHasPair)
 					{
-						b = true;
+						secondRegionHasPair = true;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r12)"))
@@ -1585,9 +1585,9 @@ namespace MapScript
 				}
 				else
 				{
-					if (b)
+					if (secondRegionHasPair)
 					{
-						b = false;
+						secondRegionHasPair = false;
 						foreach (MapObject trigger in Triggers)
 						{
 							if (trigger.TextUserData.Contains("(r12)"))
@@ -1598,7 +1598,7 @@ namespace MapScript
 					}
 				}
 
-				if (a && b)
+				if (firstRegionHasPair && secondRegionHasPair)
 				{
 					foreach (MapObject arrow in Arrows)
 					{
@@ -1611,8 +1611,8 @@ namespace MapScript
 							arrow.Visible = false;
 						}
 					}
-					a = false;
-					b = false;
+					firstRegionHasPair = false;
+					secondRegionHasPair = false;
 					// Goes on to 343, which shows the last task's text, then 345 opens the "4c" fence.
 					state = States.Tutorial02_343;
 				}
@@ -1633,7 +1633,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility(fence, true);
 						SetPhysicsModel(fence, false);
-						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj) { SetParticlesVisibility(obj, false); });
+						Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence) { SetParticlesVisibility(movedFence, false); });
 
 						state = States.Tutorial02_350;
 					}
