@@ -123,7 +123,7 @@ namespace MapScript
 			// "Moving", "Fences" or "Arrows" tags to take part.
 			Fences = GetObjects( fence => fence.TextUserData != null && fence.TextUserData.Contains( "Moving" ) );
 			StaticFences = GetObjects( staticfence => staticfence.TextUserData != null && staticfence.TextUserData.Contains( "Fences" ) );
-			Arrows = GetObjects( arrows => arrows.TextUserData != null && arrows.TextUserData.Contains( "Arrows" ) );
+			Arrows = GetObjects( arrow => arrow.TextUserData != null && arrow.TextUserData.Contains( "Arrows" ) );
 
 			foreach( var fence in Fences )
 			{
@@ -137,9 +137,9 @@ namespace MapScript
 				SetParticlesVisibility( staticfence, false );
 				SetPhysicsModel( staticfence, true );
 			}
-			foreach( var arrows in Arrows )
+			foreach( var arrow in Arrows )
 			{
-				arrows.Visible = false;
+				arrow.Visible = false;
 			}
 			// Every step is driven from the map tick. The handler is never removed, so it runs for
 			// the whole map.
@@ -209,7 +209,7 @@ namespace MapScript
 			{
 				// From here the player may build one Neutralize tower and nothing else. The AI
 				// limit is left unchanged because the callback only writes for the player.
-				CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = LimitBuildingsPerTower1;
+				CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = LimitBuildingsToNeutralizeTower;
 				MakeTextBox( TextProvider.GetFromID( "00_T_03_Spells_TaskOne_04" ),
 					TextProvider.GetFromID( "Task_Headline" ) );
 				state = States.Tutorial03_045;
@@ -250,7 +250,7 @@ namespace MapScript
 			if( state == States.Tutorial03_063 )
 			{
 				// Adds one Protection tower alongside the Neutralize tower.
-				CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = LimitBuildingsPerTower2;
+				CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = LimitBuildingsToNeutralizeAndProtectionTower;
 				MakeTextBox( TextProvider.GetFromID( "00_T_03_Spells_TaskTwo_03" ),
 					TextProvider.GetFromID( "Task_Headline" ) );
 				state = States.Tutorial03_065;
@@ -266,7 +266,7 @@ namespace MapScript
 					{
 						SetParticlesVisibility( fence, true );
 						SetPhysicsModel( fence, false );
-						Move( fence, -0.05f * Vec3.ZAxis, obj => SetParticlesVisibility( obj, false ) );
+						Move( fence, -0.05f * Vec3.ZAxis, movedFence => SetParticlesVisibility( movedFence, false ) );
 					}
 				}
 				CutMoney( Player, 0 );
@@ -296,11 +296,11 @@ namespace MapScript
 
 			if( state == States.Tutorial03_080 )
 			{
-				foreach( var arrows in Arrows )
+				foreach( var arrow in Arrows )
 				{
-					if( arrows.TextUserData.Contains( "Arrows1" ) )
+					if( arrow.TextUserData.Contains( "Arrows1" ) )
 					{
-						arrows.Visible = true;
+						arrow.Visible = true;
 					}
 				}
 				string text = TextProvider.GetFromID( "00_T_03_Spells_TaskThree_01" );
@@ -334,9 +334,9 @@ namespace MapScript
 			// not a Region.
 			if( state == States.Tutorial03_105 )
 			{
-				foreach( MapObject mo in ( (Region)Entities.Instance.GetByName( "Region_1" ) ).ObjectsInRegion )
+				foreach( MapObject regionObject in ( (Region)Entities.Instance.GetByName( "Region_1" ) ).ObjectsInRegion )
 				{
-					if( mo is Unit && mo.Type.Name.StartsWith( "Hunter" ) && ( (IFactioned)mo ).Faction == ( (Unit)Player ).Faction )
+					if( regionObject is Unit && regionObject.Type.Name.StartsWith( "Hunter" ) && ( (IFactioned)regionObject ).Faction == Player.Faction )
 					{
 						state = States.Tutorial03_110;
 						break;
@@ -363,15 +363,15 @@ namespace MapScript
 			{
 				if( AIFlag.Bearer != null )
 				{
-					foreach( var arrows in Arrows )
+					foreach( var arrow in Arrows )
 					{
-						if( arrows.TextUserData.Contains( "Arrows1" ) )
+						if( arrow.TextUserData.Contains( "Arrows1" ) )
 						{
-							arrows.Visible = false;
+							arrow.Visible = false;
 						}
-						if( arrows.TextUserData.Contains( "Arrows2" ) )
+						if( arrow.TextUserData.Contains( "Arrows2" ) )
 						{
-							arrows.Visible = true;
+							arrow.Visible = true;
 						}
 					}
 					string text = TextProvider.GetFromID( "00_T_03_Spells_TaskThree_08" );
@@ -417,13 +417,13 @@ namespace MapScript
 				{
 					// Any capture on the player's own flag stand ends the escort step and hides
 					// the second arrow set.
-					if(flag.Faction == ( (Unit)Player ).Faction && flag.FlagStand.Caps > 0)
+					if(flag.Faction == Player.Faction && flag.FlagStand.Caps > 0)
 					{
-						foreach( var arrows in Arrows )
+						foreach( var arrow in Arrows )
 						{
-							if( arrows.TextUserData.Contains( "Arrows2" ) )
+							if( arrow.TextUserData.Contains( "Arrows2" ) )
 							{
-								arrows.Visible = false;
+								arrow.Visible = false;
 							}
 						}
 						state = States.Tutorial03_140;
@@ -492,7 +492,7 @@ namespace MapScript
 		/// Player only: one Neutralize tower, no others. When the caller is not the player, limit
 		/// is left as it came in.
 		/// </summary>
-		static void LimitBuildingsPerTower1( int tower, bool player, ref int limit )
+		static void LimitBuildingsToNeutralizeTower( int tower, bool player, ref int limit )
 		{
 			if( player )
 			{
@@ -510,7 +510,7 @@ namespace MapScript
 		/// <summary>
 		/// Player only: one Neutralize and one Protection tower. Speed and Damage stay at 0.
 		/// </summary>
-		static void LimitBuildingsPerTower2( int tower, bool player, ref int limit )
+		static void LimitBuildingsToNeutralizeAndProtectionTower( int tower, bool player, ref int limit )
 		{
 			if( player )
 			{
