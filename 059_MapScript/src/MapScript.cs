@@ -165,9 +165,9 @@ namespace MapScript
                 {
                     if (entity is Unit)
                     {
-                        entity.PostCreated += delegate(Entity entity2, bool loaded)
+                        entity.PostCreated += delegate(Entity createdEntity, bool loaded)
                         {
-                            if (entity2 is Unit)
+                            if (createdEntity is Unit)
                             {
                             }
                         };
