@@ -168,7 +168,7 @@ namespace MapScript
 
             // Enemy spawn points tagged a2 start with no slots, so nothing spawns until state 073
             // opens them.
-            foreach (MapObject spawn in GetObjects(obj => obj.TextUserData != null && obj.TextUserData.Contains("a2")))
+            foreach (MapObject spawn in GetObjects(spawnPoint => spawnPoint.TextUserData != null && spawnPoint.TextUserData.Contains("a2")))
             {
                 if (spawn is SpawnPoint)
                 {
@@ -235,9 +235,9 @@ namespace MapScript
             if (state == States.Tutorial05_025)
             {
                 count = 0;
-                foreach (MapObject obj in ((Region)Entities.Instance.GetByName("Region_0")).ObjectsInRegion)
+                foreach (MapObject regionObject in ((Region)Entities.Instance.GetByName("Region_0")).ObjectsInRegion)
                 {
-                    if (obj is Unit)
+                    if (regionObject is Unit)
                     {
                         count++;
                         if (count == 1)
@@ -277,9 +277,9 @@ namespace MapScript
                         // Fences sink along -Z at 0.05 per Move call. Physics is turned off first
                         // so units can pass before the move finishes, and the particles are hidden
                         // again in the completion callback.
-                        Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj)
+                        Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                             {
-                                SetParticlesVisibility(obj, false);
+                                SetParticlesVisibility(movedFence, false);
                             });
                     }
                 }
@@ -330,12 +330,12 @@ namespace MapScript
             {
                 
                 //Planquadrate 1a - ausschalten
-                foreach (MapObject Arrow in Arrows)
+                foreach (MapObject arrow in Arrows)
                 {
-                    if (Arrow.TextUserData.Contains("1a"))
+                    if (arrow.TextUserData.Contains("1a"))
                     {
-                        Arrow.Visible = false;
-                        SetParticlesVisibility(Arrow, false);
+                        arrow.Visible = false;
+                        SetParticlesVisibility(arrow, false);
                     }
                 }
                 
@@ -352,9 +352,9 @@ namespace MapScript
             if (state == States.Tutorial05_065)
             {
                 count = 0;
-                foreach (MapObject obj in ((Region)Entities.Instance.GetByName("Region_3")).ObjectsInRegion)
+                foreach (MapObject regionObject in ((Region)Entities.Instance.GetByName("Region_3")).ObjectsInRegion)
                 {
-                    if (obj is Unit)
+                    if (regionObject is Unit)
                     {
                         count++;
                         if (count == 2)
@@ -391,7 +391,7 @@ namespace MapScript
             {
                 // Runs every tick while waiting and keeps setting one slot per a2 spawn point. The
                 // check uses >=, so a total that skips past count + 8 in one tick still ends it.
-                foreach (MapObject spawn in GetObjects(obj => obj.TextUserData != null && obj.TextUserData.Contains("a2")))
+                foreach (MapObject spawn in GetObjects(spawnPoint => spawnPoint.TextUserData != null && spawnPoint.TextUserData.Contains("a2")))
                 {
                     if (spawn is SpawnPoint)
                     {
@@ -409,12 +409,12 @@ namespace MapScript
             if (state == States.Tutorial05_075)
             {
                 //Planquadrate 2a - einschalten
-                foreach (MapObject Arrow in Arrows)
+                foreach (MapObject arrow in Arrows)
                 {
-                    if (Arrow.TextUserData.Contains("2a"))
+                    if (arrow.TextUserData.Contains("2a"))
                     {
-                        Arrow.Visible = true;
-                        SetParticlesVisibility(Arrow, true);
+                        arrow.Visible = true;
+                        SetParticlesVisibility(arrow, true);
                     }
                 }
                 foreach (MapObject fence in Fences)
@@ -424,15 +424,15 @@ namespace MapScript
                         SetParticlesVisibility(fence, true);
 
                         SetPhysicsModel(fence, false);
-                        Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj)
+                        Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                         {
-                            SetParticlesVisibility(obj, false);
+                            SetParticlesVisibility(movedFence, false);
                         });
                     }
                 }
                 // Spawning is closed again as soon as the eighth enemy appears, so the
                 // wave that was counted is fought.
-                foreach (MapObject spawn in GetObjects(obj => obj.TextUserData != null && obj.TextUserData.Contains("a2")))
+                foreach (MapObject spawn in GetObjects(spawnPoint => spawnPoint.TextUserData != null && spawnPoint.TextUserData.Contains("a2")))
                 {
                     if (spawn is SpawnPoint)
                     {
@@ -450,7 +450,7 @@ namespace MapScript
                 // New snapshot with the 8-unit wave included; 085 waits until eight enemies are
                 // gone.
                 count = AIFactionObjects.Count;
-                foreach (MapObject spawn in GetObjects(obj => obj.TextUserData != null && obj.TextUserData.Contains("a2")))
+                foreach (MapObject spawn in GetObjects(spawnPoint => spawnPoint.TextUserData != null && spawnPoint.TextUserData.Contains("a2")))
                 {
                     if (spawn is SpawnPoint)
                     {
@@ -498,12 +498,12 @@ namespace MapScript
 
                 if (state == States.Tutorial05_105)
                 {
-                    foreach (MapObject Arrow in Arrows)
+                    foreach (MapObject arrow in Arrows)
                     {
-                        if (Arrow.TextUserData.Contains("2a"))
+                        if (arrow.TextUserData.Contains("2a"))
                         {
-                            Arrow.Visible = false;
-                            SetParticlesVisibility(Arrow, false);
+                            arrow.Visible = false;
+                            SetParticlesVisibility(arrow, false);
                         }
                     }
                     // Every unit the player has spawned is marked for deletion, so the spell task
@@ -548,12 +548,12 @@ namespace MapScript
                 }
                 if (state == States.Tutorial05_130)
                 {
-                    foreach (MapObject Arrow in Arrows)
+                    foreach (MapObject arrow in Arrows)
                     {
-                        if (Arrow.TextUserData.Contains("3a"))
+                        if (arrow.TextUserData.Contains("3a"))
                         {
-                            Arrow.Visible = true;
-                            SetParticlesVisibility(Arrow, true);
+                            arrow.Visible = true;
+                            SetParticlesVisibility(arrow, true);
                         }
                     }
                     string tutorial05_130 = TextProvider.GetFromID("00_T_05_Fighting_TaskThree_03");
@@ -596,7 +596,7 @@ namespace MapScript
 
                 if (state == States.Tutorial05_145)
                 {
-                    foreach (MapObject obj in ((Region)Entities.Instance.GetByName("Region_3")).ObjectsInRegion)
+                    foreach (MapObject regionObject in ((Region)Entities.Instance.GetByName("Region_3")).ObjectsInRegion)
                     {
                         foreach (MapObject fence in Fences)
                         {
@@ -605,9 +605,9 @@ namespace MapScript
                                 SetParticlesVisibility(fence, true);
 
                                 SetPhysicsModel(fence, false);
-                                Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject o)
+                                Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                                 {
-                                    SetParticlesVisibility(o, false);
+                                    SetParticlesVisibility(movedFence, false);
                                 });
                                 // Can be set several times in one pass. It still falls through
                                 // into 147 in the same tick.
@@ -629,12 +629,12 @@ namespace MapScript
                     if (!moving)
                     {
                         count = 0;
-                        foreach (MapObject obj in ((Region)Entities.Instance.GetByName("Region_11")).ObjectsInRegion)
+                        foreach (MapObject regionObject in ((Region)Entities.Instance.GetByName("Region_11")).ObjectsInRegion)
                         {
                             count++;
                             break;
                         }
-                        foreach (MapObject obj in ((Region)Entities.Instance.GetByName("Region_22")).ObjectsInRegion)
+                        foreach (MapObject regionObject in ((Region)Entities.Instance.GetByName("Region_22")).ObjectsInRegion)
                         {
                             count++;
                             break;
@@ -642,17 +642,17 @@ namespace MapScript
 
                         if (count > 1)
                         {
-                            foreach (MapObject Arrow in Arrows)
+                            foreach (MapObject arrow in Arrows)
                             {
-                                if (Arrow.TextUserData.Contains("3b"))
+                                if (arrow.TextUserData.Contains("3b"))
                                 {
-                                    Arrow.Visible = true;
-                                    SetParticlesVisibility(Arrow, true);
+                                    arrow.Visible = true;
+                                    SetParticlesVisibility(arrow, true);
                                 }
-                                if (Arrow.TextUserData.Contains("3a"))
+                                if (arrow.TextUserData.Contains("3a"))
                                 {
-                                    Arrow.Visible = false;
-                                    SetParticlesVisibility(Arrow, false);
+                                    arrow.Visible = false;
+                                    SetParticlesVisibility(arrow, false);
                                 }
                             }
                             foreach (MapObject fence in Fences)
@@ -664,9 +664,9 @@ namespace MapScript
                                     SetParticlesVisibility(fence, true);
                                     moving = true;
                                     SetPhysicsModel(fence, false);
-                                    Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject o)
+                                    Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                                     {
-                                        SetParticlesVisibility(o, false);
+                                        SetParticlesVisibility(movedFence, false);
                                         // moving is set for the lowering as for the raise, so
                                         // the gate check pauses until the fence is down.
                                         moving = false;
@@ -677,17 +677,17 @@ namespace MapScript
                         }
                         else
                         {
-                            foreach (MapObject Arrow in Arrows)
+                            foreach (MapObject arrow in Arrows)
                             {
-                                if (Arrow.TextUserData.Contains("3b"))
+                                if (arrow.TextUserData.Contains("3b"))
                                 {
-                                    Arrow.Visible = false;
-                                    SetParticlesVisibility(Arrow, false);
+                                    arrow.Visible = false;
+                                    SetParticlesVisibility(arrow, false);
                                 }
-                                if (Arrow.TextUserData.Contains("3a"))
+                                if (arrow.TextUserData.Contains("3a"))
                                 {
-                                    Arrow.Visible = true;
-                                    SetParticlesVisibility(Arrow, true);
+                                    arrow.Visible = true;
+                                    SetParticlesVisibility(arrow, true);
                                 }
                             }
                             foreach (MapObject fence in Fences)
@@ -699,9 +699,9 @@ namespace MapScript
                                     SetParticlesVisibility(fence, true);
                                     moving = true;
                                     SetPhysicsModel(fence, true);
-                                    Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject o)
+                                    Move(fence, 0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                                     {
-                                        SetParticlesVisibility(o, false);
+                                        SetParticlesVisibility(movedFence, false);
                                         moving = false;
                                     });
                                 }
@@ -714,9 +714,9 @@ namespace MapScript
 
                     // Runs every tick of 147, whether or not the gate is moving. Any Unit of any
                     // faction in Region_33 ends the mission.
-                    foreach (MapObject obj in ((Region)Entities.Instance.GetByName("Region_33")).ObjectsInRegion)
+                    foreach (MapObject regionObject in ((Region)Entities.Instance.GetByName("Region_33")).ObjectsInRegion)
                     {
-                        if (obj is Unit)
+                        if (regionObject is Unit)
                         {
                             state = States.Tutorial05_150;
                         }
@@ -726,10 +726,10 @@ namespace MapScript
 
                 if (state == States.Tutorial05_150)
                 {
-                    foreach (MapObject Arrow in Arrows)
+                    foreach (MapObject arrow in Arrows)
                     {
-                        Arrow.Visible = false;
-                        SetParticlesVisibility(Arrow, false);
+                        arrow.Visible = false;
+                        SetParticlesVisibility(arrow, false);
                     }
 
                     // Win sequence: all arrows are hidden, a sound plays, and the mission is
