@@ -175,31 +175,31 @@ namespace MapScript
 
             //Alle Spawnpoints ausschalten
 
-            List<MapObject> spawnPointList = GetObjects(delegate(Engine.MapSystem.MapObject obj)
+            List<MapObject> spawnPointList = GetObjects(delegate(Engine.MapSystem.MapObject spawnPoint)
             {
                 // Spawn points tagged "a2" or "spawnagain" get zero slots so no units spawn before
                 // the tasks allow it.
-                return (obj.TextUserData != null) && obj.TextUserData.Contains("a2");
+                return (spawnPoint.TextUserData != null) && spawnPoint.TextUserData.Contains("a2");
             }
               );
-            foreach (MapObject obj in spawnPointList)
+            foreach (MapObject spawnPoint in spawnPointList)
             {
-                if (obj is GameEntities.SpawnPoint)
+                if (spawnPoint is GameEntities.SpawnPoint)
                 {
-                    (obj as GameEntities.SpawnPoint).NumberSpawnSlots = 0;
+                    (spawnPoint as GameEntities.SpawnPoint).NumberSpawnSlots = 0;
                 }
             }
 
-            List<MapObject> spawnPointSecondList = GetObjects(delegate(Engine.MapSystem.MapObject obj)
+            List<MapObject> spawnPointSecondList = GetObjects(delegate(Engine.MapSystem.MapObject spawnPoint)
             {
-                return (obj.TextUserData != null) && obj.TextUserData.Contains("spawnagain");
+                return (spawnPoint.TextUserData != null) && spawnPoint.TextUserData.Contains("spawnagain");
             }
              );
-            foreach (MapObject obj in spawnPointSecondList)
+            foreach (MapObject spawnPoint in spawnPointSecondList)
             {
-                if (obj is GameEntities.SpawnPoint)
+                if (spawnPoint is GameEntities.SpawnPoint)
                 {
-                    (obj as GameEntities.SpawnPoint).NumberSpawnSlots = 0;
+                    (spawnPoint as GameEntities.SpawnPoint).NumberSpawnSlots = 0;
                 }
             }
             // Hooks the state machine to the map tick; everything after the setup above runs from
@@ -237,12 +237,12 @@ namespace MapScript
                     
                     ChallengeResultWindow.SetCurrentMissionWon(null);
 
-                    string headerText = TextProvider.GetFromID("00_T_06_CaptureTheFlag_Welcome");
+                    string text = TextProvider.GetFromID("00_T_06_CaptureTheFlag_Welcome");
                     string headline = TextProvider.GetFromID("Welcome_Headline");
 
 
 
-                    MakeMessageBoxNoPause(headerText, headline, delegate(EButton sender)
+                    MakeMessageBoxNoPause(text, headline, delegate(EButton sender)
                     {
                        
                         // Runs only when the welcome box is closed, so the first task starts after
@@ -275,17 +275,17 @@ namespace MapScript
                             // Lowers the fence by 0.05 along Z with its physics off so units can
                             // pass; the particles shown during the move are hidden again once it
                             // finishes.
-                            Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj)
+                            Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                             {
-                                SetParticlesVisibility(obj, false);
+                                SetParticlesVisibility(movedFence, false);
                             });
                         }
                     }
 
-                    string headerText = TextProvider.GetFromID("00_T_06_CaptureTheFlag_TaskFour_01");
+                    string text = TextProvider.GetFromID("00_T_06_CaptureTheFlag_TaskFour_01");
                     string headline = TextProvider.GetFromID("Task_Headline");
 
-                    MakeMessageBoxNoPause(headerText, headline, delegate(EButton sender)
+                    MakeMessageBoxNoPause(text, headline, delegate(EButton sender)
                     {
                         state = States.Tutorial06_030;
 
@@ -304,14 +304,14 @@ namespace MapScript
                 {
                     // Every object with any TextUserData is matched, so all spawn points on the
                     // map get zero slots here, not only the tagged ones.
-                    foreach (MapObject obj in GetObjects(delegate(Engine.MapSystem.MapObject spawnPoint)
+                    foreach (MapObject spawn in GetObjects(delegate(Engine.MapSystem.MapObject spawnPoint)
                     {
                         return spawnPoint.TextUserData != null;
                     }))
                     {
-                        if (obj is GameEntities.SpawnPoint)
+                        if (spawn is GameEntities.SpawnPoint)
                         {
-                            (obj as GameEntities.SpawnPoint).NumberSpawnSlots = 0;
+                            (spawn as GameEntities.SpawnPoint).NumberSpawnSlots = 0;
                         }
                     }
 
@@ -325,9 +325,9 @@ namespace MapScript
                         {
                             SetParticlesVisibility(fence, true);
                             SetPhysicsModel(fence, false);
-                            Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject obj)
+                            Move(fence, -0.05f * Vec3.ZAxis, delegate(MapObject movedFence)
                             {
-                                SetParticlesVisibility(obj, false);
+                                SetParticlesVisibility(movedFence, false);
                             });
                         }
                     }
@@ -356,15 +356,15 @@ namespace MapScript
                 {
                     // Leftover objects chosen by IsObjectToDelete are removed before the next task
                     // message.
-                    foreach (MapObject obj in GetObjects(IsObjectToDelete))
+                    foreach (MapObject leftover in GetObjects(IsObjectToDelete))
                     {
-                        obj.SetShouldDelete();
+                        leftover.SetShouldDelete();
                     }
 
-                    string headerText = TextProvider.GetFromID("00_T_06_CaptureTheFlag_TaskFour_03");
+                    string text = TextProvider.GetFromID("00_T_06_CaptureTheFlag_TaskFour_03");
                     string headline = TextProvider.GetFromID("Task_Headline");
 
-                    MakeMessageBoxNoPause(headerText, headline, delegate(EButton sender)
+                    MakeMessageBoxNoPause(text, headline, delegate(EButton sender)
                     {
                         state = States.Tutorial06_050;
 
