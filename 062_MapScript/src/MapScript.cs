@@ -104,15 +104,15 @@ namespace MapScript
 				{
 					// Copied per iteration so each button's handler keeps its own index; capturing
 					// j directly would leave every handler seeing 7 after the loop.
-					int new_j = j;
-					( control.Controls[new_j] as EButton ).Click += delegate( EButton Taster )
+					int spellIndex = j;
+					( control.Controls[spellIndex] as EButton ).Click += delegate( EButton Taster )
 					{
 						// The cap checks the count before spawning, so a spawn is still allowed at
 						// exactly 10 and the total can reach 11.
 						if( AI.SpawnedUnits.Count <= 10 )
 						{
 							CutMoney( AI, 450 );
-							( Entities.Instance.GetByName( "ProductionBuilding_1" ) as GameEntities.MagicianUnit ).Spells[new_j].Perform();
+							( Entities.Instance.GetByName( "ProductionBuilding_1" ) as GameEntities.MagicianUnit ).Spells[spellIndex].Perform();
 						}
 					};
 				}
