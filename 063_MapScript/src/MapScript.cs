@@ -35,9 +35,9 @@ namespace MapScript
 		}
 
 		/// <summary>
-		/// 0 is the first member, Start.
+		/// Start, the first member.
 		/// </summary>
-		States state = 0;
+		States state = States.Start;
 		private int missionTime;
 		private string medal = "";
 
@@ -78,22 +78,22 @@ namespace MapScript
             if(state == States.Init)
             {
                 ChallengeResultWindow.ShowStatistics(ChallengeResultWindow.ShowStatisticsMode.All);          
-                if (((AI)((Unit)this.AI).Intellect).Difficulty.Name.Contains("Bronze"))
+                if (((AI)this.AI.Intellect).Difficulty.Name.Contains("Bronze"))
                 {
                     this.medal = TextProvider.GetFromID("Bronzemedal_Won");
                     this.missionTime = 600;
                 }
-                if (((AI)((Unit)this.AI).Intellect).Difficulty.Name.Contains("Silver"))
+                if (((AI)this.AI.Intellect).Difficulty.Name.Contains("Silver"))
                 {
                     this.medal = TextProvider.GetFromID("Silvermedal_Won");
                     this.missionTime = 600;
                 }
-                if (((AI)((Unit)this.AI).Intellect).Difficulty.Name.Contains("Gold"))
+                if (((AI)this.AI.Intellect).Difficulty.Name.Contains("Gold"))
                 {
                     this.medal = TextProvider.GetFromID("Goldmedal_Won");
                     this.missionTime = 600;
                 }
-                this.ShowTimerGUI((float)this.missionTime);   
+                this.ShowTimerGUI(this.missionTime);   
                 state = States.Time01_010;
             }
 		    //Missionbriefing
@@ -101,16 +101,10 @@ namespace MapScript
 		    {
                 string MissionText = TextProvider.GetFromID("04_Time_Welcome");
 		        string Headline = TextProvider.GetFromID("Welcome_Headline");
-		        EButton.ClickDelegate handler = null;
-				
-                if (handler == null)
+                MakeMessageBox(MissionText, Headline, delegate(EButton sender)
                 {
-                    handler = delegate(EButton sender)
-                    {
-                        state = States.Time01_020;
-                    };
-                }
-                MakeMessageBox(MissionText, Headline, handler);
+                    state = States.Time01_020;
+                });
                 // Idle parks the script until the button handler moves it to Time01_020.
                 state = States.Idle;
             }
