@@ -50,7 +50,7 @@ namespace MapScript
     /// </summary>
     public MapScript()
     {
-      ( (Engine.EntitySystem.Entity)GameMap.Instance ).Tick += new Engine.EntitySystem.Entity.TickDelegate( OnTick );
+      GameMap.Instance.Tick += new Engine.EntitySystem.Entity.TickDelegate( OnTick );
     }
 
     /// <summary>
