@@ -763,7 +763,7 @@ namespace MapScript
 		/// Returns the information about the Conditions of Victory in the right state
 		/// </summary>
 		/// <returns>The exact message about the Conditions of Victory </returns>
-		private static string GetMessage( ref States state, int AiTowers, int PlayerTowers)
+		private static string GetMessage( ref States state, int aiTowers, int playerTowers)
 		{
 			//get the menu settings for flags mode
 			string ingame = "_ingame";
@@ -800,13 +800,13 @@ namespace MapScript
 				// If at least one side has the tower minimum after building, the normal checks
 				// follow. Otherwise a building-phase overtime starts, in which the first side to
 				// reach the minimum wins.
-				if ( ( AiTowers >= numberOfMinimumTowers ) || ( PlayerTowers >= numberOfMinimumTowers ) )
+				if ( ( aiTowers >= numberOfMinimumTowers ) || ( playerTowers >= numberOfMinimumTowers ) )
 				{
 					message = string.Format( TextProvider.GetFromID( "Winning_Conditions_TowerMode" + ingame ), numberOfMinimumTowers);
 					state = States.Advanced_Skirmish_CheckWinningConditions;
 				}
 
-				if ( ( AiTowers < numberOfMinimumTowers ) && ( PlayerTowers < numberOfMinimumTowers ) )
+				if ( ( aiTowers < numberOfMinimumTowers ) && ( playerTowers < numberOfMinimumTowers ) )
 				{
 					message = string.Format( TextProvider.GetFromID( "AdvancedSkirmish_TowerMode_Buildingphase_Overtime" ), numberOfMinimumTowers );
 					state = States.Advanced_Skirmish_TowerModeOvertime;
@@ -816,13 +816,13 @@ namespace MapScript
 			//flags, caps and towers
 			if ( ( massBuildingModeActive ) && ( ( numberOfMinimumTowers > 0 ) && ( flagModeActive ) && ( numberOfCapsToWin > 0 ) ) && ( ( !timeModeActive ) ) )
 			{
-				if ( ( AiTowers >= numberOfMinimumTowers ) || ( PlayerTowers >= numberOfMinimumTowers ) )
+				if ( ( aiTowers >= numberOfMinimumTowers ) || ( playerTowers >= numberOfMinimumTowers ) )
 				{
 					message = string.Format( TextProvider.GetFromID( "Winning_Conditions_MixedMode" + ingame ), numberOfCapsToWin, numberOfMinimumTowers );
 					state = States.Advanced_Skirmish_CheckWinningConditions;
 				}
 
-				if ( ( AiTowers < numberOfMinimumTowers ) && ( PlayerTowers < numberOfMinimumTowers ) )
+				if ( ( aiTowers < numberOfMinimumTowers ) && ( playerTowers < numberOfMinimumTowers ) )
 				{
 					message = string.Format( TextProvider.GetFromID( "AdvancedSkirmish_MixedMode_Buildingphase_Overtime" ), numberOfMinimumTowers, numberOfCapsToWin );
 					state = States.Advanced_Skirmish_TowerModeOvertime;
@@ -864,12 +864,12 @@ namespace MapScript
 
 				else if ( ( massBuildingModeActive ) && ( numberOfMinimumTowers > 0 ) && ( !flagModeActive ) )
 				{
-					if ( ( AiTowers >= numberOfMinimumTowers ) || ( PlayerTowers >= numberOfMinimumTowers ) )
+					if ( ( aiTowers >= numberOfMinimumTowers ) || ( playerTowers >= numberOfMinimumTowers ) )
 					{
 						message = string.Format( TextProvider.GetFromID( "Winning_Conditions_TimeMode_TowersOnly_time_TowerLimit" + ingame ), numberOfMinimumTowers); //initial message
 						state = States.Advanced_Skirmish_CheckWinningConditions;
 					}
-					if ( ( AiTowers < numberOfMinimumTowers ) && ( PlayerTowers < numberOfMinimumTowers ) )
+					if ( ( aiTowers < numberOfMinimumTowers ) && ( playerTowers < numberOfMinimumTowers ) )
 					{
 						message = string.Format( TextProvider.GetFromID( "AdvancedSkirmish_TimeMode_TowerLimit_Buildingphase_Overtime" ), numberOfMinimumTowers );
 						state = States.Advanced_Skirmish_TowerModeOvertime;
@@ -878,13 +878,13 @@ namespace MapScript
 
 				else if ( ( flagModeActive ) && ( numberOfCapsToWin > 0 ) && ( massBuildingModeActive ) && ( numberOfMinimumTowers > 0 ) )
 				{
-					if ( ( AiTowers >= numberOfMinimumTowers ) || ( PlayerTowers >= numberOfMinimumTowers ) )
+					if ( ( aiTowers >= numberOfMinimumTowers ) || ( playerTowers >= numberOfMinimumTowers ) )
 					{
 						message = string.Format( TextProvider.GetFromID( "Winning_Conditions_TimeMode_TowersAndFlags_time_Caplimit_TowerLimit" + ingame ), numberOfCapsToWin, numberOfMinimumTowers ); //initial message
 						state = States.Advanced_Skirmish_CheckWinningConditions;
 					}
 
-					if ( ( AiTowers < numberOfMinimumTowers ) && ( PlayerTowers < numberOfMinimumTowers ) )
+					if ( ( aiTowers < numberOfMinimumTowers ) && ( playerTowers < numberOfMinimumTowers ) )
 					{
 						message = string.Format( TextProvider.GetFromID("AdvancedSkirmish_TimeMode_TowerLimit_CapLimit_Buildingphase_Overtime" ), numberOfMinimumTowers, numberOfCapsToWin );
 						state = States.Advanced_Skirmish_TowerModeOvertime;
