@@ -127,7 +127,7 @@ namespace MapScript
 			// because each state is tested in sequence rather than with else.
 			if( state == States.Init )
 			{
-				AI ai = ( (Unit)AI ).Intellect as AI;
+				AI ai = AI.Intellect as AI;
 
 				// If the difficulty name matches none of Bronze, Silver or Gold, medal and task
 				// text stay empty and the AI gets zero towers, zero money and no unit spell.
