@@ -21,7 +21,7 @@ namespace MapScript
 	/// because every branch is a plain if, not else-if, so a state set in one block is handled
 	/// later in the same tick.
 	/// </summary>
-	[InitializableAttribute]
+	[Initializable]
 	class MapScript : MapSciptFunctions.MapSciptFunctions
 	{
 		/// <summary>
@@ -80,7 +80,7 @@ namespace MapScript
 							MapSystemWorld.GetMapObjectByBody(result.Shape.Body).Visible = false;
 						}
 						clickables.Remove(MapSystemWorld.GetMapObjectByBody(result.Shape.Body));
-						PlaySound(((Map) GameMap.Instance).GetVirtualFileDirectory() + @"\Test.ogg");
+						PlaySound(GameMap.Instance.GetVirtualFileDirectory() + @"\Test.ogg");
 					}
 				}
 			}
@@ -143,18 +143,18 @@ namespace MapScript
 				// Difficulty checks are independent ifs; a name containing several medal words
 				// ends with the last matching values. With none matching, the limits stay 0 and
 				// medal stays empty.
-				if (((AI) ((Unit) AI).Intellect).Difficulty.Name.Contains("Bronze")) {
+				if (((AI) AI.Intellect).Difficulty.Name.Contains("Bronze")) {
 					medal = TextProvider.GetFromID("Bronzemedal_Won");
 					timeLimitTask1 = 12;
 					timeLimitTask2 = 30;
 				}
-				if (((AI) ((Unit) AI).Intellect).Difficulty.Name.Contains("Silver")) {
+				if (((AI) AI.Intellect).Difficulty.Name.Contains("Silver")) {
 					medal = TextProvider.GetFromID("Silvermedal_Won");
 					silver = true;
 					timeLimitTask1 = 8;
 					timeLimitTask2 = 25;
 				}
-				if (((AI) ((Unit) AI).Intellect).Difficulty.Name.Contains("Gold")) {
+				if (((AI) AI.Intellect).Difficulty.Name.Contains("Gold")) {
 					medal = TextProvider.GetFromID("Goldmedal_Won");
 					// Gold also sets silver, so every silver-level reveal further down applies to
 					// gold too.
@@ -355,7 +355,7 @@ namespace MapScript
 					// The name lookup runs for each object in the rectangle; a match may be
 					// reported several times in one query, which only sets the same state again.
 					if (candidateMapObject == Engine.EntitySystem.Entities.Instance.GetByName("PigStand_1")) {
-						PlaySound(((Map) GameMap.Instance).GetVirtualFileDirectory() + @"\Test.ogg");
+						PlaySound(GameMap.Instance.GetVirtualFileDirectory() + @"\Test.ogg");
 						state = States.Basic01_150;
 					}
 					return;
@@ -488,7 +488,7 @@ namespace MapScript
 					}
 				}
 
-				PlaySound(((Map) GameMap.Instance).GetVirtualFileDirectory() + @"\Test.ogg");
+				PlaySound(GameMap.Instance.GetVirtualFileDirectory() + @"\Test.ogg");
 				state = States.Basic01_200;
 			}
 			if (state == States.Basic01_200) {
