@@ -169,11 +169,9 @@ namespace MapScript
 			if (state == States.Basic01_010) {
 				string str = TextProvider.GetFromID("01_Basic_01_Welcome");
 				string headline = TextProvider.GetFromID("Welcome_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick = null;
-				buttonClick = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_020;
-					return;
 				};
 				MakeMessageBox(str, headline, buttonClick);
 
@@ -183,13 +181,11 @@ namespace MapScript
 				string str = TextProvider.GetFromID("01_Basic_01_TaskOne_01");
 				string message = string.Format(str, timeLimitTask1);
 				string headline = TextProvider.GetFromID("Task_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick2 = null;
-				buttonClick2 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_023;
-					return;
 				};
-				MakeMessageBox(message, headline, buttonClick2);
+				MakeMessageBox(message, headline, buttonClick);
 
 				state = States.Idle;
 			}
@@ -238,15 +234,13 @@ namespace MapScript
 			if (state == States.Basic01_050) {
 				string str = TextProvider.GetFromID("01_Basic_01_TaskOne_03");
 				string failedHeadline = TextProvider.GetFromID("Task_Failed_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick3 = null;
-				buttonClick3 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					// Retry goes back to 030, which rebuilds clickables from the map, so every
 					// building must be clicked again.
 					state = States.Basic01_030;
-					return;
 				};
-				MakeMessageBox(str, failedHeadline, buttonClick3);
+				MakeMessageBox(str, failedHeadline, buttonClick);
 
 				state = States.Idle;
 			}
@@ -254,13 +248,11 @@ namespace MapScript
 				string str = TextProvider.GetFromID("01_Basic_01_TaskTwo_01");
 				string message = string.Format(str, timeLimitTask2);
 				string headline = TextProvider.GetFromID("Task_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick4 = null;
-				buttonClick4 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_070;
-					return;
 				};
-				MakeMessageBox(message, headline, buttonClick4);
+				MakeMessageBox(message, headline, buttonClick);
 
 				state = States.Idle;
 			}
@@ -308,15 +300,13 @@ namespace MapScript
 			if (state == States.Basic01_100) {
 				string str = TextProvider.GetFromID("01_Basic_01_TaskTwo_03");
 				string failedHeadline = TextProvider.GetFromID("Task_Failed_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick5 = null;
-				buttonClick5 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					// Retry returns to 070 so the resource towers are shown again, since
 					// successful clicks had hidden them.
 					state = States.Basic01_070;
-					return;
 				};
-				MakeMessageBox(str, failedHeadline, buttonClick5);
+				MakeMessageBox(str, failedHeadline, buttonClick);
 
 				state = States.Idle;
 			}
@@ -327,13 +317,11 @@ namespace MapScript
 
 				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_01");
 				string headline = TextProvider.GetFromID("Task_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick6 = null;
-				buttonClick6 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_130;
-					return;
 				};
-				MakeMessageBox(str, headline, buttonClick6);
+				MakeMessageBox(str, headline, buttonClick);
 
 				state = States.Idle;
 			}
@@ -349,8 +337,7 @@ namespace MapScript
 				// Center 40% of the screen in both axes; the target counts as found only once the
 				// camera brings it roughly to the middle.
 				Engine.MathEx.Rect screenRect = new Engine.MathEx.Rect(0.3f, 0.3f, 0.7f, 0.7f);
-				Engine.MapSystem.Map.GetObjectsDelegate getObjectsDelegate = null;
-				getObjectsDelegate = delegate (Engine.MapSystem.MapObject candidateMapObject)
+				Engine.MapSystem.Map.GetObjectsDelegate getObjectsDelegate = delegate (Engine.MapSystem.MapObject candidateMapObject)
 				{
 					// The name lookup runs for each object in the rectangle; a match may be
 					// reported several times in one query, which only sets the same state again.
@@ -358,33 +345,28 @@ namespace MapScript
 						PlaySound(GameMap.Instance.GetVirtualFileDirectory() + @"\Test.ogg");
 						state = States.Basic01_150;
 					}
-					return;
 				};
 				map.GetObjectsByScreenRectangle(screenRect, getObjectsDelegate);
 			}
 			if (state == States.Basic01_150) {
 				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_03");
 				string headline = TextProvider.GetFromID("Task_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick7 = null;
-				buttonClick7 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_160;
-					return;
 				};
-				MakeMessageBox(str, headline, buttonClick7);
+				MakeMessageBox(str, headline, buttonClick);
 
 				state = States.Idle;
 			}
 			if (state == States.Basic01_160) {
 				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_04");
 				string headline = TextProvider.GetFromID("Task_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick8 = null;
-				buttonClick8 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_170;
-					return;
 				};
-				MakeMessageBox(str, headline, buttonClick8);
+				MakeMessageBox(str, headline, buttonClick);
 
 				state = States.Idle;
 			}
@@ -398,13 +380,11 @@ namespace MapScript
 			if (state == States.Basic01_180) {
 				Engine.MapSystem.Map map = Engine.MapSystem.Map.Instance;
 				Engine.MathEx.Rect screenRect = new Engine.MathEx.Rect(0.3f, 0.3f, 0.7f, 0.7f);
-				Engine.MapSystem.Map.GetObjectsDelegate getObjectsDelegate = null;
-				getObjectsDelegate = delegate (Engine.MapSystem.MapObject candidateMapObject)
+				Engine.MapSystem.Map.GetObjectsDelegate getObjectsDelegate = delegate (Engine.MapSystem.MapObject candidateMapObject)
 				{
 					if (candidateMapObject == Engine.EntitySystem.Entities.Instance.GetByName("PigStand_0")) {
 						state = States.Basic01_190;
 					}
-					return;
 				};
 				map.GetObjectsByScreenRectangle(screenRect, getObjectsDelegate);
 			}
@@ -441,12 +421,10 @@ namespace MapScript
 							{
 								hunter.Position = playerPigStand;
 								hunter.OldPosition = playerPigStand;
-								return;
 							};
 						}
 						createdHunter.PostCreated += moveHunterToStand;
 					}
-					return;
 				};
 
 				// Only a pass that gives the AI its raid waits for a hunter; another would leave the
@@ -533,13 +511,11 @@ namespace MapScript
 			if (state == States.Basic01_230) {
 				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_07");
 				string failedHeadline = TextProvider.GetFromID("Task_Failed_Headline");
-				Engine.UISystem.EButton.ClickDelegate buttonClick9 = null;
-				buttonClick9 = delegate (Engine.UISystem.EButton sender)
+				Engine.UISystem.EButton.ClickDelegate buttonClick = delegate (Engine.UISystem.EButton sender)
 				{
 					state = States.Basic01_240;
-					return;
 				};
-				MakeMessageBox(str, failedHeadline, buttonClick9);
+				MakeMessageBox(str, failedHeadline, buttonClick);
 				GameMap.Instance.GameWindow.MouseDown -= RemoveClickedObjectFromList;
 				state = States.Idle;
 			}
