@@ -47,10 +47,10 @@ namespace MapScript
 
 		private States state = States.Start;
 		private List<MapObject> clickables = new List<MapObject>();
-		private List<MapObject> visibles = new List<MapObject>();
-		private List<MapObject> visibles2 = new List<MapObject>();
-		private List<MapObject> visibles3 = new List<MapObject>();
-		private List<MapObject> visibles4 = new List<MapObject>();
+		private List<MapObject> resourceTowers = new List<MapObject>();
+		private List<MapObject> speedTowers = new List<MapObject>();
+		private List<MapObject> protectionTowers = new List<MapObject>();
+		private List<MapObject> damageTowers = new List<MapObject>();
 		private int caps = 0;
 		private MapObject hunter;
 		private Vec3 playerPigStand;
@@ -100,31 +100,31 @@ namespace MapScript
 			Player.Spells[6].Exists = false;
 			// Each group of towers is collected and hidden up front; later stages reveal exactly
 			// these lists.
-			visibles.Clear();
+			resourceTowers.Clear();
 			foreach (MapObject child in Map.Instance.Children) {
 				if (child.Type.Name == "RessourceTower") {
-					visibles.Add(child);
+					resourceTowers.Add(child);
 					child.Visible = false;
 				}
 			}
-			visibles2.Clear();
+			speedTowers.Clear();
 			foreach (MapObject child in Map.Instance.Children) {
 				if (child.Type.Name == "SpellTowerA_Speed") {
-					visibles2.Add(child);
+					speedTowers.Add(child);
 					child.Visible = false;
 				}
 			}
-			visibles3.Clear();
+			protectionTowers.Clear();
 			foreach (MapObject child in Map.Instance.Children) {
 				if (child.Type.Name == "SpellTowerC_Protection") {
-					visibles3.Add(child);
+					protectionTowers.Add(child);
 					child.Visible = false;
 				}
 			}
-			visibles4.Clear();
+			damageTowers.Clear();
 			foreach (MapObject child in Map.Instance.Children) {
 				if (child.Type.Name == "SpellTowerD_Damage") {
-					visibles4.Add(child);
+					damageTowers.Add(child);
 					child.Visible = false;
 				}
 			}
@@ -257,8 +257,8 @@ namespace MapScript
 				state = States.Idle;
 			}
 			if (state == States.Basic01_070) {
-				foreach (MapObject visible in visibles) {
-					visible.Visible = true;
+				foreach (MapObject tower in resourceTowers) {
+					tower.Visible = true;
 				}
 
 				string str = TextProvider.GetFromID("01_Basic_01_TaskTwo_02");
@@ -311,8 +311,8 @@ namespace MapScript
 				state = States.Idle;
 			}
 			if (state == States.Basic01_110) {
-				foreach (MapObject visible in visibles) {
-					visible.Visible = false;
+				foreach (MapObject tower in resourceTowers) {
+					tower.Visible = false;
 				}
 
 				string str = TextProvider.GetFromID("01_Basic_01_TaskThree_01");
@@ -389,33 +389,32 @@ namespace MapScript
 				map.GetObjectsByScreenRectangle(screenRect, getObjectsDelegate);
 			}
 			if (state == States.Basic01_190) {
-				var ProductionBuilding = (MagicianUnit) Engine.EntitySystem.Entities.Instance.GetByName("ProductionBuilding_1");
+				var aiProductionBuilding = (MagicianUnit) Engine.EntitySystem.Entities.Instance.GetByName("ProductionBuilding_1");
 				// The AI gets 25 money and a spell only when it has no spawned units, so a retry
 				// does not add a second raid on top of a surviving one.
 				if (AI.SpawnedUnits.Count == 0) {
 					CutMoney(AI, 25);
-					ProductionBuilding.Spells[0].Exists = true;
+					aiProductionBuilding.Spells[0].Exists = true;
 				}
 				else {
 					CutMoney(AI, 0);
-					ProductionBuilding.Spells[0].Exists = false;
+					aiProductionBuilding.Spells[0].Exists = false;
 				}
 
 				GameMap.Instance.GameWindow.MouseDown += RemoveClickedObjectFromList;
-				Entities.CreateDeleteEntityDelegate TeleportHunter = null;
+				Entities.CreateDeleteEntityDelegate teleportHunter = null;
 				// Catches the next Hunter created anywhere and, after its creation finishes, moves
 				// it 2 units along X from PigStand_0. Unsubscribing on the first match limits this
 				// to one hunter per pass.
-				TeleportHunter = delegate (Entity entity2)
+				teleportHunter = delegate (Entity createdEntity)
 				{
 					Entity.PostCreateDelegate moveHunterToStand = null;
 					// Computed on every created entity, before the type check, so it assumes
 					// PigStand_0 exists.
 					playerPigStand = ((MapObject) Engine.EntitySystem.Entities.Instance.GetByName("PigStand_0")).Position + 2f*Vec3.XAxis;
-					if (entity2.Type.Name == "Hunter") {
-						Engine.EntitySystem.Entities.Instance.CreateEntity -= TeleportHunter;
-						hunter = (MapObject) entity2;
-						Entity createdHunter = entity2;
+					if (createdEntity.Type.Name == "Hunter") {
+						Engine.EntitySystem.Entities.Instance.CreateEntity -= teleportHunter;
+						hunter = (MapObject) createdEntity;
 						if (moveHunterToStand == null) {
 							moveHunterToStand = delegate (Entity entity, bool loaded)
 							{
@@ -423,29 +422,29 @@ namespace MapScript
 								hunter.OldPosition = playerPigStand;
 							};
 						}
-						createdHunter.PostCreated += moveHunterToStand;
+						createdEntity.PostCreated += moveHunterToStand;
 					}
 				};
 
 				// Only a pass that gives the AI its raid waits for a hunter; another would leave the
 				// handler subscribed with no hunter to catch.
 				if (AI.SpawnedUnits.Count == 0) {
-					Engine.EntitySystem.Entities.Instance.CreateEntity += TeleportHunter;
+					Engine.EntitySystem.Entities.Instance.CreateEntity += teleportHunter;
 				}
 
-				foreach (MapObject visible in visibles2) {
-					visible.Visible = true;
+				foreach (MapObject tower in speedTowers) {
+					tower.Visible = true;
 				}
 				// Tower sets grow with difficulty: bronze gets speed towers, silver adds
 				// protection, gold adds damage.
 				if (silver || gold) {
-					foreach (MapObject visible in visibles3) {
-						visible.Visible = true;
+					foreach (MapObject tower in protectionTowers) {
+						tower.Visible = true;
 					}
 				}
 				if (gold) {
-					foreach (MapObject visible in visibles4) {
-						visible.Visible = true;
+					foreach (MapObject tower in damageTowers) {
+						tower.Visible = true;
 					}
 				}
 
@@ -523,19 +522,19 @@ namespace MapScript
 				clickables.Clear();
 				// Towers used in the failed attempt were hidden by clicks, so the lists are
 				// rebuilt and all eligible towers are shown again.
-				visibles2.Clear();
-				visibles3.Clear();
-				visibles4.Clear();
+				speedTowers.Clear();
+				protectionTowers.Clear();
+				damageTowers.Clear();
 				foreach (MapObject child in Map.Instance.Children) {
 					if (child.Type.Name == "SpellTowerA_Speed") {
-						visibles2.Add(child);
+						speedTowers.Add(child);
 						child.Visible = true;
 					}
 				}
 				if (silver || gold) {
 					foreach (MapObject child in Map.Instance.Children) {
 						if (child.Type.Name == "SpellTowerC_Protection") {
-							visibles3.Add(child);
+							protectionTowers.Add(child);
 							child.Visible = true;
 						}
 					}
@@ -543,7 +542,7 @@ namespace MapScript
 				if (gold) {
 					foreach (MapObject child in Map.Instance.Children) {
 						if (child.Type.Name == "SpellTowerD_Damage") {
-							visibles4.Add(child);
+							damageTowers.Add(child);
 							child.Visible = true;
 						}
 					}
