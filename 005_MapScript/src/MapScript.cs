@@ -135,21 +135,21 @@ namespace MapScript
             {
                 // The three checks are independent; if no name contains Bronze, Silver or Gold,
                 // caps and timeForTask stay 0 and medal stays empty.
-                if ( ( ( GameEntities.AI )( ( Unit )AI ).Intellect ).Difficulty.Name.Contains( "Bronze" ) )
+                if ( ( ( GameEntities.AI )AI.Intellect ).Difficulty.Name.Contains( "Bronze" ) )
                 {
                     medal = TextProvider.GetFromID( "Bronzemedal_Won" );
                     caps = 3;
                     timeForTask = 240;
                 }
 
-                if ( ( ( GameEntities.AI )( ( Unit )AI ).Intellect ).Difficulty.Name.Contains( "Silver" ) )
+                if ( ( ( GameEntities.AI )AI.Intellect ).Difficulty.Name.Contains( "Silver" ) )
                 {
                     medal = TextProvider.GetFromID( "Silvermedal_Won" );
                     caps = 4;
                     timeForTask = 250;
                 }
 
-                if ( ( ( GameEntities.AI )( ( Unit )AI ).Intellect ).Difficulty.Name.Contains( "Gold" ) )
+                if ( ( ( GameEntities.AI )AI.Intellect ).Difficulty.Name.Contains( "Gold" ) )
                 {
                     medal = TextProvider.GetFromID( "Goldmedal_Won" );
                     caps = 5;
@@ -159,7 +159,7 @@ namespace MapScript
                 // timeForTask / 60 is integer division, so min is whole minutes before the cast;
                 // for 265 it gives 4, then sec is 265 - 240 = 25 and the text reads "4:25".
                 float min = ( float )( timeForTask / 60 );
-                float sec = ( float )( timeForTask - ( ( float )( min ) * 60 ) );
+                float sec = timeForTask - min * 60;
                 // Seconds below ten get a leading zero, so 240 shows as "4:00" rather than "4:0".
                 timeForTextInMinutes = ( ( int )min ) + ":" + ( ( int )sec < 10 ? "0" : "" ) + ( ( int )sec ).ToString();
 
@@ -243,9 +243,7 @@ namespace MapScript
 
                         SetPhysicsModel( fnc, false );
 
-                        // The callback gets its own local reference to the fence being moved.
-                        MapObject fncCopy = fnc;
-                        this.Move( fncCopy, new Vec3( 0.0f, 0.0f, -0.05f ), delegate( MapObject obj )
+                        this.Move( fnc, new Vec3( 0.0f, 0.0f, -0.05f ), delegate( MapObject obj )
                         {
                             SetParticlesVisibility( obj, false );
 
