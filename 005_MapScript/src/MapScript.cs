@@ -88,39 +88,39 @@ namespace MapScript
                     }
             };
 
-            Fences = GetObjects( delegate( MapObject fence )
+            fences = GetObjects( delegate( MapObject fence )
             {
                 return ( fence.TextUserData != null && fence.TextUserData.Contains( "Moving" ) );
             } );
 
-            StaticFences = GetObjects( delegate( MapObject staticfence )
+            staticFences = GetObjects( delegate( MapObject staticFence )
             {
-                return ( staticfence.TextUserData != null && staticfence.TextUserData.Contains( "Fences" ) );
+                return ( staticFence.TextUserData != null && staticFence.TextUserData.Contains( "Fences" ) );
             } );
 
-            foreach ( MapObject fnc in Fences )
+            foreach ( MapObject fence in fences )
             {
-                fnc.Visible = true;
-                SetParticlesVisibility( fnc, false );
-                SetPhysicsModel( fnc, true );
+                fence.Visible = true;
+                SetParticlesVisibility( fence, false );
+                SetPhysicsModel( fence, true );
             }
 
-            foreach ( MapObject fnc in StaticFences )
+            foreach ( MapObject fence in staticFences )
             {
-                fnc.Visible = true;
-                SetParticlesVisibility( fnc, false );
-                SetPhysicsModel( fnc, true );
+                fence.Visible = true;
+                SetParticlesVisibility( fence, false );
+                SetPhysicsModel( fence, true );
             }
 
             GameMap.Instance.Tick += OnTick;
         }
 
-        List<MapObject> Fences;
-        List<MapObject> StaticFences;
+        List<MapObject> fences;
+        List<MapObject> staticFences;
         States state = States.Start;
         bool beenHere = false;
         int timeForTask = 0;
-        int caps = 0;
+        int capsToWin = 0;
         string medal = "";
         string timeForTextInMinutes = "";
 
@@ -134,25 +134,25 @@ namespace MapScript
             if ( state == States.Init )
             {
                 // The three checks are independent; if no name contains Bronze, Silver or Gold,
-                // caps and timeForTask stay 0 and medal stays empty.
+                // capsToWin and timeForTask stay 0 and medal stays empty.
                 if ( ( ( GameEntities.AI )AI.Intellect ).Difficulty.Name.Contains( "Bronze" ) )
                 {
                     medal = TextProvider.GetFromID( "Bronzemedal_Won" );
-                    caps = 3;
+                    capsToWin = 3;
                     timeForTask = 240;
                 }
 
                 if ( ( ( GameEntities.AI )AI.Intellect ).Difficulty.Name.Contains( "Silver" ) )
                 {
                     medal = TextProvider.GetFromID( "Silvermedal_Won" );
-                    caps = 4;
+                    capsToWin = 4;
                     timeForTask = 250;
                 }
 
                 if ( ( ( GameEntities.AI )AI.Intellect ).Difficulty.Name.Contains( "Gold" ) )
                 {
                     medal = TextProvider.GetFromID( "Goldmedal_Won" );
-                    caps = 5;
+                    capsToWin = 5;
                     timeForTask = 265;
                 }
 
@@ -233,19 +233,19 @@ namespace MapScript
 
             if (state == States.Basic02_060 )
             {
-                // The Fences list was already filtered on "Moving", so the inner check repeats
+                // The fences list was already filtered on "Moving", so the inner check repeats
                 // that filter.
-                foreach ( MapObject fnc in Fences )
+                foreach ( MapObject fence in fences )
                 {
-                    if ( fnc.TextUserData != null && fnc.TextUserData.Contains( "Moving" ) )
+                    if ( fence.TextUserData != null && fence.TextUserData.Contains( "Moving" ) )
                     {
-                        SetParticlesVisibility( fnc, true );
+                        SetParticlesVisibility( fence, true );
 
-                        SetPhysicsModel( fnc, false );
+                        SetPhysicsModel( fence, false );
 
-                        this.Move( fnc, new Vec3( 0.0f, 0.0f, -0.05f ), delegate( MapObject obj )
+                        this.Move( fence, new Vec3( 0.0f, 0.0f, -0.05f ), delegate( MapObject movedFence )
                         {
-                            SetParticlesVisibility( obj, false );
+                            SetParticlesVisibility( movedFence, false );
 
                             // Each moving fence calls back when its move ends; beenHere makes only
                             // the first callback advance the state, so later ones do not show the
@@ -267,7 +267,7 @@ namespace MapScript
             if ( state == States.Basic02_070 )
             {
 
-                string text = String.Format( TextProvider.GetFromID( "01_Basic_02_TaskOne_04" ), timeForTextInMinutes, caps );
+                string text = String.Format( TextProvider.GetFromID( "01_Basic_02_TaskOne_04" ), timeForTextInMinutes, capsToWin );
                 // The state stays Idle until the player presses the button, which moves it on to
                 // Basic02_080.
                 MakeMessageBox( text, TextProvider.GetFromID( "Task_Headline" ), delegate( EButton sender ) { state = States.Basic02_080; } );
@@ -280,7 +280,7 @@ namespace MapScript
                 ChallengeResultWindow.ShowStatistics( ChallengeResultWindow.ShowStatisticsMode.Info );
                 Player.Spells[0].Exists = true;
 
-                string text = String.Format( TextProvider.GetFromID( "01_Basic_02_TaskOne_05" ), caps );
+                string text = String.Format( TextProvider.GetFromID( "01_Basic_02_TaskOne_05" ), capsToWin );
                 MakeTextBox( text, TextProvider.GetFromID( "Task_Headline" ) );
                 ShowTimerGUI( timeForTask );
 
@@ -297,11 +297,11 @@ namespace MapScript
             if ( state == States.Basic02_090 )
             {
                
-                foreach ( Flag fl in Flag.Flags )
+                foreach ( Flag flag in Flag.Flags )
                 {
-                    // A win is reached when any one flag stand's capture count equals caps
+                    // A win is reached when any one flag stand's capture count equals capsToWin
                     // exactly, not when it goes above it.
-                    if ( fl.FlagStand.Caps == caps )
+                    if ( flag.FlagStand.Caps == capsToWin )
                     {
                         HideTimerGUI();
                         state = States.Basic02_110;
