@@ -101,13 +101,13 @@ namespace MapScript
                 // Bronze, Silver or Gold leaves timeForTask at 0 and medal empty. The three tests
                 // are independent ifs, so a name holding more than one keyword has the last match
                 // win.
-                if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Bronze"))
+                if (((AI)AI.Intellect).Difficulty.Name.Contains("Bronze"))
                 {
                     timeForTask = 660;
                     medal = TextProvider.GetFromID("Bronzemedal_Won");
                 }
 
-                if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Silver"))
+                if (((AI)AI.Intellect).Difficulty.Name.Contains("Silver"))
                 {
                     timeForTask = 600;
                     medal = TextProvider.GetFromID("Silvermedal_Won");
@@ -123,7 +123,7 @@ namespace MapScript
                     }
                 }
 
-                if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Gold"))
+                if (((AI)AI.Intellect).Difficulty.Name.Contains("Gold"))
                 {
                     timeForTask = 540;
                     medal = TextProvider.GetFromID("Goldmedal_Won");
