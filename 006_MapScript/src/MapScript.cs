@@ -33,7 +33,7 @@ namespace MapScript
         }
 
         private States state = States.Start;
-        private List<MapObject> Fences;
+        private List<MapObject> fences;
         private string medal = "";
         int timeForTask;
         string timeForTextInMinutes;
@@ -42,13 +42,13 @@ namespace MapScript
         {
             // Spawn points tagged "Silver" start with no slots on every difficulty. Only the
             // Silver branch of the Init step turns them back on.
-            foreach ( Entity en in Map.Instance.Children )
+            foreach ( Entity entity in Map.Instance.Children )
             {
-                if ( ( en is SpawnPoint ) && !string.IsNullOrEmpty( en.TextUserData ) )
+                if ( ( entity is SpawnPoint ) && !string.IsNullOrEmpty( entity.TextUserData ) )
                 {
-                    if ( en.TextUserData.Contains( "Silver" ) )
+                    if ( entity.TextUserData.Contains( "Silver" ) )
                     {
-                        ( ( SpawnPoint )en ).NumberSpawnSlots = 0;
+                        ( ( SpawnPoint )entity ).NumberSpawnSlots = 0;
                     }
                 }
             }
@@ -68,11 +68,11 @@ namespace MapScript
 
             // Every object whose TextUserData contains "Fence" is made visible and solid with its
             // particles off, so it acts as a barrier.
-            Fences = GetObjects( delegate( MapObject fence )
+            fences = GetObjects( delegate( MapObject fence )
             {
                 return ( fence.TextUserData != null ) && fence.TextUserData.Contains( "Fence" );
             } );
-            foreach ( MapObject fence in Fences )
+            foreach ( MapObject fence in fences )
             {
                 fence.Visible = true;
                 SetParticlesVisibility( fence, false );
@@ -83,7 +83,7 @@ namespace MapScript
             GameMap.Instance.Tick += OnTick;
         }
 
-        private void OnTick( Entity dummy )
+        private void OnTick( Entity tickingGameMap )
         {
             //Init
             if ( ( state == States.Start ) && ( Player != null ) && ( AI != null ) )
@@ -111,13 +111,13 @@ namespace MapScript
                 {
                     timeForTask = 600;
                     medal = TextProvider.GetFromID("Silvermedal_Won");
-                    foreach ( Entity en in Map.Instance.Children )
+                    foreach ( Entity entity in Map.Instance.Children )
                     {
-                        if ( ( en is SpawnPoint ) && !string.IsNullOrEmpty( en.TextUserData ) )
+                        if ( ( entity is SpawnPoint ) && !string.IsNullOrEmpty( entity.TextUserData ) )
                         {
-                            if ( en.TextUserData.Contains( "Silver" ) )
+                            if ( entity.TextUserData.Contains( "Silver" ) )
                             {
-                                ( ( SpawnPoint )en ).NumberSpawnSlots = 1;
+                                ( ( SpawnPoint )entity ).NumberSpawnSlots = 1;
                             }
                         }
                     }
@@ -127,26 +127,26 @@ namespace MapScript
                 {
                     timeForTask = 540;
                     medal = TextProvider.GetFromID("Goldmedal_Won");
-                    foreach ( Entity en in Map.Instance.Children )
+                    foreach ( Entity entity in Map.Instance.Children )
                     {
-                        if ( ( en is SpawnPoint ) && !string.IsNullOrEmpty( en.TextUserData ) )
+                        if ( ( entity is SpawnPoint ) && !string.IsNullOrEmpty( entity.TextUserData ) )
                         {
-                            if ( en.TextUserData.Contains( "Gold" ) )
+                            if ( entity.TextUserData.Contains( "Gold" ) )
                             {
-                                ( ( SpawnPoint )en ).NumberSpawnSlots = 1;
+                                ( ( SpawnPoint )entity ).NumberSpawnSlots = 1;
                             }
                         }
                     }
                 }
                 //TimeForText
-                int tempMin = ( int )( timeForTask / 60.0f );
-                // Example: 660 seconds gives tempMin 11 and tempSec 0, shown as "11:00". 540 gives
+                int minutes = ( int )( timeForTask / 60.0f );
+                // Example: 660 seconds gives minutes 11 and seconds 0, shown as "11:00". 540 gives
                 // "9:00".
-                int tempSec = ( int )( timeForTask - ( tempMin * 60.0f ) );
+                int seconds = ( int )( timeForTask - ( minutes * 60.0f ) );
 
                 // A second value below 10 is padded with a leading zero so the text always reads
                 // m:ss.
-                timeForTextInMinutes = tempMin + ":" + ( tempSec < 10 ? "0" : "" ) + tempSec;
+                timeForTextInMinutes = minutes + ":" + ( seconds < 10 ? "0" : "" ) + seconds;
                 #endregion
 
                 #region Add Hooks
@@ -158,13 +158,13 @@ namespace MapScript
             if ( state == States.Basic03_010 )
             {
                 //when Enemy spawnes new unit, that unit attacks player
-                Entities.CreateDeleteEntityDelegate SendSpawnedUnits = delegate( Entity entity2 )
+                Entities.CreateDeleteEntityDelegate SendSpawnedUnits = delegate( Entity createdEntity )
                 {
-                    if( entity2 is Unit )
+                    if( createdEntity is Unit )
                     {
                         // The hook is attached before the unit finishes creation so PostCreate
                         // runs once it is fully built. Non-unit entities are skipped.
-                        entity2.PostCreated += PostCreate;
+                        createdEntity.PostCreated += PostCreate;
                     }
                 };
                 Entities.Instance.CreateEntity += SendSpawnedUnits;
@@ -198,17 +198,17 @@ namespace MapScript
                             // the player's changes spawns. Plants with no intellect are ignored.
                             if ( ( ( Unit )destroyedPowerPlant ).Intellect.Faction != Player.Faction )
                             {
-                                foreach ( Entity en in Map.Instance.Children )
+                                foreach ( Entity entity in Map.Instance.Children )
                                 {
-                                    if ( en is SpawnPoint )
+                                    if ( entity is SpawnPoint )
                                     {
                                         // Points tagged "Silver" are left alone here, so on Silver
                                         // difficulty they keep spawning while the enemy power
                                         // plant is down. Points with no tag are switched off as
                                         // well.
-                                        if ( string.IsNullOrEmpty( en.TextUserData ) || !en.TextUserData.Contains( "Silver" ) )
+                                        if ( string.IsNullOrEmpty( entity.TextUserData ) || !entity.TextUserData.Contains( "Silver" ) )
                                         {
-                                            ( ( SpawnPoint )en ).NumberSpawnSlots = 0;
+                                            ( ( SpawnPoint )entity ).NumberSpawnSlots = 0;
                                         }
                                     }
                                 }
@@ -231,16 +231,16 @@ namespace MapScript
                         {
                             if ( ( ( Unit )rebuiltPowerPlant ).Intellect.Faction != Player.Faction )
                             {
-                                foreach ( Entity en in Map.Instance.Children )
+                                foreach ( Entity entity in Map.Instance.Children )
                                 {
-                                    if ( en is SpawnPoint )
+                                    if ( entity is SpawnPoint )
                                     {
                                         // This mirrors the disable rule, so the same set of points
                                         // gets one slot again. "Silver" points keep whatever count
                                         // the difficulty gave them.
-                                        if ( string.IsNullOrEmpty( en.TextUserData ) || !en.TextUserData.Contains( "Silver" ) )
+                                        if ( string.IsNullOrEmpty( entity.TextUserData ) || !entity.TextUserData.Contains( "Silver" ) )
                                         {
-                                            ( ( SpawnPoint )en ).NumberSpawnSlots = 1;
+                                            ( ( SpawnPoint )entity ).NumberSpawnSlots = 1;
                                         }
                                     }
                                 }
@@ -264,8 +264,8 @@ namespace MapScript
             {
                 string text = TextProvider.GetFromID("01_Basic_03_Welcome");
                 string caption = TextProvider.GetFromID("Welcome_Headline");
-                EButton.ClickDelegate CtoControl = delegate(EButton sender) { state = States.Basic03_020; };
-                MakeMessageBox(text, caption, CtoControl);
+                EButton.ClickDelegate buttonClick = delegate(EButton sender) { state = States.Basic03_020; };
+                MakeMessageBox(text, caption, buttonClick);
                 // Idle parks the state machine while the dialog is open. The button callback moves
                 // it to the next state, so each dialog is built only once.
                 state = States.Idle;
@@ -276,8 +276,8 @@ namespace MapScript
             {
                 string text = TextProvider.GetFromID("01_Basic_03_TaskOne_01");
                 string caption = TextProvider.GetFromID("Task_Headline");
-                EButton.ClickDelegate CtoControl = delegate(EButton sender) { state = States.Basic03_030; };
-                MakeMessageBox(text, caption, CtoControl);
+                EButton.ClickDelegate buttonClick = delegate(EButton sender) { state = States.Basic03_030; };
+                MakeMessageBox(text, caption, buttonClick);
                 state = States.Idle;
             }
 
@@ -289,8 +289,8 @@ namespace MapScript
                 string caption = TextProvider.GetFromID("Task_Headline");
                 // This skips directly from 030 to 060. States 040 and 050 are never entered by
                 // this method.
-                EButton.ClickDelegate CtoControl = delegate(EButton sender) { state = States.Basic03_060; };
-                MakeMessageBox(text, caption, CtoControl);
+                EButton.ClickDelegate buttonClick = delegate(EButton sender) { state = States.Basic03_060; };
+                MakeMessageBox(text, caption, buttonClick);
                 state = States.Idle;
             }
 
@@ -303,8 +303,8 @@ namespace MapScript
                 // The task text is a format string whose {0} receives the m:ss time limit.
                 string text = string.Format( TextProvider.GetFromID( "01_Basic_03_TaskOne_05" ), timeForTextInMinutes );
                 string caption = TextProvider.GetFromID("Task_Headline");
-                EButton.ClickDelegate CtoControl = delegate( EButton sender ) { state = States.Basic03_070; };
-                MakeMessageBox( text, caption, CtoControl );
+                EButton.ClickDelegate buttonClick = delegate( EButton sender ) { state = States.Basic03_070; };
+                MakeMessageBox( text, caption, buttonClick );
                 state = States.Idle;
             }
 
