@@ -13,7 +13,7 @@ using MapSciptFunctions;
 
 namespace MapScript
 {
-	[InitializableAttribute]
+	[Initializable]
 	class MapScript : MapSciptFunctions.MapSciptFunctions
 	{
 		enum States
@@ -126,20 +126,20 @@ namespace MapScript
 				// These three checks are independent rather than else-if. If the difficulty name
 				// contains none of the words, medal stays "" and money and time stay 0. If it
 				// contains several, the last match wins.
-				if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Bronze"))
+				if (((AI)AI.Intellect).Difficulty.Name.Contains("Bronze"))
 				{
 					medal = TextProvider.GetFromID("Bronzemedal_Won");
 					aiMoneyTask = 80;
 					timeForTask = 330;
 				}
-				if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Silver"))
+				if (((AI)AI.Intellect).Difficulty.Name.Contains("Silver"))
 				{
 					medal = TextProvider.GetFromID("Silvermedal_Won");
 					aiMoneyTask = 140;
 					timeForTask = 480;
 				}
 
-				if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Gold"))
+				if (((AI)AI.Intellect).Difficulty.Name.Contains("Gold"))
 				{
 					medal = TextProvider.GetFromID("Goldmedal_Won");
 					aiMoneyTask = 165;
