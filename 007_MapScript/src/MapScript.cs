@@ -36,8 +36,8 @@ namespace MapScript
 
 		States state = States.Start;
 
-		List<MapObject> Fences;
-		List<MapObject> StaticFences;
+		List<MapObject> fences;
+		List<MapObject> staticFences;
 
 		private string medal = "";
 
@@ -67,32 +67,32 @@ namespace MapScript
 
 				// Fences are matched by a substring of TextUserData. Objects with no user data are
 				// skipped.
-				Fences = GetObjects(delegate(MapObject fence)
+				fences = GetObjects(delegate(MapObject fence)
 				{
 					return fence.TextUserData != null && fence.TextUserData.Contains( "Fence" );
 				} );
 
-				StaticFences = GetObjects(delegate(MapObject staticFence)
+				staticFences = GetObjects(delegate(MapObject staticFence)
 				{
 					return staticFence.TextUserData != null && staticFence.TextUserData.Contains(
 						"staticFences" );
 				});
 
-				foreach( MapObject fence in Fences )
+				foreach( MapObject fence in fences )
 				{
 					SetParticlesVisibility( fence, false );
 				}
 
-				foreach( MapObject staticFence in StaticFences )
+				foreach( MapObject staticFence in staticFences )
 				{
 					SetParticlesVisibility( staticFence, false );
 				}
 
-				Entities.CreateDeleteEntityDelegate SendSpawnedUnits = delegate( Entity entity1 )
+				Entities.CreateDeleteEntityDelegate SendSpawnedUnits = delegate( Entity createdEntity )
 				{
-					if( entity1.Type.Name == "Disruptor" && entity1 is Unit )
+					if( createdEntity.Type.Name == "Disruptor" && createdEntity is Unit )
 					{
-						entity1.PostCreated += delegate( Entity entity2, bool loaded )
+						createdEntity.PostCreated += delegate( Entity entity, bool loaded )
 						{
 						};
 					}
