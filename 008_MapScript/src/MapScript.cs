@@ -183,8 +183,8 @@ namespace MapScript
 
 				// Seconds become "m:ss", for example 480 gives "8:00" and 400 gives "6:40"; the
 				// zero pad keeps 5 seconds as "0:05".
-				int minutes = (int)( timeForTask3 / 60 );
-				int seconds = (int)( timeForTask3 - minutes * 60 );
+				int minutes = timeForTask3 / 60;
+				int seconds = timeForTask3 - minutes * 60;
 
 				timeForTextInMinutes = minutes + ":" + ( seconds < 10 ? "0" : "" ) + seconds;
 
@@ -534,7 +534,7 @@ namespace MapScript
 
 				// This block repeats on every tick until the timer reports a positive value, which
 				// shows the text box and timer again each time.
-				ShowTimerGUI( (float)( timeForTask3 ) );
+				ShowTimerGUI( timeForTask3 );
 
 				if ( Timer > 0 )
 				{
