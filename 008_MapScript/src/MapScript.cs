@@ -60,10 +60,10 @@ namespace MapScript
 		/// </summary>
 		States state = States.Init;
 
-		List<MapObject> Signs = new List<MapObject>();
-		List<MapObject> Arrows = new List<MapObject>();
+		List<MapObject> signs = new List<MapObject>();
+		List<MapObject> arrows = new List<MapObject>();
 
-		int count;
+		int aiFactionObjectCount;
 		string medal = "";
 
 		int playerMoneyTask1;
@@ -78,7 +78,7 @@ namespace MapScript
 		{
 			// Closing the map always shows the statistics window, whether the mission was won,
 			// failed or left early.
-			Map.Instance.Destroying += delegate( Entity showMissionStatistics )
+			Map.Instance.Destroying += delegate( Entity map )
 			{
 				ChallengeResultWindow.ShowStatistics( ChallengeResultWindow.ShowStatisticsMode.CloseWindow );
 			};
@@ -103,26 +103,26 @@ namespace MapScript
 			AI.Spells[5].Exists = false;
 			AI.Spells[6].Exists = false;
 
-			Arrows = GetObjects( delegate( MapObject arrows )
+			arrows = GetObjects( delegate( MapObject arrow )
 			{
 				// Marker objects are matched by a substring of TextUserData; the digit in that
 				// text then decides which step shows them.
-				return ( arrows.TextUserData != null ) && ( arrows.TextUserData.Contains( "arrow" ) );
+				return ( arrow.TextUserData != null ) && ( arrow.TextUserData.Contains( "arrow" ) );
 			} );
 
-			Signs = GetObjects( delegate( MapObject signs )
+			signs = GetObjects( delegate( MapObject sign )
 			{
-				return ( signs.TextUserData != null ) && ( signs.TextUserData.Contains( "sign" ) );
+				return ( sign.TextUserData != null ) && ( sign.TextUserData.Contains( "sign" ) );
 			} );
 
-			foreach ( MapObject o in Arrows )
+			foreach ( MapObject arrow in arrows )
 			{
-				o.Visible = false;
+				arrow.Visible = false;
 			}
 
-			foreach ( MapObject o in Signs )
+			foreach ( MapObject sign in signs )
 			{
-				o.Visible = false;
+				sign.Visible = false;
 			}
 
 			GameMap.Instance.Tick += new Entity.TickDelegate( OnTick );
@@ -203,7 +203,7 @@ namespace MapScript
 			{
 				// This count is taken again on every tick of the wait, so the baseline for the
 				// kill goal below is the number of AI objects on the tick the stand enters view.
-				count = AIFactionObjects.Count;
+				aiFactionObjectCount = AIFactionObjects.Count;
 
 				// The rectangle is the middle 40 percent of the screen, so the step only advances
 				// once the player centres the camera on the named object.
@@ -222,19 +222,19 @@ namespace MapScript
 			if ( state == States.Basic05_017 )
 			{
 				//Sign 1 und Pfeil 1 anzeigen
-				foreach ( MapObject o in Arrows )
+				foreach ( MapObject arrow in arrows )
 				{
-					if ( o.TextUserData.Contains( "1" ) )
+					if ( arrow.TextUserData.Contains( "1" ) )
 					{
-						o.Visible = true;
+						arrow.Visible = true;
 					}
 				}
 
-				foreach ( MapObject o in Signs )
+				foreach ( MapObject sign in signs )
 				{
-					if ( o.TextUserData.Contains( "1" ) )
+					if ( sign.TextUserData.Contains( "1" ) )
 					{
-						o.Visible = true;
+						sign.Visible = true;
 					}
 				}
 				MakeTextBox( TextProvider.GetFromID( "01_Basic_05_TaskOne_02" ), TextProvider.GetFromID( "Task_Headline" ) );
@@ -260,19 +260,19 @@ namespace MapScript
 			if ( state == States.Basic05_020 )
 			{
 				//Sign 3 und Pfeil 3 anzeigen
-				foreach ( MapObject o in Arrows )
+				foreach ( MapObject arrow in arrows )
 				{
-					if ( o.TextUserData.Contains( "3" ) )
+					if ( arrow.TextUserData.Contains( "3" ) )
 					{
-						o.Visible = true;
+						arrow.Visible = true;
 					}
 				}
 
-				foreach ( MapObject o in Signs )
+				foreach ( MapObject sign in signs )
 				{
-					if ( o.TextUserData.Contains( "3" ) )
+					if ( sign.TextUserData.Contains( "3" ) )
 					{
-						o.Visible = true;
+						sign.Visible = true;
 					}
 				}
 
@@ -311,31 +311,31 @@ namespace MapScript
 				// The goal is four AI objects fewer than the saved count. This check and the flag
 				// check below are separate, so taking the flag ends the task even if the kill goal
 				// was never reached.
-				if ( ( AIFactionObjects.Count <= ( count - 4 ) ) )
+				if ( ( AIFactionObjects.Count <= ( aiFactionObjectCount - 4 ) ) )
 				{
 					//Sign 1 und Pfeil 1 ausblenden
-					foreach ( MapObject o in Arrows )
+					foreach ( MapObject arrow in arrows )
 					{
-						if ( o.TextUserData.Contains( "1" ) )
+						if ( arrow.TextUserData.Contains( "1" ) )
 						{
-							o.Visible = false;
+							arrow.Visible = false;
 						}
 					}
 
-					foreach ( MapObject o in Signs )
+					foreach ( MapObject sign in signs )
 					{
-						if ( o.TextUserData.Contains( "1" ) )
+						if ( sign.TextUserData.Contains( "1" ) )
 						{
-							o.Visible = false;
+							sign.Visible = false;
 						}
 					}
 
 					//Sign 2 und Pfeil 2 anzeigen
-					foreach ( MapObject o in Arrows )
+					foreach ( MapObject arrow in arrows )
 					{
-						if ( o.TextUserData.Contains( "2" ) )
+						if ( arrow.TextUserData.Contains( "2" ) )
 						{
-							o.Visible = true;
+							arrow.Visible = true;
 						}
 					}
 				}
@@ -345,11 +345,11 @@ namespace MapScript
 				if ( ( AIFlag.FlagStand.IsFlagPresent == false ) )
 				{
 					//Sign 2 und Pfeil 2 ausblenden
-					foreach ( MapObject o in Arrows )
+					foreach ( MapObject arrow in arrows )
 					{
-						if ( o.TextUserData.Contains( "2" ) )
+						if ( arrow.TextUserData.Contains( "2" ) )
 						{
-							o.Visible = false;
+							arrow.Visible = false;
 						}
 					}
 
@@ -410,9 +410,9 @@ namespace MapScript
 					}
 				}
 
-				foreach ( MapObject o in Signs )
+				foreach ( MapObject sign in signs )
 				{
-					o.Visible = false;
+					sign.Visible = false;
 				}
 
 				state = States.Basic05_050;
