@@ -254,7 +254,7 @@ namespace MapScript
 		{
 			if( player )
 			{
-				if( tower == 0 )
+				if( tower == (int)Towers.SpellTowerA_Speed )
 				{
 					limit = 0;
 					return;
@@ -263,7 +263,7 @@ namespace MapScript
 			}
 			else
 			{
-				if( tower == 1 )
+				if( tower == (int)Towers.SpellTowerB_Neutralize )
 				{
 					limit = 0;
 					return;
