@@ -194,19 +194,19 @@ namespace MapScript
                 // These are three separate checks, not else-ifs. If the name holds more than one
                 // keyword, the last match wins. If none matches, towerLimit and timeLimit stay 0
                 // and medal stays empty.
-                if (((GameEntities.AI)((GameEntities.Unit)AI).Intellect).Difficulty.Name.Contains(@"Bronze"))
+                if (((GameEntities.AI)AI.Intellect).Difficulty.Name.Contains(@"Bronze"))
                 {
                     medal = TextProvider.GetFromID("Bronzemedal_Won");
                     towerLimit = 3;
                     timeLimit = 7 * 60;
                 }
-                if (((GameEntities.AI)((GameEntities.Unit)AI).Intellect).Difficulty.Name.Contains(@"Silver"))
+                if (((GameEntities.AI)AI.Intellect).Difficulty.Name.Contains(@"Silver"))
                 {
                     medal = TextProvider.GetFromID("Silvermedal_Won");
                     towerLimit = 4;
                     timeLimit = 8 * 60;
                 }
-                if (((GameEntities.AI)((GameEntities.Unit)AI).Intellect).Difficulty.Name.Contains(@"Gold"))
+                if (((GameEntities.AI)AI.Intellect).Difficulty.Name.Contains(@"Gold"))
                 {
                     medal = TextProvider.GetFromID("Goldmedal_Won");
                     towerLimit = 5;
@@ -235,7 +235,7 @@ namespace MapScript
                 // Idle.
                 foreach (Entity e in Map.Instance.Children)
                 {
-                    if (e.Type.Name.StartsWith("PowerPlant") && ((GameEntities.IFactioned)e).Faction == ((GameEntities.Unit)base.Player).Faction)
+                    if (e.Type.Name.StartsWith("PowerPlant") && ((GameEntities.IFactioned)e).Faction == base.Player.Faction)
                     {
                         e.Destroying += new Entity.DestroyingDelegate((Entity entity3) => { state = States.Basic07_080; });
                         break;
