@@ -161,11 +161,11 @@ namespace MapScript
 
             // Builders are gathered first and cast in a second loop, so the map's child list is
             // not being walked while spells run.
-            foreach (Entity e in GameMap.Instance.Children)
+            foreach (Entity entity in GameMap.Instance.Children)
             {
-                if (e.Type.Name == @"Builder")
+                if (entity.Type.Name == @"Builder")
                 {
-                    builders.Add((MagicianUnit)e);
+                    builders.Add((MagicianUnit)entity);
                 }
             }
 
@@ -220,11 +220,11 @@ namespace MapScript
                     GameSpecific.ChallengeResultWindow.ShowStatistics(GameSpecific.ChallengeResultWindow.ShowStatisticsMode.Stop);
                 });
 
-                // Turns seconds into m:ss. For 420 seconds, min = 7 and sek = 0, giving "7:00".
+                // Turns seconds into m:ss. For 420 seconds, minutes = 7 and seconds = 0, giving "7:00".
                 // The zero pad turns 5 seconds into "05".
-                int min = (int)(timeLimit / 60f);
-                int sek = (int)(timeLimit - min * 60f);
-                timeForTextInMinutes = min + ":" + ((sek < 10) ? "0" : "") + sek;
+                int minutes = (int)(timeLimit / 60f);
+                int seconds = (int)(timeLimit - minutes * 60f);
+                timeForTextInMinutes = minutes + ":" + ((seconds < 10) ? "0" : "") + seconds;
 
                 this.MakeTextBox(TextProvider.GetFromID("01_Basic_07_Initializing"), TextProvider.GetFromID("Initializing_Headline"));
                 this.ShowTimerGUI(timeLimit);
@@ -233,11 +233,11 @@ namespace MapScript
                 // Only the first player-faction power plant gets the handler, because of the
                 // break. Its loss jumps to the failure state from whatever state is current, even
                 // Idle.
-                foreach (Entity e in Map.Instance.Children)
+                foreach (Entity entity in Map.Instance.Children)
                 {
-                    if (e.Type.Name.StartsWith("PowerPlant") && ((GameEntities.IFactioned)e).Faction == base.Player.Faction)
+                    if (entity.Type.Name.StartsWith("PowerPlant") && ((GameEntities.IFactioned)entity).Faction == base.Player.Faction)
                     {
-                        e.Destroying += new Entity.DestroyingDelegate((Entity entity3) => { state = States.Basic07_080; });
+                        entity.Destroying += new Entity.DestroyingDelegate((Entity powerPlant) => { state = States.Basic07_080; });
                         break;
                     }
                 }
