@@ -34,15 +34,15 @@ namespace Modules.CaptureTheFlag
 			{
 				data1 = owner;
 				data3 = new GroupWeights( owner );
-				data4 = new Xnyly7wRrtTbL9nVyj7( owner );
+				data4 = new AttackResponder( owner );
 				ReturnerManager returners = new ReturnerManager();
 				returners.ai = owner;
 				returners.returnerAssets = new List<Unit>();
 				data5 = returners;
 				FlagGroupCommander flags = new FlagGroupCommander();
-				flags.tSwRlU95P = owner;
+				flags.owner = owner;
 				data6 = flags;
-				data7 = new mKue4Y8ghy4pfqNWam( owner );
+				data7 = new BuilderCommander( owner );
 				data8 = new AttackerTracker( owner );
 				new MagicManagementClass( owner );
 
@@ -50,9 +50,9 @@ namespace Modules.CaptureTheFlag
 				SpawnPlanner.OwnerContext context = new SpawnPlanner.OwnerContext();
 				context.Planner = new SpawnPlanner();
 				context.Owner = owner;
-				planning.erVlMSnbR = context;
-				planning.XZ5W2OIki = new Entity.TickDelegate( planning.OnEntity );
-				owner.ControlledObject.Tick += (Entity.TickDelegate)planning.XZ5W2OIki;
+				planning.context = context;
+				planning.tickHandler = new Entity.TickDelegate( planning.OnEntity );
+				owner.ControlledObject.Tick += (Entity.TickDelegate)planning.tickHandler;
 			}
 
 			public CaptureTheFlagProductionBuildingAI Owner { get { return (CaptureTheFlagProductionBuildingAI)data1; } }
@@ -128,29 +128,29 @@ namespace Modules.CaptureTheFlag
 
 				internal sealed partial class EntityHandler
 				{
-					public object erVlMSnbR;
-					public object XZ5W2OIki;
+					public object context;
+					public object tickHandler;
 
 					/// <summary>Ends the planning: the production is made and the player's step runs on each
 					/// tick of the building.</summary>
 					void ApplySpawnPlan( CaptureTheFlagProductionBuildingAI owner, object planningHandler )
 					{
-						SpawnPlanner planner = ( (OwnerContext)erVlMSnbR ).Planner;
+						SpawnPlanner planner = ( (OwnerContext)context ).Planner;
 						owner.ControlledObject.Tick -= (Entity.TickDelegate)planningHandler;
 						owner.ArtificialPlayer.data2 = new UnitProduction( owner, planner.OwnFlag, planner.TargetFlag,
 							planner.BuilderSpellIndex, planner.FastestSpellIndex, planner.SpellIndexes );
-						ZdLyZlGn1dw9J6qORY step = new ZdLyZlGn1dw9J6qORY();
-						step.erVlMSnbR = owner.ArtificialPlayer;
-						step.XZ5W2OIki = owner;
-						owner.ControlledObject.Tick += step.YiowGRsGD;
+						PlayerStep step = new PlayerStep();
+						step.player = owner.ArtificialPlayer;
+						step.ai = owner;
+						owner.ControlledObject.Tick += step.OnTick;
 					}
 				}
 			}
 
-			private sealed partial class ZdLyZlGn1dw9J6qORY
+			private sealed partial class PlayerStep
 			{
-				public object erVlMSnbR;
-				public object XZ5W2OIki;
+				public object player;
+				public object ai;
 			}
 
 			protected partial class MagicManagementClass
@@ -203,7 +203,7 @@ namespace Modules.CaptureTheFlag
 
 			private partial class FlagGroupCommander
 			{
-				public object tSwRlU95P;
+				public object owner;
 			}
 
 			private partial class GroupWeights
@@ -217,27 +217,27 @@ namespace Modules.CaptureTheFlag
 			}
 
 			/// <summary>Tracks the enemies that attack the player's units, and answers them.</summary>
-			private partial class Xnyly7wRrtTbL9nVyj7
+			private partial class AttackResponder
 			{
-				public Xnyly7wRrtTbL9nVyj7( CaptureTheFlagProductionBuildingAI owner )
+				public AttackResponder( CaptureTheFlagProductionBuildingAI owner )
 				{
-					SgRCdsQQN = owner;
-					gBFKw70xK = new Dictionary<Unit, AttackOrder>();
-					vW9k8SYcB = new Dictionary<Unit, List<AttackOrder>>();
+					this.owner = owner;
+					attackOrders = new Dictionary<Unit, AttackOrder>();
+					attacksByTarget = new Dictionary<Unit, List<AttackOrder>>();
 					AttackAI.Global.TargetChange += OnAttackTargetChanged;
 					owner.ControlledObject.Destroying += Delete;
 				}
 
 				UnitProduction Production
 				{
-					get { return ( (CaptureTheFlagProductionBuildingAI)SgRCdsQQN ).ArtificialPlayer.Production; }
+					get { return ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer.Production; }
 				}
 
 				/// <summary>A free fighter under attack fires back at its most harmful attacker, when it
 				/// can damage it.</summary>
-				public void YiowGRsGD( List<Unit>[] groups )
+				public void FireBack( List<Unit>[] groups )
 				{
-					foreach( KeyValuePair<Unit, List<AttackOrder>> pair in (Dictionary<Unit, List<AttackOrder>>)vW9k8SYcB )
+					foreach( KeyValuePair<Unit, List<AttackOrder>> pair in (Dictionary<Unit, List<AttackOrder>>)attacksByTarget )
 					{
 						AttackOrder strongest = null;
 						foreach( AttackOrder attack in pair.Value )
@@ -253,9 +253,9 @@ namespace Modules.CaptureTheFlag
 
 				/// <summary>The free fighter that kills it soonest goes for each enemy that attacks one of
 				/// the player's builders or cappers.</summary>
-				public void ee( List<Unit>[] groups )
+				public void SendInterceptors( List<Unit>[] groups )
 				{
-					foreach( KeyValuePair<Unit, AttackOrder> pair in (Dictionary<Unit, AttackOrder>)gBFKw70xK )
+					foreach( KeyValuePair<Unit, AttackOrder> pair in (Dictionary<Unit, AttackOrder>)attackOrders )
 					{
 						if( Production.GetUnitGroupID( pair.Value.Target.Type ) == UnitGroupID.Fighter )
 							continue;
@@ -290,16 +290,16 @@ namespace Modules.CaptureTheFlag
 			}
 
 			/// <summary>The builders: each free one casts its construct spell where it stands.</summary>
-			private class mKue4Y8ghy4pfqNWam
+			private class BuilderCommander
 			{
 				CaptureTheFlagProductionBuildingAI owner;
 
-				public mKue4Y8ghy4pfqNWam( CaptureTheFlagProductionBuildingAI owner )
+				public BuilderCommander( CaptureTheFlagProductionBuildingAI owner )
 				{
 					this.owner = owner;
 				}
 
-				public void YiowGRsGD( List<Unit>[] groups )
+				public void AssignBuilderOrders( List<Unit>[] groups )
 				{
 					foreach( List<Unit> group in groups )
 						for( int n = 0; n < group.Count; n++ )
@@ -322,7 +322,7 @@ namespace Modules.CaptureTheFlag
 
 			private partial class AttackerTracker
 			{
-				Dictionary<Unit, List<Unit>> dk = new Dictionary<Unit, List<Unit>>();
+				Dictionary<Unit, List<Unit>> attackersByTarget = new Dictionary<Unit, List<Unit>>();
 
 				/// <summary>Tracks the enemy units by the count of the player's units that attack them, and
 				/// sends each of the player's fighters left without a target at the least attacked.</summary>
@@ -338,78 +338,78 @@ namespace Modules.CaptureTheFlag
 						OnUnitCreated( entity );
 				}
 
-				static int erVlMSnbR( List<Unit> list ) { return list.Count; }
-				static int EfU6GeNk4( List<List<Unit>> lists ) { return lists.Count; }
-				static UnitGroupID e4Yhghy4p( UnitProduction production, UnitType type ) { return production.GetUnitGroupID( type ); }
-				static UnitType dn( Unit unit ) { return unit.Type; }
-				static void fqNxWamCX( List<Unit> list, int index ) { list.RemoveAt( index ); }
-				static Intellect dq( Unit unit ) { return unit.Intellect; }
-				static void y1xgRRwCX( OrderableAI ai, OrderableAI.GeneralOrder order ) { ai.Order = order; }
-				static OrderableAI.GeneralOrder v99Bmww78( OrderableAI ai ) { return ai.Order; }
-				static void vnJUdTNkA( Unit unit, DeliverOrderRemainingTimeDelegate remainingTime ) { UserDataBlock.Set( unit, remainingTime ); }
-				static Vec3 Zhsm7RoPt( MapObject obj ) { return obj.Position; }
-				static MagicianUnit CTqDoaOXg( CaptureTheFlagProductionBuildingAI ai ) { return ai.ControlledObject; }
-				static bool NZc967QbJ( IEnumerator<UnitType> enumerator ) { return enumerator.MoveNext(); }
-				static void FdypNEUm0( IEnumerator<UnitType> enumerator ) { enumerator.Dispose(); }
-				static bool Vr6c96YhH( UnitProduction production, UnitType type ) { return production.IsSpawnSpellExists( type ); }
-				static AIType o7lHQwthE( UnitType type ) { return type.InitialAI; }
-				static float ds( GameEntities.CollectionEditorType.PropertyIDFilterCollectionItem filter ) { return filter.Multiplier; }
-				static bool CEj4CPtwY( Entity entity ) { return entity.IsPostCreated; }
-				static void SgRCdsQQN( Entity entity, Entity.PostCreateDelegate handler ) { entity.PostCreated += handler; }
-				static FactionType MnDaJqn19( Intellect intellect ) { return intellect.Faction; }
-				static float gBFKw70xK( DynamicType type ) { return type.LifeMax; }
-				static DynamicType qyGePeheN( Dynamic dynamic ) { return dynamic.Type; }
-				static void vW9k8SYcB( Entity entity, Entity.DestroyingDelegate handler ) { entity.Destroying += handler; }
-				static float g6gtAWZr4( Unit unit, Unit target ) { return Methods.ETAPlusTimeToKill( unit, target ); }
-				static World s2dZoQuQF() { return World.Instance; }
-				static EngineRandom dr( World world ) { return world.Random; }
-				static float jdV1JJPYP( EngineRandom random ) { return random.NextFloat(); }
-				static void WOoL0rylv( Intellect intellect, Entity.TickDelegate handler ) { intellect.Tick += handler; }
+				static int GetCount( List<Unit> list ) { return list.Count; }
+				static int GetGroupCount( List<List<Unit>> lists ) { return lists.Count; }
+				static UnitGroupID GetUnitGroupID( UnitProduction production, UnitType type ) { return production.GetUnitGroupID( type ); }
+				static UnitType GetUnitType( Unit unit ) { return unit.Type; }
+				static void RemoveAt( List<Unit> list, int index ) { list.RemoveAt( index ); }
+				static Intellect GetIntellect( Unit unit ) { return unit.Intellect; }
+				static void SetOrder( OrderableAI ai, OrderableAI.GeneralOrder order ) { ai.Order = order; }
+				static OrderableAI.GeneralOrder GetOrder( OrderableAI ai ) { return ai.Order; }
+				static void SetRemainingTime( Unit unit, DeliverOrderRemainingTimeDelegate remainingTime ) { UserDataBlock.Set( unit, remainingTime ); }
+				static Vec3 GetPosition( MapObject obj ) { return obj.Position; }
+				static MagicianUnit GetControlledObject( CaptureTheFlagProductionBuildingAI ai ) { return ai.ControlledObject; }
+				static bool MoveNext( IEnumerator<UnitType> enumerator ) { return enumerator.MoveNext(); }
+				static void DisposeEnumerator( IEnumerator<UnitType> enumerator ) { enumerator.Dispose(); }
+				static bool IsSpawnSpellExists( UnitProduction production, UnitType type ) { return production.IsSpawnSpellExists( type ); }
+				static AIType GetInitialAI( UnitType type ) { return type.InitialAI; }
+				static float GetMultiplier( GameEntities.CollectionEditorType.PropertyIDFilterCollectionItem filter ) { return filter.Multiplier; }
+				static bool IsPostCreated( Entity entity ) { return entity.IsPostCreated; }
+				static void SubscribePostCreated( Entity entity, Entity.PostCreateDelegate handler ) { entity.PostCreated += handler; }
+				static FactionType GetFaction( Intellect intellect ) { return intellect.Faction; }
+				static float GetLifeMax( DynamicType type ) { return type.LifeMax; }
+				static DynamicType GetDynamicType( Dynamic dynamic ) { return dynamic.Type; }
+				static void SubscribeDestroying( Entity entity, Entity.DestroyingDelegate handler ) { entity.Destroying += handler; }
+				static float GetETAPlusTimeToKill( Unit unit, Unit target ) { return Methods.ETAPlusTimeToKill( unit, target ); }
+				static World GetWorld() { return World.Instance; }
+				static EngineRandom GetRandom( World world ) { return world.Random; }
+				static float NextFloat( EngineRandom random ) { return random.NextFloat(); }
+				static void SubscribeTick( Intellect intellect, Entity.TickDelegate handler ) { intellect.Tick += handler; }
 
 				/// <summary>Whether the target of a kept order is gone.</summary>
-				static bool dp( MapObject target ) { return target.IsSetDeleted; }
+				static bool IsTargetDeleted( MapObject target ) { return target.IsSetDeleted; }
 
 				/// <summary>Forgets the attack order kept for the unit.</summary>
-				static void nn0q0rLyb( Unit unit ) { UserDataBlock.Set<AttackAI.AttackOrder>( unit, null ); }
+				static void ForgetAttackOrder( Unit unit ) { UserDataBlock.Set<AttackAI.AttackOrder>( unit, null ); }
 
 				/// <summary>Whether the unit is shielded by an invulnerable influence of its own.</summary>
-				static bool SRW00KxoX( Unit unit, MapObjectExtended.ConditionValue condition )
+				static bool IsInvulnerable( Unit unit, MapObjectExtended.ConditionValue condition )
 				{
 					return condition == MapObjectExtended.ConditionValue.ActiveSelf && InvulnerableInfluence.IsOn( unit );
 				}
 
 				/// <summary>Tells the remaining time of the unit's attack.</summary>
-				static void tSwRlU95P( Unit unit )
+				static void SetAttackRemainingTime( Unit unit )
 				{
 					Dynamic target = ( (MoveAI.MoveOrder)( (OrderableAI)unit.Intellect ).Order ).Target as Dynamic;
 					if( target != null )
 						UserDataBlock.Set( unit, new DeliverOrderRemainingTimeDelegate( () => Methods.ETAPlusTimeToKill( unit, target ) ) );
 				}
 
-				private sealed class Fv2JGqLqW4rZT1GaNh
+				private sealed class AttackerScope
 				{
-					public Unit dw;
-					public AttackerTracker YiowGRsGD;
+					public Unit attacker;
+					public AttackerTracker tracker;
 				}
 
 				/// <summary>Looks again for the nearest target once the delay has passed, while the attack
 				/// it gave is still the unit's order.</summary>
-				private sealed class l
+				private sealed class RetargetTimer
 				{
-					public Fv2JGqLqW4rZT1GaNh ln17dw9J6;
-					public AttackAI.AttackOrder qORdYJkrU;
-					public float dt;
-					public Entity.TickDelegate du;
+					public AttackerScope attackerScope;
+					public AttackAI.AttackOrder order;
+					public float delay;
+					public Entity.TickDelegate tickHandler;
 
-					public void YiowGRsGD( Entity entity )
+					public void OnTick( Entity entity )
 					{
-						dt -= Entity.TickDelta;
-						if( dt > 0 )
+						delay -= Entity.TickDelta;
+						if( delay > 0 )
 							return;
-						entity.Tick -= du;
-						Unit attacker = ln17dw9J6.dw;
-						if( !attacker.IsSetDeleted && attacker.Intellect == entity && ( (OrderableAI)entity ).Order == qORdYJkrU )
-							ln17dw9J6.YiowGRsGD.AttackNearestUnit( attacker );
+						entity.Tick -= tickHandler;
+						Unit attacker = attackerScope.attacker;
+						if( !attacker.IsSetDeleted && attacker.Intellect == entity && ( (OrderableAI)entity ).Order == order )
+							attackerScope.tracker.AttackNearestUnit( attacker );
 					}
 				}
 			}

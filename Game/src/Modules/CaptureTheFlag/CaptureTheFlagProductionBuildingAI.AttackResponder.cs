@@ -20,7 +20,7 @@ namespace Modules.CaptureTheFlag
 
 		protected partial class ArtificialPlayerClass
 		{
-			private partial class Xnyly7wRrtTbL9nVyj7
+			private partial class AttackResponder
 			{
 				#region AttackOrder
 
@@ -111,9 +111,9 @@ namespace Modules.CaptureTheFlag
 
 				void OnAttackTargetChanged( MapObject target, Weapon weapon, WeaponType.WeaponMode weaponMode, Unit attacker, OrderableAI attackerAI )
 				{
-					var attackOrders = (Dictionary<Unit, AttackOrder>)gBFKw70xK;
-					var targetOrders = (Dictionary<Unit, List<AttackOrder>>)vW9k8SYcB;
-					FactionType faction = ( (Intellect)SgRCdsQQN ).Faction;
+					var attackOrders = (Dictionary<Unit, AttackOrder>)this.attackOrders;
+					var targetOrders = (Dictionary<Unit, List<AttackOrder>>)attacksByTarget;
+					FactionType faction = ( (Intellect)owner ).Faction;
 
 					// attacks of own units are not tracked
 					if( GetBestTarget( attacker, faction ) != null )

@@ -18,7 +18,7 @@ namespace Modules.CaptureTheFlag
             partial class AttackerTracker
             {
                 /// <summary>
-                /// Keeps dk (target -&gt; attackers) and the count buckets unitsByGroup in step when a
+                /// Keeps attackersByTarget (target -&gt; attackers) and the count buckets unitsByGroup in step when a
                 /// unit of this faction changes order; a target sits in the bucket indexed by its
                 /// attacker count.
                 /// </summary>
@@ -60,11 +60,11 @@ namespace Modules.CaptureTheFlag
                     List<Unit> newAttackers = null;
                     if (newTarget != null)
                     {
-                        dk.TryGetValue(newTarget, out newAttackers);
+                        attackersByTarget.TryGetValue(newTarget, out newAttackers);
                         if (newAttackers == null)
                         {
                             newAttackers = new List<Unit>();
-                            dk.Add(newTarget, newAttackers);
+                            attackersByTarget.Add(newTarget, newAttackers);
                             // Subscribed once, when the first attacker is recorded, so the entry
                             // is dropped when the target dies.
                             newTarget.Destroying += OnTargetDestroying;
@@ -80,12 +80,12 @@ namespace Modules.CaptureTheFlag
                     List<Unit> oldAttackers = null;
                     if (oldTarget != null)
                     {
-                        dk.TryGetValue(oldTarget, out oldAttackers);
+                        attackersByTarget.TryGetValue(oldTarget, out oldAttackers);
                         if (oldAttackers != null && oldAttackers.Remove(unit))
                         {
                             changed = true;
                             // With no attackers left the target is unsubscribed and removed from
-                            // dk just as if it had died.
+                            // attackersByTarget just as if it had died.
                             if (oldAttackers.Count == 0)
                                 OnTargetDestroying(oldTarget);
                         }
@@ -157,10 +157,10 @@ namespace Modules.CaptureTheFlag
 
                 void OnTargetDestroying(Entity entity)
                 {
-                    // Unsubscribes before removal so a destroyed target keeps no handler and no dk
+                    // Unsubscribes before removal so a destroyed target keeps no handler and no attackersByTarget
                     // entry.
                     entity.Destroying -= OnTargetDestroying;
-                    dk.Remove((Unit)entity);
+                    attackersByTarget.Remove((Unit)entity);
                 }
 
                 /// <summary>

@@ -64,27 +64,27 @@ namespace Modules.CaptureTheFlag
 					{
 						List<Unit> group = groupsToProcess[ groupIndex ];
 
-						for( int n = 0; n < erVlMSnbR( group ); n++ )
+						for( int n = 0; n < GetCount( group ); n++ )
 						{
 							ArtificialPlayerClass artificialPlayer = owner.ArtificialPlayer;
-							if( e4Yhghy4p( artificialPlayer.Production, dn( group[ n ] ) ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Fighter )
+							if( GetUnitGroupID( artificialPlayer.Production, GetUnitType( group[ n ] ) ) != CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID.Fighter )
 								continue;
 
 							Unit unit = group[ n ];
 							// Removing the unit at n shifts later units down one slot, so n is
 							// stepped back to visit the element that moved into this position.
-							fqNxWamCX( group, n );
+							RemoveAt( group, n );
 							n--;
 
 							AttackAI.AttackOrder storedOrder;
 							UserDataBlock.Get<AttackAI.AttackOrder>( unit, out storedOrder );
 
-							// A stored order whose target fails the dp check is discarded, and the
+							// A stored order whose target fails the IsTargetDeleted check is discarded, and the
 							// unit falls through to the same handling as a unit with no stored
 							// order.
-							if( storedOrder != null && storedOrder.Target != null && dp( storedOrder.Target ) )
+							if( storedOrder != null && storedOrder.Target != null && IsTargetDeleted( storedOrder.Target ) )
 							{
-								nn0q0rLyb( unit );
+								ForgetAttackOrder( unit );
 								storedOrder = null;
 							}
 
@@ -94,17 +94,17 @@ namespace Modules.CaptureTheFlag
 								// remaining-time callback built from the unit and its target, then
 								// skips the default order logic.
 								FlagGroupCommander.KillTargetEstimate remainingTime = new FlagGroupCommander.KillTargetEstimate();
-								y1xgRRwCX( (OrderableAI)dq( unit ), storedOrder );
+								SetOrder( (OrderableAI)GetIntellect( unit ), storedOrder );
 								remainingTime.unit = unit;
 								remainingTime.target = storedOrder.Target as GameEntities.Dynamic;
-								vnJUdTNkA( unit, new DeliverOrderRemainingTimeDelegate( remainingTime.GetRemainingTime ) );
+								SetRemainingTime( unit, new DeliverOrderRemainingTimeDelegate( remainingTime.GetRemainingTime ) );
 								continue;
 							}
 
-							if( !( dq( unit ) is OrderableAI ) )
+							if( !( GetIntellect( unit ) is OrderableAI ) )
 								continue;
 
-							object currentOrder = v99Bmww78( (OrderableAI)dq( unit ) );
+							object currentOrder = GetOrder( (OrderableAI)GetIntellect( unit ) );
 							// A plain attack order is kept as it is. An aggressive move is kept
 							// only when its target is not IFactioned. Every other order is cleared
 							// below.
@@ -115,27 +115,27 @@ namespace Modules.CaptureTheFlag
 									continue;
 							}
 
-							y1xgRRwCX( (OrderableAI)dq( unit ), null );
+							SetOrder( (OrderableAI)GetIntellect( unit ), null );
 						}
 					}
 				}
 
 				private void AttackNearestUnit( Unit attacker )
 				{
-					Fv2JGqLqW4rZT1GaNh attackerData = new Fv2JGqLqW4rZT1GaNh();
-					attackerData.dw = attacker;
-					attackerData.YiowGRsGD = this;
+					AttackerScope attackerData = new AttackerScope();
+					attackerData.attacker = attacker;
+					attackerData.tracker = this;
 
 					// If every group is empty, nearestUnit stays null and no order is given.
 					Unit nearestUnit = null;
 					float nearestTime = float.PositiveInfinity;
 
-					for( int groupIndex = 0; groupIndex < EfU6GeNk4( unitsByGroup ); groupIndex++ )
+					for( int groupIndex = 0; groupIndex < GetGroupCount( unitsByGroup ); groupIndex++ )
 					{
 						foreach( Unit unit in unitsByGroup[ groupIndex ] )
 						{
-							float time = g6gtAWZr4( attackerData.dw, unit );
-							if( SRW00KxoX( unit, MapObjectExtended.ConditionValue.ActiveSelf ) )
+							float time = GetETAPlusTimeToKill( attackerData.attacker, unit );
+							if( IsInvulnerable( unit, MapObjectExtended.ConditionValue.ActiveSelf ) )
 								time += 3600f;
 
 							if( nearestTime > time )
@@ -146,19 +146,19 @@ namespace Modules.CaptureTheFlag
 						}
 					}
 
-					if( nearestUnit == null || !( dq( attackerData.dw ) is AttackAI ) )
+					if( nearestUnit == null || !( GetIntellect( attackerData.attacker ) is AttackAI ) )
 						return;
 
-					l tickData = new l();
-					tickData.ln17dw9J6 = attackerData;
-					y1xgRRwCX( (OrderableAI)dq( attackerData.dw ), new AttackAI.AttackOrder( nearestUnit ) );
-					tickData.qORdYJkrU = (AttackAI.AttackOrder)v99Bmww78( (OrderableAI)dq( attackerData.dw ) );
-					tSwRlU95P( attackerData.dw );
+					RetargetTimer tickData = new RetargetTimer();
+					tickData.attackerScope = attackerData;
+					SetOrder( (OrderableAI)GetIntellect( attackerData.attacker ), new AttackAI.AttackOrder( nearestUnit ) );
+					tickData.order = (AttackAI.AttackOrder)GetOrder( (OrderableAI)GetIntellect( attackerData.attacker ) );
+					SetAttackRemainingTime( attackerData.attacker );
 					// The first tick delay is at least half a second, plus a value derived from
 					// the shared source, so repeated ticks do not all start at the same moment.
-					tickData.dt = 0.5f + jdV1JJPYP( dr( s2dZoQuQF() ) );
-					tickData.du = new Entity.TickDelegate( tickData.YiowGRsGD );
-					WOoL0rylv( dq( attackerData.dw ), tickData.du );
+					tickData.delay = 0.5f + NextFloat( GetRandom( GetWorld() ) );
+					tickData.tickHandler = new Entity.TickDelegate( tickData.OnTick );
+					SubscribeTick( GetIntellect( attackerData.attacker ), tickData.tickHandler );
 				}
 
 				public Unit FindTarget()
@@ -166,15 +166,15 @@ namespace Modules.CaptureTheFlag
 					int groupIndex = 0;
 					// Groups are scanned in index order and the first non-empty one wins, so a
 					// lower index always takes precedence over distance.
-					while( groupIndex < EfU6GeNk4( unitsByGroup ) && erVlMSnbR( unitsByGroup[ groupIndex ] ) <= 0 )
+					while( groupIndex < GetGroupCount( unitsByGroup ) && GetCount( unitsByGroup[ groupIndex ] ) <= 0 )
 						groupIndex++;
 
-					if( groupIndex >= EfU6GeNk4( unitsByGroup ) )
+					if( groupIndex >= GetGroupCount( unitsByGroup ) )
 						return null;
 
 					// Sorting happens in place, which leaves the nearest unit at index 0 of the
 					// stored list.
-					Methods.Sort.ByDistance( Zhsm7RoPt( CTqDoaOXg( owner ) ), unitsByGroup[ groupIndex ] );
+					Methods.Sort.ByDistance( GetPosition( GetControlledObject( owner ) ), unitsByGroup[ groupIndex ] );
 
 					return unitsByGroup[ groupIndex ][ 0 ];
 				}
@@ -189,24 +189,24 @@ namespace Modules.CaptureTheFlag
 					IEnumerator<UnitType> enumerator = owner.ArtificialPlayer.Production.UnitTypes.GetEnumerator();
 					try
 					{
-						while( NZc967QbJ( enumerator ) )
+						while( MoveNext( enumerator ) )
 						{
 							UnitType unitType = enumerator.Current;
 
 							ArtificialPlayerClass artificialPlayer = owner.ArtificialPlayer;
-							if( !Vr6c96YhH( artificialPlayer.Production, unitType ) || !( o7lHQwthE( unitType ) is AttackAIType ) )
+							if( !IsSpawnSpellExists( artificialPlayer.Production, unitType ) || !( GetInitialAI( unitType ) is AttackAIType ) )
 								continue;
 
 							float factor = 1;
 
-							foreach( GameEntities.CollectionEditorType.EntityTypeCollectionItem<PropertyIDType> propertyID in ( (MapObjectExtendedType)dn( unit ) ).PropertyIDs )
+							foreach( GameEntities.CollectionEditorType.EntityTypeCollectionItem<PropertyIDType> propertyID in ( (MapObjectExtendedType)GetUnitType( unit ) ).PropertyIDs )
 							{
-								foreach( GameEntities.CollectionEditorType.PropertyIDFilterCollectionItem filter in ( (AttackAIType)o7lHQwthE( unitType ) ).TargetPriorityPropertyIDFilters )
+								foreach( GameEntities.CollectionEditorType.PropertyIDFilterCollectionItem filter in ( (AttackAIType)GetInitialAI( unitType ) ).TargetPriorityPropertyIDFilters )
 								{
 									if( propertyID.EntityType != filter.EntityType )
 										continue;
 
-									factor *= ds( filter );
+									factor *= GetMultiplier( filter );
 									// Only the first matching filter per property ID is applied.
 									// With factors 2 and 0.5 from two matched IDs, the result is
 									// 1.
@@ -224,7 +224,7 @@ namespace Modules.CaptureTheFlag
 					finally
 					{
 						if( enumerator != null )
-							FdypNEUm0( enumerator );
+							DisposeEnumerator( enumerator );
 					}
 
 					return priorityTarget;
@@ -237,31 +237,31 @@ namespace Modules.CaptureTheFlag
 
 					// Units that are not yet fully created are registered from the post-create
 					// callback instead, so their AI and fields are set when they are checked.
-					if( CEj4CPtwY( entity ) )
+					if( IsPostCreated( entity ) )
 						RegisterUnit( entity, true );
 					else
-						SgRCdsQQN( entity, new Entity.PostCreateDelegate( RegisterUnit ) );
+						SubscribePostCreated( entity, new Entity.PostCreateDelegate( RegisterUnit ) );
 				}
 
 				private void RegisterUnit( Entity entity, bool loaded )
 				{
 					Unit unit = (Unit)entity;
 
-					if( dq( unit ) == null )
+					if( GetIntellect( unit ) == null )
 						return;
 
 					// Units whose AI matches the owner's side are skipped, so only opposing units
 					// are tracked.
-					if( MnDaJqn19( dq( unit ) ) == MnDaJqn19( owner ) )
+					if( GetFaction( GetIntellect( unit ) ) == GetFaction( owner ) )
 						return;
 
-					if( gBFKw70xK( qyGePeheN( (GameEntities.Dynamic)entity ) ) == 0f )
+					if( GetLifeMax( GetDynamicType( (GameEntities.Dynamic)entity ) ) == 0f )
 						return;
 
 					unitsByGroup[ 0 ].Add( unit );
 					// The destroying handler is attached so the unit can be removed from the list
 					// when it is destroyed.
-					vW9k8SYcB( entity, new Entity.DestroyingDelegate( RemoveFromGroups ) );
+					SubscribeDestroying( entity, new Entity.DestroyingDelegate( RemoveFromGroups ) );
 				}
 			}
 		}

@@ -27,8 +27,8 @@ namespace Modules.CaptureTheFlag
 				/// </summary>
 				public void AssignFlagOrders( List<GameEntities.Unit>[] groups )
 				{
-					// tSwRlU95P is cast to this AI; the plan is expected to be a FlagPlan.
-					var owner = ( CaptureTheFlagProductionBuildingAI )tSwRlU95P;
+					// owner is cast to this AI; the plan is expected to be a FlagPlan.
+					var owner = ( CaptureTheFlagProductionBuildingAI )this.owner;
 					var plan = ( UnitProduction )( ( ArtificialPlayerClass )owner.ArtificialPlayer ).Production;
 
 					//carriers of flags which don't belong to us

@@ -503,7 +503,7 @@ namespace Modules.CaptureTheFlag
 						Engine.EntitySystem.Entity @as)
 					{
 						// Forwards the destroyed entity's notification for the object held in
-						// g6gtAWZr4.
+						// GetETAPlusTimeToKill.
 						RemoveBuildingConstructedHandler (this.g6gtAWZr4);
 					}
 

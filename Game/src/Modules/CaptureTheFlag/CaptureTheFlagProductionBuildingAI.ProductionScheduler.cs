@@ -176,12 +176,12 @@ namespace Modules.CaptureTheFlag {
 				}
 			}
 
-			private partial class Xnyly7wRrtTbL9nVyj7 {
-				private object SgRCdsQQN;
+			private partial class AttackResponder {
+				private object owner;
 				private object MnDaJqn19;
 				private float qyGePeheN;
-				private object gBFKw70xK;
-				private object vW9k8SYcB;
+				private object attackOrders;
+				private object attacksByTarget;
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace Modules.CaptureTheFlag
 					/// </summary>
 					public void OnEntity(Entity entity)
 					{
-						OwnerContext context = (OwnerContext)erVlMSnbR;
+						OwnerContext context = (OwnerContext)this.context;
 						SpawnPlanner planner = context.Planner;
 
 						planner.Owner = context.Owner;
@@ -167,7 +167,7 @@ namespace Modules.CaptureTheFlag
 						if (planner.TargetFlag == null)
 							return;
 
-						ApplySpawnPlan(context.Owner, XZ5W2OIki);
+						ApplySpawnPlan(context.Owner, tickHandler);
 					}
 				}
 			}

@@ -16,18 +16,18 @@ public partial class CaptureTheFlagProductionBuildingAI : GameEntities.AI
 
 protected partial class ArtificialPlayerClass
 {
-    private sealed partial class ZdLyZlGn1dw9J6qORY
+    private sealed partial class PlayerStep
     {
-        public void YiowGRsGD(Entity building)
+        public void OnTick(Entity building)
         {
-            var owner = (ArtificialPlayerClass)erVlMSnbR;
+            var owner = (ArtificialPlayerClass)player;
 
             // Does nothing while flags exist but the lookup returns null; with no flags at all it
             // goes on.
             if( owner.Production.EnemyFlag == null && Flag.Flags.Count > 0 )
                 return;
 
-            var difficulty = ((GameEntities.AI)XZ5W2OIki).Difficulty as CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType;
+            var difficulty = ((GameEntities.AI)ai).Difficulty as CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType;
             // Waits until the difficulty's initial pause has passed, counted from map creation
             // plus the building's age on the map. Example: building created 10 s after the map,
             // pause 30 s, so it acts once TickTime exceeds 40 s. With no difficulty of this type
@@ -47,11 +47,11 @@ protected partial class ArtificialPlayerClass
             var groups = new List<GameEntities.Unit>[1];
             groups[ 0 ] = unitsList;
 
-            ((Xnyly7wRrtTbL9nVyj7)owner.data4).YiowGRsGD( groups );
-            ((Xnyly7wRrtTbL9nVyj7)owner.data4).ee( groups );
+            ((AttackResponder)owner.data4).FireBack( groups );
+            ((AttackResponder)owner.data4).SendInterceptors( groups );
             ((ReturnerManager)owner.data5).OrderUpdate( groups );
             ((FlagGroupCommander)owner.data6).AssignFlagOrders( groups );
-            ((mKue4Y8ghy4pfqNWam)owner.data7).YiowGRsGD( groups );
+            ((BuilderCommander)owner.data7).AssignBuilderOrders( groups );
             owner.AttackPlanner.AssignFighterOrders( groups );
         }
     }
