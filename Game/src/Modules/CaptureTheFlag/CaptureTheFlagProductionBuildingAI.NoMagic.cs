@@ -14,9 +14,9 @@ namespace Modules.CaptureTheFlag
 	{
 		private partial class Planning
 		{
-			private partial class VI99TZbX0GFED9Jhmn8
+			private partial class BuildingSpellSharing
 			{
-				internal sealed partial class p
+				internal sealed partial class BuildingSpellScope
 				{
 					internal static float GetSpellTypeRecoveryTime( object spellType )
 					{
@@ -226,7 +226,7 @@ namespace Modules.CaptureTheFlag
 			}
 		}
 
-		private sealed partial class RcIsOtblH0qQuKGis0
+		private sealed partial class ControlledObjectScope
 		{
 			public MapObject mapObject;
 			public Entity.PostCreateDelegate postCreatedHandler;
@@ -252,7 +252,7 @@ namespace Modules.CaptureTheFlag
 				}
 
 				EngineCalls.SetPlayerAvatarObject( owner.ControlledObject );
-				new IkUbembUdPvqNTYOZGa( owner );
+				new PlayerSpellSharing( owner );
 
 				IdleIntellectType intellectType = (IdleIntellectType)EngineCalls.GetEntityTypeByName( EngineCalls.GetEntityTypes(),
 					EngineCalls.GetMemberName( EngineCalls.GetTypeFromHandle( typeof( IdleIntellect ).TypeHandle ) ) );

@@ -27,7 +27,7 @@ namespace Modules.CaptureTheFlag
 							// Both the count table and the counted type come from enclosing
 							// scopes, so this handler only works while those scopes stay alive and
 							// the table is shared with the code that raised the count.
-							Dictionary<Engine.MapSystem.MapObjectType, int> counts = (Dictionary<Engine.MapSystem.MapObjectType, int>)((TypeCounter)((CounterScope)owner).CEj4CPtwY).ft;
+							Dictionary<Engine.MapSystem.MapObjectType, int> counts = (Dictionary<Engine.MapSystem.MapObjectType, int>)((TypeCounter)((CounterScope)owner).typeCounter).buildingCounts;
 							Engine.MapSystem.MapObjectType type = (Engine.MapSystem.MapObjectType)((TypeScope)typeHolder).type;
 
 							// If the type has no entry, TryGetValue yields 0, so the early return
@@ -180,10 +180,10 @@ namespace Modules.CaptureTheFlag
 						// Once a plant has been found, the search stops running on each tick.
 						UnsubscribeTick(entityScope.entity, tickHandler);
 						targetScope.spells = new List<GameEntities.Spell>();
-						targetScope.tickHandler = new Engine.EntitySystem.Entity.TickDelegate(targetScope.YiowGRsGD);
+						targetScope.tickHandler = new Engine.EntitySystem.Entity.TickDelegate(targetScope.OnTickAfterLoss);
 						// The Destroying handler lets the search react when the chosen plant is
 						// removed from the map.
-						AddDestroyingHandler(finder.PowerPlant, new Engine.EntitySystem.Entity.DestroyingDelegate(targetScope.go));
+						AddDestroyingHandler(finder.PowerPlant, new Engine.EntitySystem.Entity.DestroyingDelegate(targetScope.OnPowerPlantDestroying));
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -16,15 +16,15 @@ namespace Modules.CaptureTheFlag
                 {
                     private sealed partial class TargetScope
                     {
-                        public void YiowGRsGD(Entity entity)
+                        public void OnTickAfterLoss(Entity entity)
                         {
                             EntityScope owner = (EntityScope)entityScope;
                             PowerPlantSearch outer = (PowerPlantSearch)search;
 
-                            PB3pRebuKvndmeWEi9y timer = new PB3pRebuKvndmeWEi9y();
-                            timer.qORdYJkrU = this;
-                            timer.ha = entityScope;
-                            timer.hb = search;
+                            RebuildTimer timer = new RebuildTimer();
+                            timer.targetScope = this;
+                            timer.entityScope = entityScope;
+                            timer.search = search;
 
                             // The handler is detached before anything else, so this capture
                             // sequence runs once per subscription even if the entity keeps
@@ -50,15 +50,15 @@ namespace Modules.CaptureTheFlag
 
                             //explosion at the flag stand of the faction
                             Map.GetObjectsDelegate getObjects = null;
-                            Cto9ONbbQ3ynAa4eKof flagScope = new Cto9ONbbQ3ynAa4eKof();
-                            flagScope.fqNxWamCX = timer;
-                            flagScope.gv = this;
-                            flagScope.nn0q0rLyb = entityScope;
-                            flagScope.gw = search;
+                            ExplosionScope flagScope = new ExplosionScope();
+                            flagScope.timer = timer;
+                            flagScope.targetScope = this;
+                            flagScope.entityScope = entityScope;
+                            flagScope.search = search;
 
                             foreach (Flag flag in Flag.Flags)
                             {
-                                flagScope.y1xgRRwCX = flag;
+                                flagScope.flag = flag;
 
                                 if (flag.FlagStand == null || flag.FlagStand.Faction != ((IFactioned)owner.entity).Faction)
                                     continue;
@@ -94,7 +94,7 @@ namespace Modules.CaptureTheFlag
                                     // The callback delegate is built lazily and at most once,
                                     // since the flag scope object is shared across iterations.
                                     if (getObjects == null)
-                                        getObjects = new Map.GetObjectsDelegate(flagScope.YiowGRsGD);
+                                        getObjects = new Map.GetObjectsDelegate(flagScope.OnObjectInExplosion);
                                     map.GetObjects(sphere, getObjects);
                                 }
 
@@ -137,7 +137,7 @@ namespace Modules.CaptureTheFlag
                             // With no influence type configured, one is looked up by a fixed name
                             // instead.
                             if (invulnerableInfluenceType == null)
-                                invulnerableInfluenceType = (InfluenceType)NZc967QbJ(StringCodec.DecodeBase64Text("UABvAHcAZQByAFAAbABhAG4AdABSAGUAYwByAGUAYQB0AGkAbwBuAEkAbgB2AHUAbABuAGUAcgBhAGIAaQBsAGkAdAB5AA=="));
+                                invulnerableInfluenceType = (InfluenceType)GetInfluenceType(StringCodec.DecodeBase64Text("UABvAHcAZQByAFAAbABhAG4AdABSAGUAYwByAGUAYQB0AGkAbwBuAEkAbgB2AHUAbABuAGUAcgBhAGIAaQBsAGkAdAB5AA=="));
 
                             // The influence can only be attached to a Dynamic object; a unit is
                             // its owner as well, any other object gets none.
@@ -148,8 +148,8 @@ namespace Modules.CaptureTheFlag
                                 bool influenceAllowEmptyName = invulnerableInfluenceType.AllowEmptyName;
                                 invulnerableInfluenceType.AllowEmptyName = true;
 
-                                Influence influence = (Influence)SgRCdsQQN(invulnerableInfluenceType, (Dynamic)recreated,
-                                    FdypNEUm0(management) + CEj4CPtwY(management), recreated as Unit);
+                                Influence influence = (Influence)AddInfluence(invulnerableInfluenceType, (Dynamic)recreated,
+                                    GetDownTime(management) + GetInvulnerableTime(management), recreated as Unit);
 
                                 invulnerableInfluenceType.AllowEmptyName = influenceAllowEmptyName;
 
@@ -159,35 +159,35 @@ namespace Modules.CaptureTheFlag
                                     // instance is reused on every capture.
                                     if (sharedState == null)
                                         sharedState = new Entity.DestroyingDelegate(InfluenceDestroying);
-                                    MnDaJqn19(influence, sharedState);
+                                    SubscribeDestroying(influence, sharedState);
                                 }
                             }
 
                             buildingScope.PowerPlant = null;
-                            qyGePeheN(owner.entity, outer.tickHandler);
+                            SubscribeTick(owner.entity, outer.tickHandler);
 
                             // The follow-up timer gets its value from the management settings and
                             // is then hooked to the owner's tick.
-                            timer.e4Yhghy4p = FdypNEUm0(((CaptureTheFlagProductionBuildingAIType)outer.aiType).EachPlayer.PowerPlantManagement);
-                            timer.fqNxWamCX = null;
-                            timer.fqNxWamCX = new Entity.TickDelegate(timer.YiowGRsGD);
-                            qyGePeheN(owner.entity, timer.fqNxWamCX);
+                            timer.remainingTime = GetDownTime(((CaptureTheFlagProductionBuildingAIType)outer.aiType).EachPlayer.PowerPlantManagement);
+                            timer.tickHandler = null;
+                            timer.tickHandler = new Entity.TickDelegate(timer.OnTick);
+                            SubscribeTick(owner.entity, timer.tickHandler);
                         }
 
-                        public void go(Entity entity)
+                        public void OnPowerPlantDestroying(Entity entity)
                         {
                             // The handler is called only when it has been assigned; the map
                             // subscription below happens either way.
                             if (CaptureTheFlagProductionBuildingAI.PowerPlantDestroyed != null)
-                                Q2Tfn98FE(CaptureTheFlagProductionBuildingAI.PowerPlantDestroyed, (MapObject)entity);
+                                RaisePowerPlantDestroyed(CaptureTheFlagProductionBuildingAI.PowerPlantDestroyed, (MapObject)entity);
 
-                            qyGePeheN(Map.Instance, tickHandler);
+                            SubscribeTick(Map.Instance, tickHandler);
                         }
 
                         private static void InfluenceDestroying(Entity entity)
                         {
                             if (CaptureTheFlagProductionBuildingAI.PowerPlantNoMoreInvulnerable != null)
-                                vW1ONnBaQ(CaptureTheFlagProductionBuildingAI.PowerPlantNoMoreInvulnerable, (MapObject)x5eoZm1Pv(entity));
+                                RaisePowerPlantNoMoreInvulnerable(CaptureTheFlagProductionBuildingAI.PowerPlantNoMoreInvulnerable, (MapObject)GetParent(entity));
                         }
                     }
                 }

@@ -12,141 +12,141 @@ namespace Modules.CaptureTheFlag
 					{
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static object NZc967QbJ (
-							object @as)
+						internal static object GetInfluenceType (
+							object name)
 						{
 							return GameEntities.InvulnerableInfluence.GetStaticType (
-								(System.String)@as);
+								(System.String)name);
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static System.Single FdypNEUm0 (
-							object @as)
+						internal static System.Single GetDownTime (
+							object management)
 						{
 							return ((
 								CaptureTheFlagProductionBuildingAIType.
-								EachPlayerType.PowerPlantManagementType)@as).DownTime;
+								EachPlayerType.PowerPlantManagementType)management).DownTime;
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static System.Single CEj4CPtwY (
-							object @as)
+						internal static System.Single GetInvulnerableTime (
+							object management)
 						{
 							return ((
 								CaptureTheFlagProductionBuildingAIType.
-								EachPlayerType.PowerPlantManagementType)@as).InvulnerableTime;
+								EachPlayerType.PowerPlantManagementType)management).InvulnerableTime;
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static object SgRCdsQQN (
-							object @as,
-							object by,
-							System.Single @do,
-							object @if)
+						internal static object AddInfluence (
+							object type,
+							object dynamic,
+							System.Single time,
+							object owner)
 						{
 							return GameEntities.Influence.Add (
-								(GameEntities.InfluenceType)@as,
-								(GameEntities.Dynamic)by,
-								@do,
-								(GameEntities.Unit)@if);
+								(GameEntities.InfluenceType)type,
+								(GameEntities.Dynamic)dynamic,
+								time,
+								(GameEntities.Unit)owner);
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static void MnDaJqn19 (
-							object @as,
-							object by)
+						internal static void SubscribeDestroying (
+							object entity,
+							object handler)
 						{
-							((Engine.EntitySystem.Entity)@as).Destroying +=
-								(Engine.EntitySystem.Entity.DestroyingDelegate)by;
+							((Engine.EntitySystem.Entity)entity).Destroying +=
+								(Engine.EntitySystem.Entity.DestroyingDelegate)handler;
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static void qyGePeheN (
-							object @as,
-							object by)
+						internal static void SubscribeTick (
+							object entity,
+							object handler)
 						{
-							((Engine.EntitySystem.Entity)@as).Tick +=
-								(Engine.EntitySystem.Entity.TickDelegate)by;
+							((Engine.EntitySystem.Entity)entity).Tick +=
+								(Engine.EntitySystem.Entity.TickDelegate)handler;
 						}
 
-						internal static System.Boolean gBFKw70xK ()
+						internal static System.Boolean AlwaysTrue ()
 						{
 							return true;
 						}
 
-						internal static System.Boolean vW9k8SYcB ()
+						internal static System.Boolean AlwaysFalse ()
 						{
 							return false;
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static void Q2Tfn98FE (
-							object @as,
-							object by)
+						internal static void RaisePowerPlantDestroyed (
+							object handler,
+							object powerPlant)
 						{
-							((PowerPlantDestroyedDelegate)@as).Invoke ((Engine.MapSystem.MapObject)by);
+							((PowerPlantDestroyedDelegate)handler).Invoke ((Engine.MapSystem.MapObject)powerPlant);
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static object x5eoZm1Pv (
-							object @as)
+						internal static object GetParent (
+							object entity)
 						{
-							return ((Engine.EntitySystem.Entity)@as).Parent;
+							return ((Engine.EntitySystem.Entity)entity).Parent;
 						}
 
 						[System.Runtime.CompilerServices.MethodImpl(
 							System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-						internal static void vW1ONnBaQ (
-							object @as,
-							object by)
+						internal static void RaisePowerPlantNoMoreInvulnerable (
+							object handler,
+							object powerPlant)
 						{
 							((
 								CaptureTheFlagProductionBuildingAI.
-								PowerPlantNoMoreInvulnerableDelegate)@as).Invoke (
-								(Engine.MapSystem.MapObject)by);
+								PowerPlantNoMoreInvulnerableDelegate)handler).Invoke (
+								(Engine.MapSystem.MapObject)powerPlant);
 						}
 
-						private sealed class Cto9ONbbQ3ynAa4eKof 
+						private sealed class ExplosionScope 
 						{
-							public System.Object fqNxWamCX;
-							public System.Object gv;
-							public System.Object nn0q0rLyb;
-							public System.Object gw;
-							public System.Object y1xgRRwCX;
+							public System.Object timer;
+							public System.Object targetScope;
+							public System.Object entityScope;
+							public System.Object search;
+							public System.Object flag;
 
 							[System.Runtime.CompilerServices.MethodImpl(
 								System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-							public Cto9ONbbQ3ynAa4eKof ()
+							public ExplosionScope ()
 							{
 							}
 
-							static Cto9ONbbQ3ynAa4eKof ()
+							static ExplosionScope ()
 							{
 							}
 
 							[System.Runtime.CompilerServices.MethodImpl(
 								System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-							public void YiowGRsGD (
+							public void OnObjectInExplosion (
 								Engine.MapSystem.MapObject mapObject)
 							{
 								// Offset from the flag stand to the candidate object, measured in
 								// world space.
 								Engine.MathEx.Vec3 offset = Subtract (
 									GetPosition (mapObject),
-									GetPosition (((Flag)this.y1xgRRwCX).FlagStand));
+									GetPosition (((Flag)this.flag).FlagStand));
 								// Only objects within ExplosionRadius of the flag stand are
 								// affected; the distance uses LengthFast, so a unit lying right on
 								// the radius may fall either side of it.
 								if (!(offset.LengthFast () <=
 										GetExplosionRadius (GetPowerPlantManagement (
-										GetEachPlayer (((PowerPlantSearch)this.gw).aiType)))))
+										GetEachPlayer (((PowerPlantSearch)this.search).aiType)))))
 								{
 									return;
 								}
@@ -173,7 +173,7 @@ namespace Modules.CaptureTheFlag
 								// closure, so death handlers see that object as the killer.
 								Kill (dynamic,
 									(Engine.MapSystem.MapObject)(
-									(PowerPlantSearch.EntityScope)this.nn0q0rLyb)
+									(PowerPlantSearch.EntityScope)this.entityScope)
 										.entity);
 							}
 
@@ -256,47 +256,47 @@ namespace Modules.CaptureTheFlag
 							}
 						}
 
-						private sealed class PB3pRebuKvndmeWEi9y 
+						private sealed class RebuildTimer 
 						{
-							public System.Object qORdYJkrU;
-							public System.Object ha;
-							public System.Object hb;
-							public System.Single e4Yhghy4p;
-							public System.Object fqNxWamCX;
+							public System.Object targetScope;
+							public System.Object entityScope;
+							public System.Object search;
+							public System.Single remainingTime;
+							public System.Object tickHandler;
 
 							[System.Runtime.CompilerServices.MethodImpl(
 								System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-							public PB3pRebuKvndmeWEi9y ()
+							public RebuildTimer ()
 							{
 							}
 
-							static PB3pRebuKvndmeWEi9y ()
+							static RebuildTimer ()
 							{
 							}
 
 							[System.Runtime.CompilerServices.MethodImpl(
 								System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-							public void YiowGRsGD (
+							public void OnTick (
 								Engine.EntitySystem.Entity entity)
 							{
 								// Counts down by the engine tick step; with a 0.1 second tick and
 								// 3 seconds left, thirty ticks reach zero.
-								this.e4Yhghy4p -= GetTickDelta ();
-								if (!(this.e4Yhghy4p <= (System.Single)0))
+								this.remainingTime -= GetTickDelta ();
+								if (!(this.remainingTime <= (System.Single)0))
 								{
 									return;
 								}
 
 								// The handler unsubscribes itself first, so the restore below runs
 								// only once even if the timer overshoots below zero.
-								RemoveTickHandler (entity, this.fqNxWamCX);
+								RemoveTickHandler (entity, this.tickHandler);
 								// Clamped to zero so a later read never sees a negative remaining
 								// time.
-								this.e4Yhghy4p = (System.Single)0;
+								this.remainingTime = (System.Single)0;
 
 								System.Collections.Generic.List<GameEntities.Spell> spells =
 									(System.Collections.Generic.List<GameEntities.Spell>)
-									((TargetScope)this.qORdYJkrU).spells;
+									((TargetScope)this.targetScope).spells;
 								// Every suspended spell is made to exist again before the list is
 								// cleared; clearing first would lose them.
 								foreach (GameEntities.Spell spell in spells)
@@ -316,7 +316,7 @@ namespace Modules.CaptureTheFlag
 								RaiseRebuilt (
 									CaptureTheFlagProductionBuildingAI.PowerPlantRebuilt,
 									((PowerPlantFinder)
-									((PowerPlantSearch)this.hb).owner).
+									((PowerPlantSearch)this.search).owner).
 										PowerPlant);
 							}
 
@@ -369,45 +369,45 @@ namespace Modules.CaptureTheFlag
 				}
 			}
 
-			private partial class VI99TZbX0GFED9Jhmn8 
+			private partial class BuildingSpellSharing 
 			{
 				private const System.Int32 VRcJIsOtl = 2;
-				private System.Object H0qGQuKGi;
+				private System.Object spellIndices;
 
-				static VI99TZbX0GFED9Jhmn8 ()
+				static BuildingSpellSharing ()
 				{
 				}
 
-				internal static System.Boolean YiowGRsGD ()
+				internal static System.Boolean AlwaysTrue ()
 				{
 					return true;
 				}
 
-				internal static System.Boolean hd ()
+				internal static System.Boolean AlwaysFalse ()
 				{
 					return false;
 				}
 
-				internal sealed partial class p 
+				internal sealed partial class BuildingSpellScope 
 				{
-					public System.Object XZ5W2OIki;
-					public System.Object ZQAQFvSoJ;
-					public System.Object g6gtAWZr4;
-					public System.Object SRW00KxoX;
+					public System.Object target;
+					public System.Object faction;
+					public System.Object buildingConstructedHandler;
+					public System.Object owner;
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					public p ()
+					public BuildingSpellScope ()
 					{
 					}
 
-					static p ()
+					static BuildingSpellScope ()
 					{
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					public void YiowGRsGD (
+					public void OnBuildingConstructed (
 						Engine.MapSystem.MapObject mapObject,
 						GameEntities.Unit unit)
 					{
@@ -417,7 +417,7 @@ namespace Modules.CaptureTheFlag
 
 						// Only units whose intellect belongs to the expected faction share spells;
 						// any other faction, or a unit without an intellect, is ignored.
-						if (H0qGQuKGi (unit) == null || s0ySZAuGt (H0qGQuKGi (unit)) != this.ZQAQFvSoJ)
+						if (GetIntellect (unit) == null || GetFaction (GetIntellect (unit)) != this.faction)
 						{
 							return;
 						}
@@ -426,7 +426,7 @@ namespace Modules.CaptureTheFlag
 						{
 							return;
 						}
-						GameEntities.MagicianUnit target = this.XZ5W2OIki as GameEntities.MagicianUnit;
+						GameEntities.MagicianUnit target = this.target as GameEntities.MagicianUnit;
 						if (target == null)
 						{
 							return;
@@ -437,14 +437,14 @@ namespace Modules.CaptureTheFlag
 						// already present throws, so the same spell must not be shared twice.
 						System.Collections.Generic.Dictionary<GameEntities.Spell, System.Int32> spellIndices =
 							(System.Collections.Generic.Dictionary<GameEntities.Spell, System.Int32>)
-							((VI99TZbX0GFED9Jhmn8)this.SRW00KxoX).H0qGQuKGi;
+							((BuildingSpellSharing)this.owner).spellIndices;
 
 						System.Boolean matchFound = false;
 						// Spells whose Exists flag is false are not shared.
 						for (System.Int32 index = 0; index < GetSpellCount (source.Spells); index++)
 						{
 							GameEntities.Spell spell = source.Spells[index];
-							if (!J1P8N46BN (spell))
+							if (!GetSpellExists (spell))
 							{
 								continue;
 							}
@@ -452,11 +452,11 @@ namespace Modules.CaptureTheFlag
 							spellIndices.Add (spell, index);
 							// The shared spell's value is reset from its type before it is handed
 							// over.
-							SetSpellRecoveryTimeRemaining (spell, GetSpellTypeRecoveryTime (t3SsZdLyZ (spell)));
+							SetSpellRecoveryTimeRemaining (spell, GetSpellTypeRecoveryTime (GetSpellType (spell)));
 							if (destroyingHandler == null)
 							{
 								destroyingHandler = new Engine.EntitySystem.Entity.DestroyingDelegate (
-									this.VRcJIsOtl);
+									this.OnSpellDestroying);
 							}
 							// Subscribed before the target check, so every shared spell is tracked
 							// even if the target already has one of its type.
@@ -467,13 +467,13 @@ namespace Modules.CaptureTheFlag
 							// suspended it is made to exist again instead of adding a duplicate.
 							foreach (GameEntities.Spell existing in target.Spells)
 							{
-								if (t3SsZdLyZ (existing) != t3SsZdLyZ (spell))
+								if (GetSpellType (existing) != GetSpellType (spell))
 								{
 									continue;
 								}
 								matchFound = true;
 								noMatch = false;
-								if (!J1P8N46BN (existing))
+								if (!GetSpellExists (existing))
 								{
 									SetSpellExists (existing, true);
 								}
@@ -499,24 +499,24 @@ namespace Modules.CaptureTheFlag
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					public void he (
-						Engine.EntitySystem.Entity @as)
+					public void OnOwnerDestroying (
+						Engine.EntitySystem.Entity entity)
 					{
 						// Forwards the destroyed entity's notification for the object held in
-						// GetETAPlusTimeToKill.
-						RemoveBuildingConstructedHandler (this.g6gtAWZr4);
+						// buildingConstructedHandler.
+						RemoveBuildingConstructedHandler (this.buildingConstructedHandler);
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					public void VRcJIsOtl (
+					public void OnSpellDestroying (
 						Engine.EntitySystem.Entity entity)
 					{
 						GameEntities.Spell spell = (GameEntities.Spell)(System.Object)entity;
-						GameEntities.MagicianUnit target = (GameEntities.MagicianUnit)this.XZ5W2OIki;
+						GameEntities.MagicianUnit target = (GameEntities.MagicianUnit)this.target;
 						System.Collections.Generic.Dictionary<GameEntities.Spell, System.Int32> spellIndices =
 							(System.Collections.Generic.Dictionary<GameEntities.Spell, System.Int32>)
-							((VI99TZbX0GFED9Jhmn8)this.SRW00KxoX).H0qGQuKGi;
+							((BuildingSpellSharing)this.owner).spellIndices;
 						System.Collections.IEnumerator entries;
 
 						// TryGetValue leaves storedIndex at 0 for an untracked spell, which takes
@@ -538,7 +538,7 @@ namespace Modules.CaptureTheFlag
 								System.Collections.Generic.KeyValuePair<GameEntities.Spell, System.Int32> entry =
 									(System.Collections.Generic.KeyValuePair<GameEntities.Spell, System.Int32>)
 									GetEnumeratorCurrent (entries);
-								if (t3SsZdLyZ (entry.Key) == t3SsZdLyZ (spell))
+								if (GetSpellType (entry.Key) == GetSpellType (spell))
 								{
 									sameTypeCount++;
 								}
@@ -550,7 +550,7 @@ namespace Modules.CaptureTheFlag
 							{
 								for (System.Int32 index = 0; index < GetSpellCount (target.Spells); index++)
 								{
-									if (t3SsZdLyZ (target.Spells[index]) == t3SsZdLyZ (spell))
+									if (GetSpellType (target.Spells[index]) == GetSpellType (spell))
 									{
 										RemoveSpellAt (target.Spells, index);
 										index--;
@@ -575,7 +575,7 @@ namespace Modules.CaptureTheFlag
 							GameEntities.Spell replacement =
 								((System.Collections.Generic.KeyValuePair<GameEntities.Spell, System.Int32>)
 								GetEnumeratorCurrent (entries)).Key;
-							if (t3SsZdLyZ (replacement) != GetEntityType (entity))
+							if (GetSpellType (replacement) != GetEntityType (entity))
 							{
 								continue;
 							}
@@ -595,34 +595,34 @@ namespace Modules.CaptureTheFlag
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					internal static System.Object H0qGQuKGi (
-						System.Object @as)
+					internal static System.Object GetIntellect (
+						System.Object unit)
 					{
-						return ((GameEntities.Unit)@as).Intellect;
+						return ((GameEntities.Unit)unit).Intellect;
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					internal static System.Object s0ySZAuGt (
-						System.Object @as)
+					internal static System.Object GetFaction (
+						System.Object intellect)
 					{
-						return ((GameEntities.Intellect)@as).Faction;
+						return ((GameEntities.Intellect)intellect).Faction;
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					internal static System.Boolean J1P8N46BN (
-						System.Object @as)
+					internal static System.Boolean GetSpellExists (
+						System.Object spell)
 					{
-						return ((GameEntities.Spell)@as).Exists;
+						return ((GameEntities.Spell)spell).Exists;
 					}
 
 					[System.Runtime.CompilerServices.MethodImpl(
 						System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-					internal static System.Object t3SsZdLyZ (
-						System.Object @as)
+					internal static System.Object GetSpellType (
+						System.Object spell)
 					{
-						return ((GameEntities.Spell)@as).Type;
+						return ((GameEntities.Spell)spell).Type;
 					}
 				}
 			}

@@ -74,69 +74,69 @@ namespace Modules.CaptureTheFlag
 			{
 				new TypeCounter( ai );
 				new PowerPlantFinder( ai );
-				new n( ai );
+				new BuilderCleanup( ai );
 				new NoMagicScope( ai );
-				new VI99TZbX0GFED9Jhmn8( ai );
+				new BuildingSpellSharing( ai );
 			}
 
-			private partial class VI99TZbX0GFED9Jhmn8
+			private partial class BuildingSpellSharing
 			{
 				/// <summary>The spells of the magician buildings that the faction constructs join the
 				/// production building's while those buildings stand.</summary>
-				public VI99TZbX0GFED9Jhmn8( CaptureTheFlagProductionBuildingAI ai )
+				public BuildingSpellSharing( CaptureTheFlagProductionBuildingAI ai )
 				{
-					H0qGQuKGi = new Dictionary<Spell, int>();
-					p scope = new p();
-					scope.SRW00KxoX = this;
-					scope.XZ5W2OIki = ai.ControlledObject;
-					scope.ZQAQFvSoJ = ai.Faction;
-					scope.g6gtAWZr4 = new SpellConstructBuilding.BuildingConstructedDelegate( scope.YiowGRsGD );
-					SpellConstructBuilding.BuildingConstructed += (SpellConstructBuilding.BuildingConstructedDelegate)scope.g6gtAWZr4;
-					ai.ControlledObject.Destroying += scope.he;
+					spellIndices = new Dictionary<Spell, int>();
+					BuildingSpellScope scope = new BuildingSpellScope();
+					scope.owner = this;
+					scope.target = ai.ControlledObject;
+					scope.faction = ai.Faction;
+					scope.buildingConstructedHandler = new SpellConstructBuilding.BuildingConstructedDelegate( scope.OnBuildingConstructed );
+					SpellConstructBuilding.BuildingConstructed += (SpellConstructBuilding.BuildingConstructedDelegate)scope.buildingConstructedHandler;
+					ai.ControlledObject.Destroying += scope.OnOwnerDestroying;
 				}
 			}
 
 			private partial class TypeCounter
 			{
 				/// <summary>The construction site each unit started last: its building type's and its own hash.</summary>
-				internal Dictionary<MapObject, Vec2i> nn0q0rLyb = new Dictionary<MapObject, Vec2i>();
+				internal Dictionary<MapObject, Vec2i> pendingSites = new Dictionary<MapObject, Vec2i>();
 
 				/// <summary>The count of the limited buildings of each type.</summary>
-				internal Dictionary<MapObjectType, int> ft = new Dictionary<MapObjectType, int>();
+				internal Dictionary<MapObjectType, int> buildingCounts = new Dictionary<MapObjectType, int>();
 
 				/// <summary>Counts the faction's buildings of the limited types and forbids the construct
 				/// spells past the limits.</summary>
 				public TypeCounter( CaptureTheFlagProductionBuildingAI ai )
 				{
 					CounterScope scope = new CounterScope();
-					scope.Zhsm7RoPt = ai.Faction;
-					scope.CEj4CPtwY = this;
-					scope.Vr6c96YhH = ai.Type;
-					scope.fy = new SpellConstructBuilding.ConstructionSiteConstructedDelegate( scope.OnBuildingConstructed );
-					scope.o7lHQwthE = new Spell.DeliverSpellPossibleDelegate( scope.OnDeliverSpellPossible );
-					scope.NZc967QbJ = new SpellConstructBuilding.ConstructionSiteConstructedDelegate( scope.OnConstructionSiteConstructed );
-					scope.FdypNEUm0 = new SpellConstructBuilding.BuildingConstructedDelegate( scope.RaiseConstructionSiteConstructed );
-					Spell.DeliverSpellPossible += (Spell.DeliverSpellPossibleDelegate)scope.o7lHQwthE;
-					SpellConstructBuilding.ConstructionSiteConstructed += (SpellConstructBuilding.ConstructionSiteConstructedDelegate)scope.NZc967QbJ;
-					SpellConstructBuilding.BuildingConstructed += (SpellConstructBuilding.BuildingConstructedDelegate)scope.FdypNEUm0;
+					scope.faction = ai.Faction;
+					scope.typeCounter = this;
+					scope.aiType = ai.Type;
+					scope.countBuildingHandler = new SpellConstructBuilding.ConstructionSiteConstructedDelegate( scope.OnBuildingConstructed );
+					scope.spellPossibleHandler = new Spell.DeliverSpellPossibleDelegate( scope.OnDeliverSpellPossible );
+					scope.siteConstructedHandler = new SpellConstructBuilding.ConstructionSiteConstructedDelegate( scope.OnConstructionSiteConstructed );
+					scope.buildingConstructedHandler = new SpellConstructBuilding.BuildingConstructedDelegate( scope.RaiseConstructionSiteConstructed );
+					Spell.DeliverSpellPossible += (Spell.DeliverSpellPossibleDelegate)scope.spellPossibleHandler;
+					SpellConstructBuilding.ConstructionSiteConstructed += (SpellConstructBuilding.ConstructionSiteConstructedDelegate)scope.siteConstructedHandler;
+					SpellConstructBuilding.BuildingConstructed += (SpellConstructBuilding.BuildingConstructedDelegate)scope.buildingConstructedHandler;
 					ai.ControlledObject.Destroying += scope.OnOwnerDestroying;
 				}
 
 				/// <summary>The name of the local player's faction.</summary>
-				internal string fv()
+				internal string GetPlayerFactionName()
 				{
 					return PlayerAvatar.Faction != null ? PlayerAvatar.Faction.Name : null;
 				}
 
 				private sealed partial class CounterScope
 				{
-					public FactionType Zhsm7RoPt;
-					public TypeCounter CEj4CPtwY;
-					public CaptureTheFlagProductionBuildingAIType Vr6c96YhH;
-					public object fy;
-					public object o7lHQwthE;
-					public object NZc967QbJ;
-					public object FdypNEUm0;
+					public FactionType faction;
+					public TypeCounter typeCounter;
+					public CaptureTheFlagProductionBuildingAIType aiType;
+					public object countBuildingHandler;
+					public object spellPossibleHandler;
+					public object siteConstructedHandler;
+					public object buildingConstructedHandler;
 				}
 			}
 

@@ -57,9 +57,9 @@ protected partial class ArtificialPlayerClass
     }
 }
 
-    private class IkUbembUdPvqNTYOZGa
+    private class PlayerSpellSharing
     {
-        public IkUbembUdPvqNTYOZGa(CaptureTheFlagProductionBuildingAI productionBuildingAI)
+        public PlayerSpellSharing(CaptureTheFlagProductionBuildingAI productionBuildingAI)
         {
          new SpellSharingSetup(productionBuildingAI); }private class SpellSharingSetup
         {
@@ -154,10 +154,10 @@ public void UpdateSharedSpells(Entity sender)
     {
         private object VRcJIsOtl;
 
-		internal class n
+		internal class BuilderCleanup
 		{
 			/// <summary>Deletes the units of the faction that construct a building.</summary>
-			public n(CaptureTheFlagProductionBuildingAI ai)
+			public BuilderCleanup(CaptureTheFlagProductionBuildingAI ai)
 			{
 				FactionCleanup cleanup = new FactionCleanup();
 				cleanup.owner = ai;

@@ -25,12 +25,12 @@ namespace Modules.CaptureTheFlag
 							return;
 						if( unit.Intellect == null )
 							return;
-						if( unit.Intellect.Faction != Zhsm7RoPt )
+						if( unit.Intellect.Faction != faction )
 							return;
 
-						TypeCounter manager = (TypeCounter)CEj4CPtwY;
+						TypeCounter manager = (TypeCounter)typeCounter;
 						CaptureTheFlagProductionBuildingAIType.EachPlayerType.LimitBuildingConstructionType limit =
-							( (CaptureTheFlagProductionBuildingAIType)Vr6c96YhH ).EachPlayer.LimitBuildingConstruction;
+							( (CaptureTheFlagProductionBuildingAIType)aiType ).EachPlayer.LimitBuildingConstruction;
 						MapObjectType buildingType = constructSpell.Type.BuildingType;
 
 						// Building types not in the list are never restricted. The first matching
@@ -47,7 +47,7 @@ namespace Modules.CaptureTheFlag
 
 							//construction site already started by this unit
 							Vec2i pending;
-							( (Dictionary<MapObject, Vec2i>)manager.nn0q0rLyb ).TryGetValue( unit, out pending );
+							( (Dictionary<MapObject, Vec2i>)manager.pendingSites ).TryGetValue( unit, out pending );
 							// TryGetValue leaves Zero when this unit has no entry, so Zero means
 							// no pending site. Component 0 is the building type's hash and
 							// component 1 is the site's hash.
@@ -72,7 +72,7 @@ namespace Modules.CaptureTheFlag
 								if( PlayerAvatar.AssociatedObject != null )
 									playerFactionName = PlayerAvatar.AssociatedObject.Faction.Name;
 								else
-									playerFactionName = manager.fv();
+									playerFactionName = manager.GetPlayerFactionName();
 								// The hook gets the type's index in LimitedBuildingTypes and
 								// whether the casting unit belongs to the player's faction, and
 								// may change limitPerType.
@@ -88,7 +88,7 @@ namespace Modules.CaptureTheFlag
 								return;
 							}
 
-							foreach( KeyValuePair<MapObjectType, int> pair in (Dictionary<MapObjectType, int>)manager.ft )
+							foreach( KeyValuePair<MapObjectType, int> pair in (Dictionary<MapObjectType, int>)manager.buildingCounts )
 							{
 								total += pair.Value;
 								// The unit's own pending site of this type raises the allowance by
@@ -117,7 +117,7 @@ namespace Modules.CaptureTheFlag
 						typeHolder.type = buildingType;
 
 						CaptureTheFlagProductionBuildingAIType.EachPlayerType.LimitBuildingConstructionType limit =
-							( (CaptureTheFlagProductionBuildingAIType)Vr6c96YhH ).EachPlayer.LimitBuildingConstruction;
+							( (CaptureTheFlagProductionBuildingAIType)aiType ).EachPlayer.LimitBuildingConstruction;
 						foreach( GameEntities.CollectionEditorType.EntityTypeCollectionItem<MapObjectType> item in limit.LimitedBuildingTypes )
 						{
 							if( item.EntityType != typeHolder.type )
@@ -129,7 +129,7 @@ namespace Modules.CaptureTheFlag
 
 							//add to production list
 							Dictionary<MapObjectType, int> productions =
-								(Dictionary<MapObjectType, int>)( (TypeCounter)CEj4CPtwY ).ft;
+								(Dictionary<MapObjectType, int>)( (TypeCounter)typeCounter ).buildingCounts;
 							// TryGetValue leaves the count at 0 for a new type, so the first
 							// building stores 1.
 							productions.TryGetValue( (MapObjectType)typeHolder.type, out counter.count );
@@ -152,13 +152,13 @@ namespace Modules.CaptureTheFlag
 
 						// The handler is built before this check, but it is only subscribed for
 						// this AI's faction.
-						if( unit.Intellect == null || unit.Intellect.Faction != Zhsm7RoPt )
+						if( unit.Intellect == null || unit.Intellect.Faction != faction )
 							return;
 
-						( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)fy )( handler.site, buildingType, handler.unit );
+						( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)countBuildingHandler )( handler.site, buildingType, handler.unit );
 
 						Dictionary<MapObject, Vec2i> spellToUnitMap =
-							(Dictionary<MapObject, Vec2i>)( (TypeCounter)CEj4CPtwY ).nn0q0rLyb;
+							(Dictionary<MapObject, Vec2i>)( (TypeCounter)typeCounter ).pendingSites;
 						spellToUnitMap.Remove( handler.unit );
 						// Remove then Add keeps a single entry per unit, so a newer site replaces
 						// the earlier one.
@@ -169,17 +169,17 @@ namespace Modules.CaptureTheFlag
 
 					public void RaiseConstructionSiteConstructed( MapObject mapObject, Unit unit )
 					{
-						if( unit.Intellect != null && unit.Intellect.Faction == Zhsm7RoPt )
-							( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)fy )( mapObject, mapObject.Type, unit );
+						if( unit.Intellect != null && unit.Intellect.Faction == faction )
+							( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)countBuildingHandler )( mapObject, mapObject.Type, unit );
 					}
 
 					public void OnOwnerDestroying( Entity entity )
 					{
 						// The handlers are detached from the static events so they stop firing
 						// once the owner is gone.
-						Spell.DeliverSpellPossible -= (Spell.DeliverSpellPossibleDelegate)o7lHQwthE;
-						SpellConstructBuilding.ConstructionSiteConstructed -= (SpellConstructBuilding.ConstructionSiteConstructedDelegate)NZc967QbJ;
-						SpellConstructBuilding.BuildingConstructed -= (SpellConstructBuilding.BuildingConstructedDelegate)FdypNEUm0;
+						Spell.DeliverSpellPossible -= (Spell.DeliverSpellPossibleDelegate)spellPossibleHandler;
+						SpellConstructBuilding.ConstructionSiteConstructed -= (SpellConstructBuilding.ConstructionSiteConstructedDelegate)siteConstructedHandler;
+						SpellConstructBuilding.BuildingConstructed -= (SpellConstructBuilding.BuildingConstructedDelegate)buildingConstructedHandler;
 					}
 
 					internal sealed class SiteDestroyingHandler
@@ -191,7 +191,7 @@ namespace Modules.CaptureTheFlag
 						public void OnSiteDestroying( Entity entity )
 						{
 							Dictionary<MapObject, Vec2i> spellToUnitMap =
-								(Dictionary<MapObject, Vec2i>)( (TypeCounter)owner.CEj4CPtwY ).nn0q0rLyb;
+								(Dictionary<MapObject, Vec2i>)( (TypeCounter)owner.typeCounter ).pendingSites;
 
 							Vec2i value;
 							spellToUnitMap.TryGetValue( unit, out value );

@@ -69,7 +69,7 @@ namespace Modules.CaptureTheFlag
 			// The handler unsubscribes itself on its first call. When the unit has already
 			// finished post-creation, the handler is invoked directly, because the event would not
 			// fire again.
-			RcIsOtblH0qQuKGis0 scope = new RcIsOtblH0qQuKGis0();
+			ControlledObjectScope scope = new ControlledObjectScope();
 			scope.owner = this;
 			scope.mapObject = controlledObject;
 			controlledObject.Destroying += scope.OnMapObjectDestroying;
