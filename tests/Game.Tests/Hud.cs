@@ -70,7 +70,7 @@ namespace Game.Tests
 
 				CtfMap.Step( Entity.TickDelta );
 				Assert.Empty( hud.soundItems );
-				List<VirtualChannel> played = ECaptureTheFlagDisplayManager.V5husgf3c0.channels;
+				List<VirtualChannel> played = ECaptureTheFlagDisplayManager.channelGroup.channels;
 				Assert.Equal( new[] { "Sounds/tone.wav", "Sounds/tone.ogg" }, played.ConvertAll( c => c.CurrentSound.Name ).GetRange( played.Count - 2, 2 ) );
 			}
 			finally

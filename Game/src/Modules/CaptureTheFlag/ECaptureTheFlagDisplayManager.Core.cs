@@ -16,7 +16,7 @@ namespace Modules.CaptureTheFlag
 	/// </summary>
 	public partial class ECaptureTheFlagDisplayManager
 	{
-		internal static ChannelGroup V5husgf3c0;
+		internal static ChannelGroup channelGroup;
 
 		SoundMapObjectCollectionItem ownFlagDropped = new SoundMapObjectCollectionItem();
 		SoundMapObjectCollectionItem enemyFlagDropped = new SoundMapObjectCollectionItem();
@@ -157,7 +157,7 @@ namespace Modules.CaptureTheFlag
 				DisplayState.GetChannelTime( channel ) < DisplayState.GetSoundLength( DisplayState.GetChannelSound( channel ) ) - DisplayState.GetSoundItemEnqueue( next ) )
 				return;
 			soundItems.RemoveAt( 0 );
-			channel = SoundWorld.Instance.SoundPlay( SoundWorld.Instance.SoundCreate( (string)DisplayState.GetItemSound( next ) ?? "", 0 ), V5husgf3c0, next.Priority, true );
+			channel = SoundWorld.Instance.SoundPlay( SoundWorld.Instance.SoundCreate( (string)DisplayState.GetItemSound( next ) ?? "", 0 ), channelGroup, next.Priority, true );
 			if( channel == null )
 				return;
 			channel.Volume = next.Volume;
@@ -287,7 +287,7 @@ namespace Modules.CaptureTheFlag
 			internal sealed partial class PostCreateState
 			{
 				/// <summary>The influence is created: its handler is no longer needed.</summary>
-				public void ar( Entity entity, bool loaded )
+				public void OnInfluencePostCreated( Entity entity, bool loaded )
 				{
 					UnsubscribePostCreated( entity, HandlerState );
 				}

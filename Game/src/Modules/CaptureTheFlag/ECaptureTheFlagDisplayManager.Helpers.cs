@@ -355,7 +355,7 @@ namespace Modules.CaptureTheFlag
 					// HandlerState holds the exact delegate instance so the same object can later
 					// be passed to the unsubscribe helper; a new delegate built from the same
 					// method would also match, but keeping one avoids relying on that.
-					state.HandlerState = new Entity.PostCreateDelegate( state.ar );
+					state.HandlerState = new Entity.PostCreateDelegate( state.OnInfluencePostCreated );
 					// The handler is attached before the IsPostCreated check so an entity that
 					// finishes post-creation between the two steps is not missed.
 					SubscribePostCreated( entity, state.HandlerState );

@@ -129,7 +129,7 @@ namespace Modules.CaptureTheFlag
 		{
 			static ChannelGroupInitializer()
 			{
-				ECaptureTheFlagDisplayManager.V5husgf3c0 = SoundWorldExtended.CreateChannelGroup( "" );
+				ECaptureTheFlagDisplayManager.channelGroup = SoundWorldExtended.CreateChannelGroup( "" );
 			}
 		}
 	}

@@ -163,8 +163,8 @@ namespace Modules.CaptureTheFlag
 
 				// Volumes are scaled only for the length of the serialization, so the stored
 				// string carries the scaled values. For example, 0.8 times 0.5 is written as 0.4.
-				manager.EnemyWon.Volume = manager.EnemyWon.Volume * V5husgf3c0.Volume;
-				manager.OwnWon.Volume = manager.OwnWon.Volume * V5husgf3c0.Volume;
+				manager.EnemyWon.Volume = manager.EnemyWon.Volume * channelGroup.Volume;
+				manager.OwnWon.Volume = manager.OwnWon.Volume * channelGroup.Volume;
 
 				volumeArray[1] = manager.EnemyWon.Serialize() + TextDecoder.DecodeBase64Unicode("KgA=") + manager.OwnWon.Serialize();
 
