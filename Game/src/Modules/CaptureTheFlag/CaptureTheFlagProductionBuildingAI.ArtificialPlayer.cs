@@ -32,18 +32,18 @@ namespace Modules.CaptureTheFlag
 			/// found the spells and flags of its production.</summary>
 			public ArtificialPlayerClass( CaptureTheFlagProductionBuildingAI owner )
 			{
-				data1 = owner;
-				data3 = new GroupWeights( owner );
-				data4 = new AttackResponder( owner );
+				this.owner = owner;
+				productionScheduler = new ProductionScheduler( owner );
+				attackResponder = new AttackResponder( owner );
 				ReturnerManager returners = new ReturnerManager();
 				returners.ai = owner;
 				returners.returnerAssets = new List<Unit>();
-				data5 = returners;
+				returnerManager = returners;
 				FlagGroupCommander flags = new FlagGroupCommander();
 				flags.owner = owner;
-				data6 = flags;
-				data7 = new BuilderCommander( owner );
-				data8 = new AttackerTracker( owner );
+				flagGroupCommander = flags;
+				builderCommander = new BuilderCommander( owner );
+				attackerTracker = new AttackerTracker( owner );
 				new MagicManagementClass( owner );
 
 				SpawnPlanner.EntityHandler planning = new SpawnPlanner.EntityHandler();
@@ -55,12 +55,12 @@ namespace Modules.CaptureTheFlag
 				owner.ControlledObject.Tick += (Entity.TickDelegate)planning.tickHandler;
 			}
 
-			public CaptureTheFlagProductionBuildingAI Owner { get { return (CaptureTheFlagProductionBuildingAI)data1; } }
+			public CaptureTheFlagProductionBuildingAI Owner { get { return (CaptureTheFlagProductionBuildingAI)owner; } }
 
 			/// <summary>The spells and flags the player produces with; null until planned.</summary>
-			UnitProduction Production { get { return (UnitProduction)data2; } }
+			UnitProduction Production { get { return (UnitProduction)production; } }
 
-			AttackerTracker AttackPlanner { get { return (AttackerTracker)data8; } }
+			AttackerTracker AttackPlanner { get { return (AttackerTracker)attackerTracker; } }
 
 			private partial class UnitProduction
 			{
@@ -137,7 +137,7 @@ namespace Modules.CaptureTheFlag
 					{
 						SpawnPlanner planner = ( (OwnerContext)context ).Planner;
 						owner.ControlledObject.Tick -= (Entity.TickDelegate)planningHandler;
-						owner.ArtificialPlayer.data2 = new UnitProduction( owner, planner.OwnFlag, planner.TargetFlag,
+						owner.ArtificialPlayer.production = new UnitProduction( owner, planner.OwnFlag, planner.TargetFlag,
 							planner.BuilderSpellIndex, planner.FastestSpellIndex, planner.SpellIndexes );
 						PlayerStep step = new PlayerStep();
 						step.player = owner.ArtificialPlayer;
@@ -206,13 +206,13 @@ namespace Modules.CaptureTheFlag
 				public object owner;
 			}
 
-			private partial class GroupWeights
+			private partial class ProductionScheduler
 			{
-				public GroupWeights( CaptureTheFlagProductionBuildingAI owner )
+				public ProductionScheduler( CaptureTheFlagProductionBuildingAI owner )
 				{
 					this.owner = owner;
-					clampedTexture = new int[ numberOfGroup, numberOfGroup ];
-					weights = new float[ numberOfGroup ];
+					producedCounts = new int[ numberOfGroup, numberOfGroup ];
+					groupPauseEnds = new float[ numberOfGroup ];
 				}
 			}
 

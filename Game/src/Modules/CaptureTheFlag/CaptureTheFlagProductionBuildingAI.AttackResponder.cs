@@ -95,9 +95,9 @@ namespace Modules.CaptureTheFlag
 
 				#region Methods
 
-				#region GetBestTarget
+				#region GetUnitOfFaction
 
-				Unit GetBestTarget( MapObject target, FactionType faction )
+				Unit GetUnitOfFaction( MapObject target, FactionType faction )
 				{
 					Unit unit = target as Unit;
 					if( unit == null || unit.Intellect == null || unit.Intellect.Faction != faction )
@@ -116,7 +116,7 @@ namespace Modules.CaptureTheFlag
 					FactionType faction = ( (Intellect)owner ).Faction;
 
 					// attacks of own units are not tracked
-					if( GetBestTarget( attacker, faction ) != null )
+					if( GetUnitOfFaction( attacker, faction ) != null )
 						return;
 
 					// An attacker already being deleted is ignored unless it holds a recorded
@@ -131,7 +131,7 @@ namespace Modules.CaptureTheFlag
 
 					// The new target counts only if it is a unit with an intellect of this
 					// player's faction; otherwise the attacker ends up untracked.
-					Unit unit = GetBestTarget( target, faction );
+					Unit unit = GetUnitOfFaction( target, faction );
 
 					if( unit != null && weapon != null && weaponMode != null )
 					{
@@ -157,13 +157,13 @@ namespace Modules.CaptureTheFlag
 					// never holds an attack that the attacker map no longer has.
 					foreach( var item in attackOrders )
 					{
-						List<AttackOrder> patientsList;
-						if( !targetOrders.TryGetValue( item.Value.Target, out patientsList ) )
+						List<AttackOrder> attacks;
+						if( !targetOrders.TryGetValue( item.Value.Target, out attacks ) )
 						{
-							patientsList = new List<AttackOrder>();
-							targetOrders.Add( item.Value.Target, patientsList );
+							attacks = new List<AttackOrder>();
+							targetOrders.Add( item.Value.Target, attacks );
 						}
-						patientsList.Add( item.Value );
+						attacks.Add( item.Value );
 					}
 				}
 

@@ -185,14 +185,14 @@ namespace Modules.CaptureTheFlag
                 }
             }
 
-            partial class GroupWeights
+            partial class ProductionScheduler
             {
                 object owner;
-                int[,] clampedTexture;
+                int[,] producedCounts;
                 static int numberOfGroup = System.Enum.GetNames(typeof(CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID)).Length;
 
-                float delay;
-                float[] weights;
+                float lastProductionTime;
+                float[] groupPauseEnds;
             }
         }
     }

@@ -6,13 +6,13 @@ namespace Modules.CaptureTheFlag {
 	using Engine.EntitySystem;
 	using Engine.MapSystem;
 	using Engine.Renderer;
-	using TheBuildingAITypeType = CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType;
+	using DifficultyType = CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType;
 	using UnitTypeType = CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType.UnitProductionType;
 	using UnitGroupID = CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.UnitGroupID;
 
 	public partial class CaptureTheFlagProductionBuildingAI : AI {
 		protected partial class ArtificialPlayerClass {
-			private partial class GroupWeights {
+			private partial class ProductionScheduler {
 
 				public void UpdateProduction() {
 					var owner = (CaptureTheFlagProductionBuildingAI)this.owner;
@@ -21,21 +21,21 @@ namespace Modules.CaptureTheFlag {
 					}
 
 					var pauseSecondsBetweenUnitProductions = 0f;
-					if( owner.Difficulty is TheBuildingAITypeType ) {
-						pauseSecondsBetweenUnitProductions = ( ( TheBuildingAITypeType )owner.Difficulty ).UnitProduction.PauseSecondsBetweenUnitProductions;
+					if( owner.Difficulty is DifficultyType ) {
+						pauseSecondsBetweenUnitProductions = ( ( DifficultyType )owner.Difficulty ).UnitProduction.PauseSecondsBetweenUnitProductions;
 					}
 					// The global pause is measured from the last successful production. The
 					// comparison is strict, so production waits until the pause has fully elapsed.
-					if( !( delay + pauseSecondsBetweenUnitProductions < Simulation.TickTime ) ) {
+					if( !( lastProductionTime + pauseSecondsBetweenUnitProductions < Simulation.TickTime ) ) {
 						return;
 					}
 
 					// The handler index must match the numeric UnitGroupID value, since the
 					// scheduled group indexes this array directly.
 					var productionHandlers = new Action<object>[ numberOfGroup ];
-					productionHandlers[ 0 ] = ClusteringProductionGroup_BuildingInvasionWithFighters;
-					productionHandlers[ 1 ] = ClusteringProductionGroup_BuildingInvasionWithShockWave;
-					productionHandlers[ 2 ] = ClusteringProductionGroup_BuildingCountered;
+					productionHandlers[ 0 ] = ProduceBuilderGroup;
+					productionHandlers[ 1 ] = ProduceCapperGroup;
+					productionHandlers[ 2 ] = ProduceFighterGroup;
 
 					var production = owner.ArtificialPlayer.Production;
 					var producibleGroups = new bool[ numberOfGroup ];
@@ -55,8 +55,8 @@ namespace Modules.CaptureTheFlag {
 					// MaxValue marks a choice that has no count limit. If no option is taken, the
 					// fighter group is scheduled with this unlimited count.
 					var scheduledCount = int.MaxValue;
-					if( owner.Difficulty is TheBuildingAITypeType ) {
-						foreach( var productionOption in ( ( TheBuildingAITypeType )owner.Difficulty ).UnitProduction.DesiredUnitGroupCounts ) {
+					if( owner.Difficulty is DifficultyType ) {
+						foreach( var productionOption in ( ( DifficultyType )owner.Difficulty ).UnitProduction.DesiredUnitGroupCounts ) {
 							// A desired count of zero means the group is always wanted, whatever
 							// its current unit count.
 							if( units[ (int)productionOption.Group ] < productionOption.Count || productionOption.Count == 0 ) {
@@ -70,8 +70,8 @@ namespace Modules.CaptureTheFlag {
 										// The produced-count table is read in both orders: [ratio
 										// group, option group] and [option group, ratio group]
 										// count different things.
-										var producedOfRatioGroup = clampedTexture[ (int)groupRatio.Group, (int)productionOption.Group ];
-										var producedOfOptionGroup = clampedTexture[ (int)productionOption.Group, (int)groupRatio.Group ];
+										var producedOfRatioGroup = producedCounts[ (int)groupRatio.Group, (int)productionOption.Group ];
+										var producedOfOptionGroup = producedCounts[ (int)productionOption.Group, (int)groupRatio.Group ];
 										if( producedOfRatioGroup == 0 && producedOfOptionGroup == 0 ) {
 											continue;
 										}
@@ -86,7 +86,7 @@ namespace Modules.CaptureTheFlag {
 										if( !( ratioBalance > 0 || ( ratioBalance == 0 && producedOfRatioGroup < producedOfOptionGroup ) ) ) {
 											continue;
 										}
-										if( !( weights[ (int)groupRatio.Group ] < Simulation.TickTime ) ) {
+										if( !( groupPauseEnds[ (int)groupRatio.Group ] < Simulation.TickTime ) ) {
 											continue;
 										}
 										if( !producibleGroups[ (int)groupRatio.Group ] ) {
@@ -99,7 +99,7 @@ namespace Modules.CaptureTheFlag {
 									// The option is kept only when its own group is off its pause.
 									// Otherwise the previous choice is restored and the next
 									// option is tried, so a later option can still win.
-									if( weights[ (int)productionOption.Group ] < Simulation.TickTime ) {
+									if( groupPauseEnds[ (int)productionOption.Group ] < Simulation.TickTime ) {
 										break;
 									}
 									scheduledGroup = unitGroupCandidate;
@@ -109,7 +109,7 @@ namespace Modules.CaptureTheFlag {
 						}
 					}
 
-					if( !( weights[ (int)scheduledGroup ] < Simulation.TickTime ) ) {
+					if( !( groupPauseEnds[ (int)scheduledGroup ] < Simulation.TickTime ) ) {
 						return;
 					}
 					// A non-positive count stops production here.
@@ -125,14 +125,14 @@ namespace Modules.CaptureTheFlag {
 						return;
 					}
 
-					delay = Simulation.TickTime;
-					if( owner.Difficulty is TheBuildingAITypeType ) {
-						foreach( var groupPause in ( ( TheBuildingAITypeType )owner.Difficulty ).UnitProduction.PauseSecondsBetweenSameUnitProduction ) {
+					lastProductionTime = Simulation.TickTime;
+					if( owner.Difficulty is DifficultyType ) {
+						foreach( var groupPause in ( ( DifficultyType )owner.Difficulty ).UnitProduction.PauseSecondsBetweenSameUnitProduction ) {
 							if( scheduledGroup == groupPause.Group ) {
 								// The same group can be scheduled again only after this time has
 								// passed. Groups with no configured pause keep their previous
 								// deadline.
-								weights[ (int)scheduledGroup ] = Simulation.TickTime + groupPause.PauseSeconds;
+								groupPauseEnds[ (int)scheduledGroup ] = Simulation.TickTime + groupPause.PauseSeconds;
 								break;
 							}
 						}
@@ -141,20 +141,20 @@ namespace Modules.CaptureTheFlag {
 					// by one, and the scheduled group's counts toward all others reset. This
 					// bookkeeping drives the ratio rules on the next call.
 					for( var i = 0; i < numberOfGroup; i++ ) {
-						clampedTexture[ i, (int)scheduledGroup ]++;
-						clampedTexture[ (int)scheduledGroup, i ] = 0;
+						producedCounts[ i, (int)scheduledGroup ]++;
+						producedCounts[ (int)scheduledGroup, i ] = 0;
 					}
 				}
 
-				private void ClusteringProductionGroup_BuildingInvasionWithFighters( object production ) {
+				private void ProduceBuilderGroup( object production ) {
 					((bool[])production)[ 0 ] = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer.Production.ProduceBuilder( null );
 				}
 
-				private void ClusteringProductionGroup_BuildingInvasionWithShockWave( object production ) {
+				private void ProduceCapperGroup( object production ) {
 					((bool[])production)[ 0 ] = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer.Production.ProduceCapper( null );
 				}
 
-				private void ClusteringProductionGroup_BuildingCountered( object production ) {
+				private void ProduceFighterGroup( object production ) {
 					var artificialPlayer = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer;
 					var attackTarget = (Unit)artificialPlayer.AttackPlanner.FindTarget();
 					// With no attacker to counter, the result stays false and nothing is produced.

@@ -32,7 +32,7 @@ namespace Modules.CaptureTheFlag
                 /// <summary>
                 /// Updates the units' orders
                 /// </summary>
-                public void OrderUpdate(List<Unit>[] prisonersOfWar)
+                public void OrderUpdate(List<Unit>[] groups)
                 {
                     Flag friendlyFlag = (Flag)ai.ArtificialPlayer.Production.OwnFlag;
                     // If the flag is missing or already back on its stand, no returners are needed
@@ -54,7 +54,7 @@ namespace Modules.CaptureTheFlag
                         returnerAssets.Clear();
 
                         List<Unit> candidates = new List<Unit>();
-                        foreach (List<Unit> units in prisonersOfWar)
+                        foreach (List<Unit> units in groups)
                         {
                             foreach (Unit unit in units)
                             {
@@ -95,17 +95,17 @@ namespace Modules.CaptureTheFlag
                                     UserDataBlock.Set(localReturner, (DeliverOrderRemainingTimeDelegate)(() => Methods.ETAPlusTimeToKill(localReturner, localBearer)));
                                     // These defaults of 1 and 4.5 apply only when the difficulty
                                     // is not the capture-the-flag difficulty type.
-                                    Single minimumChancesOfSuccessToCompelAHeroToMoveUp = 1f;
-                                    Single minimumChancesOfSuccessToCompelAHeroToMoveUp2 = 4.5f;
+                                    Single cowardice = 1f;
+                                    Single minimumChancesOfSuccess = 4.5f;
                                     if (ai.Difficulty is CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType)
                                     {
-                                        minimumChancesOfSuccessToCompelAHeroToMoveUp = ((CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType)ai.Difficulty).ReturnerManagement.Cowardice;
-                                        minimumChancesOfSuccessToCompelAHeroToMoveUp2 = ((CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType)ai.Difficulty).ReturnerManagement.MinimumChancesOfSuccess;
+                                        cowardice = ((CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType)ai.Difficulty).ReturnerManagement.Cowardice;
+                                        minimumChancesOfSuccess = ((CaptureTheFlagProductionBuildingAIType.ArtificialPlayerType.CaptureTheFlagProductionBuildingAIDifficultyType)ai.Difficulty).ReturnerManagement.MinimumChancesOfSuccess;
                                     }
                                     // Units are added in ETA order until the combined chance of
                                     // success reaches the threshold, so only as many chase the
                                     // bearer as the odds require.
-                                    if (Methods.ChancesOfSuccess(returnerAssets, bearer, minimumChancesOfSuccessToCompelAHeroToMoveUp) >= minimumChancesOfSuccessToCompelAHeroToMoveUp2) { break; }
+                                    if (Methods.ChancesOfSuccess(returnerAssets, bearer, cowardice) >= minimumChancesOfSuccess) { break; }
                                 }
                             }
                         }
@@ -128,11 +128,11 @@ namespace Modules.CaptureTheFlag
                     }
 
                     // This runs on every call, not only on re-evaluation ticks, so the units held
-                    // as returners are taken out of every prisonersOfWar list each time and are
+                    // as returners are taken out of every list of groups each time and are
                     // never handed to other tasks.
                     foreach (Unit asset in returnerAssets)
                     {
-                        foreach (List<Unit> units in prisonersOfWar)
+                        foreach (List<Unit> units in groups)
                         {
                             units.Remove(asset);
                         }

@@ -36,7 +36,7 @@ protected partial class ArtificialPlayerClass
                 building.CreateTime - Map.Instance.CreateTime + difficulty.PauseSecondsInitially > GameEntities.Simulation.TickTime )
                 return;
 
-            ((GroupWeights)owner.data3).UpdateProduction();
+            ((ProductionScheduler)owner.productionScheduler).UpdateProduction();
 
             var unitsList = new List<GameEntities.Unit>();
             foreach( var unit in owner.Production.SpawnedUnits )
@@ -47,11 +47,11 @@ protected partial class ArtificialPlayerClass
             var groups = new List<GameEntities.Unit>[1];
             groups[ 0 ] = unitsList;
 
-            ((AttackResponder)owner.data4).FireBack( groups );
-            ((AttackResponder)owner.data4).SendInterceptors( groups );
-            ((ReturnerManager)owner.data5).OrderUpdate( groups );
-            ((FlagGroupCommander)owner.data6).AssignFlagOrders( groups );
-            ((BuilderCommander)owner.data7).AssignBuilderOrders( groups );
+            ((AttackResponder)owner.attackResponder).FireBack( groups );
+            ((AttackResponder)owner.attackResponder).SendInterceptors( groups );
+            ((ReturnerManager)owner.returnerManager).OrderUpdate( groups );
+            ((FlagGroupCommander)owner.flagGroupCommander).AssignFlagOrders( groups );
+            ((BuilderCommander)owner.builderCommander).AssignBuilderOrders( groups );
             owner.AttackPlanner.AssignFighterOrders( groups );
         }
     }

@@ -50,16 +50,16 @@ namespace Modules.CaptureTheFlag
 					{
 						// Built once on first access; later changes to the index list are not
 						// reflected.
-						if( data1 == null )
+						if( unitTypes == null )
 						{
 							List<UnitType> list = new List<UnitType>();
 							list.Add( GetSpawnUnitType( builderSpellIndex ) );
 							foreach( int index in (List<int>)fighterSpellIndices )
 								list.Add( GetSpawnUnitType( index ) );
 							list.Add( GetSpawnUnitType( capperSpellIndex ) );
-							data1 = new ReadOnlyCollection<UnitType>( list );
+							unitTypes = new ReadOnlyCollection<UnitType>( list );
 						}
-						return (ReadOnlyCollection<UnitType>)data1;
+						return (ReadOnlyCollection<UnitType>)unitTypes;
 					}
 				}
 
@@ -69,14 +69,14 @@ namespace Modules.CaptureTheFlag
 					{
 						// Rebuilt when the cache is null or empty, so an empty list is recomputed
 						// on every call.
-						if( data2 == null || ( (ReadOnlyCollection<UnitType>)data2 ).Count == 0 )
+						if( intermediateUnitTypes == null || ( (ReadOnlyCollection<UnitType>)intermediateUnitTypes ).Count == 0 )
 						{
 							List<UnitType> list = new List<UnitType>();
 							foreach( int index in (List<int>)fighterSpellIndices )
 								list.Add( GetSpawnUnitType( index ) );
-							data2 = new ReadOnlyCollection<UnitType>( list );
+							intermediateUnitTypes = new ReadOnlyCollection<UnitType>( list );
 						}
-						return (ReadOnlyCollection<UnitType>)data2;
+						return (ReadOnlyCollection<UnitType>)intermediateUnitTypes;
 					}
 				}
 			}

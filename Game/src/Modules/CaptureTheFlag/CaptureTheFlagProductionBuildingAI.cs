@@ -90,14 +90,14 @@ namespace Modules.CaptureTheFlag
 
 		protected partial class ArtificialPlayerClass
 		{
-			object data1;
-			object data2;
-			object data3;
-			object data4;
-			object data5;
-			object data6;
-			object data7;
-			object data8;
+			object owner;
+			object production;
+			object productionScheduler;
+			object attackResponder;
+			object returnerManager;
+			object flagGroupCommander;
+			object builderCommander;
+			object attackerTracker;
 
 			////
 
@@ -140,8 +140,8 @@ namespace Modules.CaptureTheFlag
 				int builderSpellIndex;
 				int capperSpellIndex;
 				List<int> fighterSpellIndices;
-				object data1;
-				object data2;
+				object unitTypes;
+				object intermediateUnitTypes;
 
 				public Flag OwnFlag
 				{

@@ -78,11 +78,11 @@ namespace Modules.CaptureTheFlag
 				return;
 			if( type.Flag != null )
 			{
-				var v = (MapObject)Entities.Instance.Create( type.Flag, Map.Instance );
+				var flag = (MapObject)Entities.Instance.Create( type.Flag, Map.Instance );
 				// The flag starts at the stand's own position, before PostCreate finishes its
 				// creation.
-				v.Position = Position;
-				v.PostCreate();
+				flag.Position = Position;
+				flag.PostCreate();
 			}
 		}
 	}
