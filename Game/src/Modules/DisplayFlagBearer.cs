@@ -17,25 +17,25 @@ namespace Modules
 			{
 				// The map re-checks every tick until its game type handler exists.
 				Entity.TickDelegate tick = null;
-				tick = delegate ( Entity e2 )
+				tick = delegate ( Entity sender )
 				{
-					GameMap map = e2 as GameMap;
+					GameMap map = sender as GameMap;
 					var gameType = map.GameTypeHandler;
 					if( gameType != null )
 					{
 						// Assigned whenever a unit carries a flag, the colour ends up being the
 						// faction of the last listed flag that is not the bearer's own.
-						gameType.DeliverConditionalImage += delegate ( MapObject obj, ref string[] newTypeNames, ref ColorValue color )
+						gameType.DeliverConditionalImage += delegate ( MapObject mapObject, ref string[] newTypeNames, ref ColorValue color )
 						{
-							if( obj is Unit )
+							if( mapObject is Unit )
 							{
-								if( Modules.CaptureTheFlag.Flag.IsBearer( ( Unit )obj ) )
+								if( Modules.CaptureTheFlag.Flag.IsBearer( ( Unit )mapObject ) )
 								{
 									newTypeNames = new string[] { nameof( FlagBearer ) };
 
 									foreach( var flag in Modules.CaptureTheFlag.Flag.Flags )
 									{
-										if( flag.Faction != ( ( Unit )obj ).Faction )
+										if( flag.Faction != ( ( Unit )mapObject ).Faction )
 											color = flag.Faction.Color;
 									}
 								}
@@ -43,7 +43,7 @@ namespace Modules
 						};
 						// Unsubscribing here keeps the image handler from being added again on
 						// later ticks, so it is attached exactly once per map.
-						e2.Tick -= tick;
+						sender.Tick -= tick;
 					}
 				};
 				entity.Tick += tick;
