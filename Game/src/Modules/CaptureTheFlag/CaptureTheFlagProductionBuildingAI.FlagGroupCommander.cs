@@ -29,7 +29,7 @@ namespace Modules.CaptureTheFlag
 				{
 					// owner is cast to this AI; the plan is expected to be a FlagPlan.
 					var owner = ( CaptureTheFlagProductionBuildingAI )this.owner;
-					var plan = ( UnitProduction )( ( ArtificialPlayerClass )owner.ArtificialPlayer ).Production;
+					var plan = owner.ArtificialPlayer.Production;
 
 					//carriers of flags which don't belong to us
 					var carriers = new List<GameEntities.Unit>();

@@ -234,7 +234,7 @@ namespace Modules.CaptureTheFlag
 
 			public void OnMapObjectDestroying( Entity entity )
 			{
-				( (List<MapObject>)CaptureTheFlagProductionBuildingAI.productionBuildingsList ).Remove( mapObject );
+				CaptureTheFlagProductionBuildingAI.productionBuildingsList.Remove( mapObject );
 			}
 
 			public void OnControlledObjectPostCreated( Entity entity, bool loaded )

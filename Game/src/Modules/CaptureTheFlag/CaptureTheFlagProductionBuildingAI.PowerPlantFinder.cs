@@ -27,8 +27,8 @@ namespace Modules.CaptureTheFlag
 							// Both the count table and the counted type come from enclosing
 							// scopes, so this handler only works while those scopes stay alive and
 							// the table is shared with the code that raised the count.
-							Dictionary<Engine.MapSystem.MapObjectType, int> counts = (Dictionary<Engine.MapSystem.MapObjectType, int>)((TypeCounter)((CounterScope)owner).typeCounter).buildingCounts;
-							Engine.MapSystem.MapObjectType type = (Engine.MapSystem.MapObjectType)((TypeScope)typeHolder).type;
+							Dictionary<Engine.MapSystem.MapObjectType, int> counts = owner.typeCounter.buildingCounts;
+							Engine.MapSystem.MapObjectType type = (Engine.MapSystem.MapObjectType)typeHolder.type;
 
 							// If the type has no entry, TryGetValue yields 0, so the early return
 							// below leaves the table without an entry for it.
@@ -74,7 +74,7 @@ namespace Modules.CaptureTheFlag
 							return;
 						// The shared list stops the same plant from being subscribed to twice,
 						// which would otherwise attach a second Destroying handler to it.
-						if (((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.powerPlantsList).Contains((Engine.MapSystem.MapObject)powerPlant))
+						if (CaptureTheFlagProductionBuildingAI.powerPlantsList.Contains((Engine.MapSystem.MapObject)powerPlant))
 							return;
 
 						object target = powerPlant;
@@ -83,14 +83,14 @@ namespace Modules.CaptureTheFlag
 						if (powerPlantDestroyingHandler == null)
 							powerPlantDestroyingHandler = new Engine.EntitySystem.Entity.DestroyingDelegate(OnTrackedPowerPlantDestroying);
 						SubscribeDestroying(target, powerPlantDestroyingHandler);
-						((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.powerPlantsList).Add((Engine.MapSystem.MapObject)powerPlant);
+						CaptureTheFlagProductionBuildingAI.powerPlantsList.Add((Engine.MapSystem.MapObject)powerPlant);
 					}
 				}
 
 				[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 				private static void OnTrackedPowerPlantDestroying(Engine.EntitySystem.Entity entity)
 				{
-					((List<Engine.MapSystem.MapObject>)CaptureTheFlagProductionBuildingAI.powerPlantsList).Remove((Engine.MapSystem.MapObject)(object)entity);
+					CaptureTheFlagProductionBuildingAI.powerPlantsList.Remove((Engine.MapSystem.MapObject)entity);
 				}
 
 				[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -131,11 +131,11 @@ namespace Modules.CaptureTheFlag
 						// cost grow with the number of map objects.
 						foreach (Engine.EntitySystem.Entity child in ((Engine.EntitySystem.Entity)GetMap()).Children)
 						{
-							if (!((object)child is GameEntities.MapObjectExtended))
+							if (!(child is GameEntities.MapObjectExtended))
 								continue;
 
 							foreach (GameEntities.CollectionEditorType.EntityTypeCollectionItem<GameEntities.PropertyIDType> item in
-								((GameEntities.MapObjectExtendedType)GetObjectType((GameEntities.MapObjectExtended)(object)child)).PropertyIDs)
+								((GameEntities.MapObjectExtendedType)GetObjectType((GameEntities.MapObjectExtended)child)).PropertyIDs)
 							{
 								// The object counts as a plant only when one of its type's
 								// property IDs is exactly the configured power plant property.
@@ -145,20 +145,20 @@ namespace Modules.CaptureTheFlag
 								// A unit qualifies only if it has an intellect and belongs to the
 								// same faction as the searching entity. Objects that are not units
 								// skip these checks.
-								if ((object)child is GameEntities.Unit)
+								if (child is GameEntities.Unit)
 								{
-									if (GetIntellect((GameEntities.Unit)(object)child) == null)
+									if (GetIntellect((GameEntities.Unit)child) == null)
 										continue;
-									if (GetFaction((GameEntities.IFactioned)(object)child) != GetFaction(entityScope.entity))
+									if (GetFaction((GameEntities.IFactioned)child) != GetFaction(entityScope.entity))
 										continue;
 								}
 
-								offset = Subtract(GetPosition((Engine.MapSystem.MapObject)entityScope.entity), GetPosition((Engine.MapSystem.MapObject)(object)child));
+								offset = Subtract(GetPosition((Engine.MapSystem.MapObject)entityScope.entity), GetPosition((Engine.MapSystem.MapObject)child));
 								distance = offset.LengthFast();
 								// Objects that are not units get a 1000 penalty, so any qualifying
 								// unit closer than 1000 beats them. For example, a unit at 1200
 								// still loses to a static plant at 100, which scores 1100.
-								if (!((object)child is GameEntities.Unit))
+								if (!(child is GameEntities.Unit))
 									distance += 1000f;
 
 								// A strict comparison means that on equal distances the first
@@ -167,7 +167,7 @@ namespace Modules.CaptureTheFlag
 									continue;
 
 								bestDistance = distance;
-								finder.PowerPlant = (Engine.MapSystem.MapObject)(object)child;
+								finder.PowerPlant = (Engine.MapSystem.MapObject)child;
 							}
 						}
 

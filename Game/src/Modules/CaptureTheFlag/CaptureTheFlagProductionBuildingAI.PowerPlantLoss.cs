@@ -105,7 +105,7 @@ namespace Modules.CaptureTheFlag
 
                             //recreate the building
                             PowerPlantFinder buildingScope = (PowerPlantFinder)outer.owner;
-                            MapObject building = (MapObject)buildingScope.PowerPlant;
+                            MapObject building = buildingScope.PowerPlant;
 
                             // The replacement is built from the old building's type; only units
                             // receive the owner's faction, other map objects keep their default.
@@ -133,7 +133,7 @@ namespace Modules.CaptureTheFlag
                             CaptureTheFlagProductionBuildingAIType.EachPlayerType.PowerPlantManagementType management =
                                 ((CaptureTheFlagProductionBuildingAIType)outer.aiType).EachPlayer.PowerPlantManagement;
 
-                            InfluenceType invulnerableInfluenceType = (InfluenceType)management.InvulnerableInfluenceType;
+                            InfluenceType invulnerableInfluenceType = management.InvulnerableInfluenceType;
                             // With no influence type configured, one is looked up by a fixed name
                             // instead.
                             if (invulnerableInfluenceType == null)

@@ -512,7 +512,7 @@ namespace Modules.CaptureTheFlag
 					public void OnSpellDestroying (
 						Engine.EntitySystem.Entity entity)
 					{
-						GameEntities.Spell spell = (GameEntities.Spell)(System.Object)entity;
+						GameEntities.Spell spell = (GameEntities.Spell)entity;
 						GameEntities.MagicianUnit target = (GameEntities.MagicianUnit)this.target;
 						System.Collections.Generic.Dictionary<GameEntities.Spell, System.Int32> spellIndices =
 							(System.Collections.Generic.Dictionary<GameEntities.Spell, System.Int32>)

@@ -16,7 +16,7 @@ namespace Modules.CaptureTheFlag {
 
 				public void UpdateProduction() {
 					var owner = (CaptureTheFlagProductionBuildingAI)this.owner;
-					if( !( (CaptureTheFlagProductionBuildingAI)owner.ArtificialPlayer.Owner ).ArtificialPlayer.Production.CanProduce() ) {
+					if( !owner.ArtificialPlayer.Owner.ArtificialPlayer.Production.CanProduce() ) {
 						return;
 					}
 
@@ -156,14 +156,14 @@ namespace Modules.CaptureTheFlag {
 
 				private void ProduceFighterGroup( object production ) {
 					var artificialPlayer = ( (CaptureTheFlagProductionBuildingAI)owner ).ArtificialPlayer;
-					var attackTarget = (Unit)artificialPlayer.AttackPlanner.FindTarget();
+					var attackTarget = artificialPlayer.AttackPlanner.FindTarget();
 					// With no attacker to counter, the result stays false and nothing is produced.
 					if( attackTarget == null ) {
 						return;
 					}
 
 					// Counter-strike with the most efficient unit against the players attack unit
-					var strongestShooter = (UnitType)artificialPlayer.AttackPlanner.FindPriorityTarget( attackTarget );
+					var strongestShooter = artificialPlayer.AttackPlanner.FindPriorityTarget( attackTarget );
 
 					// A category is produced only if it matches the chosen shooter. When none
 					// matches, the result stays false.

@@ -34,7 +34,7 @@ namespace Modules.CaptureTheFlag
                 /// </summary>
                 public void OrderUpdate(List<Unit>[] groups)
                 {
-                    Flag friendlyFlag = (Flag)ai.ArtificialPlayer.Production.OwnFlag;
+                    Flag friendlyFlag = ai.ArtificialPlayer.Production.OwnFlag;
                     // If the flag is missing or already back on its stand, no returners are needed
                     // and every held unit is released.
                     if (friendlyFlag == null || friendlyFlag.FlagStand.IsFlagPresent)
@@ -64,7 +64,7 @@ namespace Modules.CaptureTheFlag
 
                         if (friendlyFlag.Bearer != null)
                         {
-                            Unit bearer = (Unit)friendlyFlag.Bearer;
+                            Unit bearer = friendlyFlag.Bearer;
                             // Sorting by arrival time at the bearer makes the earliest units the
                             // first ones considered.
                             Methods.Sort.ByETA(bearer.Position, candidates);

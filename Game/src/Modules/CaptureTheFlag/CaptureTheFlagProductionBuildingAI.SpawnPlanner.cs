@@ -41,7 +41,7 @@ namespace Modules.CaptureTheFlag
 							// Runs only while the list is empty, so the owner's spells are scanned
 							// once; GetSpellUnitType returning null drops spells that spawn no
 							// unit.
-							for (int n = 0; n < ((MagicianUnit)context.Owner.ControlledObject).Spells.Count; n++)
+							for (int n = 0; n < context.Owner.ControlledObject.Spells.Count; n++)
 							{
 								if (planner.GetSpellUnitType(n) != null)
 									planner.SpellIndexes.Add(n);

@@ -28,9 +28,9 @@ namespace Modules.CaptureTheFlag
 						if( unit.Intellect.Faction != faction )
 							return;
 
-						TypeCounter manager = (TypeCounter)typeCounter;
+						TypeCounter manager = typeCounter;
 						CaptureTheFlagProductionBuildingAIType.EachPlayerType.LimitBuildingConstructionType limit =
-							( (CaptureTheFlagProductionBuildingAIType)aiType ).EachPlayer.LimitBuildingConstruction;
+							aiType.EachPlayer.LimitBuildingConstruction;
 						MapObjectType buildingType = constructSpell.Type.BuildingType;
 
 						// Building types not in the list are never restricted. The first matching
@@ -47,7 +47,7 @@ namespace Modules.CaptureTheFlag
 
 							//construction site already started by this unit
 							Vec2i pending;
-							( (Dictionary<MapObject, Vec2i>)manager.pendingSites ).TryGetValue( unit, out pending );
+							manager.pendingSites.TryGetValue( unit, out pending );
 							// TryGetValue leaves Zero when this unit has no entry, so Zero means
 							// no pending site. Component 0 is the building type's hash and
 							// component 1 is the site's hash.
@@ -88,7 +88,7 @@ namespace Modules.CaptureTheFlag
 								return;
 							}
 
-							foreach( KeyValuePair<MapObjectType, int> pair in (Dictionary<MapObjectType, int>)manager.buildingCounts )
+							foreach( KeyValuePair<MapObjectType, int> pair in manager.buildingCounts )
 							{
 								total += pair.Value;
 								// The unit's own pending site of this type raises the allowance by
@@ -117,7 +117,7 @@ namespace Modules.CaptureTheFlag
 						typeHolder.type = buildingType;
 
 						CaptureTheFlagProductionBuildingAIType.EachPlayerType.LimitBuildingConstructionType limit =
-							( (CaptureTheFlagProductionBuildingAIType)aiType ).EachPlayer.LimitBuildingConstruction;
+							aiType.EachPlayer.LimitBuildingConstruction;
 						foreach( GameEntities.CollectionEditorType.EntityTypeCollectionItem<MapObjectType> item in limit.LimitedBuildingTypes )
 						{
 							if( item.EntityType != typeHolder.type )
@@ -129,7 +129,7 @@ namespace Modules.CaptureTheFlag
 
 							//add to production list
 							Dictionary<MapObjectType, int> productions =
-								(Dictionary<MapObjectType, int>)( (TypeCounter)typeCounter ).buildingCounts;
+								typeCounter.buildingCounts;
 							// TryGetValue leaves the count at 0 for a new type, so the first
 							// building stores 1.
 							productions.TryGetValue( (MapObjectType)typeHolder.type, out counter.count );
@@ -158,7 +158,7 @@ namespace Modules.CaptureTheFlag
 						( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)countBuildingHandler )( handler.site, buildingType, handler.unit );
 
 						Dictionary<MapObject, Vec2i> spellToUnitMap =
-							(Dictionary<MapObject, Vec2i>)( (TypeCounter)typeCounter ).pendingSites;
+							typeCounter.pendingSites;
 						spellToUnitMap.Remove( handler.unit );
 						// Remove then Add keeps a single entry per unit, so a newer site replaces
 						// the earlier one.
@@ -191,7 +191,7 @@ namespace Modules.CaptureTheFlag
 						public void OnSiteDestroying( Entity entity )
 						{
 							Dictionary<MapObject, Vec2i> spellToUnitMap =
-								(Dictionary<MapObject, Vec2i>)( (TypeCounter)owner.typeCounter ).pendingSites;
+								owner.typeCounter.pendingSites;
 
 							Vec2i value;
 							spellToUnitMap.TryGetValue( unit, out value );

@@ -21,12 +21,10 @@ namespace Modules.CaptureTheFlag
 			{
 				public bool IsSpawnSpellExists( UnitType unitType )
 				{
-					CaptureTheFlagProductionBuildingAI owner = (CaptureTheFlagProductionBuildingAI)this.owner;
 					if( owner.ControlledObject == null )
 						return false;
 
-					// Throws InvalidCastException if the controlled object is not a MagicianUnit.
-					MagicianUnit magician = (MagicianUnit)owner.ControlledObject;
+					MagicianUnit magician = owner.ControlledObject;
 					for( int n = 0; n < magician.Spells.Count; n++ )
 					{
 						SpellSpawn spellSpawn = magician.Spells[ n ] as SpellSpawn;
@@ -54,7 +52,7 @@ namespace Modules.CaptureTheFlag
 						{
 							List<UnitType> list = new List<UnitType>();
 							list.Add( GetSpawnUnitType( builderSpellIndex ) );
-							foreach( int index in (List<int>)fighterSpellIndices )
+							foreach( int index in fighterSpellIndices )
 								list.Add( GetSpawnUnitType( index ) );
 							list.Add( GetSpawnUnitType( capperSpellIndex ) );
 							unitTypes = new ReadOnlyCollection<UnitType>( list );
@@ -72,7 +70,7 @@ namespace Modules.CaptureTheFlag
 						if( intermediateUnitTypes == null || ( (ReadOnlyCollection<UnitType>)intermediateUnitTypes ).Count == 0 )
 						{
 							List<UnitType> list = new List<UnitType>();
-							foreach( int index in (List<int>)fighterSpellIndices )
+							foreach( int index in fighterSpellIndices )
 								list.Add( GetSpawnUnitType( index ) );
 							intermediateUnitTypes = new ReadOnlyCollection<UnitType>( list );
 						}
