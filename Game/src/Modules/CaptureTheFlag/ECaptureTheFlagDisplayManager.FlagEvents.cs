@@ -144,10 +144,10 @@ namespace Modules.CaptureTheFlag
 					{
 						SetControlText( standControl, stands[ i ].Caps.ToString() );
 
-						foreach( EControl ec in (EControl.ControlCollection)GetChildControls( standControl ) )
+						foreach( EControl child in (EControl.ControlCollection)GetChildControls( standControl ) )
 						{
-							if( AsImage( ec ) != null )
-								SetControlColor( ec, GetFactionColor( GetFaction( stands[ i ] ) ) );
+							if( AsImage( child ) != null )
+								SetControlColor( child, GetFactionColor( GetFaction( stands[ i ] ) ) );
 						}
 					}
 				}
@@ -163,9 +163,9 @@ namespace Modules.CaptureTheFlag
 
 					string section = TextDecoder.DecodeBase64Unicode( "RQB2AGUAbgB0AE0AZQBzAHMAYQBnAGUAcwA=" );
 
-					foreach( Flag f in Flag.Flags )
+					foreach( Flag flag in Flag.Flags )
 					{
-						if( GetFaction( f ) != GetUnitFaction( enemy ) )
+						if( GetFaction( flag ) != GetUnitFaction( enemy ) )
 							continue;
 
 						bool ownStand = Owner.PlayerUnit != null &&
@@ -184,7 +184,7 @@ namespace Modules.CaptureTheFlag
 									CarrierNameConverter( (MapObject)enemy ) ),
 									ColorConverter( (MapObject)enemy ) );
 
-							MessageSender( new object[] { GetMapObjectPosition( f ),
+							MessageSender( new object[] { GetMapObjectPosition( flag ),
 								GetCollectionMapObject( Owner.OwnFlagCapped ),
 								FactionConverter( (MapObject)enemy ) } );
 
@@ -202,7 +202,7 @@ namespace Modules.CaptureTheFlag
 									CarrierNameConverter( (MapObject)enemy ) ),
 									ColorConverter( (MapObject)enemy ) );
 
-							MessageSender( new object[] { GetMapObjectPosition( f ),
+							MessageSender( new object[] { GetMapObjectPosition( flag ),
 								GetCollectionMapObject( Owner.EnemyFlagCapped ),
 								FactionConverter( (MapObject)enemy ) } );
 

@@ -72,12 +72,12 @@ namespace Modules.CaptureTheFlag
 									((Converter<MapObject, ColorValue>)state.ColorConverter)(parent));
 							}
 
-							foreach (MapObject o in influenceLists.Second)
+							foreach (MapObject mapObject in influenceLists.Second)
 							{
 								// delete offscreen objects
-								if (o.IsSetDeleted)
+								if (mapObject.IsSetDeleted)
 									continue;
-								o.SetShouldDelete();
+								mapObject.SetShouldDelete();
 							}
 							// Clearing the list keeps a later pass from touching objects that are
 							// already being deleted.
