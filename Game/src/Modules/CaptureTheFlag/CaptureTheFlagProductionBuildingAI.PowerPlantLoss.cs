@@ -104,8 +104,8 @@ namespace Modules.CaptureTheFlag
                             }
 
                             //recreate the building
-                            PowerPlantFinder buildingScope = (PowerPlantFinder)outer.owner;
-                            MapObject building = buildingScope.PowerPlant;
+                            PowerPlantFinder finder = (PowerPlantFinder)outer.owner;
+                            MapObject building = finder.PowerPlant;
 
                             // The replacement is built from the old building's type; only units
                             // receive the owner's faction, other map objects keep their default.
@@ -163,7 +163,7 @@ namespace Modules.CaptureTheFlag
                                 }
                             }
 
-                            buildingScope.PowerPlant = null;
+                            finder.PowerPlant = null;
                             SubscribeTick(owner.entity, outer.tickHandler);
 
                             // The follow-up timer gets its value from the management settings and

@@ -128,14 +128,14 @@ namespace Modules.CaptureTheFlag
 							counter.owner = this;
 
 							//add to production list
-							Dictionary<MapObjectType, int> productions =
+							Dictionary<MapObjectType, int> counts =
 								typeCounter.buildingCounts;
 							// TryGetValue leaves the count at 0 for a new type, so the first
 							// building stores 1.
-							productions.TryGetValue( (MapObjectType)typeHolder.type, out counter.count );
-							productions.Remove( (MapObjectType)typeHolder.type );
+							counts.TryGetValue( (MapObjectType)typeHolder.type, out counter.count );
+							counts.Remove( (MapObjectType)typeHolder.type );
 							counter.count = counter.count + 1;
-							productions.Add( (MapObjectType)typeHolder.type, counter.count );
+							counts.Add( (MapObjectType)typeHolder.type, counter.count );
 
 							//subscribe building events for removing
 							building.Destroying += counter.OnEntityDestroying;
@@ -157,12 +157,12 @@ namespace Modules.CaptureTheFlag
 
 						( (SpellConstructBuilding.ConstructionSiteConstructedDelegate)countBuildingHandler )( handler.site, buildingType, handler.unit );
 
-						Dictionary<MapObject, Vec2i> spellToUnitMap =
+						Dictionary<MapObject, Vec2i> pendingSites =
 							typeCounter.pendingSites;
-						spellToUnitMap.Remove( handler.unit );
+						pendingSites.Remove( handler.unit );
 						// Remove then Add keeps a single entry per unit, so a newer site replaces
 						// the earlier one.
-						spellToUnitMap.Add( handler.unit, new Vec2i( buildingType.GetHashCode(), handler.site.GetHashCode() ) );
+						pendingSites.Add( handler.unit, new Vec2i( buildingType.GetHashCode(), handler.site.GetHashCode() ) );
 
 						handler.site.Destroying += handler.OnSiteDestroying;
 					}
@@ -190,15 +190,15 @@ namespace Modules.CaptureTheFlag
 
 						public void OnSiteDestroying( Entity entity )
 						{
-							Dictionary<MapObject, Vec2i> spellToUnitMap =
+							Dictionary<MapObject, Vec2i> pendingSites =
 								owner.typeCounter.pendingSites;
 
 							Vec2i value;
-							spellToUnitMap.TryGetValue( unit, out value );
+							pendingSites.TryGetValue( unit, out value );
 							// The entry is removed only if it still refers to this site. That way
 							// a newer site started by the same unit is not dropped.
 							if( value[ 1 ] == site.GetHashCode() )
-								spellToUnitMap.Remove( unit );
+								pendingSites.Remove( unit );
 						}
 					}
 
