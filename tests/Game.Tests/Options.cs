@@ -119,7 +119,7 @@ namespace Game.Tests
 
 			// Loaded as the browser's Load does (the scheme becomes the options' one).
 			Bind( "OptionsWindow/Options/1/Forward0", "key W" );
-			OptionsWindow.tgibYUUWvM = File.ReadAllText( mine );
+			OptionsWindow.ControlScheme = File.ReadAllText( mine );
 			Assert.Equal( new string[] { "Up" }, Input.GetBindings( "Forward", typeof( FreeCameraTypeHandler ) ) );
 
 			// Renamed: no name or a name taken keeps the name window open.

@@ -27,14 +27,14 @@ namespace GameSpecific
 				//fall back to simpler shadows when shader model 3 is not available
 				if( RenderSystem.Instance.HasShaderModel3() == false )
 				{
-					if( OptionsWindow.aaf != ShadowTechniques.None )
+					if( OptionsWindow.shadowTechnique != ShadowTechniques.None )
 					{
-						OptionsWindow.aaf = (ShadowTechniques)1;
-						OptionsWindow.gOqbdrh6DA = (Map.ShadowTextureSizes)2;
+						OptionsWindow.shadowTechnique = (ShadowTechniques)1;
+						OptionsWindow.shadowTextureSize = (Map.ShadowTextureSizes)2;
 					}
 				}
 
-				OptionsWindow.tgibYUUWvM = OptionsWindow.tgibYUUWvM;
+				OptionsWindow.ControlScheme = OptionsWindow.ControlScheme;
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace GameSpecific
 				EngineApp.Instance.Tick -= (EngineApp.TickDelegate)GTWpPT1sJ;
 
 				//saved volumes are stored as "name:volume:name:volume..."
-				string[] values = ( (string)OptionsWindow.cjsbaYukM1 ).Split( new char[] { ':' } );
+				string[] values = ( (string)OptionsWindow.volumes ).Split( new char[] { ':' } );
 				for( int n = 0; n < values.Length; n += 2 )
 				{
 					foreach( SoundWorldExtended.ChannelGroupDescription description in SoundWorldExtended.ChannelGroups )
@@ -183,7 +183,7 @@ namespace GameSpecific
 				if( GTWpPT1sJ != null )
 					owner.ShowAnimation( refresher.DetachControl );
 
-				OptionsWindow.aah = (string)ri;
+				OptionsWindow.controls = (string)ri;
 				owner.DAwy9DDL3( null, null, true );
 
 				refresher.refresh = refresher.RefreshButtons;

@@ -20,7 +20,7 @@ namespace GameSpecific
 
 					// The settings text is written before the closing animation starts, so the
 					// file exists even if the window is torn down mid-animation.
-					System.IO.File.WriteAllText(FilePath, OptionsWindow.aah);
+					System.IO.File.WriteAllText(FilePath, OptionsWindow.controls);
 					((OptionsWindow)Control.Parent.Parent).ShowAnimation(OnShowAnimationFinished);
 				}
 

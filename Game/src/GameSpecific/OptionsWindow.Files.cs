@@ -148,7 +148,7 @@ namespace GameSpecific
 				/// <summary>Writes the options window's scheme to the file; the browser shows again, on it.</summary>
 				public void pVQvRoxEw( EButton sender )
 				{
-					File.WriteAllText( (string)tq, aah );
+					File.WriteAllText( (string)tq, controls );
 					current = tq;
 					GTWpPT1sJ.DetachWindow = new ControlsFilesBrowser();
 					GTWpPT1sJ.SetShouldDetach();

@@ -28,19 +28,19 @@ namespace GameSpecific
 
 		/// <summary>How shadows are drawn, set on each map at its launch.</summary>
 		[Config( "OptionsWindow", "shadowTechnique" )]
-		static ShadowTechniques aaf = ShadowTechniques.Simple;
+		static ShadowTechniques shadowTechnique = ShadowTechniques.Simple;
 
 		[Config( "OptionsWindow", "shadowTextureSize" )]
-		static Map.ShadowTextureSizes gOqbdrh6DA = Map.ShadowTextureSizes.Size1024;
+		static Map.ShadowTextureSizes shadowTextureSize = Map.ShadowTextureSizes.Size1024;
 
 		/// <summary>The volumes of the sound channel groups, "name:volume:name:volume...": set again
 		/// at each map's launch.</summary>
 		[Config( "OptionsWindow", "volumes" )]
-		static string cjsbaYukM1;
+		static string volumes;
 
 		/// <summary>The control scheme (as the key buttons last left it, or as loaded).</summary>
 		[Config( "OptionsWindow", "controls" )]
-		static string aah;
+		static string controls;
 
 		/// <summary>The pages of the key bindings: their names and their classes' actions.</summary>
 		readonly object T33bTcGbZL;
@@ -85,12 +85,12 @@ namespace GameSpecific
 		}
 
 		/// <summary>The control scheme; set, it binds the keys it names.</summary>
-		internal static string tgibYUUWvM
+		internal static string ControlScheme
 		{
-			get { return aah; }
+			get { return controls; }
 			set
 			{
-				aah = value;
+				controls = value;
 				List<string> actions = new List<string>();
 				Dictionary<string, List<Event>> bindings = new Dictionary<string, List<Event>>();
 				foreach( string line in ( value ?? "" ).Split( '\n' ) )
@@ -118,13 +118,13 @@ namespace GameSpecific
 		/// <summary>At a map's launch: its shadows, and (at the next step, once its sounds play) the volumes.</summary>
 		static void pVQvRoxEw( GameMap map )
 		{
-			map.ShadowTechnique = aaf;
-			map.ShadowTextureSize = gOqbdrh6DA;
-			if( cjsbaYukM1 == null )
+			map.ShadowTechnique = shadowTechnique;
+			map.ShadowTextureSize = shadowTextureSize;
+			if( volumes == null )
 				return;
-			GwPWp7b1BnVwLTX2vEa volumes = new GwPWp7b1BnVwLTX2vEa();
-			volumes.GTWpPT1sJ = new EngineApp.TickDelegate( volumes.pVQvRoxEw );
-			EngineApp.Instance.Tick += (EngineApp.TickDelegate)volumes.GTWpPT1sJ;
+			GwPWp7b1BnVwLTX2vEa setter = new GwPWp7b1BnVwLTX2vEa();
+			setter.GTWpPT1sJ = new EngineApp.TickDelegate( setter.pVQvRoxEw );
+			EngineApp.Instance.Tick += (EngineApp.TickDelegate)setter.GTWpPT1sJ;
 		}
 
 		protected override void OnAttach()
@@ -148,10 +148,10 @@ namespace GameSpecific
 				AddOption( new OptionItem( "Volume" + row, description.Name, new string[] { "0%", "25%", "50%", "75%", "100%" }, (int)Math.Round( group.Volume * 4 ),
 					delegate( int choice ) { SetVolume( group, choice / 4f ); } ), row++ );
 			}
-			AddOption( new OptionItem( "Shadows", "Shadows", Enum.GetNames( typeof( ShadowTechniques ) ), (int)aaf,
-				delegate( int choice ) { aaf = (ShadowTechniques)choice; } ), row++ );
-			AddOption( new OptionItem( "ShadowTextureSize", "Shadow texture size", Enum.GetNames( typeof( Map.ShadowTextureSizes ) ), (int)gOqbdrh6DA,
-				delegate( int choice ) { gOqbdrh6DA = (Map.ShadowTextureSizes)choice; } ), row++ );
+			AddOption( new OptionItem( "Shadows", "Shadows", Enum.GetNames( typeof( ShadowTechniques ) ), (int)shadowTechnique,
+				delegate( int choice ) { shadowTechnique = (ShadowTechniques)choice; } ), row++ );
+			AddOption( new OptionItem( "ShadowTextureSize", "Shadow texture size", Enum.GetNames( typeof( Map.ShadowTextureSizes ) ), (int)shadowTextureSize,
+				delegate( int choice ) { shadowTextureSize = (Map.ShadowTextureSizes)choice; } ), row++ );
 
 			v pages = new v();
 			pages.e5pqlnnQf = this;
@@ -203,10 +203,10 @@ namespace GameSpecific
 		static void SetVolume( ChannelGroup group, float volume )
 		{
 			group.Volume = volume;
-			StringBuilder volumes = new StringBuilder();
+			StringBuilder text = new StringBuilder();
 			foreach( SoundWorldExtended.ChannelGroupDescription description in SoundWorldExtended.ChannelGroups )
-				volumes.Append( volumes.Length == 0 ? "" : ":" ).Append( description.Name ).Append( ':' ).Append( description.ChannelGroup.Volume );
-			cjsbaYukM1 = volumes.ToString();
+				text.Append( text.Length == 0 ? "" : ":" ).Append( description.Name ).Append( ':' ).Append( description.ChannelGroup.Volume );
+			volumes = text.ToString();
 		}
 
 		/// <summary>Brings the window back in place after <see cref="DefaultMenuWindow.ShowAnimation"/> took it out.</summary>
@@ -259,7 +259,7 @@ namespace GameSpecific
 		void DAwy9DDL3( psvTlMbT8snRModG9nh sender, Event binding, bool apply )
 		{
 			if( apply )
-				tgibYUUWvM = aah;
+				ControlScheme = controls;
 			StringBuilder scheme = new StringBuilder();
 			foreach( Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> page in (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)T33bTcGbZL )
 			{
@@ -274,7 +274,7 @@ namespace GameSpecific
 					}
 				}
 			}
-			aah = scheme.ToString();
+			controls = scheme.ToString();
 		}
 
 		/// <summary>Keeps the scheme, then goes on.</summary>
