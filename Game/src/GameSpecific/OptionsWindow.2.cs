@@ -38,40 +38,40 @@ namespace GameSpecific
 			}
 		}
 
-		private partial class psvTlMbT8snRModG9nh : EButton
+		private partial class KeyButton : EButton
 		{
-			private static object rv;
-			private object MZwv7MYYWV;
-			private readonly object Ua2vCXSYsI;
-			private readonly object c0ivTVP7ei;
-			private readonly Type dHCvPLmu7X;
-			private readonly int ggjvqg8lQO;
-			private static object blZv6jEgdp;
+			private static object capturingButton;
+			private object currentBinding;
+			private readonly object action;
+			private readonly object value;
+			private readonly Type owner;
+			private readonly int bindingIndex;
+			private static object bindingChange;
 
 			public override bool CanFocus
 			{
 				get
 				{
-					return rv != null;
+					return capturingButton != null;
 				}
 			}
 
-			public GameEntities.Input.Event d8DvM64L0s()
+			public GameEntities.Input.Event GetBinding()
 			{
-				return (GameEntities.Input.Event)MZwv7MYYWV;
+				return (GameEntities.Input.Event)currentBinding;
 			}
 
-			public static event hpZpCeblwQmvTOatVGM aaj
+			public static event BindingChangeDelegate BindingChange
 			{
 				[MethodImpl( MethodImplOptions.Synchronized )]
 				add
 				{
-					blZv6jEgdp = (hpZpCeblwQmvTOatVGM)Tw8sRLpgT( blZv6jEgdp, value );
+					bindingChange = (BindingChangeDelegate)CombineHandlers( bindingChange, value );
 				}
 				[MethodImpl( MethodImplOptions.Synchronized )]
 				remove
 				{
-					blZv6jEgdp = (hpZpCeblwQmvTOatVGM)rw( blZv6jEgdp, value );
+					bindingChange = (BindingChangeDelegate)RemoveHandler( bindingChange, value );
 				}
 			}
 		}
@@ -83,7 +83,7 @@ namespace GameSpecific
 			public readonly object wdmfRae3m;
 			public object iULRObjyy;
 			public readonly uint pVQvRoxEw = uint.MaxValue;
-			public readonly object OuxOy6S1b = new List<psvTlMbT8snRModG9nh>();
+			public readonly object OuxOy6S1b = new List<KeyButton>();
 
 			public lQVnekbU0B4PVoMRb0Q( uint group, ReadOnlyCollection<uint> excludeGroups, Type owner, ReadOnlyCollection<string> methods )
 			{
@@ -210,7 +210,7 @@ namespace GameSpecific
 
 				public void RefreshButtons( EControl control )
 				{
-					psvTlMbT8snRModG9nh button = control as psvTlMbT8snRModG9nh;
+					KeyButton button = control as KeyButton;
 					if( button != null )
 						button.UpdateControls();
 

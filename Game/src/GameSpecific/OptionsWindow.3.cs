@@ -19,25 +19,25 @@ namespace GameSpecific
 {
     public partial class OptionsWindow : DefaultMenuWindow
     {
-        partial class psvTlMbT8snRModG9nh : Engine.UISystem.EButton
+        partial class KeyButton : Engine.UISystem.EButton
         {
             public void UpdateControls()
             {
                 ReadOnlyCollection<Event> bindings = Array.AsReadOnly(new Event[0]);
-                ReadOnlyCollection<string> strings = Input.GetBindings((string)Ua2vCXSYsI, dHCvPLmu7X, (string)c0ivTVP7ei, out bindings);
+                ReadOnlyCollection<string> strings = Input.GetBindings((string)action, owner, (string)value, out bindings);
 
-                if (ggjvqg8lQO < strings.Count && strings[ggjvqg8lQO] != "")
-                    Text = strings[ggjvqg8lQO];
+                if (bindingIndex < strings.Count && strings[bindingIndex] != "")
+                    Text = strings[bindingIndex];
                 else
                     Text = LanguageManager.Instance.Translate("OptionsWindow.Free", Event.CustomEventTypes.None.ToString());
 
-                if (ggjvqg8lQO < bindings.Count)
-                    MZwv7MYYWV = bindings[ggjvqg8lQO];
+                if (bindingIndex < bindings.Count)
+                    currentBinding = bindings[bindingIndex];
                 else
-                    MZwv7MYYWV = new Event(typeof(Event.CustomEventTypes), 0, (string)c0ivTVP7ei);
+                    currentBinding = new Event(typeof(Event.CustomEventTypes), 0, (string)value);
 
-                if (blZv6jEgdp != null)
-                    ZkiYGm5PJ(blZv6jEgdp, this, d8DvM64L0s());
+                if (bindingChange != null)
+                    RaiseBindingChange(bindingChange, this, GetBinding());
             }
 
             protected override void OnAttach()
@@ -49,25 +49,25 @@ namespace GameSpecific
             protected override void OnDetach()
             {
                 base.OnDetach();
-                if (rv == (object)this)
-                    rv = null;
+                if (capturingButton == (object)this)
+                    capturingButton = null;
             }
 
             protected override bool OnMouseDown(EMouseButtons button)
             {
                 var ret = base.OnMouseDown(button);
-                AddButtonValue(new Event(typeof(Event.CustomEventTypes), (int)rz(button)));
+                AddButtonValue(new Event(typeof(Event.CustomEventTypes), (int)ToCustomEventType(button)));
 
                 //begin key capture
                 if (button == EMouseButtons.Left)
                 {
-                    Rect rectangle = PmyjsgqNS(sa(this), true);
-                    if (rectangle.IsContainsPoint(ok5WoUJ9R(iqSo0NQTJ())))
+                    Rect rectangle = CorrectRectangle(ScreenRectangleOf(this), true);
+                    if (rectangle.IsContainsPoint(GetMousePosition(GetEngineApp())))
                     {
-                        if (rv != null)
-                            p1k3hwVkj(rv, false);
-                        A3OXsw9lh(this, true);
-                        rv = this;
+                        if (capturingButton != null)
+                            SetCapturing(capturingButton, false);
+                        SetCapturing(this, true);
+                        capturingButton = this;
                     }
                 }
 
@@ -83,7 +83,7 @@ namespace GameSpecific
 
             protected override bool OnKeyDown(KeyEvent e)
             {
-                var ret = base.OnKeyDown(e) || rv == (object)this;
+                var ret = base.OnKeyDown(e) || capturingButton == (object)this;
 
                 AddButtonValue(new Event(typeof(EKeys), (int)e.Key));
 
@@ -92,7 +92,7 @@ namespace GameSpecific
 
             void AddButtonValue(Event e)
             {
-                if (rv != (object)this)
+                if (capturingButton != (object)this)
                     return;
 
                 //end key capture
@@ -107,120 +107,120 @@ namespace GameSpecific
                 {
                     //add event
                     ReadOnlyCollection<Event> bindings = null;
-                    Input.GetBindings((string)Ua2vCXSYsI, dHCvPLmu7X, (string)c0ivTVP7ei, out bindings);
+                    Input.GetBindings((string)action, owner, (string)value, out bindings);
 
                     var newBindings = new List<Event>();
                     foreach (var binding in bindings)
                         newBindings.Add(binding);
-                    while (ggjvqg8lQO >= newBindings.Count)
-                        newBindings.Add(new Event(typeof(Event.CustomEventTypes), 0, (string)c0ivTVP7ei));
+                    while (bindingIndex >= newBindings.Count)
+                        newBindings.Add(new Event(typeof(Event.CustomEventTypes), 0, (string)value));
 
                     //equals bindings, replace it
                     for (int index = 0; index < newBindings.Count; index++)
                     {
                         if (newBindings[index].Type == e.Type && newBindings[index].Code == e.Code)
-                            newBindings[index] = new Event(typeof(Event.CustomEventTypes), 0, newBindings[ggjvqg8lQO].Value);
+                            newBindings[index] = new Event(typeof(Event.CustomEventTypes), 0, newBindings[bindingIndex].Value);
                     }
-                    newBindings[ggjvqg8lQO] = new Event(e.Type, e.Code, newBindings[ggjvqg8lQO].Value);
+                    newBindings[bindingIndex] = new Event(e.Type, e.Code, newBindings[bindingIndex].Value);
 
-                    bool changed = Input.SetBindings((string)Ua2vCXSYsI, dHCvPLmu7X, newBindings.AsReadOnly());
+                    bool changed = Input.SetBindings((string)action, owner, newBindings.AsReadOnly());
 
                     bindings = Array.AsReadOnly(new Event[0]);
-                    ReadOnlyCollection<string> strings = Input.GetBindings((string)Ua2vCXSYsI, dHCvPLmu7X, (string)c0ivTVP7ei, out bindings);
+                    ReadOnlyCollection<string> strings = Input.GetBindings((string)action, owner, (string)value, out bindings);
 
                     if (changed)
                     {
                         foreach (var control in Parent.Controls)
                         {
-                            var eButton = control as psvTlMbT8snRModG9nh;
+                            var eButton = control as KeyButton;
                             if (eButton == null || eButton == this)
                                 continue;
-                            if ((string)eButton.Ua2vCXSYsI != (string)Ua2vCXSYsI)
+                            if ((string)eButton.action != (string)action)
                                 continue;
-                            if (eButton.dHCvPLmu7X != dHCvPLmu7X)
+                            if (eButton.owner != owner)
                                 continue;
-                            if ((string)eButton.c0ivTVP7ei != (string)c0ivTVP7ei)
+                            if ((string)eButton.value != (string)value)
                                 continue;
 
-                            if (eButton.ggjvqg8lQO < bindings.Count)
+                            if (eButton.bindingIndex < bindings.Count)
                             {
-                                var oldValue = (Event)eButton.MZwv7MYYWV;
-                                var newValue = bindings[eButton.ggjvqg8lQO];
+                                var oldValue = (Event)eButton.currentBinding;
+                                var newValue = bindings[eButton.bindingIndex];
                                 bool buttonChanged = oldValue.Type != newValue.Type
                                     || oldValue.Code != newValue.Code
-                                    || klHtxXXSY(oldValue.Value, newValue.Value);
+                                    || Differ(oldValue.Value, newValue.Value);
                                 if (buttonChanged)
                                 {
-                                    eButton.MZwv7MYYWV = newValue;
-                                    if (blZv6jEgdp != null)
-                                        ZkiYGm5PJ(blZv6jEgdp, eButton, TtsBwNF0E(eButton));
+                                    eButton.currentBinding = newValue;
+                                    if (bindingChange != null)
+                                        RaiseBindingChange(bindingChange, eButton, GetBindingOf(eButton));
                                 }
                             }
 
-                            if (eButton.ggjvqg8lQO < strings.Count)
-                                eButton.Text = strings[eButton.ggjvqg8lQO];
+                            if (eButton.bindingIndex < strings.Count)
+                                eButton.Text = strings[eButton.bindingIndex];
                         }
                     }
 
-                    if (ggjvqg8lQO < bindings.Count)
+                    if (bindingIndex < bindings.Count)
                     {
-                        MZwv7MYYWV = bindings[ggjvqg8lQO];
-                        if (blZv6jEgdp != null)
-                            ZkiYGm5PJ(blZv6jEgdp, this, d8DvM64L0s());
+                        currentBinding = bindings[bindingIndex];
+                        if (bindingChange != null)
+                            RaiseBindingChange(bindingChange, this, GetBinding());
                     }
 
-                    if (ggjvqg8lQO < strings.Count)
-                        Text = strings[ggjvqg8lQO];
+                    if (bindingIndex < strings.Count)
+                        Text = strings[bindingIndex];
                 }
 
-                A3OXsw9lh(this, false);
-                rv = null;
+                SetCapturing(this, false);
+                capturingButton = null;
             }
 
             public void DetachCapture()
             {
-                if (rv != null)
-                    p1k3hwVkj(rv, false);
-                rv = this;
+                if (capturingButton != null)
+                    SetCapturing(capturingButton, false);
+                capturingButton = this;
 
-                AddButtonValue(new Event(typeof(Event.CustomEventTypes), 0, (string)c0ivTVP7ei));
+                AddButtonValue(new Event(typeof(Event.CustomEventTypes), 0, (string)value));
             }
 
             public void CopyFromTemplate(EControl source)
             {
-                QUhlx4QYJ(this, sc(source));
-                UEoLFpC9s(this, NBQKrNipo(source));
-                bZBMPcI7q(this, H3e898IRf(source));
-                yFZUq7RDb(this, wgaSCw1xY(source));
-                XOdi6LFst(this, ZmOGMsfTp(source));
-                MvhQ8M8YY(this, yFJn6E23I(source));
-                fHYCjYLw9(this, HEw77lOQr(source));
-                se(this, sd(source));
-                sf(this, e5pqlnnQf(source));
-                N8E5QW9N5(this, EiVhNlWT5(source));
-                b4UrV4K11(this, sg(source));
-                iZNAcgbuS(this, cidmGRICj(source));
-                sh(this, ZluzrodVB(source));
-                si(this, TIEvvUC3yy(source));
-                bHqvfR7mvg(this, dmxvJH9rMS(source));
+                SetName(this, GetName(source));
+                SetPosition(this, GetPosition(source));
+                SetSize(this, GetSize(source));
+                SetHorizontalAlign(this, GetHorizontalAlign(source));
+                SetVerticalAlign(this, GetVerticalAlign(source));
+                SetBackTexture(this, GetBackTexture(source));
+                SetBackTextureTile(this, GetBackTextureTile(source));
+                SetBackTextureCoord(this, GetBackTextureCoord(source));
+                SetSizeByBackTexture(this, GetSizeByBackTexture(source));
+                SetTopMost(this, GetTopMost(source));
+                SetVisible(this, GetVisible(source));
+                SetEnable(this, GetEnable(source));
+                SetBackColor(this, GetBackColor(source));
+                SetColorMultiplier(this, GetColorMultiplier(source));
+                SetMouseCover(this, GetMouseCover(source));
                 yLJvOVleX2(this, NdSvRl3NG2(source));
                 n75v2RQuTf(this, bK4vsDCpt6(source));
                 sj(this, vvfvyVuYBi(source));
                 ncHv1KLFeY(this, sk(source));
-                Text = sl(source);
+                Text = GetText(source);
                 YCvve9ViM4(this, kmav4Y55DU(source));
                 qSavYu9JSr(this, VrYv9q71B3(source));
                 sm(this, K76vk9yMpC(source));
                 sn(this, bnyvxBSAAZ(source));
 
                 foreach (var child in source.Controls)
-                    qABvjsVQaV(Controls, (EControl)VBbvdTDt9y(child));
+                    AddControl(Controls, (EControl)CloneControl(child));
 
                 var sourceButton = source as Engine.UISystem.EButton;
                 if (sourceButton == null)
                     return;
 
-                A3OXsw9lh(this, Sm6voV72kC(sourceButton));
+                SetCapturing(this, IsFocused(sourceButton));
                 Z2ev3E3gDA(this, JDbvWtyFLE(sourceButton));
                 h3GvVLxYwN(this, so(sourceButton));
 

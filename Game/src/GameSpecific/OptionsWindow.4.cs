@@ -10,7 +10,7 @@ namespace GameSpecific
 	{
         #region Nested taypes
 
-		private partial class ControlConfiguration : psvTlMbT8snRModG9nh
+		private partial class ControlConfiguration : KeyButton
 		{
 		}
 

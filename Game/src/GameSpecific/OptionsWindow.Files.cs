@@ -32,7 +32,7 @@ namespace GameSpecific
 			/// <summary>The options window stops waiting for a key.</summary>
 			static void klHtxXXSY( OptionsWindow owner )
 			{
-				psvTlMbT8snRModG9nh.StopCapture();
+				KeyButton.StopCapture();
 			}
 
 			/// <summary>Loads the scheme of the file into the options window, closing the browser.</summary>

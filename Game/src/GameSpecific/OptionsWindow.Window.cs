@@ -177,7 +177,7 @@ namespace GameSpecific
 
 		protected override void OnDetach()
 		{
-			psvTlMbT8snRModG9nh.aaj -= pt;
+			KeyButton.BindingChange -= pt;
 			base.OnDetach();
 		}
 
@@ -235,12 +235,12 @@ namespace GameSpecific
 					page.Controls.Add( label );
 					for( int n = 0; n < 2; n++ )
 					{
-						psvTlMbT8snRModG9nh button = new psvTlMbT8snRModG9nh( action, binding.aaVJSsRwQ, "", n );
+						KeyButton button = new KeyButton( action, binding.aaVJSsRwQ, "", n );
 						button.Name = action + n;
 						button.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 380 + 180 * n, 160 + 40 * row ) );
 						button.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 160, 32 ) );
 						page.Controls.Add( button );
-						( (List<psvTlMbT8snRModG9nh>)binding.OuxOy6S1b ).Add( button );
+						( (List<KeyButton>)binding.OuxOy6S1b ).Add( button );
 					}
 					row++;
 				}
@@ -249,14 +249,14 @@ namespace GameSpecific
 		}
 
 		/// <summary>A key button's binding changed (none: any).</summary>
-		void pt( psvTlMbT8snRModG9nh sender, Event binding )
+		void pt( KeyButton sender, Event binding )
 		{
 			DAwy9DDL3( sender, binding, false );
 		}
 
 		/// <summary>Keeps the control scheme with the bindings of the pages' actions; applying, binds the
 		/// scheme's keys first.</summary>
-		void DAwy9DDL3( psvTlMbT8snRModG9nh sender, Event binding, bool apply )
+		void DAwy9DDL3( KeyButton sender, Event binding, bool apply )
 		{
 			if( apply )
 				ControlScheme = controls;
@@ -315,79 +315,79 @@ namespace GameSpecific
 			}
 		}
 
-		partial class psvTlMbT8snRModG9nh
+		partial class KeyButton
 		{
-			public delegate void hpZpCeblwQmvTOatVGM( psvTlMbT8snRModG9nh sender, Event binding );
+			public delegate void BindingChangeDelegate( KeyButton sender, Event binding );
 
-			public psvTlMbT8snRModG9nh( string action, Type owner, string value, int index )
+			public KeyButton( string action, Type owner, string value, int index )
 			{
-				Ua2vCXSYsI = action;
-				dHCvPLmu7X = owner;
-				c0ivTVP7ei = value;
-				ggjvqg8lQO = index;
+				this.action = action;
+				this.owner = owner;
+				this.value = value;
+				bindingIndex = index;
 			}
 
-			public psvTlMbT8snRModG9nh()
+			public KeyButton()
 			{
 			}
 
 			/// <summary>No button waits for its key any more.</summary>
 			public static void StopCapture()
 			{
-				if( rv != null )
-					p1k3hwVkj( rv, false );
-				rv = null;
+				if( capturingButton != null )
+					SetCapturing( capturingButton, false );
+				capturingButton = null;
 			}
 
-			static Delegate Tw8sRLpgT( object a, Delegate b ) { return Delegate.Combine( (Delegate)a, b ); }
-			static Delegate rw( object a, Delegate b ) { return Delegate.Remove( (Delegate)a, b ); }
-			static void ZkiYGm5PJ( object handler, psvTlMbT8snRModG9nh button, Event binding ) { ( (hpZpCeblwQmvTOatVGM)handler )( button, binding ); }
-			static Event TtsBwNF0E( psvTlMbT8snRModG9nh button ) { return button.d8DvM64L0s(); }
-			static bool klHtxXXSY( string a, string b ) { return a != b; }
-			static Event.CustomEventTypes rz( EMouseButtons button ) { return button == EMouseButtons.Left ? Event.CustomEventTypes.LeftButton : button == EMouseButtons.Right ? Event.CustomEventTypes.RightButton : Event.CustomEventTypes.MiddleButton; }
-			static Rect PmyjsgqNS( Rect rect, bool forward ) { return AspectRatio.Correct( rect, forward ); }
-			static Rect sa( EControl control ) { return control.GetScreenRectangle(); }
-			static EngineApp iqSo0NQTJ() { return EngineApp.Instance; }
-			static Vec2 ok5WoUJ9R( EngineApp app ) { return app.MousePosition; }
+			static Delegate CombineHandlers( object a, Delegate b ) { return Delegate.Combine( (Delegate)a, b ); }
+			static Delegate RemoveHandler( object a, Delegate b ) { return Delegate.Remove( (Delegate)a, b ); }
+			static void RaiseBindingChange( object handler, KeyButton button, Event binding ) { ( (BindingChangeDelegate)handler )( button, binding ); }
+			static Event GetBindingOf( KeyButton button ) { return button.GetBinding(); }
+			static bool Differ( string a, string b ) { return a != b; }
+			static Event.CustomEventTypes ToCustomEventType( EMouseButtons button ) { return button == EMouseButtons.Left ? Event.CustomEventTypes.LeftButton : button == EMouseButtons.Right ? Event.CustomEventTypes.RightButton : Event.CustomEventTypes.MiddleButton; }
+			static Rect CorrectRectangle( Rect rect, bool forward ) { return AspectRatio.Correct( rect, forward ); }
+			static Rect ScreenRectangleOf( EControl control ) { return control.GetScreenRectangle(); }
+			static EngineApp GetEngineApp() { return EngineApp.Instance; }
+			static Vec2 GetMousePosition( EngineApp app ) { return app.MousePosition; }
 			// A button waiting for its key has the focus.
-			static void A3OXsw9lh( Engine.UISystem.EButton button, bool capturing ) { if( capturing ) button.Focus(); else button.Unfocus(); }
-			static bool Sm6voV72kC( Engine.UISystem.EButton button ) { return button.Focused; }
-			static void p1k3hwVkj( object button, bool capturing ) { A3OXsw9lh( (Engine.UISystem.EButton)button, capturing ); }
+			static void SetCapturing( Engine.UISystem.EButton button, bool capturing ) { if( capturing ) button.Focus(); else button.Unfocus(); }
+			static bool IsFocused( Engine.UISystem.EButton button ) { return button.Focused; }
+			static void SetCapturing( object button, bool capturing ) { SetCapturing( (Engine.UISystem.EButton)button, capturing ); }
 
 			// CopyFromTemplate: the template's settings, one a pair.
-			static void QUhlx4QYJ( EControl c, string v ) { c.Name = v; }
-			static string sc( EControl c ) { return c.Name; }
-			static void UEoLFpC9s( EControl c, ScaleValue v ) { c.Position = v; }
-			static ScaleValue NBQKrNipo( EControl c ) { return c.Position; }
-			static void bZBMPcI7q( EControl c, ScaleValue v ) { c.Size = v; }
-			static ScaleValue H3e898IRf( EControl c ) { return c.Size; }
-			static void yFZUq7RDb( EControl c, HorizontalAlign v ) { c.HorizontalAlign = v; }
-			static HorizontalAlign wgaSCw1xY( EControl c ) { return c.HorizontalAlign; }
-			static void XOdi6LFst( EControl c, VerticalAlign v ) { c.VerticalAlign = v; }
-			static VerticalAlign ZmOGMsfTp( EControl c ) { return c.VerticalAlign; }
-			static void MvhQ8M8YY( EControl c, Texture v ) { c.BackTexture = v; }
-			static Texture yFJn6E23I( EControl c ) { return c.BackTexture; }
-			static void fHYCjYLw9( EControl c, bool v ) { c.BackTextureTile = v; }
-			static bool HEw77lOQr( EControl c ) { return c.BackTextureTile; }
-			static void se( EControl c, Rect v ) { c.BackTextureCoord = v; }
-			static Rect sd( EControl c ) { return c.BackTextureCoord; }
-			static void sf( EControl c, bool v ) { c.SizeByBackTexture = v; }
-			static bool e5pqlnnQf( EControl c ) { return c.SizeByBackTexture; }
-			static void N8E5QW9N5( EControl c, bool v ) { c.TopMost = v; }
-			static bool EiVhNlWT5( EControl c ) { return c.TopMost; }
-			static void b4UrV4K11( EControl c, bool v ) { c.Visible = v; }
-			static bool sg( EControl c ) { return c.Visible; }
-			static void iZNAcgbuS( EControl c, bool v ) { c.Enable = v; }
-			static bool cidmGRICj( EControl c ) { return c.Enable; }
-			static void sh( EControl c, ColorValue v ) { c.BackColor = v; }
-			static ColorValue ZluzrodVB( EControl c ) { return c.BackColor; }
-			static void si( EControl c, ColorValue v ) { c.ColorMultiplier = v; }
-			static ColorValue TIEvvUC3yy( EControl c ) { return c.ColorMultiplier; }
-			static void bHqvfR7mvg( EControl c, bool v ) { c.MouseCover = v; }
-			static bool dmxvJH9rMS( EControl c ) { return c.MouseCover; }
-			static string sl( EControl c ) { return c.Text; }
-			static void qABvjsVQaV( ControlCollection controls, EControl control ) { controls.Add( control ); }
-			static object VBbvdTDt9y( EControl control ) { return control.Clone(); }
+			static void SetName( EControl c, string v ) { c.Name = v; }
+			static string GetName( EControl c ) { return c.Name; }
+			static void SetPosition( EControl c, ScaleValue v ) { c.Position = v; }
+			static ScaleValue GetPosition( EControl c ) { return c.Position; }
+			static void SetSize( EControl c, ScaleValue v ) { c.Size = v; }
+			static ScaleValue GetSize( EControl c ) { return c.Size; }
+			static void SetHorizontalAlign( EControl c, HorizontalAlign v ) { c.HorizontalAlign = v; }
+			static HorizontalAlign GetHorizontalAlign( EControl c ) { return c.HorizontalAlign; }
+			static void SetVerticalAlign( EControl c, VerticalAlign v ) { c.VerticalAlign = v; }
+			static VerticalAlign GetVerticalAlign( EControl c ) { return c.VerticalAlign; }
+			static void SetBackTexture( EControl c, Texture v ) { c.BackTexture = v; }
+			static Texture GetBackTexture( EControl c ) { return c.BackTexture; }
+			static void SetBackTextureTile( EControl c, bool v ) { c.BackTextureTile = v; }
+			static bool GetBackTextureTile( EControl c ) { return c.BackTextureTile; }
+			static void SetBackTextureCoord( EControl c, Rect v ) { c.BackTextureCoord = v; }
+			static Rect GetBackTextureCoord( EControl c ) { return c.BackTextureCoord; }
+			static void SetSizeByBackTexture( EControl c, bool v ) { c.SizeByBackTexture = v; }
+			static bool GetSizeByBackTexture( EControl c ) { return c.SizeByBackTexture; }
+			static void SetTopMost( EControl c, bool v ) { c.TopMost = v; }
+			static bool GetTopMost( EControl c ) { return c.TopMost; }
+			static void SetVisible( EControl c, bool v ) { c.Visible = v; }
+			static bool GetVisible( EControl c ) { return c.Visible; }
+			static void SetEnable( EControl c, bool v ) { c.Enable = v; }
+			static bool GetEnable( EControl c ) { return c.Enable; }
+			static void SetBackColor( EControl c, ColorValue v ) { c.BackColor = v; }
+			static ColorValue GetBackColor( EControl c ) { return c.BackColor; }
+			static void SetColorMultiplier( EControl c, ColorValue v ) { c.ColorMultiplier = v; }
+			static ColorValue GetColorMultiplier( EControl c ) { return c.ColorMultiplier; }
+			static void SetMouseCover( EControl c, bool v ) { c.MouseCover = v; }
+			static bool GetMouseCover( EControl c ) { return c.MouseCover; }
+			static string GetText( EControl c ) { return c.Text; }
+			static void AddControl( ControlCollection controls, EControl control ) { controls.Add( control ); }
+			static object CloneControl( EControl control ) { return control.Clone(); }
 			// The template's settings and state controls that the stand-in's controls do not have:
 			// there is nothing to copy (a template button has no state controls to match).
 			static object NdSvRl3NG2( EControl c ) { return null; }
@@ -484,11 +484,11 @@ namespace GameSpecific
 			static void p1k3hwVkj( IList<object> items, object item ) { items.Add( item ); }
 			static void A3OXsw9lh( EComboBox comboBox, EComboBox.SelectedIndexChangeDelegate handler ) { comboBox.SelectedIndexChange += handler; }
 			static void ra( ECheckBox checkBox, ECheckBox.CheckedChangeDelegate handler ) { checkBox.CheckedChange += handler; }
-			static void gibaQsj49( object buttons ) { ( (List<psvTlMbT8snRModG9nh>)buttons ).Clear(); }
+			static void gibaQsj49( object buttons ) { ( (List<KeyButton>)buttons ).Clear(); }
 			static Delegate K32HKWQAh( Delegate a, Delegate b ) { return Delegate.Combine( a, b ); }
 			static void QtTwyQUyj( dH9SOVJbGniS91Z3v9R handler ) { handler(); }
 			static int QUhlx4QYJ( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)pages ).Count; }
-			static void rb( psvTlMbT8snRModG9nh.hpZpCeblwQmvTOatVGM handler ) { psvTlMbT8snRModG9nh.aaj += handler; }
+			static void rb( KeyButton.BindingChangeDelegate handler ) { KeyButton.BindingChange += handler; }
 			static object NBQKrNipo( EComboBox comboBox ) { return comboBox.SelectedIndex == -1 ? null : comboBox.Items[ comboBox.SelectedIndex ]; }
 			// The mouse buttons' page's Skip box: no page of mouse buttons reads it.
 			static void bZBMPcI7q( bool value ) { }

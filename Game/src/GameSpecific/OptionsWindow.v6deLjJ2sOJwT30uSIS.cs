@@ -35,7 +35,7 @@ namespace GameSpecific
 						Queue<float> rowPositions = new Queue<float>();
 						foreach (EControl row in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text("")))))
 						{
-							if (!(row is psvTlMbT8snRModG9nh))
+							if (!(row is KeyButton))
 							{
 								continue;
 							}
@@ -135,7 +135,7 @@ namespace GameSpecific
 			{
 				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
 
-				rb(new psvTlMbT8snRModG9nh.hpZpCeblwQmvTOatVGM(owner.pt));
+				rb(new KeyButton.BindingChangeDelegate(owner.pt));
 
 				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8AQwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUAMABDAGEAbgB2AGEAcwA=")) == null)
 				{
