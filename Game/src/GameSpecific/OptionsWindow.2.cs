@@ -22,7 +22,7 @@ namespace GameSpecific
 			{
 				Engine.EngineApp.Instance.Config.RegisterClassParameters( typeof( OptionsWindow ) );
 
-				GameMap.Launched += new GameMap.LaunchedDelegate( OptionsWindow.pVQvRoxEw );
+				GameMap.Launched += new GameMap.LaunchedDelegate( OptionsWindow.OnMapLaunched );
 
 				//fall back to simpler shadows when shader model 3 is not available
 				if( RenderSystem.Instance.HasShaderModel3() == false )
@@ -76,43 +76,43 @@ namespace GameSpecific
 			}
 		}
 
-		private class lQVnekbU0B4PVoMRb0Q
+		private class ActionGroup
 		{
-			public readonly object irxb7XBkk;
-			public readonly Type aaVJSsRwQ;
-			public readonly object wdmfRae3m;
+			public readonly object ExcludeGroups;
+			public readonly Type Owner;
+			public readonly object Actions;
 			public object iULRObjyy;
-			public readonly uint pVQvRoxEw = uint.MaxValue;
-			public readonly object OuxOy6S1b = new List<KeyButton>();
+			public readonly uint Group = uint.MaxValue;
+			public readonly object Buttons = new List<KeyButton>();
 
-			public lQVnekbU0B4PVoMRb0Q( uint group, ReadOnlyCollection<uint> excludeGroups, Type owner, ReadOnlyCollection<string> methods )
+			public ActionGroup( uint group, ReadOnlyCollection<uint> excludeGroups, Type owner, ReadOnlyCollection<string> methods )
 			{
-				pVQvRoxEw = group;
-				irxb7XBkk = excludeGroups;
-				aaVJSsRwQ = owner;
-				wdmfRae3m = methods;
+				Group = group;
+				ExcludeGroups = excludeGroups;
+				Owner = owner;
+				Actions = methods;
 			}
 		}
 
-		private sealed class koO9UObdhOsXNiHONob
+		private sealed class ApplySchemeHandler
 		{
-			public object wdmfRae3m;
-			public object iULRObjyy;
+			public object owner;
+			public object next;
 
-			public void pVQvRoxEw( EButton button )
+			public void OnClick( EButton button )
 			{
-				( (OptionsWindow)wdmfRae3m ).DAwy9DDL3( null, null, true );
-				( (OptionsWindow)wdmfRae3m ).wdmfRae3m( (dH9SOVJbGniS91Z3v9R)iULRObjyy );
+				( (OptionsWindow)owner ).UpdateControlScheme( null, null, true );
+				( (OptionsWindow)owner ).UpdateControlSchemeThen( (CallbackDelegate)next );
 			}
 		}
 
-		private sealed class GwPWp7b1BnVwLTX2vEa
+		private sealed class VolumesSetter
 		{
-			public object GTWpPT1sJ;
+			public object tickHandler;
 
-			public void pVQvRoxEw( float delta )
+			public void OnTick( float delta )
 			{
-				EngineApp.Instance.Tick -= (EngineApp.TickDelegate)GTWpPT1sJ;
+				EngineApp.Instance.Tick -= (EngineApp.TickDelegate)tickHandler;
 
 				//saved volumes are stored as "name:volume:name:volume..."
 				string[] values = ( (string)OptionsWindow.volumes ).Split( new char[] { ':' } );
@@ -130,33 +130,33 @@ namespace GameSpecific
 			}
 		}
 
-		private sealed class mnkvX3bgEes8pY4hZQi
+		private sealed class MouseButtonsPage
 		{
-			public object pVQvRoxEw;
+			public object actionGroups;
 		}
 
-		private sealed class OY5jxfbPtMyjko5acuy
+		private sealed class ScrollArrow
 		{
 			public object PmyjsgqNS;
-			public VerticalAlign iqSo0NQTJ;
+			public VerticalAlign align;
 
-			public void pVQvRoxEw( EControl control, GuiRenderer renderer )
+			public void OnRenderUI( EControl control, GuiRenderer renderer )
 			{
-				EControl arrow = control.Controls[ iqSo0NQTJ.ToString() ];
+				EControl arrow = control.Controls[ align.ToString() ];
 
 				Vec2 center = control.GetScreenPosition() + 0.5f * control.GetScreenSize();
-				float edgeY = iqSo0NQTJ == VerticalAlign.Top ? 0f : 1f;
+				float edgeY = align == VerticalAlign.Top ? 0f : 1f;
 				bool visible = control.GetScreenRectangle().IsContainsPoint( new Vec2( center.X, edgeY ) );
 				arrow.Visible = visible;
 				if( !visible )
 					return;
 
-				Rect arrowRectangle = AspectRatio.Correct( control.Controls[ iqSo0NQTJ.ToString() ].GetScreenRectangle(), true );
+				Rect arrowRectangle = AspectRatio.Correct( control.Controls[ align.ToString() ].GetScreenRectangle(), true );
 				if( !arrowRectangle.IsContainsPoint( EngineApp.Instance.MousePosition ) )
 					return;
 
 				//scroll the list while the mouse is over the arrow
-				float direction = iqSo0NQTJ == VerticalAlign.Top ? 1f : -1f;
+				float direction = align == VerticalAlign.Top ? 1f : -1f;
 				Vec2 offset = ( 0.25f * direction * RendererWorld.Instance.FrameRenderTimeStep ) * Vec2.YAxis;
 				control.Position = new EControl.ScaleValue( EControl.ScaleType.Screen, control.GetScreenPosition() + offset );
 
@@ -171,41 +171,41 @@ namespace GameSpecific
 			}
 		}
 
-		private sealed partial class C6vVbQbVMg3hsWh6psE
+		private sealed partial class SchemeLoader
 		{
-			public void pVQvRoxEw( EButton button )
+			public void Load( EButton button )
 			{
-				OptionsWindow owner = (OptionsWindow)rh;
+				OptionsWindow owner = (OptionsWindow)optionsWindow;
 
 				ButtonsRefresher refresher = new ButtonsRefresher();
 				refresher.parent = this;
 
-				if( GTWpPT1sJ != null )
+				if( browser != null )
 					owner.ShowAnimation( refresher.DetachControl );
 
-				OptionsWindow.controls = (string)ri;
-				owner.DAwy9DDL3( null, null, true );
+				OptionsWindow.controls = (string)scheme;
+				owner.UpdateControlScheme( null, null, true );
 
 				refresher.refresh = refresher.RefreshButtons;
 				refresher.refresh( owner.window.Controls[ "" ] );
 
-				if( owner.Ws3bPw6UFA != null )
-					( (dH9SOVJbGniS91Z3v9R)owner.Ws3bPw6UFA )();
+				if( owner.schemeLoaded != null )
+					( (CallbackDelegate)owner.schemeLoaded )();
 			}
 
-			public void irxb7XBkk()
+			public void DetachBrowser()
 			{
-				( (EControl)GTWpPT1sJ ).SetShouldDetach();
+				( (EControl)browser ).SetShouldDetach();
 			}
 
 			private sealed class ButtonsRefresher
 			{
-				public C6vVbQbVMg3hsWh6psE parent;
+				public SchemeLoader parent;
 				public EControl.DefaultEventDelegate refresh;
 
 				public void DetachControl()
 				{
-					( (EControl)parent.GTWpPT1sJ ).SetShouldDetach();
+					( (EControl)parent.browser ).SetShouldDetach();
 				}
 
 				public void RefreshButtons( EControl control )

@@ -199,7 +199,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void SaveButton_Click( EButton sender )
 			{
-				bHqvfR7mvg( (OptionsWindow)sz( jYckXQxxF( this ) ), new OptionsWindow.dH9SOVJbGniS91Z3v9R( ShowSaveWindow ) );
+				bHqvfR7mvg( (OptionsWindow)sz( jYckXQxxF( this ) ), new OptionsWindow.CallbackDelegate( ShowSaveWindow ) );
 			}
 
 			[MethodImpl( MethodImplOptions.NoInlining )]

@@ -38,11 +38,11 @@ namespace GameSpecific
 			/// <summary>Loads the scheme of the file into the options window, closing the browser.</summary>
 			static void TtsBwNF0E( OptionsWindow owner, string fileName, ControlsFilesBrowser browser )
 			{
-				C6vVbQbVMg3hsWh6psE load = new C6vVbQbVMg3hsWh6psE();
-				load.rh = owner;
-				load.ri = File.ReadAllText( fileName );
-				load.GTWpPT1sJ = browser;
-				load.pVQvRoxEw( null );
+				SchemeLoader load = new SchemeLoader();
+				load.optionsWindow = owner;
+				load.scheme = File.ReadAllText( fileName );
+				load.browser = browser;
+				load.Load( null );
 			}
 
 			static void ZkiYGm5PJ( DefaultMenuWindow window, bool disabled ) { window.Disabled = disabled; }
@@ -93,7 +93,7 @@ namespace GameSpecific
 			static void TIEvvUC3yy( string file, string newFile ) { File.Move( file, newFile ); }
 			static void tg( EControl control ) { control.SetShouldDetach(); }
 			static void dmxvJH9rMS( OptionsWindow owner, ShowAnimationCallbackDelegate callback ) { owner.ShowAnimation( callback ); }
-			static void bHqvfR7mvg( OptionsWindow owner, dH9SOVJbGniS91Z3v9R next ) { owner.wdmfRae3m( next ); }
+			static void bHqvfR7mvg( OptionsWindow owner, CallbackDelegate next ) { owner.UpdateControlSchemeThen( next ); }
 			static string Z5M9GJkDF( string file ) { return Path.GetFileNameWithoutExtension( file ); }
 			static string NdSvRl3NG2( ControlsFilesBrowser browser, string file ) { return browser.DisplayName( file ); }
 			static void yLJvOVleX2( EControl control, bool enable ) { control.Enable = enable; }

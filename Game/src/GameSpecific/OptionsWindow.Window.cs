@@ -24,7 +24,7 @@ namespace GameSpecific
 	/// </summary>
 	public partial class OptionsWindow
 	{
-		public delegate void dH9SOVJbGniS91Z3v9R();
+		public delegate void CallbackDelegate();
 
 		/// <summary>How shadows are drawn, set on each map at its launch.</summary>
 		[Config( "OptionsWindow", "shadowTechnique" )]
@@ -43,10 +43,10 @@ namespace GameSpecific
 		static string controls;
 
 		/// <summary>The pages of the key bindings: their names and their classes' actions.</summary>
-		readonly object T33bTcGbZL;
+		readonly object bindingPages;
 
 		/// <summary>Called once a control scheme is loaded.</summary>
-		dH9SOVJbGniS91Z3v9R Ws3bPw6UFA;
+		CallbackDelegate schemeLoaded;
 
 		/// <summary>The options shown first (unnamed: the window's first unnamed control).</summary>
 		EControl options;
@@ -56,7 +56,7 @@ namespace GameSpecific
 
 		public OptionsWindow()
 		{
-			List<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>> pages = new List<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>();
+			List<Pair<string, ReadOnlyCollection<ActionGroup>>> pages = new List<Pair<string, ReadOnlyCollection<ActionGroup>>>();
 			foreach( Type type in typeof( OptionsWindow ).Assembly.GetTypes() )
 			{
 				List<string> actions = new List<string>();
@@ -67,11 +67,11 @@ namespace GameSpecific
 						actions.Add( method.Name );
 				}
 				if( actions.Count != 0 )
-					pages.Add( new Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>( type.Name, Array.AsReadOnly( new lQVnekbU0B4PVoMRb0Q[] {
-						new lQVnekbU0B4PVoMRb0Q( uint.MaxValue, new List<uint>().AsReadOnly(), type, actions.AsReadOnly() ) } ) ) );
+					pages.Add( new Pair<string, ReadOnlyCollection<ActionGroup>>( type.Name, Array.AsReadOnly( new ActionGroup[] {
+						new ActionGroup( uint.MaxValue, new List<uint>().AsReadOnly(), type, actions.AsReadOnly() ) } ) ) );
 			}
-			pages.Sort( delegate( Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> a, Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> b ) { return string.CompareOrdinal( a.First, b.First ); } );
-			T33bTcGbZL = pages.AsReadOnly();
+			pages.Sort( delegate( Pair<string, ReadOnlyCollection<ActionGroup>> a, Pair<string, ReadOnlyCollection<ActionGroup>> b ) { return string.CompareOrdinal( a.First, b.First ); } );
+			bindingPages = pages.AsReadOnly();
 		}
 
 		protected override string GUI
@@ -116,15 +116,15 @@ namespace GameSpecific
 		}
 
 		/// <summary>At a map's launch: its shadows, and (at the next step, once its sounds play) the volumes.</summary>
-		static void pVQvRoxEw( GameMap map )
+		static void OnMapLaunched( GameMap map )
 		{
 			map.ShadowTechnique = shadowTechnique;
 			map.ShadowTextureSize = shadowTextureSize;
 			if( volumes == null )
 				return;
-			GwPWp7b1BnVwLTX2vEa setter = new GwPWp7b1BnVwLTX2vEa();
-			setter.GTWpPT1sJ = new EngineApp.TickDelegate( setter.pVQvRoxEw );
-			EngineApp.Instance.Tick += (EngineApp.TickDelegate)setter.GTWpPT1sJ;
+			VolumesSetter setter = new VolumesSetter();
+			setter.tickHandler = new EngineApp.TickDelegate( setter.OnTick );
+			EngineApp.Instance.Tick += (EngineApp.TickDelegate)setter.tickHandler;
 		}
 
 		protected override void OnAttach()
@@ -132,7 +132,7 @@ namespace GameSpecific
 			base.OnAttach();
 			OnDefaultAttach();
 			window.Name = "Options";
-			DAwy9DDL3( null, null, false );
+			UpdateControlScheme( null, null, false );
 
 			// The background, which the scheme browser hides while it shows (it finds it by this hidden name).
 			EControl background = new EControl();
@@ -153,31 +153,31 @@ namespace GameSpecific
 			AddOption( new OptionItem( "ShadowTextureSize", "Shadow texture size", Enum.GetNames( typeof( Map.ShadowTextureSizes ) ), (int)shadowTextureSize,
 				delegate( int choice ) { shadowTextureSize = (Map.ShadowTextureSizes)choice; } ), row++ );
 
-			v pages = new v();
-			pages.e5pqlnnQf = this;
+			KeyBindingsHandler handler = new KeyBindingsHandler();
+			handler.optionsWindow = this;
 			// This game has no page of mouse buttons.
-			pages.fHYCjYLw9 = new mnkvX3bgEes8pY4hZQi();
-			AddButton( options, "KeyBindings", "Key bindings", row++ ).Click += pages.irxb7XBkk;
+			handler.mouseButtonsPage = new MouseButtonsPage();
+			AddButton( options, "KeyBindings", "Key bindings", row++ ).Click += handler.KeyBindingsButton_Click;
 			AddButton( options, "Export", "Export controls", row++ ).Click += delegate( EButton sender ) { window.Controls.Add( new ExportFileWindow() ); };
 
 			tabs = new EControl();
 			tabs.Name = "Tabs";
 			tabs.Visible = false;
 			window.Controls.Add( tabs );
-			ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>> all = (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)T33bTcGbZL;
+			ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>> all = (ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)bindingPages;
 			for( int index = 0; index < all.Count; index++ )
 			{
-				// v reads the page's number from the button's name.
+				// KeyBindingsHandler reads the page's number from the button's name.
 				EButton tab = AddButton( tabs, StringCodec.DecodeBase64Text( "QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA" ) + index, all[ index ].First, 0 );
 				tab.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 100 + 240 * index, 100 ) );
-				tab.Click += pages.pVQvRoxEw;
+				tab.Click += handler.TabButton_Click;
 			}
 			AddButton( window, "Back", "Back", 14 ).Click += delegate( EButton sender ) { Exit( "" ); };
 		}
 
 		protected override void OnDetach()
 		{
-			KeyButton.BindingChange -= pt;
+			KeyButton.BindingChange -= KeyButton_BindingChange;
 			base.OnDetach();
 		}
 
@@ -216,16 +216,16 @@ namespace GameSpecific
 		}
 
 		/// <summary>Makes the page of key buttons for the actions.</summary>
-		void aaVJSsRwQ( int index, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q> bindings )
+		void CreatePage( int index, ReadOnlyCollection<ActionGroup> bindings )
 		{
 			EControl page = new EControl();
-			// v finds a page by its number between two blank hidden strings.
+			// KeyBindingsHandler finds a page by its number between two blank hidden strings.
 			page.Name = index.ToString();
 			page.Visible = false;
 			int row = 0;
-			foreach( lQVnekbU0B4PVoMRb0Q binding in bindings )
+			foreach( ActionGroup binding in bindings )
 			{
-				foreach( string action in (ReadOnlyCollection<string>)binding.wdmfRae3m )
+				foreach( string action in (ReadOnlyCollection<string>)binding.Actions )
 				{
 					EControl label = new EControl();
 					label.Name = action;
@@ -235,12 +235,12 @@ namespace GameSpecific
 					page.Controls.Add( label );
 					for( int n = 0; n < 2; n++ )
 					{
-						KeyButton button = new KeyButton( action, binding.aaVJSsRwQ, "", n );
+						KeyButton button = new KeyButton( action, binding.Owner, "", n );
 						button.Name = action + n;
 						button.Position = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 380 + 180 * n, 160 + 40 * row ) );
 						button.Size = new ScaleValue( ScaleType.ScaleByResolution, new Vec2( 160, 32 ) );
 						page.Controls.Add( button );
-						( (List<KeyButton>)binding.OuxOy6S1b ).Add( button );
+						( (List<KeyButton>)binding.Buttons ).Add( button );
 					}
 					row++;
 				}
@@ -249,28 +249,28 @@ namespace GameSpecific
 		}
 
 		/// <summary>A key button's binding changed (none: any).</summary>
-		void pt( KeyButton sender, Event binding )
+		void KeyButton_BindingChange( KeyButton sender, Event binding )
 		{
-			DAwy9DDL3( sender, binding, false );
+			UpdateControlScheme( sender, binding, false );
 		}
 
 		/// <summary>Keeps the control scheme with the bindings of the pages' actions; applying, binds the
 		/// scheme's keys first.</summary>
-		void DAwy9DDL3( KeyButton sender, Event binding, bool apply )
+		void UpdateControlScheme( KeyButton sender, Event binding, bool apply )
 		{
 			if( apply )
 				ControlScheme = controls;
 			StringBuilder scheme = new StringBuilder();
-			foreach( Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> page in (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)T33bTcGbZL )
+			foreach( Pair<string, ReadOnlyCollection<ActionGroup>> page in (ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)bindingPages )
 			{
-				foreach( lQVnekbU0B4PVoMRb0Q actions in page.Second )
+				foreach( ActionGroup actions in page.Second )
 				{
-					foreach( string action in (ReadOnlyCollection<string>)actions.wdmfRae3m )
+					foreach( string action in (ReadOnlyCollection<string>)actions.Actions )
 					{
 						ReadOnlyCollection<Event> events;
-						Input.GetBindings( action, actions.aaVJSsRwQ, "", out events );
+						Input.GetBindings( action, actions.Owner, "", out events );
 						foreach( Event e in events )
-							scheme.Append( actions.aaVJSsRwQ.FullName ).Append( '|' ).Append( action ).Append( '|' ).Append( e.Value ).Append( '|' ).Append( Enum.GetName( e.Type, e.Code ) ).Append( '\n' );
+							scheme.Append( actions.Owner.FullName ).Append( '|' ).Append( action ).Append( '|' ).Append( e.Value ).Append( '|' ).Append( Enum.GetName( e.Type, e.Code ) ).Append( '\n' );
 					}
 				}
 			}
@@ -278,9 +278,9 @@ namespace GameSpecific
 		}
 
 		/// <summary>Keeps the scheme, then goes on.</summary>
-		void wdmfRae3m( dH9SOVJbGniS91Z3v9R next )
+		void UpdateControlSchemeThen( CallbackDelegate next )
 		{
-			DAwy9DDL3( null, null, false );
+			UpdateControlScheme( null, null, false );
 			next();
 		}
 
@@ -423,38 +423,38 @@ namespace GameSpecific
 		}
 
 		/// <summary>A scheme to load: the options window, its text, the window to close.</summary>
-		private sealed partial class C6vVbQbVMg3hsWh6psE
+		private sealed partial class SchemeLoader
 		{
-			public object rh;
-			public object ri;
-			public object GTWpPT1sJ;
+			public object optionsWindow;
+			public object scheme;
+			public object browser;
 		}
 
 		/// <summary>The handlers of the key bindings' buttons: the window, the page shown, the page of
 		/// mouse buttons.</summary>
-		private sealed partial class v
+		private sealed partial class KeyBindingsHandler
 		{
-			public object e5pqlnnQf;
-			public int qs;
-			public object fHYCjYLw9;
-			static EComboBox.SelectedIndexChangeDelegate qu;
-			static EComboBox.SelectedIndexChangeDelegate EiVhNlWT5;
-			static ECheckBox.CheckedChangeDelegate N8E5QW9N5;
+			public object optionsWindow;
+			public int shownPage;
+			public object mouseButtonsPage;
+			static EComboBox.SelectedIndexChangeDelegate orderComboBoxHandler;
+			static EComboBox.SelectedIndexChangeDelegate selectComboBoxHandler;
+			static ECheckBox.CheckedChangeDelegate skipCheckBoxHandler;
 
 			/// <summary>Once the window is out: the key bindings in place of the options, on the first page.</summary>
-			void Tw8sRLpgT()
+			void OnShowAnimationFinished()
 			{
-				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
+				OptionsWindow owner = (OptionsWindow)optionsWindow;
 				owner.options.Visible = false;
 				owner.tabs.Visible = true;
-				pVQvRoxEw( (EButton)owner.tabs.Controls[ 0 ] );
+				TabButton_Click( (EButton)owner.tabs.Controls[ 0 ] );
 				owner.ShowWindow();
 			}
 
 			/// <summary>The mouse buttons' combo boxes show the scheme that the bindings hold.</summary>
-			void OuxOy6S1b()
+			void UpdateMouseButtonsComboBoxes()
 			{
-				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
+				OptionsWindow owner = (OptionsWindow)optionsWindow;
 				bool first = Input.GetBindings( StringCodec.DecodeBase64Text( "SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA==" ), typeof( RTSGameTypeHandler ) )
 					.Contains( Event.CustomEventTypes.ButtonB.ToString() );
 				foreach( EControl control in qv( kXLImn8ID( qv( owner.window ), StringCodec.DecodeBase64Text( "QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA" ) ) ) )
@@ -486,8 +486,8 @@ namespace GameSpecific
 			static void ra( ECheckBox checkBox, ECheckBox.CheckedChangeDelegate handler ) { checkBox.CheckedChange += handler; }
 			static void gibaQsj49( object buttons ) { ( (List<KeyButton>)buttons ).Clear(); }
 			static Delegate K32HKWQAh( Delegate a, Delegate b ) { return Delegate.Combine( a, b ); }
-			static void QtTwyQUyj( dH9SOVJbGniS91Z3v9R handler ) { handler(); }
-			static int QUhlx4QYJ( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)pages ).Count; }
+			static void QtTwyQUyj( CallbackDelegate handler ) { handler(); }
+			static int QUhlx4QYJ( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)pages ).Count; }
 			static void rb( KeyButton.BindingChangeDelegate handler ) { KeyButton.BindingChange += handler; }
 			static object NBQKrNipo( EComboBox comboBox ) { return comboBox.SelectedIndex == -1 ? null : comboBox.Items[ comboBox.SelectedIndex ]; }
 			// The mouse buttons' page's Skip box: no page of mouse buttons reads it.

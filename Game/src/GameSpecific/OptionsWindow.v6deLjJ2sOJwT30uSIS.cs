@@ -12,28 +12,28 @@ namespace GameSpecific
 {
 	public partial class OptionsWindow : DefaultMenuWindow
 	{
-		private sealed partial class v
+		private sealed partial class KeyBindingsHandler
 		{
-			public void pVQvRoxEw(EButton e)
+			public void TabButton_Click(EButton e)
 			{
-				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
+				OptionsWindow owner = (OptionsWindow)optionsWindow;
 
-				if (kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), qs)) != null)
+				if (kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), shownPage)) != null)
 				{
-					qw(kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), qs)), true);
-					GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text(""))), false);
+					qw(kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), shownPage)), true);
+					GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text(""))), false);
 				}
 
-				qs = ZkiYGm5PJ(Z5M9GJkDF(axw4oGZFV(e), YCIesiAia(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA"))));
+				shownPage = ZkiYGm5PJ(Z5M9GJkDF(axw4oGZFV(e), YCIesiAia(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA"))));
 				qw(e, false);
 
 				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")) != null)
 				{
-					Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)owner.T33bTcGbZL)[qs];
-					if ((object)page.Second == ((mnkvX3bgEes8pY4hZQi)fHYCjYLw9).pVQvRoxEw)
+					Pair<string, ReadOnlyCollection<ActionGroup>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)owner.bindingPages)[shownPage];
+					if ((object)page.Second == ((MouseButtonsPage)mouseButtonsPage).actionGroups)
 					{
 						Queue<float> rowPositions = new Queue<float>();
-						foreach (EControl row in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text("")))))
+						foreach (EControl row in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text("")))))
 						{
 							if (!(row is KeyButton))
 							{
@@ -56,9 +56,9 @@ namespace GameSpecific
 								}
 							}
 
-							foreach (lQVnekbU0B4PVoMRb0Q binding in page.Second)
+							foreach (ActionGroup binding in page.Second)
 							{
-								foreach (string name in (ReadOnlyCollection<string>)binding.wdmfRae3m)
+								foreach (string name in (ReadOnlyCollection<string>)binding.Actions)
 								{
 									if (qz(name))
 									{
@@ -77,11 +77,11 @@ namespace GameSpecific
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.FirstChoice);
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.SecondChoice);
 										EComboBox orderComboBox = (EComboBox)control;
-										if (qu == null)
+										if (orderComboBoxHandler == null)
 										{
-											qu = new EComboBox.SelectedIndexChangeDelegate(OrderButtonComboBox_SelectedIndexChange);
+											orderComboBoxHandler = new EComboBox.SelectedIndexChangeDelegate(OrderButtonComboBox_SelectedIndexChange);
 										}
-										A3OXsw9lh(orderComboBox, qu);
+										A3OXsw9lh(orderComboBox, orderComboBoxHandler);
 									}
 
 									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
@@ -89,21 +89,21 @@ namespace GameSpecific
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.FirstChoice);
 										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.SecondChoice);
 										EComboBox selectComboBox = (EComboBox)control;
-										if (EiVhNlWT5 == null)
+										if (selectComboBoxHandler == null)
 										{
-											EiVhNlWT5 = new EComboBox.SelectedIndexChangeDelegate(SelectButtonComboBox_SelectedIndexChange);
+											selectComboBoxHandler = new EComboBox.SelectedIndexChangeDelegate(SelectButtonComboBox_SelectedIndexChange);
 										}
-										A3OXsw9lh(selectComboBox, EiVhNlWT5);
+										A3OXsw9lh(selectComboBox, selectComboBoxHandler);
 									}
 
 									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("UwBrAGkAcAA=")))
 									{
 										ECheckBox checkBox = (ECheckBox)control;
-										if (N8E5QW9N5 == null)
+										if (skipCheckBoxHandler == null)
 										{
-											N8E5QW9N5 = new ECheckBox.CheckedChangeDelegate(SkipCheckBox_CheckedChange);
+											skipCheckBoxHandler = new ECheckBox.CheckedChangeDelegate(SkipCheckBox_CheckedChange);
 										}
-										ra(checkBox, N8E5QW9N5);
+										ra(checkBox, skipCheckBoxHandler);
 									}
 
 									EControl.ScaleValue position = Y5rctObcs(control);
@@ -111,11 +111,11 @@ namespace GameSpecific
 									Vec2 location = jYckXQxxF(control);
 									hEPDSgfKX(control, new EControl.ScaleValue(scaleType, new Vec2(location.X, rowPositions.Dequeue())));
 								}
-								gibaQsj49(binding.OuxOy6S1b);
+								gibaQsj49(binding.Buttons);
 							}
 
-							dH9SOVJbGniS91Z3v9R handler = new dH9SOVJbGniS91Z3v9R(OuxOy6S1b);
-							owner.Ws3bPw6UFA = (dH9SOVJbGniS91Z3v9R)K32HKWQAh(owner.Ws3bPw6UFA, handler);
+							CallbackDelegate handler = new CallbackDelegate(UpdateMouseButtonsComboBoxes);
+							owner.schemeLoaded = (CallbackDelegate)K32HKWQAh(owner.schemeLoaded, handler);
 							QtTwyQUyj(handler);
 						}
 
@@ -127,26 +127,26 @@ namespace GameSpecific
 					}
 				}
 
-				GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), qs, StringCodec.DecodeBase64Text(""))), true);
-				owner.pt(null, null);
+				GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text(""))), true);
+				owner.KeyButton_BindingChange(null, null);
 			}
 
-			public void irxb7XBkk(EButton e)
+			public void KeyBindingsButton_Click(EButton e)
 			{
-				OptionsWindow owner = (OptionsWindow)e5pqlnnQf;
+				OptionsWindow owner = (OptionsWindow)optionsWindow;
 
-				rb(new KeyButton.BindingChangeDelegate(owner.pt));
+				rb(new KeyButton.BindingChangeDelegate(owner.KeyButton_BindingChange));
 
 				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8AQwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUAMABDAGEAbgB2AGEAcwA=")) == null)
 				{
-					for (int index = 0; index < QUhlx4QYJ(owner.T33bTcGbZL); index++)
+					for (int index = 0; index < QUhlx4QYJ(owner.bindingPages); index++)
 					{
-						Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<lQVnekbU0B4PVoMRb0Q>>>)owner.T33bTcGbZL)[index];
-						owner.aaVJSsRwQ(index, page.Second);
+						Pair<string, ReadOnlyCollection<ActionGroup>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)owner.bindingPages)[index];
+						owner.CreatePage(index, page.Second);
 					}
 				}
 
-				owner.ShowAnimation(new DefaultMenuWindow.ShowAnimationCallbackDelegate(Tw8sRLpgT));
+				owner.ShowAnimation(new DefaultMenuWindow.ShowAnimationCallbackDelegate(OnShowAnimationFinished));
 			}
 
 			private static void OrderButtonComboBox_SelectedIndexChange(EComboBox e)
