@@ -457,42 +457,42 @@ namespace GameSpecific
 				OptionsWindow owner = (OptionsWindow)optionsWindow;
 				bool first = Input.GetBindings( StringCodec.DecodeBase64Text( "SQBzAHMAdQBlAEQAZQBmAGEAdQBsAHQATwByAGQAZQByAA==" ), typeof( RTSGameTypeHandler ) )
 					.Contains( Event.CustomEventTypes.ButtonB.ToString() );
-				foreach( EControl control in qv( kXLImn8ID( qv( owner.window ), StringCodec.DecodeBase64Text( "QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA" ) ) ) )
+				foreach( EControl control in GetControls( GetControl( GetControls( owner.window ), StringCodec.DecodeBase64Text( "QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA" ) ) ) )
 					if( control is EComboBox )
 						( (EComboBox)control ).SelectedIndex = first ? 0 : 1;
 			}
 
-			static EControl.ControlCollection qv( EControl control ) { return control.Controls; }
-			static EControl kXLImn8ID( EControl.ControlCollection controls, string name ) { return controls[ name ]; }
-			static string DAwy9DDL3( string prefix, int index ) { return prefix + index; }
-			static string qx( string prefix, int index, string suffix ) { return prefix + index + suffix; }
-			static string PmyjsgqNS( string a, string b ) { return a + b; }
-			static void qw( EControl control, bool enable ) { control.Enable = enable; }
-			static void GTWpPT1sJ( EControl control, bool visible ) { control.Visible = visible; }
-			static int ZkiYGm5PJ( string text ) { return int.Parse( text ); }
-			static string Z5M9GJkDF( string text, int start ) { return text.Substring( start ); }
-			static string axw4oGZFV( EControl control ) { return control.Name; }
-			static int YCIesiAia( string text ) { return text.Length; }
-			static Vec2 jYckXQxxF( EControl control ) { return control.Position.Value; }
-			static EControl.ScaleValue Y5rctObcs( EControl control ) { return control.Position; }
-			static void hEPDSgfKX( EControl control, EControl.ScaleValue position ) { control.Position = position; }
-			static void ZoNZi9fs4( EControl control ) { control.SetShouldDetach(); }
-			static int qy( Queue<float> queue ) { return queue.Count; }
-			static bool qz( string text ) { return string.IsNullOrEmpty( text ); }
-			static bool iqSo0NQTJ( string a, string b ) { return a == b; }
-			static IList<object> ok5WoUJ9R( EComboBox comboBox ) { return comboBox.Items; }
-			static void p1k3hwVkj( IList<object> items, object item ) { items.Add( item ); }
-			static void A3OXsw9lh( EComboBox comboBox, EComboBox.SelectedIndexChangeDelegate handler ) { comboBox.SelectedIndexChange += handler; }
-			static void ra( ECheckBox checkBox, ECheckBox.CheckedChangeDelegate handler ) { checkBox.CheckedChange += handler; }
-			static void gibaQsj49( object buttons ) { ( (List<KeyButton>)buttons ).Clear(); }
-			static Delegate K32HKWQAh( Delegate a, Delegate b ) { return Delegate.Combine( a, b ); }
-			static void QtTwyQUyj( CallbackDelegate handler ) { handler(); }
-			static int QUhlx4QYJ( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)pages ).Count; }
-			static void rb( KeyButton.BindingChangeDelegate handler ) { KeyButton.BindingChange += handler; }
-			static object NBQKrNipo( EComboBox comboBox ) { return comboBox.SelectedIndex == -1 ? null : comboBox.Items[ comboBox.SelectedIndex ]; }
+			static EControl.ControlCollection GetControls( EControl control ) { return control.Controls; }
+			static EControl GetControl( EControl.ControlCollection controls, string name ) { return controls[ name ]; }
+			static string Concat( string prefix, int index ) { return prefix + index; }
+			static string Concat( string prefix, int index, string suffix ) { return prefix + index + suffix; }
+			static string Concat( string a, string b ) { return a + b; }
+			static void SetEnable( EControl control, bool enable ) { control.Enable = enable; }
+			static void SetVisible( EControl control, bool visible ) { control.Visible = visible; }
+			static int ParseInt( string text ) { return int.Parse( text ); }
+			static string Substring( string text, int start ) { return text.Substring( start ); }
+			static string GetName( EControl control ) { return control.Name; }
+			static int GetLength( string text ) { return text.Length; }
+			static Vec2 GetPositionValue( EControl control ) { return control.Position.Value; }
+			static EControl.ScaleValue GetPosition( EControl control ) { return control.Position; }
+			static void SetPosition( EControl control, EControl.ScaleValue position ) { control.Position = position; }
+			static void Detach( EControl control ) { control.SetShouldDetach(); }
+			static int GetCount( Queue<float> queue ) { return queue.Count; }
+			static bool IsNullOrEmpty( string text ) { return string.IsNullOrEmpty( text ); }
+			static bool AreEqual( string a, string b ) { return a == b; }
+			static IList<object> GetItems( EComboBox comboBox ) { return comboBox.Items; }
+			static void AddItem( IList<object> items, object item ) { items.Add( item ); }
+			static void AddSelectedIndexChange( EComboBox comboBox, EComboBox.SelectedIndexChangeDelegate handler ) { comboBox.SelectedIndexChange += handler; }
+			static void AddCheckedChange( ECheckBox checkBox, ECheckBox.CheckedChangeDelegate handler ) { checkBox.CheckedChange += handler; }
+			static void ClearButtons( object buttons ) { ( (List<KeyButton>)buttons ).Clear(); }
+			static Delegate CombineHandlers( Delegate a, Delegate b ) { return Delegate.Combine( a, b ); }
+			static void Call( CallbackDelegate handler ) { handler(); }
+			static int GetPageCount( object pages ) { return ( (ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)pages ).Count; }
+			static void AddBindingChange( KeyButton.BindingChangeDelegate handler ) { KeyButton.BindingChange += handler; }
+			static object GetSelectedItem( EComboBox comboBox ) { return comboBox.SelectedIndex == -1 ? null : comboBox.Items[ comboBox.SelectedIndex ]; }
 			// The mouse buttons' page's Skip box: no page of mouse buttons reads it.
-			static void bZBMPcI7q( bool value ) { }
-			static bool H3e898IRf( ECheckBox checkBox ) { return checkBox.Checked; }
+			static void SetSkip( bool value ) { }
+			static bool IsChecked( ECheckBox checkBox ) { return checkBox.Checked; }
 		}
 	}
 }

@@ -18,41 +18,41 @@ namespace GameSpecific
 			{
 				OptionsWindow owner = (OptionsWindow)optionsWindow;
 
-				if (kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), shownPage)) != null)
+				if (GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage)) != null)
 				{
-					qw(kXLImn8ID(qv(owner.window), DAwy9DDL3(StringCodec.DecodeBase64Text(""), shownPage)), true);
-					GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text(""))), false);
+					SetEnable(GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage)), true);
+					SetVisible(GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text(""))), false);
 				}
 
-				shownPage = ZkiYGm5PJ(Z5M9GJkDF(axw4oGZFV(e), YCIesiAia(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA"))));
-				qw(e, false);
+				shownPage = ParseInt(Substring(GetName(e), GetLength(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUA"))));
+				SetEnable(e, false);
 
-				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")) != null)
+				if (GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")) != null)
 				{
 					Pair<string, ReadOnlyCollection<ActionGroup>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)owner.bindingPages)[shownPage];
 					if ((object)page.Second == ((MouseButtonsPage)mouseButtonsPage).actionGroups)
 					{
 						Queue<float> rowPositions = new Queue<float>();
-						foreach (EControl row in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text("")))))
+						foreach (EControl row in (EControl.ControlCollection)GetControls(GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text("")))))
 						{
 							if (!(row is KeyButton))
 							{
 								continue;
 							}
-							if (!rowPositions.Contains(jYckXQxxF(row).Y))
+							if (!rowPositions.Contains(GetPositionValue(row).Y))
 							{
-								rowPositions.Enqueue(jYckXQxxF(row).Y);
+								rowPositions.Enqueue(GetPositionValue(row).Y);
 							}
-							ZoNZi9fs4(row);
+							Detach(row);
 						}
 
-						if (qy(rowPositions) > 0)
+						if (GetCount(rowPositions) > 0)
 						{
-							foreach (EControl child in (EControl.ControlCollection)qv(kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA"))))
+							foreach (EControl child in (EControl.ControlCollection)GetControls(GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA"))))
 							{
 								if (child is EComboBox)
 								{
-									GTWpPT1sJ(child, false);
+									SetVisible(child, false);
 								}
 							}
 
@@ -60,74 +60,74 @@ namespace GameSpecific
 							{
 								foreach (string name in (ReadOnlyCollection<string>)binding.Actions)
 								{
-									if (qz(name))
+									if (IsNullOrEmpty(name))
 									{
 										continue;
 									}
 
-									EControl control = kXLImn8ID(qv(owner.window), PmyjsgqNS(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMALwA="), name));
+									EControl control = GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMALwA="), name));
 									if (control == null)
 									{
 										continue;
 									}
-									GTWpPT1sJ(control, true);
+									SetVisible(control, true);
 
-									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
+									if (AreEqual(name, StringCodec.DecodeBase64Text("")))
 									{
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.FirstChoice);
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.SecondChoice);
+										AddItem(GetItems((EComboBox)control), ChoiceItem.FirstChoice);
+										AddItem(GetItems((EComboBox)control), ChoiceItem.SecondChoice);
 										EComboBox orderComboBox = (EComboBox)control;
 										if (orderComboBoxHandler == null)
 										{
 											orderComboBoxHandler = new EComboBox.SelectedIndexChangeDelegate(OrderButtonComboBox_SelectedIndexChange);
 										}
-										A3OXsw9lh(orderComboBox, orderComboBoxHandler);
+										AddSelectedIndexChange(orderComboBox, orderComboBoxHandler);
 									}
 
-									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("")))
+									if (AreEqual(name, StringCodec.DecodeBase64Text("")))
 									{
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.FirstChoice);
-										p1k3hwVkj(ok5WoUJ9R((EComboBox)control), ChoiceItem.SecondChoice);
+										AddItem(GetItems((EComboBox)control), ChoiceItem.FirstChoice);
+										AddItem(GetItems((EComboBox)control), ChoiceItem.SecondChoice);
 										EComboBox selectComboBox = (EComboBox)control;
 										if (selectComboBoxHandler == null)
 										{
 											selectComboBoxHandler = new EComboBox.SelectedIndexChangeDelegate(SelectButtonComboBox_SelectedIndexChange);
 										}
-										A3OXsw9lh(selectComboBox, selectComboBoxHandler);
+										AddSelectedIndexChange(selectComboBox, selectComboBoxHandler);
 									}
 
-									if (iqSo0NQTJ(name, StringCodec.DecodeBase64Text("UwBrAGkAcAA=")))
+									if (AreEqual(name, StringCodec.DecodeBase64Text("UwBrAGkAcAA=")))
 									{
 										ECheckBox checkBox = (ECheckBox)control;
 										if (skipCheckBoxHandler == null)
 										{
 											skipCheckBoxHandler = new ECheckBox.CheckedChangeDelegate(SkipCheckBox_CheckedChange);
 										}
-										ra(checkBox, skipCheckBoxHandler);
+										AddCheckedChange(checkBox, skipCheckBoxHandler);
 									}
 
-									EControl.ScaleValue position = Y5rctObcs(control);
+									EControl.ScaleValue position = GetPosition(control);
 									EControl.ScaleType scaleType = position.Type;
-									Vec2 location = jYckXQxxF(control);
-									hEPDSgfKX(control, new EControl.ScaleValue(scaleType, new Vec2(location.X, rowPositions.Dequeue())));
+									Vec2 location = GetPositionValue(control);
+									SetPosition(control, new EControl.ScaleValue(scaleType, new Vec2(location.X, rowPositions.Dequeue())));
 								}
-								gibaQsj49(binding.Buttons);
+								ClearButtons(binding.Buttons);
 							}
 
 							CallbackDelegate handler = new CallbackDelegate(UpdateMouseButtonsComboBoxes);
-							owner.schemeLoaded = (CallbackDelegate)K32HKWQAh(owner.schemeLoaded, handler);
-							QtTwyQUyj(handler);
+							owner.schemeLoaded = (CallbackDelegate)CombineHandlers(owner.schemeLoaded, handler);
+							Call(handler);
 						}
 
-						GTWpPT1sJ(kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), true);
+						SetVisible(GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), true);
 					}
 					else
 					{
-						GTWpPT1sJ(kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), false);
+						SetVisible(GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")), false);
 					}
 				}
 
-				GTWpPT1sJ(kXLImn8ID(qv(owner.window), qx(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text(""))), true);
+				SetVisible(GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text(""))), true);
 				owner.KeyButton_BindingChange(null, null);
 			}
 
@@ -135,11 +135,11 @@ namespace GameSpecific
 			{
 				OptionsWindow owner = (OptionsWindow)optionsWindow;
 
-				rb(new KeyButton.BindingChangeDelegate(owner.KeyButton_BindingChange));
+				AddBindingChange(new KeyButton.BindingChangeDelegate(owner.KeyButton_BindingChange));
 
-				if (kXLImn8ID(qv(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8AQwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUAMABDAGEAbgB2AGEAcwA=")) == null)
+				if (GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8AQwBvAG4AdAByAG8AbABDAG8AbgBmAGkAZwB1AHIAYQB0AGkAbwBuAFAAYQBnAGUAMABDAGEAbgB2AGEAcwA=")) == null)
 				{
-					for (int index = 0; index < QUhlx4QYJ(owner.bindingPages); index++)
+					for (int index = 0; index < GetPageCount(owner.bindingPages); index++)
 					{
 						Pair<string, ReadOnlyCollection<ActionGroup>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)owner.bindingPages)[index];
 						owner.CreatePage(index, page.Second);
@@ -151,7 +151,7 @@ namespace GameSpecific
 
 			private static void OrderButtonComboBox_SelectedIndexChange(EComboBox e)
 			{
-				if (NBQKrNipo(e) == ChoiceItem.FirstChoice)
+				if (GetSelectedItem(e) == ChoiceItem.FirstChoice)
 				{
 					Input.SetBindings
 					(
@@ -178,7 +178,7 @@ namespace GameSpecific
 						).AsReadOnly()
 					);
 				}
-				if (NBQKrNipo(e) == ChoiceItem.SecondChoice)
+				if (GetSelectedItem(e) == ChoiceItem.SecondChoice)
 				{
 					Input.SetBindings
 					(
@@ -209,7 +209,7 @@ namespace GameSpecific
 
 			private static void SelectButtonComboBox_SelectedIndexChange(EComboBox e)
 			{
-				if (NBQKrNipo(e) == ChoiceItem.FirstChoice)
+				if (GetSelectedItem(e) == ChoiceItem.FirstChoice)
 				{
 					Input.SetBindings
 					(
@@ -237,7 +237,7 @@ namespace GameSpecific
 						).AsReadOnly()
 					);
 				}
-				if (NBQKrNipo(e) == ChoiceItem.SecondChoice)
+				if (GetSelectedItem(e) == ChoiceItem.SecondChoice)
 				{
 					Input.SetBindings
 					(
@@ -269,7 +269,7 @@ namespace GameSpecific
 
 			private static void SkipCheckBox_CheckedChange(ECheckBox e)
 			{
-				bZBMPcI7q(H3e898IRf(e));
+				SetSkip(IsChecked(e));
 			}
 		}
 	}
