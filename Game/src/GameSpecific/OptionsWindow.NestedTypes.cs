@@ -8,7 +8,7 @@ namespace GameSpecific
 {
     public partial class OptionsWindow : DefaultMenuWindow 
 	{
-        #region Nested taypes
+        #region Nested types
 
 		private partial class ControlConfiguration : KeyButton
 		{
