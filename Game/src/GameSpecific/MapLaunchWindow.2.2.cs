@@ -30,7 +30,7 @@ namespace GameSpecific
 				[MethodImpl( MethodImplOptions.NoInlining )]
 				public void OnMainScreenEnabledChanged( object sender )
 				{
-					Game.Screens.MainScreen -= (Action<object>)JDUhctG9K;
+					Game.Screens.MainScreen -= (Action<object>)mainScreenHandler;
 
 					ControlDeclarationManager instance = ControlDeclarationManager.Instance;
 					EControl control = instance.CreateControl( "Root\\Control Declarations\\ListBox.colors.template" );
@@ -41,7 +41,7 @@ namespace GameSpecific
 					{
 						if( child.BackColor != ColorValue.Zero )
 						{
-							( (List<object[]>)ColorCollection.HJLJZyHjd ).Add( new object[] { child.BackColor, child.Name } );
+							( (List<object[]>)ColorCollection.colors ).Add( new object[] { child.BackColor, child.Name } );
 
 							ColorValue color = child.BackColor;
 							string prefix = child.Name + "_";
@@ -85,7 +85,7 @@ namespace GameSpecific
 
 		private sealed class FactionColorUpdater
 		{
-			public rOUNs0vrNT5NIyQ4cQ7 factionScope;
+			public FactionScope factionScope;
 			public object handler;
 			public EControl colorControl;
 
@@ -93,7 +93,7 @@ namespace GameSpecific
 			{
 				for( int i = 0; i < 2; i++ )
 				{
-					if( (object)Factions[ Faction[ i ] ] != (object)factionScope.Pumvt19aD )
+					if( (object)Factions[ Faction[ i ] ] != (object)factionScope.Faction )
 						continue;
 
 					if( ( (MapLaunchSettings)Settings ).Color[ i ] == -1 )
@@ -117,28 +117,28 @@ namespace GameSpecific
 
 		private sealed class AIDifficultyRestorer
 		{
-			public BfDuWGvAuLwA0pixlT0 aiScope;
+			public AIScope aiScope;
 			public AIDifficultyType difficulty;
 			public Entity.DestroyingDelegate destroyingHandler;
 
 			public void OnEntityDestroying( Entity entity )
 			{
 				entity.Destroying -= destroyingHandler;
-				( (AI)aiScope.Pumvt19aD ).Difficulty = difficulty;
+				( (AI)aiScope.Intellect ).Difficulty = difficulty;
 			}
 		}
 
 		private sealed class DifficultyCheckBoxHandler
 		{
-			public Gl91UGv9GkHK4VN4f4W changeScope;
-			public OxAhX2vbjZWA0ZnsX0Z comboScope;
+			public ChangeScope changeScope;
+			public ComboScope comboScope;
 			public object checkBox;
 			public int index;
 
 			public void OnCheckedChange( ECheckBox sender )
 			{
 				( (MapLaunchSettings)Settings ).ShowVeryEasyHard[ index ] = sender.Checked;
-				( (EComboBox.SelectedIndexChangeDelegate)changeScope.Pumvt19aD )( (EComboBox)comboScope.dSomtIFRE );
+				( (EComboBox.SelectedIndexChangeDelegate)changeScope.Handler )( (EComboBox)comboScope.Combo );
 			}
 		}
 	}

@@ -20,9 +20,9 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	private static void OnMapLaunched(GameMap e)
 	{
-		if (jq != null)
+		if (mapLaunched != null)
 		{
-			((GameMap.LaunchedDelegate)jq)(e);
+			((GameMap.LaunchedDelegate)mapLaunched)(e);
 		}
 	}
 
@@ -142,9 +142,9 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 				{
 					difficultyCombo.Combo.SelectedIndexChange += binding.ComboHandler;
 				}
-				for (int num = 0; num < 2; num++)
+				for (int player = 0; player < 2; player++)
 				{
-					EComboBox child = (EComboBox)window.Controls[StringCodec.DecodeBase64Text("") + num + StringCodec.DecodeBase64Text("")];
+					EComboBox child = (EComboBox)window.Controls[StringCodec.DecodeBase64Text("") + player + StringCodec.DecodeBase64Text("")];
 					if (child != null)
 					{
 						child.SelectedIndexChange += binding.ComboHandler;
@@ -165,7 +165,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		{
 			if (DifficultyPreset == null || DifficultyPreset[player] == null)
 			{
-				return ((List<AIDifficultyType>)QdnboClHUS)[((MapLaunchSettings)Settings).Difficulty[player]].Name;
+				return ((List<AIDifficultyType>)AIDifficulties)[((MapLaunchSettings)Settings).Difficulty[player]].Name;
 			}
 			return DifficultyPreset[player].Name;
 		}
@@ -191,9 +191,9 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		GameMap.Launched -= new GameMap.LaunchedDelegate(OnMapLaunched);
 		GameMap.Launched += new GameMap.LaunchedDelegate(OnMapLaunched);
 		MenuWindow.Instance.Disabled = true;
-		GameMap.LaunchedDelegate val;
-		loadState.LaunchedHandler = val = new GameMap.LaunchedDelegate(loadState.OnMapLaunched);
-		GameMap.Launched += val;
+		GameMap.LaunchedDelegate launchedHandler;
+		loadState.LaunchedHandler = launchedHandler = new GameMap.LaunchedDelegate(loadState.OnMapLaunched);
+		GameMap.Launched += launchedHandler;
 		ShowAnimation(new DefaultMenuWindow.ShowAnimationCallbackDelegate(loadState.OnShowAnimation));
 	}
 
@@ -202,7 +202,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		get
 		{
-			return jr - Time;
+			return countdownEnd - Time;
 		}
 	}
 
@@ -216,50 +216,50 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private void LoadExtensionAssemblies(string p)
+	private void LoadExtensionAssemblies(string directory)
 	{
-		List<string> list = new List<string>();
-		string[] array = new string[0];
-		if (Directory.Exists(p))
+		List<string> assemblies = new List<string>();
+		string[] files = new string[0];
+		if (Directory.Exists(directory))
 		{
-			array = Directory.GetFiles(p, StringCodec.DecodeBase64Text(""), SearchOption.TopDirectoryOnly);
+			files = Directory.GetFiles(directory, StringCodec.DecodeBase64Text(""), SearchOption.TopDirectoryOnly);
 		}
 		if (!string.IsNullOrEmpty(ExtensionAssemblyPath) && VirtualFile.Exists(ExtensionAssemblyPath))
 		{
-			Array.Resize(ref array, array.Length + 1);
-			array[array.Length - 1] = ExtensionAssemblyPath;
+			Array.Resize(ref files, files.Length + 1);
+			files[files.Length - 1] = ExtensionAssemblyPath;
 		}
 
-		for (int num = 0; num < array.Length; num++)
+		for (int index = 0; index < files.Length; index++)
 		{
-			string text = array[num];
-			if (File.Exists(string.Concat(VirtualFileSystem.ResourceDirectory, StringCodec.DecodeBase64Text("XAA="), text)))
+			string file = files[index];
+			if (File.Exists(string.Concat(VirtualFileSystem.ResourceDirectory, StringCodec.DecodeBase64Text("XAA="), file)))
 			{
-				text = string.Concat(new string[]
+				file = string.Concat(new string[]
 				{
 					Path.GetDirectoryName(Path.GetFullPath(Assembly.GetExecutingAssembly().Location)),
 					StringCodec.DecodeBase64Text("XAA="),
 					VirtualFileSystem.ResourceDirectory,
 					StringCodec.DecodeBase64Text("XAA="),
-					array[num]
+					files[index]
 				});
 			}
 			else
 			{
-				Directory.CreateDirectory(string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), Path.GetDirectoryName(text)));
-				Stream stream = VirtualFile.Open(text);
+				Directory.CreateDirectory(string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), Path.GetDirectoryName(file)));
+				Stream stream = VirtualFile.Open(file);
 				try
 				{
-					text = string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), text);
-					byte[] array2 = new byte[stream.Length];
+					file = string.Concat(VirtualFileSystem.GetRealPathByVirtual(StringCodec.DecodeBase64Text("")), StringCodec.DecodeBase64Text("XAA="), file);
+					byte[] bytes = new byte[stream.Length];
 					int read = 0, count;
-					while (read < array2.Length && (count = stream.Read(array2, read, array2.Length - read)) > 0)
+					while (read < bytes.Length && (count = stream.Read(bytes, read, bytes.Length - read)) > 0)
 					{
 						read += count;
 					}
 					try
 					{
-						File.WriteAllBytes(text, array2);
+						File.WriteAllBytes(file, bytes);
 					}
 					catch (Exception)
 					{
@@ -273,27 +273,27 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 					}
 				}
 			}
-			list.Add(text);
+			assemblies.Add(file);
 
 			try
 			{
-				if (Assembly.ReflectionOnlyLoadFrom(text).GetName().Name == StringCodec.DecodeBase64Text(""))
+				if (Assembly.ReflectionOnlyLoadFrom(file).GetName().Name == StringCodec.DecodeBase64Text(""))
 				{
-					list.Remove(text);
+					assemblies.Remove(file);
 				}
 			}
 			catch (FileLoadException)
 			{
-				list.Remove(text);
+				assemblies.Remove(file);
 			}
 			catch (BadImageFormatException)
 			{
-				list.Remove(text);
+				assemblies.Remove(file);
 			}
 		}
 
 		List<ConstructorInfo> constructors = new List<ConstructorInfo>();
-		foreach (string assemblyFile in list)
+		foreach (string assemblyFile in assemblies)
 		{
 			Module[] modules = Assembly.LoadFrom(assemblyFile).GetModules(false);
 			foreach (Module module in modules)
@@ -324,15 +324,15 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private static string Identity(string e)
+	private static string Identity(string text)
 	{
-		return e;
+		return text;
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private static int CompareDifficulties(AIDifficultyType e, AIDifficultyType i)
+	private static int CompareDifficulties(AIDifficultyType a, AIDifficultyType b)
 	{
-		return string.Compare(e.Name, i.Name);
+		return string.Compare(a.Name, b.Name);
 	}
 
 	[MethodImpl(MethodImplOptions.NoInlining)]

@@ -15,7 +15,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
     {
         public void OnMapLaunched(GameMap e)
         {
-            L9DcTPv1SJceRSAxYDl overlayHolder = new L9DcTPv1SJceRSAxYDl();
+            OverlayReference overlayHolder = new OverlayReference();
             GameMap.Launched -= (GameMap.LaunchedDelegate)LaunchedHandler;
 
             // The map's game window, below the countdown and the script's boxes: the game's camera and
@@ -34,7 +34,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             display.VerticalAlign = VerticalAlign.Center;
 
             ETextBox textBox = new ETextBox();
-            Z8qMvfw4L = textBox;
+            CountdownTextBox = textBox;
             textBox.Font = FontManager.Instance.LoadFont(EngineApp.Instance.ScreenGuiRenderer.DefaultFont.Name, 1f);
             textBox.TextColor = new ColorValue(1f, 0f, 0f);
             textBox.MouseCover = true;
@@ -42,7 +42,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             textBox.Controls.Add(display);
 
             EControl overlay = new EControl();
-            overlayHolder.Pumvt19aD = overlay;
+            overlayHolder.Overlay = overlay;
             overlay.Controls.Add(new EControl());
             overlay.BackColor = new ColorValue(0f, 0f, 0f, 1f);
             overlay.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, AspectRatio.Correct(new Vec2(0f, 0f), false));
@@ -52,20 +52,20 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             picture.HorizontalAlign = HorizontalAlign.Center;
             picture.VerticalAlign = VerticalAlign.Center;
             picture.SizeByBackTexture = true;
-            picture.BackTexture = (Texture)eOZKN0QRQ;
+            picture.BackTexture = (Texture)PreviewTexture;
 
             display.Controls.Add(overlay);
             ScreenControlManager.Instance.Controls.Add(textBox);
 
-            vuUHvivktqfbZsNgmf2 fade = new vuUHvivktqfbZsNgmf2();
-            fade.MVHx8ZaS7 = overlayHolder;
-            fade.wqejaSXaM = this;
-            fade.Aj2Gryb4C = Request;
-            fade.kXbwjIQQQ = 0;
-            fade.CQU5ehLHN = 5f;
-            fade.cbY3Z0wy0 = 0;
+            CountdownFade fade = new CountdownFade();
+            fade.Overlay = overlayHolder;
+            fade.State = this;
+            fade.Request = Request;
+            fade.Frames = 0;
+            fade.Seconds = 5f;
+            fade.SecondsShown = 0;
             EControl.RenderUIDelegate render;
-            fade.D1FTSTqnO = render = new EControl.RenderUIDelegate(fade.Pumvt19aD);
+            fade.RenderHandler = render = new EControl.RenderUIDelegate(fade.OnRenderUI);
             ScreenControlManager.Instance.RenderUI += render;
             // The map's window and its countdown go with it.
             e.Destroying += delegate
@@ -87,10 +87,10 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             MapLaunchWindow.Map = string.Concat(window.DisplayName(mapPath), '\0', mapPath);
 
             MapLaunchSettings settings = (MapLaunchSettings)MapLaunchWindow.Settings;
-            MapLaunchWindow.cHubpie1xy = new int[settings.Difficulty.Length];
+            MapLaunchWindow.LaunchedDifficulty = new int[settings.Difficulty.Length];
             for (int i = 0; i < 2; i++)
             {
-                MapLaunchWindow.cHubpie1xy[i] = settings.Difficulty[i];
+                MapLaunchWindow.LaunchedDifficulty[i] = settings.Difficulty[i];
                 if (MapLaunchWindow.Colors.Count > 0)
                 {
                     MapLaunchWindow.Factions[MapLaunchWindow.Faction[i]].Color = (ColorValue)MapLaunchWindow.Colors[settings.Color[i]][0];
@@ -98,7 +98,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
                 string playerName = window.GetPlayerName(i);
                 if (playerName != null)
                 {
-                    ((List<string>)MapLaunchWindow.jp)[i] = playerName;
+                    ((List<string>)MapLaunchWindow.playerNames)[i] = playerName;
                 }
             }
 
@@ -109,7 +109,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             else
             {
                 PlayerAvatar.Faction = MapLaunchWindow.Factions[MapLaunchWindow.Faction[0]];
-                ((List<string>)MapLaunchWindow.jp)[0] = ((ProfilesWindow.CurrentProfile.DisplayName == null) ? "" : ProfilesWindow.CurrentProfile.DisplayName);
+                ((List<string>)MapLaunchWindow.playerNames)[0] = ((ProfilesWindow.CurrentProfile.DisplayName == null) ? "" : ProfilesWindow.CurrentProfile.DisplayName);
             }
 
             MainMenuWindow.ResultWindow = (ResultWindow)window.ResultWindow;
@@ -125,9 +125,9 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
                 ReplaysWindow.StartRecording(mapPath, MapLaunchWindow.CapsToWin, texts[0], texts[1], settings.Color[0], settings.Color[1], MapLaunchWindow.Faction[0]);
             }
 
-            uEcx7UvgtAyNhdnqHkq preview = new uEcx7UvgtAyNhdnqHkq();
+            PreviewReference preview = new PreviewReference();
             EControl previewControl = new EControl();
-            preview.Pumvt19aD = previewControl;
+            preview.Preview = previewControl;
             previewControl.Controls.Add(new EControl());
             EControl previewImage = previewControl.Controls[0];
 
@@ -154,7 +154,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
                     break;
                 }
             }
-            eOZKN0QRQ = previewImage.BackTexture;
+            PreviewTexture = previewImage.BackTexture;
 
             window.Visible = false;
             previewControl.BackColor = new ColorValue(0f, 0f, 0f, 0f);
@@ -166,33 +166,33 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
             previewImage.SizeByBackTexture = true;
             ScreenControlManager.Instance.Controls.Add(previewControl);
 
-            met48HvtRk8KF0JIyO2 fadeIn = new met48HvtRk8KF0JIyO2();
-            fadeIn.WiKVGQEhr = preview;
-            fadeIn.PxbrijJYt = this;
-            fadeIn.chTQNKuVq = Request;
+            PreviewFadeIn fadeIn = new PreviewFadeIn();
+            fadeIn.Preview = preview;
+            fadeIn.State = this;
+            fadeIn.Request = Request;
             GameEntities.Input.Enabled = false;
-            fadeIn.vZUSa8Msn = 0;
+            fadeIn.Frames = 0;
             EControl.RenderUIDelegate render;
-            fadeIn.lr = render = new EControl.RenderUIDelegate(fadeIn.Pumvt19aD);
+            fadeIn.RenderHandler = render = new EControl.RenderUIDelegate(fadeIn.OnRenderUI);
             previewControl.RenderUI += render;
         }
 
-        private sealed class L9DcTPv1SJceRSAxYDl
+        private sealed class OverlayReference
         {
-            public object Pumvt19aD;
+            public object Overlay;
         }
 
-        private sealed partial class met48HvtRk8KF0JIyO2
+        private sealed partial class PreviewFadeIn
         {
-            public object WiKVGQEhr;
+            public object Preview;
 
-            public object PxbrijJYt;
+            public object State;
 
-            public object chTQNKuVq;
+            public object Request;
 
-            public int vZUSa8Msn;
+            public int Frames;
 
-            public object lr;
+            public object RenderHandler;
         }
     }
 }

@@ -38,11 +38,11 @@ namespace GameSpecific
 		/// object[] of the colour and its name. Loaded when the main screen is first shown.</summary>
 		public partial class ColorCollection : ReadOnlyCollection<object[]>
 		{
-			static object HJLJZyHjd = new List<object[]>();
-			static object JDUhctG9K;
+			static object colors = new List<object[]>();
+			static object mainScreenHandler;
 
 			public ColorCollection()
-				: base( (List<object[]>)HJLJZyHjd )
+				: base( (List<object[]>)colors )
 			{
 			}
 
@@ -53,15 +53,15 @@ namespace GameSpecific
 			{
 				public ColorLoader()
 				{
-					JDUhctG9K = new Action<object>( OnMainScreenEnabledChanged );
-					Game.Screens.MainScreen += (Action<object>)JDUhctG9K;
+					mainScreenHandler = new Action<object>( OnMainScreenEnabledChanged );
+					Game.Screens.MainScreen += (Action<object>)mainScreenHandler;
 				}
 			}
 		}
 
-		static object jq;
-		static object jp = new List<string> { "", "" };
-		static float jr;
+		static object mapLaunched;
+		static object playerNames = new List<string> { "", "" };
+		static float countdownEnd;
 
 		/// <summary>The map launched last: its display name, '\0', its file.</summary>
 		static string Map;
@@ -71,8 +71,8 @@ namespace GameSpecific
 		public static int CapsToWin = 3;
 		public static bool ComputerVsComputer;
 		/// <summary>The AI difficulties of the game launched last.</summary>
-		static int[] cHubpie1xy;
-		static readonly ReadOnlyCollection<string> PlayerName = ( (List<string>)jp ).AsReadOnly();
+		static int[] LaunchedDifficulty;
+		static readonly ReadOnlyCollection<string> PlayerName = ( (List<string>)playerNames ).AsReadOnly();
 
 		static string extensionAssemblyPath;
 
@@ -89,7 +89,7 @@ namespace GameSpecific
 		}
 
 		/// <summary>The AI difficulties, by name.</summary>
-		internal static object QdnboClHUS
+		internal static object AIDifficulties
 		{
 			get { return TypesOf<AIDifficultyType>( CompareDifficulties ); }
 		}
@@ -183,69 +183,69 @@ namespace GameSpecific
 			public LoadRequest Request;
 			public GameMap.LaunchedDelegate LaunchedHandler;
 			/// <summary>The count down's text box over the screen.</summary>
-			public object Z8qMvfw4L;
+			public object CountdownTextBox;
 			/// <summary>The map's preview image.</summary>
-			public object eOZKN0QRQ;
+			public object PreviewTexture;
 
 			/// <summary>Fades the map's preview out while the count down runs; game input comes back at zero.</summary>
-			private sealed class vuUHvivktqfbZsNgmf2
+			private sealed class CountdownFade
 			{
-				public object MVHx8ZaS7;
-				public object wqejaSXaM;
-				public object Aj2Gryb4C;
-				public int kXbwjIQQQ;
-				public float CQU5ehLHN;
-				public int cbY3Z0wy0;
-				public object D1FTSTqnO;
+				public object Overlay;
+				public object State;
+				public object Request;
+				public int Frames;
+				public float Seconds;
+				public int SecondsShown;
+				public object RenderHandler;
 
-				public void Pumvt19aD( EControl sender, GuiRenderer renderer )
+				public void OnRenderUI( EControl sender, GuiRenderer renderer )
 				{
-					kXbwjIQQQ++;
-					float seconds = kXbwjIQQQ * RendererWorld.Instance.FrameRenderTimeStep;
-					EControl overlay = (EControl)( (L9DcTPv1SJceRSAxYDl)MVHx8ZaS7 ).Pumvt19aD;
+					Frames++;
+					float seconds = Frames * RendererWorld.Instance.FrameRenderTimeStep;
+					EControl overlay = (EControl)( (OverlayReference)Overlay ).Overlay;
 					float alpha = Math.Max( 0, 1 - seconds );
 					overlay.BackColor = new ColorValue( 0, 0, 0, alpha );
 					overlay.Controls[ 0 ].ColorMultiplier = new ColorValue( 1, 1, 1, alpha );
 
-					ETextBox countdown = (ETextBox)( (LoadState)wqejaSXaM ).Z8qMvfw4L;
-					int secondsLeft = (int)Math.Ceiling( CQU5ehLHN - seconds );
-					if( secondsLeft != cbY3Z0wy0 )
+					ETextBox countdown = (ETextBox)( (LoadState)State ).CountdownTextBox;
+					int secondsLeft = (int)Math.Ceiling( Seconds - seconds );
+					if( secondsLeft != SecondsShown )
 					{
-						cbY3Z0wy0 = secondsLeft;
+						SecondsShown = secondsLeft;
 						countdown.Text = secondsLeft > 0 ? secondsLeft.ToString() : "";
 					}
-					if( seconds < CQU5ehLHN )
+					if( seconds < Seconds )
 						return;
-					ScreenControlManager.Instance.RenderUI -= (EControl.RenderUIDelegate)D1FTSTqnO;
+					ScreenControlManager.Instance.RenderUI -= (EControl.RenderUIDelegate)RenderHandler;
 					countdown.SetShouldDetach();
 					GameEntities.Input.Enabled = true;
 				}
 			}
 
 			/// <summary>Holds the control that shows the map's preview while it loads.</summary>
-			private sealed class uEcx7UvgtAyNhdnqHkq
+			private sealed class PreviewReference
 			{
-				public object Pumvt19aD;
+				public object Preview;
 			}
 
 			/// <summary>Fades the map's preview in; then the launch window goes, and the map is
 			/// loaded. Leaving the map shows the main screen.</summary>
-			private sealed partial class met48HvtRk8KF0JIyO2
+			private sealed partial class PreviewFadeIn
 			{
 				const float fadeSeconds = 0.5f;
 
-				public void Pumvt19aD( EControl sender, GuiRenderer renderer )
+				public void OnRenderUI( EControl sender, GuiRenderer renderer )
 				{
-					vZUSa8Msn++;
-					EControl preview = (EControl)( (uEcx7UvgtAyNhdnqHkq)WiKVGQEhr ).Pumvt19aD;
-					float alpha = Math.Min( 1, vZUSa8Msn * RendererWorld.Instance.FrameRenderTimeStep / fadeSeconds );
+					Frames++;
+					EControl preview = (EControl)( (PreviewReference)Preview ).Preview;
+					float alpha = Math.Min( 1, Frames * RendererWorld.Instance.FrameRenderTimeStep / fadeSeconds );
 					preview.Controls[ 0 ].ColorMultiplier = new ColorValue( 1, 1, 1, alpha );
 					if( alpha < 1 )
 						return;
-					preview.RenderUI -= (EControl.RenderUIDelegate)lr;
+					preview.RenderUI -= (EControl.RenderUIDelegate)RenderHandler;
 					preview.SetShouldDetach();
 
-					LoadRequest request = (LoadRequest)chTQNKuVq;
+					LoadRequest request = (LoadRequest)Request;
 					request.Owner.SetShouldDetach();
 					if( !MapSystemWorld.MapLoad( request.FileName ) )
 					{
@@ -318,24 +318,24 @@ namespace GameSpecific
 
 		// The scopes that the handlers of the faction colour, the AI difficulty and the difficulty
 		// check box share.
-		private sealed class rOUNs0vrNT5NIyQ4cQ7
+		private sealed class FactionScope
 		{
-			public object Pumvt19aD;
+			public object Faction;
 		}
 
-		private sealed class BfDuWGvAuLwA0pixlT0
+		private sealed class AIScope
 		{
-			public object Pumvt19aD;
+			public object Intellect;
 		}
 
-		private sealed class Gl91UGv9GkHK4VN4f4W
+		private sealed class ChangeScope
 		{
-			public object Pumvt19aD;
+			public object Handler;
 		}
 
-		private sealed class OxAhX2vbjZWA0ZnsX0Z
+		private sealed class ComboScope
 		{
-			public object dSomtIFRE;
+			public object Combo;
 		}
 	}
 }

@@ -103,7 +103,7 @@ namespace GameSpecific
 		/// <summary>The AI players: the AI difficulties, in the order the map launch offers them.</summary>
 		public static ReadOnlyCollection<AIDifficultyType> AIPlayers
 		{
-			get { return ( (List<AIDifficultyType>)MapLaunchWindow.QdnboClHUS ).AsReadOnly(); }
+			get { return ( (List<AIDifficultyType>)MapLaunchWindow.AIDifficulties ).AsReadOnly(); }
 		}
 
 		protected abstract TournamentSettings GetSettings();
