@@ -76,10 +76,10 @@ namespace GameSpecific
 				calculatedTotalFamePoints *= challenge.FamePointAdditionalMultiplierWhenAllMissionsDone;
 
 				var previousFamePoints = -1f;
-				var achievementAlreadyInThe = (Profile.Achievement)ProfilesWindow.CurrentProfile.Achievements[challenge.Name];
-				if (achievementAlreadyInThe != null)
+				var existingAchievement = (Profile.Achievement)ProfilesWindow.CurrentProfile.Achievements[challenge.Name];
+				if (existingAchievement != null)
 				{
-					previousFamePoints = achievementAlreadyInThe.FamePoints * achievementAlreadyInThe.Multiplier;
+					previousFamePoints = existingAchievement.FamePoints * existingAchievement.Multiplier;
 				}
 
 				if (calculatedTotalFamePoints > previousFamePoints)

@@ -43,14 +43,14 @@ namespace GameSpecific
 
 			try
 			{
-				EControl windowPrototype = (EControl)window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Clone();
+				EControl itemPrototype = (EControl)window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Clone();
 				EControl middlePrototype = (EControl)window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Clone();
 				EControl.ScaleValue position = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype2"].Position;
-				EControl.ScaleValue size = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Position;
-				Vec2 composedPosition = position.Value - size.Value;
-				EControl.ScaleValue middleMenuPrototypePosition = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype2"].Position;
-				composedPosition = composedPosition - middleMenuPrototypePosition.Value;
-				Vec2 deltaY = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Position.Value;
+				EControl.ScaleValue middlePosition = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Position;
+				Vec2 composedPosition = position.Value - middlePosition.Value;
+				EControl.ScaleValue item2Position = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype2"].Position;
+				composedPosition = composedPosition - item2Position.Value;
+				Vec2 itemPosition = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Position.Value;
 				Vec2 deltaYOffset = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype2"].Position.Value -
 					window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Controls["MenuItemPrototype"].Position.Value;
 				Vec2 beginningPos = window.Controls["WindowPrototype"].Controls["MiddleMenuPrototype"].Position.Value;
@@ -88,22 +88,22 @@ namespace GameSpecific
 							{
 							}
 
-							EControl _genCtrlMenuTitlePrototype = (EControl)middlePrototype.Clone();
-							_genCtrlMenuTitlePrototype.Text = line;
-							_genCtrlMenuTitlePrototype.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, currentOffset);
-							window.Controls["WindowPrototype"].Controls.Add(_genCtrlMenuTitlePrototype);
-							_genCtrlMenuTitlePrototype.Name = "MenuNamePrototype" + controlIndex;
+							EControl title = (EControl)middlePrototype.Clone();
+							title.Text = line;
+							title.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, currentOffset);
+							window.Controls["WindowPrototype"].Controls.Add(title);
+							title.Name = "MenuNamePrototype" + controlIndex;
 							isTitle = false;
-							currentOffset = deltaY;
+							currentOffset = itemPosition;
 						}
 						else
 						{
 							// we add a new control each new line
-							EControl _genCtrlMenuItemPrototype = (EControl)windowPrototype.Clone();
-							_genCtrlMenuItemPrototype.Text = line;
-							_genCtrlMenuItemPrototype.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, currentOffset);
-							window.Controls["WindowPrototype"].Controls["MenuNamePrototype" + controlIndex].Controls.Add(_genCtrlMenuItemPrototype);
-							lastControl = _genCtrlMenuItemPrototype;
+							EControl item = (EControl)itemPrototype.Clone();
+							item.Text = line;
+							item.Position = new EControl.ScaleValue(EControl.ScaleType.Screen, currentOffset);
+							window.Controls["WindowPrototype"].Controls["MenuNamePrototype" + controlIndex].Controls.Add(item);
+							lastControl = item;
 							currentOffset = currentOffset + deltaYOffset;
 						}
 					}

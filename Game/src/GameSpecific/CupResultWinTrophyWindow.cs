@@ -38,30 +38,30 @@ namespace GameSpecific
 
 		protected override void OnAttach()
 		{
-			string text3 = null;
+			string message = null;
 			if (CupChange != CupChangeValue.InProgress)
 			{
 				if (CupChange == CupChangeValue.Won)
 				{
 					int famePointsBefore = ProfilesWindow.CurrentProfile.FamePoints;
-					int num = 0;
+					int famePoints = 0;
 					EntityTypes.ClassInfo challengesClass = EntityTypes.Instance.GetClassInfoByEntityClassName(typeof(Challenges).Name);
 					foreach (EntityType entityType in EntityTypes.Instance.GetTypesBasedOnClass(challengesClass))
 					{
 						ChallengesType challengesType = (ChallengesType)entityType;
-						if (num < challengesType.FamePointsCupWon[TournamentWindow.Settings.Day])
+						if (famePoints < challengesType.FamePointsCupWon[TournamentWindow.Settings.Day])
 						{
-							num = challengesType.FamePointsCupWon[TournamentWindow.Settings.Day];
+							famePoints = challengesType.FamePointsCupWon[TournamentWindow.Settings.Day];
 						}
 					}
-					text3 = LanguageManager.Instance.Translate("", "TournamentWon" + TournamentWindow.Settings.Day);
-					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement(StringCodec.DecodeBase64Text("QwB1AHAA") + TournamentWindow.Settings.Day, num, TournamentWindow.DifficultyMultipliers[TournamentWindow.Settings.Difficulty]));
+					message = LanguageManager.Instance.Translate("", "TournamentWon" + TournamentWindow.Settings.Day);
+					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement(StringCodec.DecodeBase64Text("QwB1AHAA") + TournamentWindow.Settings.Day, famePoints, TournamentWindow.DifficultyMultipliers[TournamentWindow.Settings.Difficulty]));
 					ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
 					int famePointsGained = ProfilesWindow.CurrentProfile.FamePoints - famePointsBefore;
 					if (famePointsGained > 0)
 					{
-						text3 += string.Format(StringCodec.DecodeBase64Text("CgA=") + LanguageManager.Instance.Translate("", ""), famePointsGained);
-						string[] array2 = new string[]
+						message += string.Format(StringCodec.DecodeBase64Text("CgA=") + LanguageManager.Instance.Translate("", ""), famePointsGained);
+						string[] extensions = new string[]
 						{
 							"",
 							StringCodec.DecodeBase64Text("dABnAGEA"),
@@ -72,13 +72,13 @@ namespace GameSpecific
 							StringCodec.DecodeBase64Text("cABzAGQA"),
 							StringCodec.DecodeBase64Text("aABkAHIA")
 						};
-						for (int n = 0; n < array2.Length; n++)
+						for (int n = 0; n < extensions.Length; n++)
 						{
-							string text = array2[n];
-							string imagePath = string.Concat(Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), text);
+							string extension = extensions[n];
+							string imagePath = string.Concat(Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), extension);
 							if (VirtualFile.Exists(imagePath))
 							{
-								text3 = string.Concat(StringCodec.DecodeBase64Text("PABpAG0AYQBnAGUAIAA9ACAAIgA="), Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), text, "", text3);
+								message = string.Concat(StringCodec.DecodeBase64Text("PABpAG0AYQBnAGUAIAA9ACAAIgA="), Path.GetDirectoryName(GUI), "", TournamentWindow.Settings.Day, TournamentWindow.Settings.Difficulty, StringCodec.DecodeBase64Text("LgA="), extension, "", message);
 								break;
 							}
 						}
@@ -98,15 +98,15 @@ namespace GameSpecific
 				}
 				else if (CupChange == CupChangeValue.Lost)
 				{
-					text3 = LanguageManager.Instance.Translate("", StringCodec.DecodeBase64Text("QwB1AHAATABvAHMAdAA="));
+					message = LanguageManager.Instance.Translate("", StringCodec.DecodeBase64Text("QwB1AHAATABvAHMAdAA="));
 				}
 			}
 			bool mouseRelativeMode = EngineApp.Instance.MouseRelativeMode;
 			base.OnAttach();
-			if (text3 != null)
+			if (message != null)
 			{
 				string buttonText = LanguageManager.Instance.Translate("", "");
-				ScreenControlManager.Instance.Controls.Add(new DefaultMenuWindow.InfoMessageBoxWindow(text3, buttonText, new EButton.ClickDelegate(OnMessageBoxClick), MessageBoxWindow.Attribute.OkButton | MessageBoxWindow.Attribute.Modal | MessageBoxWindow.Attribute.Info));
+				ScreenControlManager.Instance.Controls.Add(new DefaultMenuWindow.InfoMessageBoxWindow(message, buttonText, new EButton.ClickDelegate(OnMessageBoxClick), MessageBoxWindow.Attribute.OkButton | MessageBoxWindow.Attribute.Modal | MessageBoxWindow.Attribute.Info));
 			}
 			else
 			{

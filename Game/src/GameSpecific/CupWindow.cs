@@ -37,20 +37,20 @@ namespace GameSpecific
 		static CupWindow()
 		{
 			List<ReadOnlyCollection<int[]>> dayGames = new List<ReadOnlyCollection<int[]>>();
-			List<ReadOnlyCollection<ReadOnlyCollection<int>>> list = new List<ReadOnlyCollection<ReadOnlyCollection<int>>>();
+			List<ReadOnlyCollection<ReadOnlyCollection<int>>> positions = new List<ReadOnlyCollection<ReadOnlyCollection<int>>>();
 			PositionInTournamentForDayGamePositionInGame = dayGames.AsReadOnly();
-			positionsForDayGame = list.AsReadOnly();
-			for (int num = 0; num < Math.Sqrt(Settings.PlayersPerTournament); num++)
+			positionsForDayGame = positions.AsReadOnly();
+			for (int day = 0; day < Math.Sqrt(Settings.PlayersPerTournament); day++)
 			{
-				List<int[]> list3 = new List<int[]>();
-				List<ReadOnlyCollection<int>> list2 = new List<ReadOnlyCollection<int>>();
-				dayGames.Add(list3.AsReadOnly());
-				list.Add(list2.AsReadOnly());
-				for (int i = 0; i < Math.Pow(2.0, Math.Sqrt(Settings.PlayersPerTournament) - (double)num - 1.0); i++)
+				List<int[]> games = new List<int[]>();
+				List<ReadOnlyCollection<int>> gamePositions = new List<ReadOnlyCollection<int>>();
+				dayGames.Add(games.AsReadOnly());
+				positions.Add(gamePositions.AsReadOnly());
+				for (int i = 0; i < Math.Pow(2.0, Math.Sqrt(Settings.PlayersPerTournament) - (double)day - 1.0); i++)
 				{
 					int[] item = new int[2];
-					list3.Add(item);
-					list2.Add(new ReadOnlyCollection<int>(item));
+					games.Add(item);
+					gamePositions.Add(new ReadOnlyCollection<int>(item));
 				}
 			}
 		}

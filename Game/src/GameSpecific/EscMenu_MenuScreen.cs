@@ -10,14 +10,14 @@ namespace GameSpecific
             // The static constructor runs once per type, so each handler is subscribed once and
             // never removed; every later raise of either event adds a new window.
             Game.Screens.MenuScreen += MenuWindow_MenuScreen;
-            Game.Screens.MainScreen += MainMenuButton_MainScreen;
+            Game.Screens.MainScreen += MainMenuWindow_MainScreen;
         }
         
         public EscMenu_MenuScreen()
         {
         }
 
-        private static void MainMenuButton_MainScreen(object sender)
+        private static void MainMenuWindow_MainScreen(object sender)
         {
             // Each raise adds another MainMenuWindow; nothing here checks for one already present.
             ScreenControlManager.Instance.Controls.Add(new MainMenuWindow());

@@ -23,16 +23,16 @@ namespace GameSpecific {
 
 		public FileBrowsingWindow()
 		{
-			var list = new List<string>();
+			var files = new List<string>();
 
 			foreach (var file in GetFiles() ?? new string[0])
 			{
-				list.Add(file);
+				files.Add(file);
 			}
 
-			list.Sort(delegate(string e, string i) { return e.CompareTo(i); });
+			files.Sort(delegate(string a, string b) { return a.CompareTo(b); });
 
-			SelectableFiles = new ReadOnlyCollection<string>(list);
+			SelectableFiles = new ReadOnlyCollection<string>(files);
 
 			var names = new List<string>();
 
@@ -109,14 +109,14 @@ namespace GameSpecific {
 
 				EngineApp.Instance.DoMouseMove();
 
-				listBox.SelectedIndexChange += delegate(EListBox e)
+				listBox.SelectedIndexChange += delegate(EListBox sender)
 				{
-					if (e.SelectedIndex != -1 && e.SelectedIndex < SelectableFiles.Count)
+					if (sender.SelectedIndex != -1 && sender.SelectedIndex < SelectableFiles.Count)
 					{
 						if (SelectionChange != null)
-							SelectionChange(SelectableFiles[e.SelectedIndex]);
+							SelectionChange(SelectableFiles[sender.SelectedIndex]);
 
-						OnSelectionChange(SelectableFiles[e.SelectedIndex]);
+						OnSelectionChange(SelectableFiles[sender.SelectedIndex]);
 					}
 				};
 
@@ -126,9 +126,9 @@ namespace GameSpecific {
 				if (listBox.Items.Count != 0 && SelectedIndex == -1)
 					SelectedIndex = 0;
 
-				listBox.ItemMouseDoubleClick += delegate(object e, EListBox.ItemMouseEventArgs i)
+				listBox.ItemMouseDoubleClick += delegate(object sender, EListBox.ItemMouseEventArgs args)
 				{
-					LoadFile(i.ItemIndex);
+					LoadFile(args.ItemIndex);
 				};
 			}
 
@@ -140,7 +140,7 @@ namespace GameSpecific {
 				window.Controls["mainMenu"].Enable = false;
 			}
 
-			((EButton)window.Controls["mainMenu"]).Click += delegate(EButton e)
+			((EButton)window.Controls["mainMenu"]).Click += delegate(EButton sender)
 			{
 				LoadSelected();
 			};
@@ -165,7 +165,7 @@ namespace GameSpecific {
 		}
 
 		protected virtual void OnSelectionChange(string file) { }
-		protected virtual void Load(int i) { }
+		protected virtual void Load(int index) { }
 		protected virtual void Load(string file) { }
 
 		public override bool Continue(string value)

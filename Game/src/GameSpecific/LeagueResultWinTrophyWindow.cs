@@ -39,21 +39,21 @@ namespace GameSpecific
 
 				if (LeagueChange > 0)
 				{
-					Int32 tournament = ProfilesWindow.CurrentProfile.FamePoints;
-					Int32 bla = 0;
+					Int32 famePoints = ProfilesWindow.CurrentProfile.FamePoints;
+					Int32 reward = 0;
 
 					//take the highest fame reward of all challenges for the reached league rank
 					foreach (EntityType type in EntityTypes.Instance.GetTypesBasedOnClass(EntityTypes.Instance.GetClassInfoByEntityClassName(typeof(Challenges).Name)))
 					{
-						if (bla < ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1])
-							bla = ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1];
+						if (reward < ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1])
+							reward = ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1];
 					}
 
-					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement("LeagueWon" + (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1), bla, TournamentWindow.DifficultyMultipliers[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty]));
+					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement("LeagueWon" + (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1), reward, TournamentWindow.DifficultyMultipliers[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty]));
 
 					ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
 
-					String win = String.Concat(new Object[] { Path.GetDirectoryName(GUI), "\\slideout", ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty, Decode("LgA=") });
+					String trophyImage = String.Concat(new Object[] { Path.GetDirectoryName(GUI), "\\slideout", ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty, Decode("LgA=") });
 
 					if (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament == ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments)
 					{
@@ -63,32 +63,32 @@ namespace GameSpecific
 					else
 						message = LanguageManager.Instance.Translate("InfoBox2", Decode("TABlAGEAZwB1AGUAQQBkAHYAYQBuAGMAZQBkAA=="));
 
-					tournament = ProfilesWindow.CurrentProfile.FamePoints - tournament;
+					famePoints = ProfilesWindow.CurrentProfile.FamePoints - famePoints;
 
-					if (tournament > 0)
+					if (famePoints > 0)
 					{
-						message = message + String.Format(Decode("CgA=") + LanguageManager.Instance.Translate("InfoBox2", "Fame"), tournament);
+						message = message + String.Format(Decode("CgA=") + LanguageManager.Instance.Translate("InfoBox2", "Fame"), famePoints);
 
 						//show the trophy image in the first format that exists
 						foreach (String extension in new String[] { "png", Decode("dABnAGEA"), Decode("ZABkAHMA"), "jpg", Decode("YgBtAHAA"), Decode("ZwBpAGYA"), Decode("cABzAGQA"), Decode("aABkAHIA") })
 						{
-							if (VirtualFile.Exists(win + extension))
+							if (VirtualFile.Exists(trophyImage + extension))
 							{
-								message = String.Concat(new String[] { Decode("PABpAG0AYQBnAGUAIAA9ACAAIgA="), win, extension, "\"\n", message });
+								message = String.Concat(new String[] { Decode("PABpAG0AYQBnAGUAIAA9ACAAIgA="), trophyImage, extension, "\"\n", message });
 								break;
 							}
 						}
 
 						if (VirtualFile.Exists(Path.GetDirectoryName(GUI) + "\\Trophy.ogg"))
 						{
-							Sound sound2 = SoundWorld.Instance.SoundCreate(Path.GetDirectoryName(GUI) + "\\Trophy.ogg", default(SoundMode));
+							Sound sound = SoundWorld.Instance.SoundCreate(Path.GetDirectoryName(GUI) + "\\Trophy.ogg", default(SoundMode));
 
-							if (sound2 != null)
+							if (sound != null)
 							{
-								VirtualChannel new2 = SoundWorld.Instance.SoundPlay(sound2, null, 0.5f, true);
+								VirtualChannel channel = SoundWorld.Instance.SoundPlay(sound, null, 0.5f, true);
 
-								if (new2 != null)
-									new2.Pause = false;
+								if (channel != null)
+									channel.Pause = false;
 							}
 						}
 					}

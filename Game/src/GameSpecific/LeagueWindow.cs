@@ -24,10 +24,10 @@ namespace GameSpecific
 			{
 				for (int otherRivalIndex = rivalIndex + 1; otherRivalIndex < Settings.PlayersPerTournament; otherRivalIndex++)
 				{
-					List<int> t = new List<int>();
-					seedings.Add(t.AsReadOnly());
-					t.Add(rivalIndex);
-					t.Add(otherRivalIndex);
+					List<int> pairing = new List<int>();
+					seedings.Add(pairing.AsReadOnly());
+					pairing.Add(rivalIndex);
+					pairing.Add(otherRivalIndex);
 				}
 			}
 
@@ -39,7 +39,7 @@ namespace GameSpecific
 
 				for (int seedingIndex = 0; seedingIndex < seedings.Count; seedingIndex++)
 				{
-					bool b = true;
+					bool free = true;
 					for (int dayGameIndex = 0; dayGameIndex < dayGames.Count; dayGameIndex++)
 					{
 						if (seedings[seedingIndex][0] == dayGames[dayGameIndex][0] ||
@@ -48,12 +48,12 @@ namespace GameSpecific
 							seedings[seedingIndex][1] == dayGames[dayGameIndex][0])
 						{
 							//find another game
-							b = false;
+							free = false;
 							break;
 						}
 					}
 
-					if (!b)
+					if (!free)
 					{
 						continue;
 					}

@@ -342,22 +342,22 @@ namespace GameSpecific
 				}
 
 				//Create a new tournament settings structure based on the input ones
-				var t_settings = new TournamentWindow.TournamentSettings( tournamentSettings.Tournaments, tournamentSettings.PlayersPerTournament );
+				var newSettings = new TournamentWindow.TournamentSettings( tournamentSettings.Tournaments, tournamentSettings.PlayersPerTournament );
 
 				//Set the Difficulty
-				t_settings.Difficulty = difficulty;
+				newSettings.Difficulty = difficulty;
 				//Set the tournament
-				t_settings.Tournament = tournament;
+				newSettings.Tournament = tournament;
 
 				//Access the first AI player index
-				var _ = t_settings.AIPlayerIndexForTournamentPositionInTournament[ 0 ][ 0 ];
+				var _ = newSettings.AIPlayerIndexForTournamentPositionInTournament[ 0 ][ 0 ];
 
 				//Copy every field of the new settings into the given ones
-				foreach( var field_field in field.FieldType.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic ) )
+				foreach( var settingsField in field.FieldType.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic ) )
 				{
 					// The settings are overwritten in place because the profile's settings fields
 					// are readonly, so any reference already held to them sees the reset values.
-					field_field.SetValue( tournamentSettings, field_field.GetValue( t_settings ) );
+					settingsField.SetValue( tournamentSettings, settingsField.GetValue( newSettings ) );
 				}
 
 				return;

@@ -44,16 +44,16 @@ namespace GameSpecific
 			var info = new ReplayInfo( file );
 			int minutes = (int)( info.TimeDuration / 60.0f );
 			int seconds = (int)( info.TimeDuration - minutes * 60.0f );
-			object[] objs = new object[ 8 ];
-			objs[ 0 ] = Path.GetFileNameWithoutExtension( file );
-			objs[ 1 ] = StringCodec.DecodeBase64Text("LAAgAA==");
-			objs[ 2 ] = LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text("VQBJAFMAeQBzAHQAZQBtAA=="), StringCodec.DecodeBase64Text("VABpAG0AZQA=") );
-			objs[ 3 ] = StringCodec.DecodeBase64Text("OgAgAA==");
-			objs[ 4 ] = minutes;
-			objs[ 5 ] = StringCodec.DecodeBase64Text("OgA=");
-			objs[ 6 ] = seconds < 10 ? StringCodec.DecodeBase64Text("MAA=") : "";
-			objs[ 7 ] = seconds;
-			return string.Concat( objs );
+			object[] parts = new object[ 8 ];
+			parts[ 0 ] = Path.GetFileNameWithoutExtension( file );
+			parts[ 1 ] = StringCodec.DecodeBase64Text("LAAgAA==");
+			parts[ 2 ] = LanguageManager.Instance.Translate( StringCodec.DecodeBase64Text("VQBJAFMAeQBzAHQAZQBtAA=="), StringCodec.DecodeBase64Text("VABpAG0AZQA=") );
+			parts[ 3 ] = StringCodec.DecodeBase64Text("OgAgAA==");
+			parts[ 4 ] = minutes;
+			parts[ 5 ] = StringCodec.DecodeBase64Text("OgA=");
+			parts[ 6 ] = seconds < 10 ? StringCodec.DecodeBase64Text("MAA=") : "";
+			parts[ 7 ] = seconds;
+			return string.Concat( parts );
 		}
 
 		protected override int CapsToWinPreset { get { return 0; } }
@@ -393,24 +393,24 @@ namespace GameSpecific
 
 			public override string ToString()
 			{
-				object[] objs = new object[ 16 ];
-				objs[ 0 ] = map;
-				objs[ 1 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 2 ] = capsToWin;
-				objs[ 3 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 4 ] = player0Name;
-				objs[ 5 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 6 ] = player1Name;
-				objs[ 7 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 8 ] = player0Color;
-				objs[ 9 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 10 ] = player1Color;
-				objs[ 11 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 12 ] = player0Faction;
-				objs[ 13 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				objs[ 14 ] = code;
-				objs[ 15 ] = StringCodec.DecodeBase64Text("DQAKAA==");
-				return string.Concat( objs );
+				object[] parts = new object[ 16 ];
+				parts[ 0 ] = map;
+				parts[ 1 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 2 ] = capsToWin;
+				parts[ 3 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 4 ] = player0Name;
+				parts[ 5 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 6 ] = player1Name;
+				parts[ 7 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 8 ] = player0Color;
+				parts[ 9 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 10 ] = player1Color;
+				parts[ 11 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 12 ] = player0Faction;
+				parts[ 13 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				parts[ 14 ] = code;
+				parts[ 15 ] = StringCodec.DecodeBase64Text("DQAKAA==");
+				return string.Concat( parts );
 			}
 		}
 

@@ -45,7 +45,7 @@ namespace GameSpecific
 			{
 				string buttonGUI = null;
 				extendedGUI = null;
-				System.Collections.ObjectModel.ReadOnlyCollection<string> c = SkirmishExtendedWindow.BindToButton( window.Controls[ "Advanced" ], delegate( Engine.UISystem.EButton b )
+				System.Collections.ObjectModel.ReadOnlyCollection<string> extended = SkirmishExtendedWindow.BindToButton( window.Controls[ "Advanced" ], delegate( Engine.UISystem.EButton sender )
 				{
 					extendedGUI = buttonGUI;
 					ShowAnimation( delegate()
@@ -54,8 +54,8 @@ namespace GameSpecific
 						SetShouldDetach();
 					} );
 				} );
-				buttonGUI = c[ 0 ];
-				script = c[ 1 ];
+				buttonGUI = extended[ 0 ];
+				script = extended[ 1 ];
 			}
 		}
 

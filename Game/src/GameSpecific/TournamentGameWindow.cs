@@ -81,9 +81,9 @@ namespace GameSpecific
 
 		protected override void Load( string file )
 		{
-			foreach( int positionInPosition in TournamentWindow.PositionInTournamentForDayGamePositionInGame[ TournamentWindow.Settings.Day ][ CurrentGame ] )
+			foreach( int position in TournamentWindow.PositionInTournamentForDayGamePositionInGame[ TournamentWindow.Settings.Day ][ CurrentGame ] )
 			{
-				TournamentWindow.Settings.CapsForTournamentDayPositionInTournament[ CurrentTournament + ", " + TournamentWindow.Settings.Day + ", " + positionInPosition ] = -2;
+				TournamentWindow.Settings.CapsForTournamentDayPositionInTournament[ CurrentTournament + ", " + TournamentWindow.Settings.Day + ", " + position ] = -2;
 			}
 
 			base.Load( file );
