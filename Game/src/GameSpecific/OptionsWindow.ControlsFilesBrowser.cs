@@ -104,7 +104,7 @@ namespace GameSpecific
 				nameScope.browser = this;
 				nameScope.editBox = (EEditBox)CloneControl( GetControl( GetControls( window ), StringCodec.DecodeBase64Text( "TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==" ) ) );
 
-				GeneralWindow messageBox = new DefaultMenuWindow.AnimatedMessageBoxWindow( StringCodec.DecodeBase64Text( "IAA=" ), (string)nameScope.caption, new EButton.ClickDelegate( nameScope.OkButton_Click ), (MessageBoxWindow.Attribute)22, (string)null, (string)Translate( GetLanguageManager(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "" ) ) );
+				GeneralWindow messageBox = new DefaultMenuWindow.AnimatedMessageBoxWindow( StringCodec.DecodeBase64Text( "IAA=" ), (string)nameScope.caption, new EButton.ClickDelegate( nameScope.OkButton_Click ), (MessageBoxWindow.Attribute)22, null, (string)Translate( GetLanguageManager(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "" ) ) );
 				AddControl( GetControls( GetScreenControlManager() ), messageBox );
 
 				SetTextControl( nameScope.editBox, (ETextBox)CloneControl( GetTextControl( (EEditBox)GetControl( GetControls( window ), StringCodec.DecodeBase64Text( "TgBhAG0AZQBFAGQAaQB0AEIAbwB4AA==" ) ) ) ) );
@@ -119,7 +119,7 @@ namespace GameSpecific
 				Vec2 editBoxSize = ScreenSizeOf( nameScope.editBox );
 				Vec2 freeSize = Multiply( 0.75f, Subtract( ScreenSizeOf( messageBox ), ScreenSizeOf( nameScope.editBox ) ) );
 				Vec2 messageBoxSize = ScreenSizeOf( messageBox );
-				SetSize( messageBox, new EControl.ScaleValue( (EControl.ScaleType)1, new Vec2( editBoxSize.X + freeSize.Y, messageBoxSize.Y ) ) );
+				SetSize( messageBox, new EControl.ScaleValue( EControl.ScaleType.Screen, new Vec2( editBoxSize.X + freeSize.Y, messageBoxSize.Y ) ) );
 				MoveMouse( GetEngineApp() );
 				AddTick( messageBox, new GeneralWindow.TickDelegate( nameScope.OnTick ) );
 			}
@@ -154,7 +154,7 @@ namespace GameSpecific
 				{
 					CallClick( saveHandler, null );
 				}
-				SetText( control, AsString( (object)'\0' ) );
+				SetText( control, AsString( '\0' ) );
 			}
 
 			[MethodImpl( MethodImplOptions.NoInlining )]
@@ -163,7 +163,7 @@ namespace GameSpecific
 				string newFileName = (string)ConcatPath( ConfigsDirectory, StringCodec.DecodeBase64Text( "XAA=" ), GetText( control ), StringCodec.DecodeBase64Text( "LgBjAG4AdAA=" ) );
 				if( !Differ( SelectableFiles[ SelectedIndex ], newFileName ) )
 				{
-					SetText( control, AsString( (object)'\0' ) );
+					SetText( control, AsString( '\0' ) );
 					return;
 				}
 				if( IsNullOrEmpty( GetText( control ) ) )
@@ -181,7 +181,7 @@ namespace GameSpecific
 				if( !FileExists( newFileName ) )
 					return;
 
-				SetText( control, AsString( (object)'\0' ) );
+				SetText( control, AsString( '\0' ) );
 				current = newFileName;
 				DetachWindow = new ControlsFilesBrowser();
 				Detach( this );
@@ -205,7 +205,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void RenameButton_Click( EButton sender )
 			{
-				ShowFileNameWindow( new EControl.DefaultEventDelegate( RenameSchemeWindow_OkButton_Click ), (string)GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ), (string)Translate( GetLanguageManager(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBSAGUAbgBhAG0AZQBDAG8AbgB0AHIAbwBsAHMA" ) ) );
+				ShowFileNameWindow( new EControl.DefaultEventDelegate( RenameSchemeWindow_OkButton_Click ), GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ), (string)Translate( GetLanguageManager(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBSAGUAbgBhAG0AZQBDAG8AbgB0AHIAbwBsAHMA" ) ) );
 			}
 
 			[MethodImpl( MethodImplOptions.NoInlining )]
@@ -242,7 +242,7 @@ namespace GameSpecific
 			[MethodImpl( MethodImplOptions.NoInlining )]
 			void ShowSaveWindow()
 			{
-				ShowFileNameWindow( new EControl.DefaultEventDelegate( SaveSchemeWindow_OkButton_Click ), (string)( SelectedIndex != -1 ? GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ) : "" ), (string)Translate( GetLanguageManager(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBTAGEAdgBlAEMAbwBuAHQAcgBvAGwAcwA=" ) ) );
+				ShowFileNameWindow( new EControl.DefaultEventDelegate( SaveSchemeWindow_OkButton_Click ), SelectedIndex != -1 ? GetFileNameWithoutExtension( SelectableFiles[ SelectedIndex ] ) : "", (string)Translate( GetLanguageManager(), StringCodec.DecodeBase64Text( "" ), StringCodec.DecodeBase64Text( "QwBhAHAAdABpAG8AbgBTAGEAdgBlAEMAbwBuAHQAcgBvAGwAcwA=" ) ) );
 			}
 
 			#endregion

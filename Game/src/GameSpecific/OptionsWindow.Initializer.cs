@@ -29,8 +29,8 @@ namespace GameSpecific
 				{
 					if( OptionsWindow.shadowTechnique != ShadowTechniques.None )
 					{
-						OptionsWindow.shadowTechnique = (ShadowTechniques)1;
-						OptionsWindow.shadowTextureSize = (Map.ShadowTextureSizes)2;
+						OptionsWindow.shadowTechnique = ShadowTechniques.Simple;
+						OptionsWindow.shadowTextureSize = Map.ShadowTextureSizes.Size1024;
 					}
 				}
 
@@ -115,7 +115,7 @@ namespace GameSpecific
 				EngineApp.Instance.Tick -= (EngineApp.TickDelegate)tickHandler;
 
 				//saved volumes are stored as "name:volume:name:volume..."
-				string[] values = ( (string)OptionsWindow.volumes ).Split( new char[] { ':' } );
+				string[] values = OptionsWindow.volumes.Split( new char[] { ':' } );
 				for( int n = 0; n < values.Length; n += 2 )
 				{
 					foreach( SoundWorldExtended.ChannelGroupDescription description in SoundWorldExtended.ChannelGroups )
@@ -190,7 +190,7 @@ namespace GameSpecific
 				refresher.refresh( owner.window.Controls[ "" ] );
 
 				if( owner.schemeLoaded != null )
-					( (CallbackDelegate)owner.schemeLoaded )();
+					owner.schemeLoaded();
 			}
 
 			public void DetachBrowser()

@@ -30,10 +30,10 @@ namespace GameSpecific
 				if (GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA")) != null)
 				{
 					Pair<string, ReadOnlyCollection<ActionGroup>> page = ((ReadOnlyCollection<Pair<string, ReadOnlyCollection<ActionGroup>>>)owner.bindingPages)[shownPage];
-					if ((object)page.Second == ((MouseButtonsPage)mouseButtonsPage).actionGroups)
+					if (page.Second == ((MouseButtonsPage)mouseButtonsPage).actionGroups)
 					{
 						Queue<float> rowPositions = new Queue<float>();
-						foreach (EControl row in (EControl.ControlCollection)GetControls(GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text("")))))
+						foreach (EControl row in GetControls(GetControl(GetControls(owner.window), Concat(StringCodec.DecodeBase64Text(""), shownPage, StringCodec.DecodeBase64Text("")))))
 						{
 							if (!(row is KeyButton))
 							{
@@ -48,7 +48,7 @@ namespace GameSpecific
 
 						if (GetCount(rowPositions) > 0)
 						{
-							foreach (EControl child in (EControl.ControlCollection)GetControls(GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA"))))
+							foreach (EControl child in GetControls(GetControl(GetControls(owner.window), StringCodec.DecodeBase64Text("QwBvAG4AdAByAG8AbABzAC8ATQBvAHUAcwBlAEIAdQB0AHQAbwBuAHMA"))))
 							{
 								if (child is EComboBox)
 								{

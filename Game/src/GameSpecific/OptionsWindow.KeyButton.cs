@@ -49,7 +49,7 @@ namespace GameSpecific
             protected override void OnDetach()
             {
                 base.OnDetach();
-                if (capturingButton == (object)this)
+                if (capturingButton == this)
                     capturingButton = null;
             }
 
@@ -83,7 +83,7 @@ namespace GameSpecific
 
             protected override bool OnKeyDown(KeyEvent e)
             {
-                var ret = base.OnKeyDown(e) || capturingButton == (object)this;
+                var ret = base.OnKeyDown(e) || capturingButton == this;
 
                 AddButtonValue(new Event(typeof(EKeys), (int)e.Key));
 
@@ -92,7 +92,7 @@ namespace GameSpecific
 
             void AddButtonValue(Event e)
             {
-                if (capturingButton != (object)this)
+                if (capturingButton != this)
                     return;
 
                 //end key capture
