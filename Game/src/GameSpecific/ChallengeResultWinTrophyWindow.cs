@@ -66,7 +66,7 @@ namespace GameSpecific
 				var calculatedTotalFamePoints = 0f;
 				for (int j = 0; j < challenge.Missions.Count; j++)
 				{
-					var achievement = (Profile.Achievement)ProfilesWindow.CurrentProfile.Achievements[challenge.Name + "." + challenge.Missions[j].Name];
+					var achievement = ProfilesWindow.CurrentProfile.Achievements[challenge.Name + "." + challenge.Missions[j].Name];
 					if (achievement == null)
 					{
 						return;
@@ -76,7 +76,7 @@ namespace GameSpecific
 				calculatedTotalFamePoints *= challenge.FamePointAdditionalMultiplierWhenAllMissionsDone;
 
 				var previousFamePoints = -1f;
-				var existingAchievement = (Profile.Achievement)ProfilesWindow.CurrentProfile.Achievements[challenge.Name];
+				var existingAchievement = ProfilesWindow.CurrentProfile.Achievements[challenge.Name];
 				if (existingAchievement != null)
 				{
 					previousFamePoints = existingAchievement.FamePoints * existingAchievement.Multiplier;

@@ -46,7 +46,7 @@ namespace GameSpecific
 				List<ReadOnlyCollection<int>> gamePositions = new List<ReadOnlyCollection<int>>();
 				dayGames.Add(games.AsReadOnly());
 				positions.Add(gamePositions.AsReadOnly());
-				for (int i = 0; i < Math.Pow(2.0, Math.Sqrt(Settings.PlayersPerTournament) - (double)day - 1.0); i++)
+				for (int i = 0; i < Math.Pow(2.0, Math.Sqrt(Settings.PlayersPerTournament) - day - 1.0); i++)
 				{
 					int[] item = new int[2];
 					games.Add(item);

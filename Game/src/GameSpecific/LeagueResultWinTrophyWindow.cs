@@ -45,19 +45,19 @@ namespace GameSpecific
 					//take the highest fame reward of all challenges for the reached league rank
 					foreach (EntityType type in EntityTypes.Instance.GetTypesBasedOnClass(EntityTypes.Instance.GetClassInfoByEntityClassName(typeof(Challenges).Name)))
 					{
-						if (reward < ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1])
-							reward = ((ChallengesType)type).FamePointsLeagueWon[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1];
+						if (reward < ((ChallengesType)type).FamePointsLeagueWon[TournamentWindow.Settings.Tournament - 1])
+							reward = ((ChallengesType)type).FamePointsLeagueWon[TournamentWindow.Settings.Tournament - 1];
 					}
 
-					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement("LeagueWon" + (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament - 1), reward, TournamentWindow.DifficultyMultipliers[((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty]));
+					ProfilesWindow.CurrentProfile.Achievements.Add(new Profile.Achievement("LeagueWon" + (TournamentWindow.Settings.Tournament - 1), reward, TournamentWindow.DifficultyMultipliers[TournamentWindow.Settings.Difficulty]));
 
 					ProfilesWindow.Save(ProfilesWindow.CurrentProfile);
 
-					String trophyImage = String.Concat(new Object[] { Path.GetDirectoryName(GUI), "\\slideout", ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Difficulty, Decode("LgA=") });
+					String trophyImage = String.Concat(new Object[] { Path.GetDirectoryName(GUI), "\\slideout", TournamentWindow.Settings.Tournament, TournamentWindow.Settings.Difficulty, Decode("LgA=") });
 
-					if (((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament == ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments)
+					if (TournamentWindow.Settings.Tournament == TournamentWindow.Settings.Tournaments)
 					{
-						((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament = ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments - 1;
+						TournamentWindow.Settings.Tournament = TournamentWindow.Settings.Tournaments - 1;
 						message = LanguageManager.Instance.Translate("InfoBox2", "Title");
 					}
 					else
@@ -104,7 +104,7 @@ namespace GameSpecific
 			{
 				EControl.ControlCollection controls = ScreenControlManager.Instance.Controls;
 
-				DefaultMenuWindow.InfoMessageBoxWindow infobox = new DefaultMenuWindow.InfoMessageBoxWindow(String.Format(message, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments - ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament + LeagueChange, ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournaments - ((TournamentWindow.TournamentSettings)TournamentWindow.Settings).Tournament), LanguageManager.Instance.Translate("InfoBoxDismiss1", "Title"), delegate
+				DefaultMenuWindow.InfoMessageBoxWindow infobox = new DefaultMenuWindow.InfoMessageBoxWindow(String.Format(message, TournamentWindow.Settings.Tournaments - TournamentWindow.Settings.Tournament + LeagueChange, TournamentWindow.Settings.Tournaments - TournamentWindow.Settings.Tournament), LanguageManager.Instance.Translate("InfoBoxDismiss1", "Title"), delegate
 				{
 					SetShouldDetach();
 				}, GameEntities.MessageBoxWindow.Attribute.Yes);

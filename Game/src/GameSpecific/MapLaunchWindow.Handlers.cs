@@ -93,10 +93,10 @@ namespace GameSpecific
 			{
 				for( int i = 0; i < 2; i++ )
 				{
-					if( (object)Factions[ Faction[ i ] ] != (object)factionScope.Faction )
+					if( Factions[ Faction[ i ] ] != factionScope.Faction )
 						continue;
 
-					if( ( (MapLaunchSettings)Settings ).Color[ i ] == -1 )
+					if( Settings.Color[ i ] == -1 )
 					{
 						colorControl.Visible = false;
 						return;
@@ -104,7 +104,7 @@ namespace GameSpecific
 
 					try
 					{
-						colorControl.BackColor = (ColorValue)Colors[ ( (MapLaunchSettings)Settings ).Color[ i ] ][ 0 ];
+						colorControl.BackColor = (ColorValue)Colors[ Settings.Color[ i ] ][ 0 ];
 					}
 					catch( ArgumentOutOfRangeException )
 					{
@@ -137,7 +137,7 @@ namespace GameSpecific
 
 			public void OnCheckedChange( ECheckBox sender )
 			{
-				( (MapLaunchSettings)Settings ).ShowVeryEasyHard[ index ] = sender.Checked;
+				Settings.ShowVeryEasyHard[ index ] = sender.Checked;
 				( (EComboBox.SelectedIndexChangeDelegate)changeScope.Handler )( (EComboBox)comboScope.Combo );
 			}
 		}

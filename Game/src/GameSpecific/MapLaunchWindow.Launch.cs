@@ -59,7 +59,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		{
 			if (VirtualFile.Exists(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text(""), extension)))
 			{
-				texture = (Texture)TextureManager.Instance.Load(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text(""), extension));
+				texture = TextureManager.Instance.Load(string.Concat(file.Substring(0, file.LastIndexOf('.')), StringCodec.DecodeBase64Text(""), extension));
 				break;
 			}
 		}
@@ -165,7 +165,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		{
 			if (DifficultyPreset == null || DifficultyPreset[player] == null)
 			{
-				return ((List<AIDifficultyType>)AIDifficulties)[((MapLaunchSettings)Settings).Difficulty[player]].Name;
+				return ((List<AIDifficultyType>)AIDifficulties)[Settings.Difficulty[player]].Name;
 			}
 			return DifficultyPreset[player].Name;
 		}

@@ -16,7 +16,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
         public void OnMapLaunched(GameMap e)
         {
             OverlayReference overlayHolder = new OverlayReference();
-            GameMap.Launched -= (GameMap.LaunchedDelegate)LaunchedHandler;
+            GameMap.Launched -= LaunchedHandler;
 
             // The map's game window, below the countdown and the script's boxes: the game's camera and
             // rules take the player's mouse and keys in it; it goes with the map.
@@ -80,13 +80,13 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 
         public void OnShowAnimation()
         {
-            LoadRequest launch = (LoadRequest)Request;
-            MapLaunchWindow window = (MapLaunchWindow)launch.Owner;
-            string mapPath = (string)launch.FileName;
+            LoadRequest launch = Request;
+            MapLaunchWindow window = launch.Owner;
+            string mapPath = launch.FileName;
 
             MapLaunchWindow.Map = string.Concat(window.DisplayName(mapPath), '\0', mapPath);
 
-            MapLaunchSettings settings = (MapLaunchSettings)MapLaunchWindow.Settings;
+            MapLaunchSettings settings = MapLaunchWindow.Settings;
             MapLaunchWindow.LaunchedDifficulty = new int[settings.Difficulty.Length];
             for (int i = 0; i < 2; i++)
             {
@@ -112,7 +112,7 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
                 ((List<string>)MapLaunchWindow.playerNames)[0] = ((ProfilesWindow.CurrentProfile.DisplayName == null) ? "" : ProfilesWindow.CurrentProfile.DisplayName);
             }
 
-            MainMenuWindow.ResultWindow = (ResultWindow)window.ResultWindow;
+            MainMenuWindow.ResultWindow = window.ResultWindow;
             window.DetachWindow = null;
             if (!(window is ReplaysWindow))
             {

@@ -65,9 +65,9 @@ namespace GameSpecific
 			keepSettingsColor = new int[ 2 ];
 			for( int i = 0; i < 2; i++ )
 			{
-				keepSettingsColor[ i ] = ( (MapLaunchSettings)Settings ).Color[ i ];
+				keepSettingsColor[ i ] = Settings.Color[ i ];
 				if( i != 0 )
-					( (MapLaunchSettings)Settings ).Color[ i ] = -1;
+					Settings.Color[ i ] = -1;
 			}
 
 			base.OnAttach();
@@ -140,7 +140,7 @@ namespace GameSpecific
 		protected override void OnDetach()
 		{
 			for( int i = 0; i < 2; i++ )
-				( (MapLaunchSettings)Settings ).Color[ i ] = keepSettingsColor[ i ];
+				Settings.Color[ i ] = keepSettingsColor[ i ];
 			keepSettingsColor = null;
 			base.OnDetach();
 		}
@@ -166,11 +166,11 @@ namespace GameSpecific
 				EComboBox color1 = window.Controls[ StringCodec.DecodeBase64Text("QwBvAGwAbwByAA==") + 1 + StringCodec.DecodeBase64Text("") ] as EComboBox;
 				if( color0 != null && color1 != null && color0.Items.Count > 0 && color1.Items.Count > 0 )
 				{
-					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 1 ] == info.player0Color; i++ )
+					for( int i = 0; Settings.Color[ 1 ] == info.player0Color; i++ )
 						color1.SelectedIndex = i;
-					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 0 ] != info.player0Color; i++ )
+					for( int i = 0; Settings.Color[ 0 ] != info.player0Color; i++ )
 						color0.SelectedIndex = i;
-					for( int i = 0; ( (MapLaunchSettings)Settings ).Color[ 1 ] != info.player1Color; i++ )
+					for( int i = 0; Settings.Color[ 1 ] != info.player1Color; i++ )
 						color1.SelectedIndex = i;
 				}
 

@@ -65,7 +65,7 @@ namespace GameSpecific
 							int aiPlayerIndex = TournamentWindow.Settings.AIPlayerIndexForTournamentPositionInTournament[ tournament ][ positionInTournamentForPositionInGame[ n ] ];
 							if( aiPlayerIndex != -1 )
 							{
-								results.Add( new object[] { n, (float)aiPlayerIndex / (float)TournamentWindow.AIPlayers.Count + 1 } );
+								results.Add( new object[] { n, (float)aiPlayerIndex / TournamentWindow.AIPlayers.Count + 1 } );
 							} else
 							{
 								results.Add( new object[] { n, 0f } );
