@@ -191,9 +191,8 @@ public abstract partial class MapLaunchWindow : FileBrowsingWindow
 		GameMap.Launched -= new GameMap.LaunchedDelegate(OnMapLaunched);
 		GameMap.Launched += new GameMap.LaunchedDelegate(OnMapLaunched);
 		MenuWindow.Instance.Disabled = true;
-		GameMap.LaunchedDelegate launchedHandler;
-		loadState.LaunchedHandler = launchedHandler = new GameMap.LaunchedDelegate(loadState.OnMapLaunched);
-		GameMap.Launched += launchedHandler;
+		loadState.LaunchedHandler = new GameMap.LaunchedDelegate(loadState.OnMapLaunched);
+		GameMap.Launched += loadState.LaunchedHandler;
 		ShowAnimation(new DefaultMenuWindow.ShowAnimationCallbackDelegate(loadState.OnShowAnimation));
 	}
 

@@ -49,10 +49,9 @@ namespace GameSpecific
             {
                 ( ( EButton )window.Controls[ "VABlAHMAdABDAGUAbgB0AGUAcgA=" ] ).Click += delegate ( EButton e )
                 {
-                    var o = e;
                     ShowAnimation( () =>
                     {
-                        DetachWindow = new ChallengesWindow( o.Name, null );
+                        DetachWindow = new ChallengesWindow( e.Name, null );
                         SetShouldDetach();
                     } );
                 }
@@ -92,10 +91,9 @@ namespace GameSpecific
                 ( ( EButton )window.Controls[ "Челленджи" ] ).Click += delegate ( EButton e )
                 {
                     {
-                        var o = e;
                         ShowAnimation( () =>
                         {
-                            DetachWindow = new ChallengesWindow( o.Name, null );
+                            DetachWindow = new ChallengesWindow( e.Name, null );
                             SetShouldDetach();
                         } );
                     }
