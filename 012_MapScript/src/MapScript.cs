@@ -72,17 +72,17 @@ namespace MapScript
 				ShowTimerGUI( timeToDeleteSomething );
 
 				// Assign a medal depending on the difficulty of the AI
-				if( ( (EntityType)( (AI)( (Unit)AI ).Intellect ).Difficulty ).Name.Contains( "Bronze" ) )
+				if( ( (AI)AI.Intellect ).Difficulty.Name.Contains( "Bronze" ) )
 				{
 					medal = TextProvider.GetFromID( "Bronzemedal_Won" );
 				}
 				// The checks run in order Bronze, Silver, Gold, so a later match overwrites an
 				// earlier one. If no name matches, medal stays empty.
-				if( ( (EntityType)( (AI)( (Unit)AI ).Intellect ).Difficulty ).Name.Contains( "Silver" ) )
+				if( ( (AI)AI.Intellect ).Difficulty.Name.Contains( "Silver" ) )
 				{
 					medal = TextProvider.GetFromID( "Silvermedal_Won" );
 				}
-				if( ( (EntityType)( (AI)( (Unit)AI ).Intellect ).Difficulty ).Name.Contains( "Gold" ) )
+				if( ( (AI)AI.Intellect ).Difficulty.Name.Contains( "Gold" ) )
 				{
 					medal = TextProvider.GetFromID( "Goldmedal_Won" );
 				}
@@ -154,20 +154,20 @@ namespace MapScript
 				//delete Hunter
 				string[] deleteClasses = { "Hunter" };
 
-				foreach( string s in deleteClasses )
+				foreach( string typeName in deleteClasses )
 				{
 					// SetShouldDelete only marks each unit, and the loop walks SpawnedUnits by
 					// index with the count reread each pass.
 					for( int i = 0; i < Player.SpawnedUnits.Count; i++ )
 					{
-						if( Player.SpawnedUnits[ i ].Type.Name == s )
+						if( Player.SpawnedUnits[ i ].Type.Name == typeName )
 						{
 							Player.SpawnedUnits[ i ].SetShouldDelete();
 						}
 					}
 					for( int i = 0; i < AI.SpawnedUnits.Count; i++ )
 					{
-						if( AI.SpawnedUnits[ i ].Type.Name == s )
+						if( AI.SpawnedUnits[ i ].Type.Name == typeName )
 						{
 							AI.SpawnedUnits[ i ].SetShouldDelete();
 						}
