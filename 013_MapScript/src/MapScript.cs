@@ -231,8 +231,7 @@ namespace MapScript
                 Player.Spells[6].Exists = true;
 
                 // Format argument {0} is the captures needed and {1} is the minimum tower count.
-                string actText = string.Format(TextProvider.GetFromID("08_MixedMode_Fight"), numberOfCapsToWin, minTowersToBeInGame);
-                MakeTextBox(actText, TextProvider.GetFromID("WinningConditons_Headline"));
+                MakeTextBox(string.Format(TextProvider.GetFromID("08_MixedMode_Fight"), numberOfCapsToWin, minTowersToBeInGame), TextProvider.GetFromID("WinningConditons_Headline"));
 		        state = States.MixedMode06_070;
 	        }
 
