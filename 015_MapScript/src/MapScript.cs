@@ -96,9 +96,7 @@ namespace MapScript
                 // script stays in this state.
                 if (Timer > 0)
                 {
-                    string mission1 = string.Format(TextProvider.GetFromID("05_Offensive_Task_01"), playerCaps);
-                    
-                    MakeTextBox(mission1, TextProvider.GetFromID("WinningConditons_Headline"));
+                    MakeTextBox(string.Format(TextProvider.GetFromID("05_Offensive_Task_01"), playerCaps), TextProvider.GetFromID("WinningConditons_Headline"));
                     state = States.OffMode02_030;
                 }
             }
