@@ -150,11 +150,11 @@ namespace MapScript
             {
                 // Only these two unit types are removed on each wave, from both sides alike.
                 string[] unitNames = new string[] { "Destroyer", "Disruptor"};
-                foreach (string unit in unitNames)
+                foreach (string unitName in unitNames)
                 {
                     for (int i = 0; i < Player.SpawnedUnits.Count; i++)
                     {
-                        if( Player.SpawnedUnits[i].Type.Name == unit)
+                        if( Player.SpawnedUnits[i].Type.Name == unitName)
                         {
                             // Units are only flagged for deletion here, so the list is not shrunk
                             // while it is being iterated by index.
@@ -164,7 +164,7 @@ namespace MapScript
 
                     for (int i = 0; i < AI.SpawnedUnits.Count; i++)
                     {
-                        if (AI.SpawnedUnits[i].Type.Name == unit)
+                        if (AI.SpawnedUnits[i].Type.Name == unitName)
                         {
                             AI.SpawnedUnits[i].SetShouldDelete();
                         }
