@@ -28,7 +28,9 @@ namespace MapScript
           
             // The player may build only up to two damage towers and the opponent only up to two
             // neutralize towers; every other tower type gets a limit of zero.
-            CaptureTheFlagProductionBuildingAI.LimitBuildingsPerTypeDelegate LimitBuildingsPerType = delegate(int tower, bool player, ref int limit)
+            // Installed in the constructor so the limits are in place before any building is
+            // produced.
+            CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = delegate(int tower, bool player, ref int limit)
             {
                 if (player)
                 {
@@ -53,10 +55,6 @@ namespace MapScript
                     }
                 }
             };
-
-            // Installed in the constructor so the limits are in place before any building is
-            // produced.
-            CaptureTheFlagProductionBuildingAI.LimitBuildingsPerType = LimitBuildingsPerType;
                           
 			GameMap.Instance.Tick += OnTick;
 			
