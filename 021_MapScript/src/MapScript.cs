@@ -123,16 +123,16 @@ namespace MapScript
 				// Influence spells are switched off again on every tick of the building phase, so
 				// nothing that sets Exists elsewhere can turn them back on before the timer runs
 				// out.
-				foreach (MagicianUnit m in new MagicianUnit[] { Player, AI })
-              foreach (Spell s in m.Spells)
-                if (s is SpellAddInfluence)
-                  s.Exists = false;
+				foreach (MagicianUnit magician in new MagicianUnit[] { Player, AI })
+              foreach (Spell spell in magician.Spells)
+                if (spell is SpellAddInfluence)
+                  spell.Exists = false;
         	if (Timer <= 0)
 	      	{
-	      		foreach (MagicianUnit m in new MagicianUnit[] { Player, AI })
-                foreach (Spell s in m.Spells)
-                  if (s is SpellAddInfluence)
-                    s.Exists = true; 
+	      		foreach (MagicianUnit magician in new MagicianUnit[] { Player, AI })
+                foreach (Spell spell in magician.Spells)
+                  if (spell is SpellAddInfluence)
+                    spell.Exists = true; 
 
 					HideTimerGUI();          
 	      	  state = States.TowerMode03_040;
