@@ -166,9 +166,9 @@ namespace MapScript
                     }
                 }
 
-                foreach (Entity del in listDeleteTowers)
+                foreach (Entity tower in listDeleteTowers)
                 {
-                    del.SetShouldDelete();
+                    tower.SetShouldDelete();
                 }
                 // Returns to the winner and timer check, closing the 90-second loop.
                 state = States.Delete06_040;
