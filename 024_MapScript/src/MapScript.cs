@@ -78,8 +78,7 @@ namespace MapScript
             };
 
             //Start the tick
-            GameMap map = GameMap.Instance;
-            map.Tick += OnTick;
+            GameMap.Instance.Tick += OnTick;
         }
 
         /// <summary>
