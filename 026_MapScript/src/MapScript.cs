@@ -64,15 +64,15 @@ namespace MapScript
 
                 // These checks are not exclusive, so a later match overwrites an earlier one. If
                 // no name matches, medal stays empty.
-                if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Bronze"))
+                if (((AI)AI.Intellect).Difficulty.Name.Contains("Bronze"))
                 {
                     medal = TextProvider.GetFromID("Bronzemedal_Won");
                 }
-                if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Silver"))
+                if (((AI)AI.Intellect).Difficulty.Name.Contains("Silver"))
                 {
                     medal = TextProvider.GetFromID("Silvermedal_Won");
                 }
-                if (((AI)((Unit)AI).Intellect).Difficulty.Name.Contains("Gold"))
+                if (((AI)AI.Intellect).Difficulty.Name.Contains("Gold"))
                 {
                     medal = TextProvider.GetFromID("Goldmedal_Won");
                 }
@@ -87,9 +87,7 @@ namespace MapScript
                 // shows aiCaps as the capture limit.
                 if (Timer > 0)
                 {
-                    string temp = string.Format(TextProvider.GetFromID("06_Defensive_Task_01"), aiCaps);
-
-                    MakeTextBox(temp, TextProvider.GetFromID("WinningConditons_Headline"));
+                    MakeTextBox(string.Format(TextProvider.GetFromID("06_Defensive_Task_01"), aiCaps), TextProvider.GetFromID("WinningConditons_Headline"));
 
                     state = States.DefMode05_030;
                 }
