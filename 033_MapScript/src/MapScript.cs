@@ -128,9 +128,9 @@ namespace MapScript
 			if (state == States.MixedMode01_010)
 			{
 				//Show Welcome Textbox				
-				var test = TextProvider.GetFromID("08_MixedMode_Welcome");
+				var text = TextProvider.GetFromID("08_MixedMode_Welcome");
 				var headline = TextProvider.GetFromID("Welcome_Headline");
-				MakeMessageBox(test, headline, delegate (EButton sender) { state = States.MixedMode01_020; });
+				MakeMessageBox(text, headline, delegate (EButton sender) { state = States.MixedMode01_020; });
 				// Set after MakeMessageBox so the box is raised once. The delegate later replaces
 				// Idle with the next state.
 				state = States.Idle;
@@ -159,9 +159,9 @@ namespace MapScript
 			if (state == States.MixedMode01_040)
 			{
 				//Disable AddInfluence spells
-				foreach (var intellect in new[] { Player, AI })
+				foreach (var magician in new[] { Player, AI })
 				{
-					foreach (var spell in intellect.Spells)
+					foreach (var spell in magician.Spells)
 					{
 						if (spell is SpellAddInfluence)
 							spell.Exists = false;
@@ -171,9 +171,9 @@ namespace MapScript
 				if (Timer <= 0)
 				{
 					//enable AddInfluence Spells and Hide Timer
-					foreach (var intellect in new[] { Player, AI })
+					foreach (var magician in new[] { Player, AI })
 					{
-						foreach (var spell in intellect.Spells)
+						foreach (var spell in magician.Spells)
 						{
 							if (spell is SpellAddInfluence)
 								spell.Exists = true;
@@ -243,8 +243,7 @@ namespace MapScript
 				Player.Spells[6].Exists = true;
 
 				//show Textbox
-				string temp = (string.Format(TextProvider.GetFromID("08_MixedMode_Fight"), numberOfCapsToWin, minTowersToBeInGame));
-				MakeTextBox(temp, TextProvider.GetFromID("WinningConditons_Headline"));
+				MakeTextBox(string.Format(TextProvider.GetFromID("08_MixedMode_Fight"), numberOfCapsToWin, minTowersToBeInGame), TextProvider.GetFromID("WinningConditons_Headline"));
 				
 				//State end
 				state = States.MixedMode01_070;
